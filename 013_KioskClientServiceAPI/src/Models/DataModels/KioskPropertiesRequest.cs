@@ -1,0 +1,26 @@
+using System;
+using System.Collections.Generic;
+using KioskClientService.API.App;
+
+namespace KioskClientService.API.Models.DataModels
+{
+    /// <inheritdoc />
+    public class KioskPropertiesRequest : KioskBaseRequest
+    {
+        public DateTime CreatedOn { get; set; }
+
+        public string CreatedOnLocal { get; set; }
+
+        /// <summary>
+        /// May be null when the sender omits the field.
+        /// </summary>
+        public IDictionary<string, string> Properties { get; set; }
+
+        /// <inheritdoc />
+        public override object Scrub()
+        {
+            // The whole dictionary is logged without masking.
+            return this.ToJsonIndented();
+        }
+    }
+}

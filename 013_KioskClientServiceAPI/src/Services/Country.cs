@@ -1,0 +1,22 @@
+namespace KioskClientService.API.Services
+{
+    /// <summary>
+    /// Supported countries for the Client API
+    /// </summary>
+    public enum Country
+    {
+        Canada,
+        US
+    }
+
+    /// <summary>
+    /// Each country has a default culture and one alternate.
+    /// </summary>
+    public static class CountryConstants
+    {
+        public const string DEFAULT_CULTURE_CANADA = "en-CA";
+        public const string ALTERNATE_CULTURE_CANADA = "fr-CA";
+        public const string DEFAULT_CULTURE_US = "en-US";
+        public const string ALTERNATE_CULTURE_US = "es-MX";
+    }
+}

@@ -1,0 +1,11 @@
+using System.Collections.Generic;
+
+namespace KioskClientService.API.Services.KioskEngineApi
+{
+	/// <summary>
+	/// Content holds the product ids.
+	/// </summary>
+	public class GetKioskProductIdsResponse : ApiServiceBaseResponse<List<long>>
+	{
+	}
+}

@@ -1,0 +1,11 @@
+namespace KioskClientService.API.Vistar
+{
+    /// <summary>
+    /// Name and value pair describing the device.
+    /// </summary>
+    public class VistarDeviceAttribute
+    {
+        public string name { get; set; }
+        public string value { get; set; }
+    }
+}

@@ -1,0 +1,13 @@
+namespace Brarito.Rental.Model.Profile
+{
+    /// <summary>
+    /// Profile lookup entry exposed through ILuaKeyValue alongside its banner id and name.
+    /// </summary>
+    public class Banner : ILuaKeyValue
+    {
+        public string Key { get; set; }
+        public string Value { get; set; }
+        public long BannerId { get; set; }
+        public string BannerName { get; set; }
+    }
+}

@@ -1,0 +1,5 @@
+namespace Brarito.Rental.Services.App
+{
+	public abstract class BaseRequest
+	{ }
+}

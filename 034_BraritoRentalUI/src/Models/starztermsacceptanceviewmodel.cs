@@ -1,0 +1,67 @@
+using System;
+using System.Windows;
+using Brarito.KioskEngine.ComponentModel.TextToSpeech;
+using Brarito.Rental.Model.KioskProduct;
+
+namespace Brarito.Rental.UI.Models
+{
+    /// <summary>
+    /// Data for the terms acceptance screen; acceptance is shown by the check mark and the accept
+    /// button.
+    /// </summary>
+    public class StarzTermsAcceptanceViewModel: DependencyObject
+    {
+        public Func<ISpeechControl> OnGetSpeechControl;
+
+        public DynamicRoutedCommand CheckMarkCommand { get; set; }
+        public DynamicRoutedCommand AcceptButtonCommand { get; set; }
+        public DynamicRoutedCommand BackButtonCommand { get; set; }
+        public DynamicRoutedCommand TermsAndPrivacyButtonCommand { get; set; }
+        public string TitleText { get; set; }
+        public string SubtitleText { get; set; }
+        public string EmailText { get; set; }
+        public string TermsHeader { get; set; }
+        public string TermsText { get; set; }
+        public IStarzSubscriptionProduct StarzSubscriptionProduct { get; set; }
+
+        public ISpeechControl ProcessGetSpeechControl()
+        {
+            return OnGetSpeechControl?.Invoke();
+        }
+
+
+        /// <summary>
+        /// The accept button starts disabled and the check mark starts hidden until the owner
+        /// changes them, usually through CheckMarkCommand.
+        /// </summary>
+        public static readonly DependencyProperty AcceptButtonIsEnabledProperty =
+            DependencyProperty.Register("AcceptButtonIsEnabled", typeof(bool), typeof(StarzTermsAcceptanceViewModel),
+                new FrameworkPropertyMetadata(false));
+        public static readonly DependencyProperty CheckMarkVisibilityProperty =
+            DependencyProperty.Register("CheckMarkVisibility", typeof(Visibility), typeof(StarzTermsAcceptanceViewModel), 
+                new FrameworkPropertyMetadata(Visibility.Hidden));        
+        public static readonly DependencyProperty AcceptButtonTextProperty =
+            DependencyProperty.Register("AcceptButtonText", typeof(string), typeof(StarzTermsAcceptanceViewModel),
+                new FrameworkPropertyMetadata(null));
+        
+
+        public string AcceptButtonText
+        {
+            // Dispatcher.Invoke blocks the calling thread until the UI thread has run the call, so
+            // a caller on another thread waits for it.
+            get { return Dispatcher.Invoke(() => (string)GetValue(AcceptButtonTextProperty)); }
+            set { Dispatcher.Invoke(() => SetValue(AcceptButtonTextProperty, value)); }
+        }
+
+        public bool AcceptButtonIsEnabled
+        {
+            get { return Dispatcher.Invoke(() => (bool)GetValue(AcceptButtonIsEnabledProperty)); }
+            set { Dispatcher.Invoke(() => SetValue(AcceptButtonIsEnabledProperty, value)); }
+        }
+        public Visibility CheckMarkVisibility
+        {
+            get { return Dispatcher.Invoke(() => (Visibility)GetValue(CheckMarkVisibilityProperty)); }
+            set { Dispatcher.Invoke(() => SetValue(CheckMarkVisibilityProperty, value)); }
+        }
+    }
+}
