@@ -6,8 +6,8 @@ namespace Brarito.Compression
 		private const int BufferSize = 1024000;
 
 		/// <summary>
-		/// Whole-array BZip2; the output stream is disposed before returning, so the copy must be
-		/// taken inside the using.
+		/// Whole-array BZip2; the copy is taken once the BZip2 stream is closed and its last block
+		/// written.
 		/// </summary>
 		public override byte[] Compress(byte[] source)
 		{
@@ -28,14 +28,9 @@ namespace Brarito.Compression
 							}
 							pBZip2.Write(pBuffer, 0, pReadLength);
 						}
-						// Flush alone does not finish the BZip2 stream; the final block is written
-						// only on dispose.
-						pBZip2.Flush();
-						var compressed = new byte[result.Length];
-						// GetBuffer returns the backing array, which can be longer than Length, so
-						// only Length bytes are copied.
-						System.Array.Copy(result.GetBuffer(), 0L, compressed, 0L, result.Length);
-						return compressed;
+						// The final block is written only on close; ToArray still reads the closed result.
+						pBZip2.Close();
+						return result.ToArray();
 					}
 				}
 			}

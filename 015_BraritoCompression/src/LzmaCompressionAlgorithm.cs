@@ -33,6 +33,21 @@ namespace Brarito.Compression
 		}
 
 		/// <summary>
+		/// Writes the header that Decompress expects: the 5-byte properties, the 8-byte
+		/// little-endian uncompressed size, then the payload.
+		/// </summary>
+		public override void Compress(Stream source, Stream target)
+		{
+			var encoder = new Encoder();
+			encoder.WriteCoderProperties(target);
+			var size = source.Length - source.Position;
+			for (var index = 0; index < 8; index++)
+				target.WriteByte((byte)(size >> (8 * index)));
+
+			encoder.Code(source, target, -1, -1, null);
+		}
+
+		/// <summary>
 		/// Expects a 5-byte properties header followed by an 8-byte little-endian uncompressed
 		/// size, then the payload.
 		/// </summary>

@@ -56,9 +56,8 @@ namespace Brarito.Compression
 				var writer = new BinaryWriter(targetStream);
 				using (var sourceStream = new MemoryStream(source))
 				{
-					// Read returns 0 until an entry is opened with GetNextEntry, so the result may
-					// be empty.
 					var zipInputStream = new ZipInputStream(sourceStream);
+					zipInputStream.GetNextEntry();
 					while (true)
 					{
 						var readLength = zipInputStream.Read(buffer, 0, buffer.Length);
@@ -99,10 +98,9 @@ namespace Brarito.Compression
 		public override void Decompress(Stream source, Stream target)
 		{
 			var buffer = new byte[BufferSize];
-			// Like the array form, this reads through ZipInputStream without calling GetNextEntry
-			// first.
 			using (var inputZipStream = new ZipInputStream(source))
 			{
+				inputZipStream.GetNextEntry();
 				while (true)
 				{
 					var readLength = inputZipStream.Read(buffer, 0, buffer.Length);
