@@ -1,0 +1,11 @@
+namespace Brarito.HAL.Core
+{
+    public enum LogEntryType
+    {
+        Normal,
+        Debug,
+        Info,
+        Warning,
+        Error
+    }
+}
