@@ -2,6 +2,6 @@ namespace Brarito.HAL.Core
 {
     public interface IFormattedLog
     {
-        void WriteFormatted(string format, params object[] args);
+        void WriteFormatted(string message, LogEntryType type = LogEntryType.Normal);
     }
 }

@@ -31,6 +31,11 @@ namespace Brarito.HAL.Core
             Log(string.Format(format, args), LogEntryType.Normal);
         }
 
+        public void Log(LogEntryType type, string format, params object[] args)
+        {
+            Log(string.Format(format, args), type);
+        }
+
         public void Log(string message, Exception exception)
         {
             Log(message + Environment.NewLine + exception, LogEntryType.Error);
