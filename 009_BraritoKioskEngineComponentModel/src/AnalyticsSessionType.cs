@@ -1,0 +1,11 @@
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public enum AnalyticsSessionType
+    {
+        Unknown,
+        Rental,
+        RentalSessionReturnVisit,
+        Return,
+        Browse
+    }
+}

@@ -1,0 +1,21 @@
+using System.Collections.Generic;
+using Brarito.Core;
+
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public class ErrorList : List<Error>
+    {
+        public bool ContainsError()
+        {
+            return Count > 0;
+        }
+
+        public void ToLogHelper()
+        {
+            foreach (Error error in this)
+            {
+                LogHelper.Instance.Log(error.ToString(), LogEntryType.Error);
+            }
+        }
+    }
+}

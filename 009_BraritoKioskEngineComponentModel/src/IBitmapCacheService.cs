@@ -1,0 +1,19 @@
+using System.Drawing;
+
+namespace Brarito.KioskEngine.ComponentModel
+{
+    /// <summary>
+    /// Images kept in memory by name.
+    /// </summary>
+    public interface IBitmapCacheService
+    {
+        Image GetImage(string name);
+        Image RegisterImage(string name, byte[] content);
+        Image RegisterThumbnailImage(string name, string thumbName, int width, int height);
+
+        /// <summary>
+        /// Drops images until at most maximumItems remain; returns how many were dropped.
+        /// </summary>
+        int TrimCache(int maximumItems);
+    }
+}

@@ -1,0 +1,8 @@
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public interface ICallbackEntry
+    {
+        string Name { get; }
+        void Invoke();
+    }
+}

@@ -1,0 +1,30 @@
+using System.Collections.Generic;
+
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public delegate void NavigateUrlCallback(string url);
+
+    /// <summary>
+    /// Called when a setting changes: store is "machine" or "user", action e.g. "set".
+    /// </summary>
+    public delegate void ConfigurationCallback(string store, string action, string path, string key, object newValue);
+
+    public enum TouchScreenState
+    {
+        IS_ON,
+        IS_OFF
+    }
+
+    public interface IEnvironmentNotificationService
+    {
+        bool CheckCardReader { get; }
+        bool HasValidCardReader { get; }
+        void DetectCardReaderAndRegisterTrackDataService();
+        void LaunchSecureBrowser(Dictionary<string, string> approvedUrls, NavigateUrlCallback navigateUrlCallback);
+        void RegisterConfigurationCallback(string name, ConfigurationCallback callback);
+        void UnregisterConfigurationCallback(string name);
+        void ToggleTouchScreen();
+        TouchScreenState TouchScreenStatus();
+        string TouchScreenDriver();
+    }
+}

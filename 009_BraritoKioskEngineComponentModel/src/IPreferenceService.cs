@@ -1,0 +1,10 @@
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public interface IPreferenceService
+    {
+        /// <summary>
+        /// Adds a page under treePath (folders split by '\'), shown for the given target.
+        /// </summary>
+        void AddPreferencePage(string id, string treePath, string title, PreferencePageTarget target, IPreferencePageHost host);
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public interface IScreenService
+    {
+        void CloseKioskApplication();
+    }
+}

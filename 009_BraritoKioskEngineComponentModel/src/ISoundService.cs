@@ -1,0 +1,9 @@
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public interface ISoundService
+    {
+        void PlaySync(byte[] sound);
+        void PlayAsync(byte[] sound);
+        void StopPlay();
+    }
+}

@@ -1,0 +1,14 @@
+namespace Brarito.KioskEngine.ComponentModel
+{
+    /// <summary>
+    /// User settings: values by key under a path of sections.
+    /// </summary>
+    public interface IUserSettingsStore
+    {
+        T GetValue<T>(string path, string key);
+        T GetValue<T>(string path, string key, T defaultValue);
+        void SetValue<T>(string path, string key, T value);
+        void RemoveKey(string path);
+        void RemoveValue(string path, string key);
+    }
+}

@@ -1,0 +1,18 @@
+using System.Drawing;
+
+namespace Brarito.KioskEngine.ComponentModel
+{
+    /// <summary>
+    /// The window a view draws in; actor positions of the view are relative to ViewWindow.
+    /// </summary>
+    public interface IViewFrame
+    {
+        IScene Scene { get; }
+        Rectangle? ViewWindow { get; }
+    }
+
+    public interface IViewFrameInstance
+    {
+        IViewFrame ViewFrame { get; }
+    }
+}

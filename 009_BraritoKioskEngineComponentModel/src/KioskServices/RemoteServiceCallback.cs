@@ -1,0 +1,4 @@
+namespace Brarito.KioskEngine.ComponentModel.KioskServices
+{
+    public delegate void RemoteServiceCallback(IRemoteServiceResult result);
+}

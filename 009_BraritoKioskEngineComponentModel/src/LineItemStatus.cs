@@ -1,0 +1,33 @@
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public enum LineItemStatus
+    {
+        Unknown,
+        UnknownStatus,
+        Pending,
+        PendingValidate,
+        Processing,
+        ReadyToVend,
+        PreVend,
+        Vending,
+        Vended,
+        VendComplete,
+        NotVended,
+        Success,
+        Successful,
+        Failure,
+        Timeout,
+        Stuck,
+        Empty,
+        Locked,
+        Removed,
+        OutOfStock,
+        Unvendable,
+        Unfulfilled,
+        InventoryError,
+        ErrorExceeded,
+        TechnicalFallBack,
+        ClevelandDropFail,
+        DisabledByCustomer
+    }
+}

@@ -1,0 +1,9 @@
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public enum PreferencePageTarget
+    {
+        AllDevices,
+        Machine,
+        User
+    }
+}
