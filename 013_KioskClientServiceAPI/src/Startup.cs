@@ -42,6 +42,7 @@ using KioskClientService.API.Services.Transaction;
 using KioskClientService.API.Services.Transaction.API;
 using KioskClientService.API.Services.UpdateClientServiceApi;
 using KioskClientService.API.Services.Utilities;
+using KioskClientService.API.Services.WelcomeScreen;
 using KioskClientService.API.Vistar;
 using Coravel;
 using Microsoft.AspNetCore.Builder;
@@ -51,6 +52,7 @@ using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.Extensions.Configuration;
 using Microsoft.Extensions.DependencyInjection;
 using Microsoft.Extensions.Logging;
+using Microsoft.OpenApi.Models;
 using Swashbuckle.AspNetCore.Swagger;
 using Swashbuckle.AspNetCore.SwaggerGen;
 using Newtonsoft.Json.Converters;
@@ -78,9 +80,10 @@ namespace KioskClientService.API
                 .AddMvc(options =>
                 {
                     options.AddLoggingActionFilter();
+                    options.EnableEndpointRouting = false;
                 })
                 .SetCompatibilityVersion(CompatibilityVersion.Version_2_2)
-                .AddJsonOptions(options =>
+                .AddNewtonsoftJson(options =>
                 {
                     options.SerializerSettings.Converters.Add(new StringEnumConverter());
                     // The control-list converter runs on every request and response body, so a
@@ -144,7 +147,7 @@ namespace KioskClientService.API
 
             services.AddSwaggerGen(c =>
             {
-                c.SwaggerDoc("v1", new Info { Title = "Kiosk Client API", Version = "v1" });
+                c.SwaggerDoc("v1", new OpenApiInfo { Title = "Kiosk Client API", Version = "v1" });
                 // The full type name is used as the schema id so that models sharing a short name
                 // in different namespaces do not collide in the document.
                 c.CustomSchemaIds(x => x.FullName);
@@ -234,6 +237,8 @@ namespace KioskClientService.API
             services.AddSyncPlanogramsJob();
 
             services.AddCampaignService();
+
+            services.AddWelcomeScreenAssets();
 
             //Loyalty
             services.AddLoyaltyService();

@@ -70,7 +70,7 @@ namespace KioskClientService.API.Ads
 
         // Ad locations
         public static List<AdLocation> AdLocations = ((AdLocation[])Enum.GetValues(typeof(AdLocation))).Cast<AdLocation>()
-            .Where(l => l != AdLocation.None && l != AdLocation.Multiple).ToList();
+            .Where(l => l != AdLocation.Unknown && l != AdLocation.Multiple).ToList();
     }
 
     /// <summary>

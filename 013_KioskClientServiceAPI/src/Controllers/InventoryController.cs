@@ -8,13 +8,14 @@ using Microsoft.Extensions.Logging;
 using KioskClientService.API.Services.HttpQueue;
 using KioskClientService.API.Extensions;
 using KioskClientService.API.Services;
-using Models = KioskClientService.API.Services.Inventory.Models;
 using KioskClientService.API.Services.Inventory;
 using KioskClientService.API.Services.ProxyApi;
 using KioskClientService.API.App;
 
 namespace KioskClientService.API.Controllers
 {
+    using Models = KioskClientService.API.Services.Inventory.Models;
+
     [Route("api/inventory")]
     [ApiController]
     public class InventoryController : ControllerBase

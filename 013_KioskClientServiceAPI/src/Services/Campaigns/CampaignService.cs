@@ -174,7 +174,7 @@ namespace KioskClientService.API.Services.Campaigns
 
     private async Task<CampaignData> ReadCampaign()
     {
-      PersistentDataWrapper<CampaignData> data = await _persistentDataCacheService.Read<CampaignData>(CampaignDataFileName, useThreadLock:true, useCache:true);
+      PersistentDataWrapper<CampaignData> data = await _persistentDataCacheService.Read<CampaignData>(CampaignDataFileName, useCache:true);
 
       // An empty CampaignData is returned when nothing is stored, so callers never get null here.
       if (data is null || data.Data is null)

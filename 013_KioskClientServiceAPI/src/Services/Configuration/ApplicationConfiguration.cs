@@ -2,6 +2,8 @@ using System.Collections.Generic;
 
 namespace KioskClientService.API.Services.Configuration
 {
+    using Ads = KioskClientService.API.Ads;
+
     public class ApplicationConfiguration : IApplicationConfiguration
     {
         /// <summary>

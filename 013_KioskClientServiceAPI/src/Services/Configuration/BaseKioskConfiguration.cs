@@ -46,6 +46,7 @@ namespace KioskClientService.API.Services.Configuration
         public KioskHealthConfiguration KioskHealth { get; set; }
         public PricingConfiguration Pricing { get; set; }
         public TestData TestData { get; set; }
+        public MarketingWelcomeScreen MarketingWelcomeScreen { get; set; }
 
     }
 }

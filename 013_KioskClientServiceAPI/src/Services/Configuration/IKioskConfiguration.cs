@@ -119,5 +119,10 @@ namespace KioskClientService.API.Services.Configuration
         /// Configuration settings for TestData
         /// </summary>
         TestData TestData { get; }
+
+        /// <summary>
+        /// Configuration settings for MarketingWelcomeScreen
+        /// </summary>
+        MarketingWelcomeScreen MarketingWelcomeScreen { get; }
     }
 }

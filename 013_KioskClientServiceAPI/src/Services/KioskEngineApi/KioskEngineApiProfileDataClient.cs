@@ -28,7 +28,7 @@ namespace KioskClientService.API.Services.KioskEngineApi
 		{
 			try
 			{
-				return await _httpService.SendRequest<GetKioskProductIdsResponse>(KioskEngineApiBaseUrl, $"{_apiPath}/kioskproductids");
+				return await _httpService.SendRequest<GetKioskProductIdsResponse>(KioskEngineApiBaseUrl, $"{_apiPath}/kioskproductids", null, System.Net.Http.HttpMethod.Get);
 			}
 			catch (Exception ex)
 			{

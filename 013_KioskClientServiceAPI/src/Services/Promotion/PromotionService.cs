@@ -116,7 +116,7 @@ namespace KioskClientService.API.Services.Promotion
                 response2.PromotionIntentCode = testData.PromotionIntentCode.ToString();
                 // Test replies always allow a full discount.
                 response2.AllowFullDiscount = true;
-                response2.Error = ResponseCodeAttribute.GetCodeFromEnum(testData.PromotionValidationResponse);
+                response2.Error = ResponseCodeAttribute.GetCodeFromEnum<PromotionValidationResponse>(testData.PromotionValidationResponse);
 
             }
 

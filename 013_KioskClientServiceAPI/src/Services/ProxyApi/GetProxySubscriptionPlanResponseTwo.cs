@@ -1,5 +1,6 @@
 using KioskClientService.API.App;
 using Newtonsoft.Json;
+using Newtonsoft.Json.Serialization;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -27,7 +27,7 @@ namespace KioskClientService.API.Services.ProxyApi
     /// <summary>
     /// Scrub logs the full response, including the kiosk list, as JSON.
     /// </summary>
-    public class NearbyKiosksResponse : App.ApiBaseResponse
+    public class NearbyKiosksResponse : KioskClientService.API.App.ApiBaseResponse
     {
         public Guid? MessageId { get; set; }
         public override object Scrub()

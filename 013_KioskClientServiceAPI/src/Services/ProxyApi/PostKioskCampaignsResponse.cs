@@ -3,7 +3,7 @@ using System.Collections.Generic;
 
 namespace KioskClientService.API.Services.ProxyApi
 {
-    public class PostKioskCampaignsResponse : App.ApiBaseResponse
+    public class PostKioskCampaignsResponse : KioskClientService.API.App.ApiBaseResponse
     {
         public DateTime? LastSyncTime { get; set; }
         public List<InCartDetails> InCarts { get; set; }

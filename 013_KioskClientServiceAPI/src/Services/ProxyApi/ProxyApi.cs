@@ -20,7 +20,7 @@ namespace KioskClientService.API.Services.ProxyApi
     /// Forwards kiosk requests to the cloud proxy, one method per proxy endpoint, adding the
     /// API-key header and a message id to each call.
     /// </summary>
-    class ProxyApi : IProxyApi
+    partial class ProxyApi : IProxyApi
     {
         private readonly IApplicationSettings _applicationSettings;
         private readonly IKioskConfiguration _kioskConfiguration;

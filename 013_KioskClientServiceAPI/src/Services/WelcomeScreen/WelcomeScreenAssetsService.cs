@@ -342,7 +342,7 @@ namespace KioskClientService.API.Services.WelcomeScreen
 
         private async Task<PersistentDataWrapper<WelcomeScreenAssetCache>> ReadCacheWrapper()
         {
-            return await _persistentDataCacheService.Read<WelcomeScreenAssetCache>(CacheName, includeAge: true);
+            return await _persistentDataCacheService.Read<WelcomeScreenAssetCache>(CacheName);
         }
 
         private async Task<WelcomeScreenAssetCache> ReadCache()

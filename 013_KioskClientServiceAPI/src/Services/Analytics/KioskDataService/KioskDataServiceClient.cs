@@ -36,7 +36,7 @@ namespace KioskClientService.API.Services.Analytics.KioskDataService
             {
                 APIKey = _kioskConfiguration.KioskClientDefault.KioskDataServiceAPIKey,
                 AuthHeader = _kioskConfiguration.KioskClientDefault.KioskDataServiceAuthHeader
-            }.GetKioskCloudHeaders(storeId: store?.KioskId);
+            }.GetKioskCloudHeaders(kioskId: store?.KioskId);
         }
 
         public async Task<APIResponse<AnalyticsResponse>> PostKioskClientEvent(KioskClientEventRequest request)

@@ -37,7 +37,7 @@ namespace KioskClientService.API.Services.Analytics.Vistar
             {
                 APIKey = _kioskConfiguration.KioskClientAds.AdServerAPIKey,
                 AuthHeader = _kioskConfiguration.KioskClientAds.AdServerAuthHeader
-            }.GetKioskCloudHeaders(storeId: store?.KioskId);
+            }.GetKioskCloudHeaders(kioskId: store?.KioskId);
         }
 
         /// <summary>

@@ -1,0 +1,8 @@
+using Coravel.Invocable;
+
+namespace KioskClientService.API.Services.Configuration
+{
+    public interface IConfigurationJob : IInvocable
+    {
+    }
+}

@@ -1,0 +1,85 @@
+namespace KioskClientService.API.Services.Configuration
+{
+    /// <summary>
+    /// Bound from the "KioskConfigurationSettings" section: the configuration version and one
+    /// sub-section per category, named as the IKioskConfiguration property that exposes it.
+    /// </summary>
+    public class KioskConfigurationSettings
+    {
+        public long ConfigurationVersion { get; set; }
+        public CampaignConfiguration Campaigns { get; set; }
+        public AssetsConfiguration Assets { get; set; }
+        public KioskClientAds KioskClientAds { get; set; }
+        public KioskClientDefault KioskClientDefault { get; set; }
+        public KioskClientProxyApi KioskClientProxyApi { get; set; }
+        public KioskClientSubscription KioskClientSubscriptions { get; set; }
+        public DeviceServiceConfiguration DeviceService { get; set; }
+        public BrowseConfiguration Browse { get; set; }
+        public CMSConfiguration CMS { get; set; }
+        public ProfileDataConfiguration ProfileData { get; set; }
+        public MarketingGeneralConfiguration MarketingGeneral { get; set; }
+        public MarketingAdConfiguration MarketingAd { get; set; }
+        public MarketingReturnConfiguration MarketingReturn { get; set; }
+        public ABTestingConfiguration ABTesting { get; set; }
+        public KioskHealthConfiguration KioskHealth { get; set; }
+        public PricingConfiguration Pricing { get; set; }
+        public TestData TestData { get; set; }
+        public MarketingWelcomeScreen MarketingWelcomeScreen { get; set; }
+    }
+
+    [Category(Name = "DeviceService")]
+    public class DeviceServiceConfiguration : BaseCategorySetting
+    {
+    }
+
+    [Category(Name = "Browse")]
+    public class BrowseConfiguration : BaseCategorySetting
+    {
+    }
+
+    [Category(Name = "CMS")]
+    public class CMSConfiguration : BaseCategorySetting
+    {
+    }
+
+    [Category(Name = "MarketingGeneral")]
+    public class MarketingGeneralConfiguration : BaseCategorySetting
+    {
+    }
+
+    [Category(Name = "MarketingAd")]
+    public class MarketingAdConfiguration : BaseCategorySetting
+    {
+    }
+
+    [Category(Name = "MarketingReturn")]
+    public class MarketingReturnConfiguration : BaseCategorySetting
+    {
+    }
+
+    [Category(Name = "ABTesting")]
+    public class ABTestingConfiguration : BaseCategorySetting
+    {
+    }
+
+    [Category(Name = "KioskHealth")]
+    public class KioskHealthConfiguration : BaseCategorySetting
+    {
+    }
+
+    [Category(Name = "Pricing")]
+    public class PricingConfiguration : BaseCategorySetting
+    {
+        public int RefreshIntervalMinutes { get; set; } = 60;
+    }
+
+    public class TestData : BaseCategorySetting
+    {
+        public bool TestDataEnabled { get; set; }
+    }
+
+    public class KioskConfigurationResponse : KioskClientService.API.App.ApiBaseResponse
+    {
+        public IKioskConfiguration KioskConfiguration { get; set; }
+    }
+}

@@ -1,0 +1,6 @@
+namespace KioskClientService.API.Services.Personalization
+{
+    public interface IPersonalizationService
+    {
+    }
+}
