@@ -1293,13 +1293,13 @@ namespace Brarito.HAL.Controller.Framework
 		bool ClearYMotorError()
 		{
 			MotionResult status;
-			if( !IsMotorErrored( MotionController.Axis.Y, out status ) )
+			if( !IsMotorErrored( Axis.Y, out status ) )
 				return true;
 			// This call honors the ControllerConfiguration.Mode and returns 'true' if the mode is Emulate.
-			HomeAxis( MotionController.Axis.Y );
+			HomeAxis( Axis.Y );
 			// After homing Y, the motor error is checked again. An error that persists blocks the
 			// caller's move.
-			return !IsMotorErrored( MotionController.Axis.Y, out status );
+			return !IsMotorErrored( Axis.Y, out status );
 		}
 
         /// <summary>

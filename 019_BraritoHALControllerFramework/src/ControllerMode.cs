@@ -12,6 +12,10 @@ namespace Brarito.HAL.Controller.Framework
     /// <summary>
     /// A limited, emulated form of the controller.
     /// </summary>
-    Emulated
+    Emulated,
+    /// <summary>
+    /// The controller driven by the HAL tester (the script framework's tester jobs).
+    /// </summary>
+    Tester
   }
 }

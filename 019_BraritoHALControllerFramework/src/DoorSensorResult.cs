@@ -11,6 +11,7 @@ namespace Brarito.HAL.Controller.Framework
     Ok,
     FrontDoor,
     RearDoor,
-    AuxReadError
+    AuxReadError,
+    MotionError
   }
 }

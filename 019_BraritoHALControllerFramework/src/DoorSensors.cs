@@ -124,7 +124,7 @@ namespace Brarito.HAL.Controller.Framework
       using (var controller = MotionController.GetController())
       {
         MotionResult result = controller.ControllerErrorStatus(Axis.XY);
-        return result == MotionResult.Ok ? DoorSensorResult.Ok : DoorSensorResult.MotionError;
+        return result == MotionResult.Success ? DoorSensorResult.Ok : DoorSensorResult.MotionError;
       }
     }
 

@@ -449,9 +449,9 @@ using Brarito.HAL.DataStorage;
         protected MotionResult CheckDoorSensors()
         {
             DoorSensorResult result2 = DoorSensors.Instance.Query();
-            // Any result other than SensorsOK, including a disagreement between sensors, is
+            // Any result other than Ok, including a disagreement between sensors, is
             // reported as DoorOpen; the actual sensor state appears only in the warning log.
-            if (result2 == DoorSensorResult.SensorsOK) // No problems... all sensors agreed.
+            if (result2 == DoorSensorResult.Ok) // No problems... all sensors agreed.
             {
                 return MotionResult.Success;
             }

@@ -12,6 +12,10 @@ namespace Brarito.HAL.Controller.Framework
     /// <summary>
     /// LimitSwitch indicates that the home is calculated by moving to the limit switch.
     /// </summary>
-    LimitSwitch
+    LimitSwitch,
+    /// <summary>
+    /// X2 homes the X axis with the index search (ZHOMEX instead of HOMEX).
+    /// </summary>
+    X2
   }
 }

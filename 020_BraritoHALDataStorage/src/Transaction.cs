@@ -8,7 +8,10 @@ namespace Brarito.HAL.DataStorage
         None,
         Delete,
         Insert,
-        Update
+        Update,
+        BulkDelete,
+        SerialQueue,
+        SeriallyExecuteAndIgnore
     }
 
     /// <summary>
@@ -63,12 +66,18 @@ namespace Brarito.HAL.DataStorage
             // touching zero or several rows makes the whole batch report false. Statements are run
             // one at a time and earlier ones are not undone when a later one falls short. An empty
             // batch returns true, since zero equals zero.
-            if (TransactionType.Update == m_txType)
+            if (TransactionType.Update == m_txType || TransactionType.SerialQueue == m_txType)
                 return (helper.BulkUpdate(m_statements) == m_statements.Count);
             else if (TransactionType.Insert == m_txType)
                 return (helper.BulkInsert(m_statements) == m_statements.Count);
-            else if (TransactionType.Delete == m_txType)
+            else if (TransactionType.Delete == m_txType || TransactionType.BulkDelete == m_txType)
                 return (helper.BulkDelete(m_statements) == m_statements.Count);
+            else if (TransactionType.SeriallyExecuteAndIgnore == m_txType)
+            {
+                // Runs every statement and ignores how many rows each one changed.
+                helper.BulkInsert(m_statements);
+                return true;
+            }
 
             // TransactionType.None never runs anything and always reports failure.
             return false;

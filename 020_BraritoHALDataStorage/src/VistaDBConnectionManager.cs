@@ -58,10 +58,12 @@ namespace Brarito.HAL.DataStorage
         {
             lock (m_lock)
             {
-                // The connection is disposed but the property keeps the disposed object, so a
-                // later Connect reuses it instead of opening a new one.
+                // The property is cleared too, so a later Connect opens a new connection.
                 if (null != Connection)
+                {
                     Connection.Dispose();
+                    Connection = null;
+                }
             }
         }
     }

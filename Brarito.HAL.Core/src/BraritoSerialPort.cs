@@ -82,14 +82,15 @@ namespace Brarito.HAL.Core
             }
         }
 
-        public void ResetBuffers()
+        public bool ResetBuffers()
         {
             lock (m_lock)
             {
                 if (!IsOpen)
-                    return;
+                    return false;
                 m_port.DiscardInBuffer();
                 m_port.DiscardOutBuffer();
+                return true;
             }
         }
 
