@@ -79,8 +79,9 @@ namespace Brarito.Lua
         /// <summary>
         /// Makes a static method callable from Lua under the given (possibly dotted) name. Lua arguments are
         /// converted to the parameter types: numbers to any numeric type, tables and functions to
-        /// <see cref="LuaTable"/>/<see cref="LuaFunction"/>, functions to delegates, missing arguments to
-        /// default values. A method returning object[] returns its items as separate Lua values.
+        /// <see cref="LuaTable"/>/<see cref="LuaFunction"/>, functions to delegates; a missing or nil argument
+        /// takes the parameter's declared default, else the type's default. A method returning object[] returns
+        /// its items as separate Lua values.
         /// </summary>
         /// <param name="replaceExisting">When false, a name that already holds a value is left as it is.</param>
         public void RegisterMethod(string luaName, MethodInfo method, bool replaceExisting)
@@ -155,7 +156,7 @@ namespace Brarito.Lua
                         state.XMove(m_lua.State, 1);
                         value = LuaValue.FromLua(this, m_lua.Pop());
                     }
-                    args[i] = LuaValue.ConvertTo(value, parameters[i].ParameterType);
+                    args[i] = value == null && parameters[i].HasDefaultValue ? parameters[i].DefaultValue : LuaValue.ConvertTo(value, parameters[i].ParameterType);
                 }
 
                 object result = method.Invoke(null, args);
