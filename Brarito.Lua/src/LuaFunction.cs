@@ -36,7 +36,7 @@ namespace Brarito.Lua
         /// <summary>
         /// The place the function was defined, as "chunk:line".
         /// </summary>
-        public string Name { get; }
+        internal string Name { get; }
 
         internal NLua.LuaFunction Function { get; }
 
