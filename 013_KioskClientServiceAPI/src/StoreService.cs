@@ -6,14 +6,15 @@ using Microsoft.Extensions.Configuration;
 namespace KioskClientService.API
 {
     /// <summary>
-    /// The kiosk id comes from the "KioskId" setting and the data path from AppSettings.DataFilePath.
+    /// The kiosk id comes from the "KioskId" setting and the data path from AppSettings.DataFilePath
+    /// (relative to the service binary).
     /// </summary>
     public class StoreService : IStoreService
     {
         public StoreService(IConfiguration configuration, IApplicationSettings applicationSettings)
         {
             KioskId = configuration.GetValue<long>("KioskId");
-            DataPath = WithSeparator(Path.GetFullPath(applicationSettings.AppSettings.DataFilePath));
+            DataPath = WithSeparator(Path.GetFullPath(applicationSettings.AppSettings.DataFilePath, AppContext.BaseDirectory));
             RunningPath = WithSeparator(AppContext.BaseDirectory);
         }
 

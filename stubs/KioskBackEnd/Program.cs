@@ -1,0 +1,179 @@
+// Stands in for the back-ends that 013 (KioskClientService.API) calls: the cloud proxy API under
+// /proxy, inventory API /inventory, transaction API /transaction, kiosk-data service /kioskdata,
+// product reels /reels, update client service /updateclient and ad server /adserver.
+// It keeps what it is given: PUT /_data/{path} stores the document that GET {path} answers (and
+// that a POST to {path} answers when one is stored); every POST body is kept and listed by
+// GET /_sent/{path}. Payment is not rebuilt: authorizations answer unpaid unless a document was
+// stored for their path.
+using System;
+using System.Collections.Concurrent;
+using System.Collections.Generic;
+using System.IO;
+using System.Linq;
+using System.Text.Json.Nodes;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Builder;
+using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
+
+namespace KioskBackEnd
+{
+    public static class Program
+    {
+        private static readonly ConcurrentDictionary<string, (byte[] Body, string ContentType)> Data = new ConcurrentDictionary<string, (byte[], string)>(StringComparer.OrdinalIgnoreCase);
+        private static readonly ConcurrentDictionary<string, List<JsonNode>> Sent = new ConcurrentDictionary<string, List<JsonNode>>(StringComparer.OrdinalIgnoreCase);
+
+        public static void Main(string[] args)
+        {
+            var builder = WebApplication.CreateBuilder(args);
+            builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://localhost:9010");
+            var app = builder.Build();
+
+            app.MapPut("/_data/{**path}", async (string path, HttpRequest request) =>
+            {
+                Data[path] = (await ReadBytes(request), request.ContentType ?? "application/json");
+                return Results.NoContent();
+            });
+            app.MapDelete("/_data/{**path}", (string path) => Data.TryRemove(path, out _) ? Results.NoContent() : Results.NotFound());
+            app.MapGet("/_sent/{**path}", (string path) => Results.Json(Sent.TryGetValue(path, out var list) ? list.ToArray() : Array.Empty<JsonNode>()));
+
+            app.MapPost("/proxy/api/cms/campaign/kiosk/{kioskId}", (HttpRequest request, JsonNode body) => Campaigns(request, body));
+            app.MapPost("/proxy/api/promotion/promocodevalidation", (HttpRequest request, JsonNode body) => PromoCode(request, body));
+            app.MapPost("/proxy/api/loyalty/{estimate:regex(^estimate(accrual|redemption)$)}", (HttpRequest request, JsonNode body) => LoyaltyEstimate(request, body));
+            app.MapPost("/proxy/api/product/bytitleids", (HttpRequest request, JsonNode body) => ProductsByTitleIds(request, body));
+
+            app.MapGet("/{**path}", (string path) => Data.TryGetValue(path, out var doc) ? Results.Bytes(doc.Body, doc.ContentType) : Results.NotFound());
+            app.MapPost("/{**path}", async (string path, HttpRequest request) => Acknowledge(path, await Keep(request)));
+
+            app.Run();
+        }
+
+        private static async Task<byte[]> ReadBytes(HttpRequest request)
+        {
+            using (var buffer = new MemoryStream())
+            {
+                await request.Body.CopyToAsync(buffer);
+                return buffer.ToArray();
+            }
+        }
+
+        private static async Task<JsonNode> Keep(HttpRequest request)
+        {
+            var bytes = await ReadBytes(request);
+            JsonNode body;
+            try
+            {
+                body = bytes.Length == 0 ? null : JsonNode.Parse(bytes);
+            }
+            catch (System.Text.Json.JsonException)
+            {
+                body = JsonValue.Create(System.Text.Encoding.UTF8.GetString(bytes));
+            }
+            return Keep(request, body);
+        }
+
+        private static JsonNode Keep(HttpRequest request, JsonNode body)
+        {
+            var list = Sent.GetOrAdd(request.Path.Value.TrimStart('/'), _ => new List<JsonNode>());
+            lock (list)
+            {
+                list.Add(body?.DeepClone());
+            }
+            return body;
+        }
+
+        private static JsonNode Stored(string path)
+        {
+            return Data.TryGetValue(path, out var doc) ? JsonNode.Parse(doc.Body) : null;
+        }
+
+        private static object Get(JsonNode node, string name)
+        {
+            return (node as JsonObject)?.FirstOrDefault(p => string.Equals(p.Key, name, StringComparison.OrdinalIgnoreCase)).Value;
+        }
+
+        /// <summary>
+        /// A stored answer for the path is returned with the caller's message id; otherwise the
+        /// post is acknowledged, and an authorization is answered as not paid.
+        /// </summary>
+        private static IResult Acknowledge(string path, JsonNode body)
+        {
+            var answer = Stored(path) as JsonObject ?? new JsonObject();
+            answer["MessageId"] = (Get(body, "MessageId") as JsonNode)?.DeepClone();
+            if (Stored(path) == null)
+            {
+                var authorization = path.StartsWith("transaction/api/transaction/", StringComparison.OrdinalIgnoreCase) && path.Contains("authorize", StringComparison.OrdinalIgnoreCase);
+                answer["Success"] = !authorization;
+                if (authorization)
+                {
+                    answer["KioskTransactionSuccess"] = false;
+                }
+            }
+            return Results.Json(answer);
+        }
+
+        /// <summary>
+        /// The stored campaigns are sent only when they changed after the caller's last sync time;
+        /// otherwise 208 Already Reported.
+        /// </summary>
+        private static IResult Campaigns(HttpRequest request, JsonNode body)
+        {
+            Keep(request, body);
+            var stored = Stored(request.Path.Value.TrimStart('/')) as JsonObject;
+            if (stored == null)
+            {
+                return Results.Json(new { LastSyncTime = (DateTime?)null, InCarts = new object[0], StartScreens = new object[0] });
+            }
+
+            var lastSync = (Get(body, "LastSyncTime") as JsonNode)?.GetValue<DateTime?>();
+            var changed = (Get(stored, "LastSyncTime") as JsonNode)?.GetValue<DateTime>();
+            if (lastSync.HasValue && changed.HasValue && lastSync.Value >= changed.Value)
+            {
+                return Results.StatusCode(StatusCodes.Status208AlreadyReported);
+            }
+            return Results.Json(stored);
+        }
+
+        /// <summary>
+        /// A code is valid when a document is stored for it under proxy/api/promotion/codes/{code}.
+        /// </summary>
+        private static IResult PromoCode(HttpRequest request, JsonNode body)
+        {
+            Keep(request, body);
+            var code = (Get(body, "Code") as JsonNode)?.ToString();
+            var stored = code == null ? null : Stored("proxy/api/promotion/codes/" + code);
+            return stored != null
+                ? Results.Json(stored)
+                : Results.Json(new { Error = "CodeNotValid" }, statusCode: StatusCodes.Status422UnprocessableEntity);
+        }
+
+        /// <summary>
+        /// Each cart item earns its whole-dollar price times the points per dollar stored under
+        /// proxy/api/loyalty/rules (1 when none is stored).
+        /// </summary>
+        private static IResult LoyaltyEstimate(HttpRequest request, JsonNode body)
+        {
+            Keep(request, body);
+            var pointsPerDollar = (Get(Stored("proxy/api/loyalty/rules"), "PointsPerDollar") as JsonNode)?.GetValue<int>() ?? 1;
+            var groups = (Get(Get(body, "ShoppingCart") as JsonNode, "Groups") as JsonArray) ?? new JsonArray();
+            var items = groups.SelectMany(g => (Get(g, "Items") as JsonArray) ?? new JsonArray())
+                .Select(i => new
+                {
+                    ProductId = (Get(i, "ProductId") as JsonNode)?.GetValue<long>() ?? 0,
+                    Points = (int)Math.Floor((Get(Get(i, "Pricing") as JsonNode, "Price") as JsonNode)?.GetValue<decimal>() ?? 0m) * pointsPerDollar
+                });
+            return Results.Json(new { Items = items.ToArray() });
+        }
+
+        /// <summary>
+        /// Answers the products stored under proxy/api/product/{titleId} for the title ids sent.
+        /// </summary>
+        private static IResult ProductsByTitleIds(HttpRequest request, JsonNode body)
+        {
+            Keep(request, body);
+            var ids = (Get(body, "TitleIds") as JsonArray) ?? new JsonArray();
+            var products = new JsonArray(ids.Select(id => Stored("proxy/api/product/" + id)).Where(p => p != null).ToArray());
+            return Results.Json(new JsonObject { ["Products"] = products });
+        }
+    }
+}
