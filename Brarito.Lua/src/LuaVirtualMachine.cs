@@ -22,18 +22,6 @@ namespace Brarito.Lua
         /// </summary>
         private readonly List<KeraLua.LuaFunction> m_methods = new List<KeraLua.LuaFunction>();
 
-        /// <summary>
-        /// Hosts that run a shadow copy of the assemblies (test runners) leave the native Lua library behind in
-        /// the application folder, where KeraLua's lookup beside its own copy does not find it. Loading it from
-        /// there first lets the lookup by name find the loaded library.
-        /// </summary>
-        static LuaVirtualMachine()
-        {
-            string path = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "liblua54.so");
-            if (Environment.OSVersion.Platform == PlatformID.Unix && File.Exists(path))
-                dlopen(path, RtldNow | RtldGlobal);
-        }
-
         public LuaVirtualMachine()
         {
             m_lua.State.Encoding = Encoding.UTF8;
@@ -178,12 +166,6 @@ namespace Brarito.Lua
             m_lua.State.XMove(state, 1);
             return state.Error();
         }
-
-        private const int RtldNow = 2;
-        private const int RtldGlobal = 0x100;
-
-        [DllImport("libdl.so.2")]
-        private static extern IntPtr dlopen(string fileName, int flags);
 
         /// <summary>
         /// A script error raised further down keeps its own text (and so its location); a .NET exception is
