@@ -12,10 +12,6 @@ namespace Brarito.HAL.Controller.Framework
     /// <summary>
     /// A limited, emulated form of the controller.
     /// </summary>
-    Emulated,
-    /// <summary>
-    /// The controller driven by the HAL tester (the script framework's tester jobs).
-    /// </summary>
-    Tester
+    Emulated
   }
 }

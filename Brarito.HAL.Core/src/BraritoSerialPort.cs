@@ -18,7 +18,7 @@ namespace Brarito.HAL.Core
 
         private readonly BraritoSerialPortConfiguration m_config;
         private readonly object m_lock = new object();
-        private SerialPort m_port;
+        private Stream m_channel;
 
         public BraritoSerialPort(BraritoSerialPortConfiguration config)
         {
@@ -34,7 +34,7 @@ namespace Brarito.HAL.Core
 
         public bool IsOpen
         {
-            get { return m_port != null && m_port.IsOpen; }
+            get { return m_channel != null; }
         }
 
         public bool Open()
@@ -45,29 +45,37 @@ namespace Brarito.HAL.Core
                     return true;
                 try
                 {
-                    m_port = new SerialPort(m_config.PortName, m_config.Baud, Parity.None, 8, StopBits.One);
-                    m_port.Open();
-                    m_port.DiscardInBuffer();
+                    m_channel = OpenChannel();
                     return true;
                 }
                 catch (Exception ex)
                 {
                     LogHelper.Instance.Log(string.Format("BraritoSerialPort: unable to open {0}.", Name), ex);
-                    m_port = null;
                     return false;
                 }
             }
+        }
+
+        /// <summary>
+        /// The byte stream of the port; it must honour ReadTimeout.
+        /// </summary>
+        protected virtual Stream OpenChannel()
+        {
+            SerialPort port = new SerialPort(m_config.PortName, m_config.Baud, Parity.None, 8, StopBits.One);
+            port.Open();
+            port.DiscardInBuffer();
+            return port.BaseStream;
         }
 
         public bool ClosePort()
         {
             lock (m_lock)
             {
-                if (m_port == null)
+                if (m_channel == null)
                     return false;
                 try
                 {
-                    m_port.Close();
+                    m_channel.Close();
                     return true;
                 }
                 catch (Exception ex)
@@ -77,19 +85,31 @@ namespace Brarito.HAL.Core
                 }
                 finally
                 {
-                    m_port = null;
+                    m_channel = null;
                 }
             }
         }
 
+        /// <summary>
+        /// Drops whatever the device sent that nobody read.
+        /// </summary>
         public bool ResetBuffers()
         {
             lock (m_lock)
             {
                 if (!IsOpen)
                     return false;
-                m_port.DiscardInBuffer();
-                m_port.DiscardOutBuffer();
+                byte[] buffer = new byte[256];
+                try
+                {
+                    m_channel.ReadTimeout = 1;
+                    while (m_channel.Read(buffer, 0, buffer.Length) > 0)
+                    {
+                    }
+                }
+                catch (TimeoutException)
+                {
+                }
                 return true;
             }
         }
@@ -97,19 +117,18 @@ namespace Brarito.HAL.Core
         public ChannelResponse WriteCommand(string command, int timeout)
         {
             ChannelResponse response = new ChannelResponse();
+            if (!ResetBuffers())
+            {
+                response.CommError = ChannelError.PortNotOpen;
+                return response;
+            }
             lock (m_lock)
             {
-                if (!IsOpen)
-                {
-                    response.CommError = ChannelError.PortNotOpen;
-                    return response;
-                }
                 try
                 {
-                    m_port.DiscardInBuffer();
                     byte[] bytes = Encoding.ASCII.GetBytes(command);
-                    m_port.Write(bytes, 0, bytes.Length);
-                    m_port.Write(m_config.WriteTerminator, 0, m_config.WriteTerminator.Length);
+                    m_channel.Write(bytes, 0, bytes.Length);
+                    m_channel.Write(m_config.WriteTerminator, 0, m_config.WriteTerminator.Length);
                 }
                 catch (Exception ex)
                 {
@@ -133,8 +152,8 @@ namespace Brarito.HAL.Core
             {
                 do
                 {
-                    m_port.ReadTimeout = Math.Max(1, timeout - (int)watch.ElapsedMilliseconds);
-                    int count = m_port.Read(buffer, 0, buffer.Length);
+                    m_channel.ReadTimeout = Math.Max(1, timeout - (int)watch.ElapsedMilliseconds);
+                    int count = m_channel.Read(buffer, 0, buffer.Length);
                     received.Write(buffer, 0, count);
                     response.RawResponse = received.ToArray();
                     if (m_config.Test == null || m_config.Test(response))

@@ -135,9 +135,15 @@ namespace VistaDB.Provider
             return m_reader.GetInt64(i) != 0;
         }
 
+        /// <summary>
+        /// Any column reads as text (VistaDB's reader does so), and NULL as null.
+        /// </summary>
         public string GetString(int i)
         {
-            return m_reader.GetString(i);
+            if (m_reader.IsDBNull(i))
+                return null;
+            object value = m_reader.GetFieldType(i) == typeof(DateTime) ? m_reader.GetString(i) : m_reader.GetValue(i);
+            return Convert.ToString(value, CultureInfo.CurrentCulture);
         }
 
         /// <summary>
