@@ -25,19 +25,21 @@ namespace Brarito.HAL.Core
     }
 
     /// <summary>
-    /// Restarts a device's driver through the Windows configuration manager (cfgmgr32).
+    /// Restarts a device's driver (disable, then enable) through the Windows configuration manager (cfgmgr32).
     /// </summary>
     public class DeviceHelper : IDisposable
     {
         private const int CR_SUCCESS = 0;
         private const int CM_LOCATE_DEVNODE_NORMAL = 0;
-        private const int CM_REENUMERATE_NORMAL = 0;
 
         [DllImport("cfgmgr32.dll", CharSet = CharSet.Unicode)]
         private static extern int CM_Locate_DevNode(out int devInst, string deviceId, int flags);
 
         [DllImport("cfgmgr32.dll")]
-        private static extern int CM_Reenumerate_DevNode(int devInst, int flags);
+        private static extern int CM_Disable_DevNode(int devInst, int flags);
+
+        [DllImport("cfgmgr32.dll")]
+        private static extern int CM_Enable_DevNode(int devInst, int flags);
 
         [DllImport("cfgmgr32.dll", CharSet = CharSet.Unicode)]
         private static extern int CM_Get_Device_ID_List(string filter, char[] buffer, int length, int flags);
@@ -64,7 +66,7 @@ namespace Brarito.HAL.Core
                     int devInst;
                     if (CM_Locate_DevNode(out devInst, id, CM_LOCATE_DEVNODE_NORMAL) != CR_SUCCESS)
                         return false;
-                    return CM_Reenumerate_DevNode(devInst, CM_REENUMERATE_NORMAL) == CR_SUCCESS;
+                    return CM_Disable_DevNode(devInst, 0) == CR_SUCCESS && CM_Enable_DevNode(devInst, 0) == CR_SUCCESS;
                 }
             }
             catch (Exception ex)
