@@ -7,13 +7,20 @@ namespace Brarito.Core
     {
         public static void ForEach<T>(this IEnumerable<T> source, Action<T> action)
         {
-            foreach (T item in source)
+            foreach (var item in source)
+            {
                 action(item);
+            }
         }
 
         public static string Join(this IEnumerable<string> source, string separator)
         {
             return string.Join(separator, source);
+        }
+
+        public static Dictionary<TKey, TValue> ShallowCopy<TKey, TValue>(this Dictionary<TKey, TValue> source)
+        {
+            return new Dictionary<TKey, TValue>(source, source.Comparer);
         }
     }
 }

@@ -4,30 +4,40 @@ using System.Text.RegularExpressions;
 namespace Brarito.Core
 {
     /// <summary>
-    /// Edits a text file in place, optionally keeping the original as "file.backupExtension".
+    /// Replaces, in every match of a pattern, the text of one named group; the file is copied to
+    /// "&lt;path&gt;.&lt;backupExtension&gt;" first when a backup is asked for.
     /// </summary>
     public class RegExFileEditor
     {
-        private readonly string m_filePath;
-        private readonly bool m_backup;
-        private readonly string m_backupExtension;
+        private readonly string _path;
+        private readonly bool _backup;
+        private readonly string _backupExtension;
 
-        public RegExFileEditor(string filePath, bool backup, string backupExtension)
+        public RegExFileEditor(string path, bool backup, string backupExtension)
         {
-            m_filePath = filePath;
-            m_backup = backup;
-            m_backupExtension = backupExtension;
+            _path = path;
+            _backup = backup;
+            _backupExtension = backupExtension;
         }
 
-        /// <summary>
-        /// In every match of pattern, replaces token with newValue.
-        /// </summary>
         public void Replace(string pattern, string token, string newValue)
         {
-            string text = File.ReadAllText(m_filePath);
-            if (m_backup)
-                File.Copy(m_filePath, m_filePath + "." + m_backupExtension, true);
-            File.WriteAllText(m_filePath, Regex.Replace(text, pattern, m => m.Value.Replace(token, newValue)));
+            var text = File.ReadAllText(_path);
+            var result = Regex.Replace(text, pattern, match =>
+            {
+                var group = match.Groups[token];
+                if (!group.Success)
+                {
+                    return match.Value;
+                }
+                var start = group.Index - match.Index;
+                return match.Value.Substring(0, start) + newValue + match.Value.Substring(start + group.Length);
+            });
+            if (_backup)
+            {
+                File.Copy(_path, _path + "." + _backupExtension, true);
+            }
+            File.WriteAllText(_path, result);
         }
     }
 }

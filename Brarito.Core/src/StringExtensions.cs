@@ -1,5 +1,9 @@
 using System;
 using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Security.Cryptography;
+using System.Text;
 using Newtonsoft.Json;
 using Newtonsoft.Json.Linq;
 
@@ -36,6 +40,40 @@ namespace Brarito.Core
         public static Type ToType(this string typeName)
         {
             return Type.GetType(typeName, false, true);
+        }
+
+        public static string RemoveString(this string value, string remove)
+        {
+            return value.Replace(remove, string.Empty);
+        }
+
+        public static string CheckNotAvailable(this string value)
+        {
+            return string.IsNullOrEmpty(value) ? "N/A" : value;
+        }
+
+        /// <summary>
+        /// GZip of the UTF-8 bytes, as Base64.
+        /// </summary>
+        public static string CompressString(this string value)
+        {
+            using (var output = new MemoryStream())
+            {
+                using (var gzip = new GZipStream(output, CompressionMode.Compress))
+                {
+                    var bytes = Encoding.UTF8.GetBytes(value);
+                    gzip.Write(bytes, 0, bytes.Length);
+                }
+                return Convert.ToBase64String(output.ToArray());
+            }
+        }
+
+        /// <summary>
+        /// Encrypted with the data protection keys of this kiosk's user, so only this kiosk can decrypt.
+        /// </summary>
+        public static string EncryptToBase64(this string source)
+        {
+            return Convert.ToBase64String(ProtectedData.Protect(Encoding.UTF8.GetBytes(source), null, DataProtectionScope.CurrentUser));
         }
     }
 }

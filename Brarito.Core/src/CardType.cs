@@ -1,0 +1,8 @@
+namespace Brarito.Core
+{
+    public enum CardType
+    {
+        None,
+        GiftCard
+    }
+}
