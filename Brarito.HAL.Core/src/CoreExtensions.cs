@@ -2,7 +2,7 @@ using System.Xml;
 
 namespace Brarito.HAL.Core
 {
-    public static class Extensions
+    public static class CoreExtensions
     {
         public static T GetAttributeValue<T>(this XmlNode node, string name, T defaultValue)
         {
