@@ -20,9 +20,9 @@ namespace Brarito.HAL.Controller.Framework
 
         public int YOffset { get; private set; }
 
-        public int XOffset { get; private set; }
+        private int XOffset { get; set; }
 
-        public int SlotWidth { get; private set; }
+        private int SlotWidth { get; set; }
 
         internal static Deck FromXml(XmlNode node)
         {
