@@ -1,7 +1,0 @@
-namespace Brarito.KioskEngine.ComponentModel
-{
-    public enum CardType
-    {
-        None
-    }
-}
