@@ -1,0 +1,39 @@
+using System.Collections.Generic;
+using System.IO;
+using Xunit;
+
+namespace Brarito.Tests.HALScript
+{
+    public class CameraPluginTests
+    {
+        [Fact]
+        public void DirectShowPluginStartsOnTheFirstDeviceAndSnapSavesAFrame()
+        {
+            string dir = Path.Combine(Path.GetTempPath(), "hal-snap-" + Path.GetRandomFileName());
+            Directory.CreateDirectory(dir);
+            var plugin = Brarito.HAL.DirectShow.Frame.Plugin.Factory.GetCameraPlugin();
+            plugin.InitWithProperties(new Dictionary<string, object> { { "WorkingPath", dir }, { "WakeupPause", 0 }, { "SnapTimeout", "2000" } });
+
+            Assert.True(plugin.Start());
+            plugin.Snap("ignored.jpg");
+            Assert.True(plugin.Stop());
+
+            string[] files = Directory.GetFiles(dir);
+            Assert.Single(files);
+            Assert.Matches(@"m\d+d\d+y\d+_h\d+m\d+s\d+t\d+\.jpg$", files[0]);
+            Assert.False(plugin.Stop());
+        }
+
+        [Fact]
+        public void VidcapPluginWithoutItsControlDoesNotRunAndSnapGivesNoFile()
+        {
+            var plugin = Brarito.HAL.ICameraPlugin.Vidcap.Provider.GetCameraPlugin();
+            plugin.InitWithProperties(new Dictionary<string, object> { { "WorkingPath", Path.GetTempPath() } });
+
+            Assert.False(plugin.Start());
+            Assert.False(plugin.IsRunning);
+            Assert.Null(plugin.Snap());
+            Assert.False(plugin.Stop());
+        }
+    }
+}
