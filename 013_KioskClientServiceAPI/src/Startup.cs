@@ -47,6 +47,7 @@ using KioskClientService.API.Vistar;
 using Coravel;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
+using Microsoft.AspNetCore.Http;
 using Microsoft.AspNetCore.Mvc;
 using Microsoft.AspNetCore.Mvc.Controllers;
 using Microsoft.Extensions.Configuration;
@@ -275,6 +276,14 @@ namespace KioskClientService.API
             // Middleware runs in the order it is added. The exception handler comes before the
             // payload and merchandizing middleware so that their failures are caught as well.
             app.ConfigureExceptionMiddleware();
+
+            // ASP.NET Core 2.2's JSON input formatter left the request body rewindable; the replay
+            // queue (HttpRequestMetadata.FromHttpRequest) reads it again after model binding.
+            app.Use((context, next) =>
+            {
+                context.Request.EnableBuffering();
+                return next();
+            });
 
             app.AddCompressedRequestPayloadMiddleware();
 

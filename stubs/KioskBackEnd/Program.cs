@@ -41,6 +41,7 @@ namespace KioskBackEnd
             app.MapPost("/proxy/api/promotion/promocodevalidation", (HttpRequest request, JsonNode body) => PromoCode(request, body));
             app.MapPost("/proxy/api/loyalty/{estimate:regex(^estimate(accrual|redemption)$)}", (HttpRequest request, JsonNode body) => LoyaltyEstimate(request, body));
             app.MapPost("/proxy/api/product/bytitleids", (HttpRequest request, JsonNode body) => ProductsByTitleIds(request, body));
+            app.MapPost("/reels/products/reels/bulkmorelikethis", (HttpRequest request, JsonNode body) => MoreLikeThis(request, body));
 
             app.MapGet("/{**path}", (string path) => Data.TryGetValue(path, out var doc) ? Results.Bytes(doc.Body, doc.ContentType) : Results.NotFound());
             app.MapPost("/{**path}", async (string path, HttpRequest request) => Acknowledge(path, await Keep(request)));
@@ -174,6 +175,18 @@ namespace KioskBackEnd
             var ids = (Get(body, "TitleIds") as JsonArray) ?? new JsonArray();
             var products = new JsonArray(ids.Select(id => Stored("proxy/api/product/" + id)).Where(p => p != null).ToArray());
             return Results.Json(new JsonObject { ["Products"] = products });
+        }
+
+        /// <summary>
+        /// For each product group id sent, the titles stored under reels/products/{id}/morelikethis.
+        /// </summary>
+        private static IResult MoreLikeThis(HttpRequest request, JsonNode body)
+        {
+            Keep(request, body);
+            var ids = (Get(body, "productIds") as JsonArray) ?? new JsonArray();
+            var answer = ids.Select(id => new { id = id.ToString(), productIds = (Stored("reels/products/" + id + "/morelikethis") as JsonArray)?.Select(t => t.ToString()).ToArray() })
+                .Where(a => a.productIds != null);
+            return Results.Json(answer.ToArray());
         }
     }
 }

@@ -52,11 +52,11 @@ namespace KioskClientService.API.App
 
         /// <summary>
         /// Keeps the first length characters and appends "...", so the result is length + 3
-        /// characters long.
+        /// characters long; a shorter (or null) source is returned as it is.
         /// </summary>
         public static string EllipseAt(this string source, int length)
         {
-            return source.Substring(0, length) + "...";
+            return source == null || source.Length <= length ? source : source.Substring(0, length) + "...";
         }
     }
 }
