@@ -15,7 +15,7 @@ namespace Brarito.Core
 
         public JavaScriptSerializer GetSerializer()
         {
-            return new JavaScriptSerializer();
+            return new JavaScriptSerializer { MaxJsonLength = int.MaxValue };
         }
     }
 }

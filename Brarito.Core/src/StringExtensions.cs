@@ -11,14 +11,18 @@ namespace Brarito.Core
 {
     public static class StringExtensions
     {
+        /// <summary>
+        /// Objects in the JSON come out as Dictionary&lt;string, object&gt; and arrays as ArrayList
+        /// where T leaves the type open; null or empty JSON gives default(T).
+        /// </summary>
         public static T ToObject<T>(this string json)
         {
-            return JsonConvert.DeserializeObject<T>(json);
+            return string.IsNullOrEmpty(json) ? default(T) : JavaScriptConverterRegistry.Instance.GetSerializer().Deserialize<T>(json);
         }
 
         public static Dictionary<string, object> ToDictionary(this string json)
         {
-            return JsonConvert.DeserializeObject<Dictionary<string, object>>(json);
+            return json.ToObject<Dictionary<string, object>>();
         }
 
         public static string ToPrettyJson(this string json)
