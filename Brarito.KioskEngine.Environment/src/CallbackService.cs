@@ -66,18 +66,28 @@ namespace Brarito.KioskEngine.Environment
         /// </summary>
         public void RunPending()
         {
-            ICallbackEntry entry;
-            while ((entry = Dequeue(false)) != null)
+            while (RunNext())
             {
-                try
-                {
-                    entry.Invoke();
-                }
-                finally
-                {
-                    (entry as IDisposable)?.Dispose();
-                }
             }
+        }
+
+        /// <summary>
+        /// Runs the next queued callback on the calling thread; false when none was run.
+        /// </summary>
+        public bool RunNext()
+        {
+            ICallbackEntry entry = Dequeue(false);
+            if (entry == null)
+                return false;
+            try
+            {
+                entry.Invoke();
+            }
+            finally
+            {
+                (entry as IDisposable)?.Dispose();
+            }
+            return true;
         }
 
         /// <summary>
