@@ -1,0 +1,7 @@
+namespace Brarito.Rental.Model
+{
+    public interface IControlPanelService
+    {
+        string LoggedInUser { get; set; }
+    }
+}

@@ -1,0 +1,9 @@
+namespace Brarito.Rental.Model
+{
+    public interface IMaintenanceModeReason
+    {
+        MaintenanceModeSource Source { get; }
+
+        string Code { get; }
+    }
+}

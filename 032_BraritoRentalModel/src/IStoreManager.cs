@@ -1,0 +1,27 @@
+namespace Brarito.Rental.Model
+{
+    public interface IStoreManager
+    {
+        long KioskId { get; }
+
+        string Market { get; }
+
+        string Banner { get; }
+
+        bool SellThru { get; }
+
+        bool CanSellUsed { get; }
+
+        bool CanSellUsedMovies { get; }
+
+        bool CanSellUsedGames { get; }
+
+        decimal PurchasePrice { get; }
+
+        string ApplicationDataPath { get; }
+
+        string GetDefaultCulture();
+
+        string GetAlternateCulture();
+    }
+}

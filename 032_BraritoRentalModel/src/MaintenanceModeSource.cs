@@ -1,0 +1,14 @@
+namespace Brarito.Rental.Model
+{
+    public enum MaintenanceModeSource
+    {
+        None,
+        CardReader,
+        IntegrityCheck,
+        Hal2,
+        InventorySync,
+        MinutesServiceReadFailed,
+        MinutesRentalFullAccessCodeNotFound,
+        MinutesRentalCheckInAccessCodeNotFound
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brarito.Rental.Model
+{
+    public enum ReturnType
+    {
+        Unknown
+    }
+}
