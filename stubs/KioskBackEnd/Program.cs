@@ -1,8 +1,9 @@
 // Stands in for the back-ends that 013 (KioskClientService.API) calls: the cloud proxy API under
 // /proxy, inventory API /inventory, transaction API /transaction, kiosk-data service /kioskdata,
 // product reels /reels, update client service /updateclient and ad server /adserver.
-// It keeps what it is given: PUT /_data/{path} stores the document that GET {path} answers (and
-// that a POST to {path} answers when one is stored); every POST body is kept and listed by
+// It keeps what it is given: PUT /_data/{path} stores the document that GET {path} answers (a
+// document stored for {path}?{query} answers that query only; a stored document also answers
+// a POST to {path}); every POST body is kept and listed by
 // GET /_sent/{path}. Payment is not rebuilt: authorizations answer unpaid unless a document was
 // stored for their path.
 using System;
@@ -15,6 +16,7 @@ using System.Threading.Tasks;
 using Microsoft.AspNetCore.Builder;
 using Microsoft.AspNetCore.Hosting;
 using Microsoft.AspNetCore.Http;
+using Microsoft.Extensions.DependencyInjection;
 
 namespace KioskBackEnd
 {
@@ -27,11 +29,13 @@ namespace KioskBackEnd
         {
             var builder = WebApplication.CreateBuilder(args);
             builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://localhost:9010");
+            builder.Services.AddRequestDecompression();
             var app = builder.Build();
+            app.UseRequestDecompression();
 
             app.MapPut("/_data/{**path}", async (string path, HttpRequest request) =>
             {
-                Data[path] = (await ReadBytes(request), request.ContentType ?? "application/json");
+                Data[path + request.QueryString] = (await ReadBytes(request), request.ContentType ?? "application/json");
                 return Results.NoContent();
             });
             app.MapDelete("/_data/{**path}", (string path) => Data.TryRemove(path, out _) ? Results.NoContent() : Results.NotFound());
@@ -41,9 +45,11 @@ namespace KioskBackEnd
             app.MapPost("/proxy/api/promotion/promocodevalidation", (HttpRequest request, JsonNode body) => PromoCode(request, body));
             app.MapPost("/proxy/api/loyalty/{estimate:regex(^estimate(accrual|redemption)$)}", (HttpRequest request, JsonNode body) => LoyaltyEstimate(request, body));
             app.MapPost("/proxy/api/product/bytitleids", (HttpRequest request, JsonNode body) => ProductsByTitleIds(request, body));
+            app.MapPost("/updateclient/api/dataupdate/changes", (HttpRequest request, JsonNode body) => DataUpdateChanges(request, body));
             app.MapPost("/reels/products/reels/bulkmorelikethis", (HttpRequest request, JsonNode body) => MoreLikeThis(request, body));
 
-            app.MapGet("/{**path}", (string path) => Data.TryGetValue(path, out var doc) ? Results.Bytes(doc.Body, doc.ContentType) : Results.NotFound());
+            app.MapGet("/{**path}", (string path, HttpRequest request) =>
+                Data.TryGetValue(path + request.QueryString, out var doc) || Data.TryGetValue(path, out doc) ? Results.Bytes(doc.Body, doc.ContentType) : Results.NotFound());
             app.MapPost("/{**path}", async (string path, HttpRequest request) => Acknowledge(path, await Keep(request)));
 
             app.Run();
@@ -100,7 +106,10 @@ namespace KioskBackEnd
         private static IResult Acknowledge(string path, JsonNode body)
         {
             var answer = Stored(path) as JsonObject ?? new JsonObject();
-            answer["MessageId"] = (Get(body, "MessageId") as JsonNode)?.DeepClone();
+            if (Get(body, "MessageId") is JsonNode messageId)
+            {
+                answer["MessageId"] = messageId.DeepClone();
+            }
             if (Stored(path) == null)
             {
                 var authorization = path.StartsWith("transaction/api/transaction/", StringComparison.OrdinalIgnoreCase) && path.Contains("authorize", StringComparison.OrdinalIgnoreCase);
@@ -187,6 +196,38 @@ namespace KioskBackEnd
             var answer = ids.Select(id => new { id = id.ToString(), productIds = (Stored("reels/products/" + id + "/morelikethis") as JsonArray)?.Select(t => t.ToString()).ToArray() })
                 .Where(a => a.productIds != null);
             return Results.Json(answer.ToArray());
+        }
+
+        /// <summary>
+        /// Compares each record asked for with the record stored under updateclient/records/{id}
+        /// (by the SHA-256 of its JSON), writes the changes to a file as the update client service
+        /// does, and answers that file's name.
+        /// </summary>
+        private static IResult DataUpdateChanges(HttpRequest request, JsonNode body)
+        {
+            Keep(request, body);
+            var records = new JsonArray();
+            foreach (var record in (Get(body, "RecordRequests") as JsonArray) ?? new JsonArray())
+            {
+                var id = (Get(record, "Id") as JsonNode)?.GetValue<long>() ?? 0;
+                var stored = Stored("updateclient/records/" + id);
+                var data = stored?.ToJsonString();
+                var hash = data == null ? null : Convert.ToHexString(System.Security.Cryptography.SHA256.HashData(System.Text.Encoding.UTF8.GetBytes(data)));
+                var status = data == null ? "Deleted" : hash == (Get(record, "Hash") as JsonNode)?.ToString() ? "NoChange" : "Changed";
+                records.Add(new JsonObject { ["Id"] = id, ["Hash"] = hash, ["Data"] = status == "Changed" ? data : null, ["RecordStatus"] = status });
+            }
+
+            var response = new JsonObject
+            {
+                ["RequestId"] = (Get(body, "RequestId") as JsonNode)?.DeepClone(),
+                ["TableName"] = (Get(body, "TableName") as JsonNode)?.DeepClone(),
+                ["RecordResponses"] = records
+            };
+            var folder = Path.Combine(Path.GetTempPath(), "KioskBackEnd", "DataUpdates");
+            Directory.CreateDirectory(folder);
+            var fileName = Path.Combine(folder, Guid.NewGuid() + ".json");
+            File.WriteAllText(fileName, response.ToJsonString());
+            return Results.Json(new { DataUpdateResponseFileName = fileName });
         }
     }
 }
