@@ -27,6 +27,14 @@ namespace KioskBackEnd
 
         public static void Main(string[] args)
         {
+            Create(args).Run();
+        }
+
+        /// <summary>
+        /// The stand-in's web application, listening on --urls (default http://localhost:9010).
+        /// </summary>
+        public static WebApplication Create(string[] args)
+        {
             var builder = WebApplication.CreateBuilder(args);
             builder.WebHost.UseUrls(builder.Configuration["urls"] ?? "http://localhost:9010");
             builder.Services.AddRequestDecompression();
@@ -52,7 +60,7 @@ namespace KioskBackEnd
                 Data.TryGetValue(path + request.QueryString, out var doc) || Data.TryGetValue(path, out doc) ? Results.Bytes(doc.Body, doc.ContentType) : Results.NotFound());
             app.MapPost("/{**path}", async (string path, HttpRequest request) => Acknowledge(path, await Keep(request)));
 
-            app.Run();
+            return app;
         }
 
         private static async Task<byte[]> ReadBytes(HttpRequest request)
