@@ -53,6 +53,7 @@ namespace KioskBackEnd
             app.MapPost("/proxy/api/promotion/promocodevalidation", (HttpRequest request, JsonNode body) => PromoCode(request, body));
             app.MapPost("/proxy/api/loyalty/{estimate:regex(^estimate(accrual|redemption)$)}", (HttpRequest request, JsonNode body) => LoyaltyEstimate(request, body));
             app.MapPost("/proxy/api/product/bytitleids", (HttpRequest request, JsonNode body) => ProductsByTitleIds(request, body));
+            app.MapPost("/proxy/api/inventory/kiosktitlescount", (HttpRequest request, JsonNode body) => KioskTitlesCount(request, body));
             app.MapPost("/updateclient/api/dataupdate/changes", (HttpRequest request, JsonNode body) => DataUpdateChanges(request, body));
             app.MapPost("/reels/products/reels/bulkmorelikethis", (HttpRequest request, JsonNode body) => MoreLikeThis(request, body));
 
@@ -236,6 +237,31 @@ namespace KioskBackEnd
             var fileName = Path.Combine(folder, Guid.NewGuid() + ".json");
             File.WriteAllText(fileName, response.ToJsonString());
             return Results.Json(new { DataUpdateResponseFileName = fileName });
+        }
+
+        /// <summary>
+        /// For each kiosk sent, the count of each title sent (all titles when none is sent) from the
+        /// title counts stored under proxy/api/inventory/kiosk/{id}/titles.
+        /// </summary>
+        private static IResult KioskTitlesCount(HttpRequest request, JsonNode body)
+        {
+            Keep(request, body);
+            var titleIds = ((Get(body, "TitleIds") as JsonArray) ?? new JsonArray()).Select(t => t.ToString()).ToList();
+            var counts = ((Get(body, "KioskIds") as JsonArray) ?? new JsonArray()).Select(kioskId =>
+            {
+                var stock = Stored("proxy/api/inventory/kiosk/" + kioskId + "/titles") as JsonObject ?? new JsonObject();
+                var titles = new JsonObject();
+                foreach (var title in titleIds.Count > 0 ? titleIds : stock.Select(t => t.Key).ToList())
+                {
+                    titles[title] = (Get(stock, title) as JsonNode)?.GetValue<int>() ?? 0;
+                }
+                return new JsonObject { ["KioskId"] = kioskId.DeepClone(), ["TitlesCount"] = titles };
+            });
+            return Results.Json(new JsonObject
+            {
+                ["MessageId"] = (Get(body, "MessageId") as JsonNode)?.DeepClone(),
+                ["KioskTitlesCount"] = new JsonArray(counts.ToArray<JsonNode>())
+            });
         }
     }
 }
