@@ -1,5 +1,4 @@
 using System;
-using Brarito.KioskEngine.ComponentModel.Transactions;
 using Brarito.Rental.Model.Ads;
 
 namespace Brarito.Rental.Model.Marketing

@@ -1,0 +1,7 @@
+namespace Brarito.Rental.Model
+{
+    public interface IReturnResult
+    {
+        bool Success { get; }
+    }
+}

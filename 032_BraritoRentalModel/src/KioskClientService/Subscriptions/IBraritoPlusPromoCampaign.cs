@@ -1,0 +1,7 @@
+namespace Brarito.Rental.Model.KioskClientService.Subscriptions
+{
+    public interface IBraritoPlusPromoCampaign
+    {
+        int PromoCampaignId { get; }
+    }
+}

@@ -1,0 +1,7 @@
+namespace Brarito.Rental.Model.Reservation.DataFile
+{
+    public interface IReservationDataFile
+    {
+        string FileName { get; }
+    }
+}

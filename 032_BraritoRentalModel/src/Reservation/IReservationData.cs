@@ -1,0 +1,7 @@
+namespace Brarito.Rental.Model.Reservation
+{
+    public interface IReservationData
+    {
+        IReservationDataInstance LoadData();
+    }
+}

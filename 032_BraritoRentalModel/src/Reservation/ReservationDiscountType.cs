@@ -1,0 +1,9 @@
+namespace Brarito.Rental.Model.Reservation
+{
+    public enum ReservationDiscountType
+    {
+        None,
+        Addition,
+        Points
+    }
+}
