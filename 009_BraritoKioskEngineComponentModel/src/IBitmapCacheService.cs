@@ -1,4 +1,5 @@
 using System.Drawing;
+using System.Windows.Media.Imaging;
 
 namespace Brarito.KioskEngine.ComponentModel
 {
@@ -15,5 +16,10 @@ namespace Brarito.KioskEngine.ComponentModel
         /// Drops images until at most maximumItems remain; returns how many were dropped.
         /// </summary>
         int TrimCache(int maximumItems);
+
+        /// <summary>
+        /// Converts a drawing image for use in WPF views.
+        /// </summary>
+        BitmapImage ToBitmapImage(Image image);
     }
 }
