@@ -85,7 +85,7 @@ namespace Brarito.KioskEngine.Kernel
             {
                 // The extension service is dereferenced without a null check, so it must be
                 // registered by the time this runs.
-                can = !performingStartup && extensionSvc.CanSwitch(ref errors);
+                can = !performingStartup && extensionSvc.CanSwitch(out errors);
             }
 
             LogHelper.Instance.Log("CanSwitch: {0}", can);

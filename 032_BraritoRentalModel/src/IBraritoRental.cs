@@ -13,5 +13,7 @@ namespace Brarito.Rental.Model
         void EnterMaintenanceModeBecauseOfTamperedCardReader();
 
         void HandleUnremovedChipInCardReader();
+
+        bool IsRentalSessionActive();
     }
 }
