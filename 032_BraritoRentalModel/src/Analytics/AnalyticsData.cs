@@ -1,0 +1,7 @@
+namespace Brarito.Rental.Model.Analytics
+{
+	public class AnalyticsData : IAnalyticsData
+	{
+		public string DataType { get; set; }
+	}
+}

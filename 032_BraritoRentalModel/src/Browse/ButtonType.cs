@@ -1,0 +1,7 @@
+namespace Brarito.Rental.Model.Browse
+{
+	public enum ButtonType
+	{
+		
+	}
+}

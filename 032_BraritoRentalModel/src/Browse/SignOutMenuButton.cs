@@ -1,0 +1,6 @@
+namespace Brarito.Rental.Model.Browse
+{
+	public class SignOutMenuButton : BrowseMenuButton
+	{
+	}
+}

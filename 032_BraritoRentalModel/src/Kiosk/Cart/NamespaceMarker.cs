@@ -1,0 +1,10 @@
+namespace Brarito.Rental.Model.Kiosk.Cart
+{
+	/// <summary>
+	/// ReturnFunctions.cs imports this namespace but uses none of its types; this type makes
+	/// the namespace exist.
+	/// </summary>
+	internal static class NamespaceMarker
+	{
+	}
+}

@@ -1,0 +1,9 @@
+using System;
+
+namespace Brarito.Rental.Model.KioskData
+{
+	public interface IKioskDataInstance
+	{
+		DateTime VersionTimeStamp { get; set; }
+	}
+}

@@ -1,0 +1,29 @@
+namespace Brarito.Rental.Model.KioskProduct
+{
+	public enum BrowseSort
+	{
+		None,
+		Default,
+		ADA,
+		Alphabetical,
+		BrowseOffering,
+		ByMerchandiseDate,
+		MovieGameOrVGPrice,
+		Name,
+		NewArrivals,
+		Normal,
+		OldArrivals,
+		OldestRelease,
+		Popular,
+		Popularity,
+		Price,
+		RecentRentalsOverTimeFrame,
+		ReleaseDate,
+		ReleaseDateDescending,
+		Sequence,
+		TitleAlphaAscending,
+		TitleAscending,
+		Top20,
+		Trending
+	}
+}

@@ -1,0 +1,42 @@
+namespace Brarito.Rental.Model.KioskProduct
+{
+	public enum BrowseViewFilter
+	{
+		None,
+		Unknown,
+		All,
+		AvailableForSale,
+		AvailableNotOwned,
+		BraritoPlus,
+		BraritoPlusBrowseOption,
+		BraritoPlusOnly,
+		Buy,
+		BuyOnly,
+		ComingSoon,
+		Deals,
+		FeaturedDealOnly,
+		ForSale,
+		ForSaleOnly,
+		General,
+		HasPromotion,
+		InStock,
+		New,
+		NewArrivals,
+		NewReleases,
+		NewStoreInventoryProducts,
+		Normal,
+		OrderableOnly,
+		Purchase,
+		Rent,
+		RentAndBuy,
+		RentalOnly,
+		RentalsOnly,
+		Retail,
+		SUBSCRIPTIONS,
+		Soon,
+		SubscriptionOffers,
+		TITLES,
+		ToBuy,
+		TopTitles
+	}
+}

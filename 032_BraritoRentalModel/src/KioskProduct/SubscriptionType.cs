@@ -1,0 +1,9 @@
+namespace Brarito.Rental.Model.KioskProduct
+{
+	public enum SubscriptionType
+	{
+		BraritoPlus,
+		STARZ,
+		Starz
+	}
+}

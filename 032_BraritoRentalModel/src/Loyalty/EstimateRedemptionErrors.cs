@@ -1,0 +1,8 @@
+namespace Brarito.Rental.Model.Loyalty
+{
+	public enum EstimateRedemptionErrors
+	{
+		Offline,
+		StatusOk
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+using Brarito.Rental.Model.ShoppingCart;
+
+namespace Brarito.Rental.Model.Loyalty
+{
+	public interface ILoyaltyService
+	{
+		void EstimatePointsAccrued(IRentalShoppingCart rentalShoppingCart, Action<IEstimatePointsAccruedResult> estimatPointsAccuedResultCallback);
+		void EstimateRedemptionPoints(IRentalShoppingCart rentalShoppingCart, Action<IEstimateRedemptionPointsResult> estimatRedemptionPointsResultCallback);
+	}
+}

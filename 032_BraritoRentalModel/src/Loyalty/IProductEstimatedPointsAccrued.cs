@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brarito.Rental.Model.Loyalty
+{
+	public interface IProductEstimatedPointsAccrued
+	{
+		long ProductId { get; set; }
+		ILoyaltyPointsRecord LoyaltyPointsRecord { get; set; }
+	}
+}

@@ -1,0 +1,12 @@
+namespace Brarito.Rental.Model.Personalization
+{
+	public enum AccountSourceType
+	{
+		BraritoPlus,
+		MozuEmailConfirmation,
+		NonEarlyId,
+		Service,
+		Starz,
+		ThePass
+	}
+}

@@ -1,0 +1,21 @@
+namespace Brarito.Rental.Model.Personalization
+{
+	public enum ConfirmationStatus
+	{
+		None,
+		AlreadyRequested,
+		Confirmed,
+		DoNotShow,
+		Existing,
+		New,
+
+		NotChecked,
+		NotVisited,
+		PendingConfirmation,
+		Request,
+		RequestSMSOnly,
+		Suppressed,
+		Unconfirmed,
+		Unknown
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brarito.Rental.Model.Personalization
+{
+	public interface ILoginEmailProvider
+	{
+		string LoginEmailAddress { get; set; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace Brarito.Rental.Model.Personalization
+{
+	public enum LoginType
+	{
+		CustomerProfile,
+		Email,
+		Phone,
+		PhoneAndPin
+	}
+}

@@ -1,0 +1,9 @@
+namespace Brarito.Rental.Model.Personalization
+{
+	public enum LoyaltyTiers
+	{
+		None,
+		Basic,
+		Standard
+	}
+}

@@ -1,0 +1,7 @@
+namespace Brarito.Rental.Model.Personalization
+{
+	public enum OptInMethodType
+	{
+		Email
+	}
+}

@@ -1,0 +1,11 @@
+namespace Brarito.Rental.Model.Personalization
+{
+	public enum RecommendedTitlesIdType
+	{
+		ProductGroup,
+		ProductGroupId,
+		TitleIds,
+		TitleProduct,
+		TitleRollup
+	}
+}

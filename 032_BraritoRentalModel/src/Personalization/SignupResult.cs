@@ -1,0 +1,10 @@
+namespace Brarito.Rental.Model.Personalization
+{
+	public enum SignupResult
+	{
+		Accepted,
+		Canceled,
+		Ignored,
+		Timeout
+	}
+}

@@ -1,0 +1,8 @@
+namespace Brarito.Rental.Model.Personalization
+{
+	public enum SubscriptionPlanStatus
+	{
+		Unknown,
+		Active
+	}
+}

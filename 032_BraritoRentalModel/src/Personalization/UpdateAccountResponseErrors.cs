@@ -1,0 +1,13 @@
+namespace Brarito.Rental.Model.Personalization
+{
+	public enum UpdateAccountResponseErrors
+	{
+		None,
+		ExceptionInServerRequest,
+		InvalidLoyaltyId,
+		Junk,
+		Null,
+		OtherAccountUpdateError,
+		StandAlone
+	}
+}

@@ -1,0 +1,8 @@
+namespace Brarito.Rental.Model.Promotion
+{
+	public enum ActionCode
+	{
+		MoneyOffPurchase,
+		PreOffer
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brarito.Rental.Model.Promotion
+{
+	public interface ICampaignTitles
+	{
+		bool Include { get; set; }
+		List<long> Titles { get; set; }
+		bool HasTitles { get; }
+	}
+}

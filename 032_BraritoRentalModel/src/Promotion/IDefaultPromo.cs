@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brarito.Rental.Model.Promotion
+{
+	public interface IDefaultPromo
+	{
+		string PromoCode { get; set; }
+		string PromotionIntentCode { get; set; }
+		double? Amount { get; set; }
+	}
+}

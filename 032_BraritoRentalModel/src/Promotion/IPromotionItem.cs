@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+using Brarito.Rental.Model.ShoppingCart;
+
+namespace Brarito.Rental.Model.Promotion
+{
+	public interface IPromotionItem
+	{
+		IRentalShoppingCartTitleItem RentalShoppingCartItem { get; set; }
+		decimal PromotionAmount { get; set; }
+	}
+}

@@ -1,0 +1,11 @@
+namespace Brarito.Rental.Model.Promotion
+{
+	public enum OfferScopeType
+	{
+		InCart,
+		NextVisit,
+		Session,
+		StoredRedeemable,
+		VendProduct
+	}
+}

@@ -1,0 +1,11 @@
+namespace Brarito.Rental.Model.Promotion
+{
+	public enum PromotionGetFormat
+	{
+		Any,
+		BluRay,
+		Dvd,
+		FourKUhd,
+		Game
+	}
+}

@@ -1,0 +1,34 @@
+namespace Brarito.Rental.Model.Promotion
+{
+	public enum PromotionIntentCode
+	{
+		DigitalPurchase,
+		Discount,
+		DollarOff,
+		External,
+		FirstNightBluRay,
+		FirstNightDvd,
+		FirstNightFree,
+		FirstNightFreeItem,
+		FirstNightGame,
+		FitnessForDurationMatching,
+		FixedPrice,
+		Flat,
+		ForPromotionalItem,
+		Free,
+		FreeRentalRxGx,
+		GamesRequired,
+		KioskOnly,
+		MonetaryDiscount,
+		MultiNightPricing,
+		NativeBraritoPlus,
+		NativeProductGet,
+		NativeProductRent,
+		Percent,
+		PostOfferFirstNightFree,
+		PostOfferFreeUpTo,
+		Promotion,
+		RentXGetX,
+		Rxgx
+	}
+}

@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brarito.Rental.Model.Session
+{
+	public interface IDiscOfferCode
+	{
+		string Barcode { get; set; }
+		string OfferCode { get; set; }
+	}
+}

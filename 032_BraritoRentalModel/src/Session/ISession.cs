@@ -1,0 +1,34 @@
+using System;
+using System.Collections.Generic;
+using Brarito.Rental.Model.Reservation;
+using Brarito.Rental.Model.Personalization;
+
+namespace Brarito.Rental.Model.Session
+{
+	public interface ISession
+	{
+		Guid KioskSessionId { get; set; }
+		IBrowseState BrowseState { get; set; }
+		IHelpState HelpState { get; set; }
+		IPersonalizationSession PersonalizationSession { get; set; }
+		IEmailConfirmResult EmailConfirmResult { get; set; }
+		IUserInfo UserInfo { get; set; }
+		IPromoOfferState PromoOfferState { get; set; }
+		string CustomerProfileNumber { get; }
+		void ClearTrackData();
+		List<IReservation> ValidatedReservations { get; set; }
+		bool LastCardReadAuthorizeSuccess { get; }
+		bool LastCardReadAttemptSuccess { get; }
+		int CardReadTechnicalFallbackCount { get; set; }
+		bool HasReceivedUserInteraction { get; }
+		bool HasReceivedUserInteractionThatStartsTimedSession { get; }
+		string SessionStartTriggerAction { get; set; }
+		ISessionStartTriggerActionList SessionStartTriggerActions { get; }
+		bool WaitingForCardReaderConnection { get; set; }
+		TimeSpan RentalReturnTime { get; set; }
+		bool IsInZeroTouchMode { get; set; }
+		bool IsVendProcessStarted { get; set; }
+		bool IsInReservationFlow { get; set; }
+		bool IsInAddProductFlow { get; set; }
+	}
+}

@@ -1,0 +1,12 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brarito.Rental.Model.Session
+{
+	public interface ISessionStartTriggerAction
+	{
+		string Name { get; set; }
+		bool StartedTimedSession { get; set; }
+		string ToString();
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brarito.Rental.Model.Session
+{
+	public interface ISignupFlowState
+	{
+		bool MarketingOptInShown { get; set; }
+		bool EmailOptInCampaignShown { get; set; }
+		bool WasPerksSignupOfferPresented { get; set; }
+		bool WasEarlyIdSignupPresented { get; set; }
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brarito.Rental.Model.Session
+{
+	public interface IUserInfo
+	{
+		string CustomerProfileNumber { get; set; }
+		string Email { get; set; }
+		string PostalCode { get; set; }
+		string AccountNumber { get; set; }
+	}
+}

@@ -1,0 +1,10 @@
+namespace Brarito.Rental.Model.ShoppingCart
+{
+	public enum DiscountType
+	{
+		DiscountPrice,
+		EmployeeOneNight,
+		FixedDollarValue,
+		ShoppingCartLevel
+	}
+}

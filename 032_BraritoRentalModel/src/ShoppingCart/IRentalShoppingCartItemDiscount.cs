@@ -1,0 +1,11 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brarito.Rental.Model.ShoppingCart
+{
+	public interface IRentalShoppingCartItemDiscount
+	{
+		string DiscountCode { get; set; }
+		decimal DiscountAmount { get; set; }
+	}
+}

@@ -1,0 +1,15 @@
+using System;
+using System.Collections.Generic;
+using Brarito.Rental.Model.KioskProduct;
+
+namespace Brarito.Rental.Model.ShoppingCart
+{
+	public interface IRentalShoppingCartSubscriptionItem : IBaseRentalShoppingCartItem
+	{
+		ISubscriptionProduct SubscriptionProduct { get; set; }
+		string TempPassword { get; set; }
+		string ToString();
+		decimal Price { get; set; }
+		decimal TaxRate { get; set; }
+	}
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+
+namespace Brarito.Rental.Model.ShoppingCart
+{
+	public interface IServiceFee
+	{
+		decimal DefaultAmount { get; set; }
+		decimal ActualAmount { get; set; }
+		decimal TaxRate { get; set; }
+		decimal TaxAmount { get; }
+	}
+}

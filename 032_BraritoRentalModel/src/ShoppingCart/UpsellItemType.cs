@@ -1,0 +1,8 @@
+namespace Brarito.Rental.Model.ShoppingCart
+{
+	public enum UpsellItemType
+	{
+		UpsellBluRayToUhd,
+		UpsellUhdToUltraVAndUltraV
+	}
+}
