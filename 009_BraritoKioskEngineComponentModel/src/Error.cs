@@ -10,9 +10,19 @@ namespace Brarito.KioskEngine.ComponentModel
 
         public string Details { get; set; }
 
+        /// <summary>
+        /// A warning is reported with the errors but does not count as one (ErrorList.ContainsError).
+        /// </summary>
+        public bool IsWarning { get; set; }
+
         public static Error NewError(string code, string description, string details)
         {
             return new Error { Code = code, Description = description, Details = details };
+        }
+
+        public static Error NewWarning(string code, string description, string details)
+        {
+            return new Error { Code = code, Description = description, Details = details, IsWarning = true };
         }
 
         public static Error NewError(string code, string description, Exception exception)

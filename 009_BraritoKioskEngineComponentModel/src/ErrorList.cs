@@ -7,7 +7,7 @@ namespace Brarito.KioskEngine.ComponentModel
     {
         public bool ContainsError()
         {
-            return Count > 0;
+            return Exists(e => !e.IsWarning);
         }
 
         public void ToLogHelper()
