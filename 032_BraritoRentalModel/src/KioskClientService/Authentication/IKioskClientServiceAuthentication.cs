@@ -1,0 +1,40 @@
+using System.Collections.Generic;
+using Brarito.KioskEngine.ComponentModel;
+
+namespace Brarito.Rental.Model.KioskClientService.Authentication
+{
+    public interface IKioskClientServiceAuthentication
+    {
+        AuthenticateResponse Authenticate(AuthenticateRequest request);
+    }
+
+    public class AuthenticateRequest
+    {
+        public int KioskId { get; set; }
+
+        public bool UseNTAuthentication { get; set; }
+
+        public string Password { get; set; }
+
+        public string Username { get; set; }
+    }
+
+    public class AuthenticateResponse
+    {
+        public bool Success { get; set; }
+
+        public List<Error> Errors { get; set; } = new List<Error>();
+    }
+
+    /// <summary>
+    /// Outcome of a maintenance user's sign-in, handed to scripts by name.
+    /// </summary>
+    public enum AuthenticationResponse
+    {
+        Success,
+        Failure,
+        Error,
+        AccountLocked,
+        SuccessLightAuth
+    }
+}

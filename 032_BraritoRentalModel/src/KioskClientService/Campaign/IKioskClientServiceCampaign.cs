@@ -1,0 +1,15 @@
+namespace Brarito.Rental.Model.KioskClientService.Campaign
+{
+    public interface IKioskClientServiceCampaign
+    {
+        bool EnableInCart { get; }
+
+        bool ShowStartScreen { get; }
+
+        int LoadCampaignTimerDuration { get; }
+
+        void LoadCampaign();
+
+        KioskInCartDetails GetInCart();
+    }
+}

@@ -1,0 +1,13 @@
+using System;
+using System.Collections.Generic;
+using System.Security;
+using System.Threading.Tasks;
+using Brarito.Rental.Model.Personalization;
+
+namespace Brarito.Rental.Model.KioskClientService.Loyalty
+{
+    public interface IKioskClientServiceLoyalty
+    {
+        Task<IDictionary<string, object>> UpdateAccount(Guid messageId, long kioskId, string customerProfileNumber, string emailAddress, string phoneNumber, SecureString pin, bool punchcardOptIn, bool textClubOptIn, AccountSourceType source, bool replay);
+    }
+}

@@ -1,0 +1,6 @@
+namespace Brarito.Rental.Model.KioskClientService.Personalization
+{
+    public interface IKioskClientServicePersonalization
+    {
+    }
+}

@@ -1,0 +1,16 @@
+using System.Windows.Media.Imaging;
+
+namespace Brarito.Rental.Model.KioskClientService.Utilities
+{
+    public interface IKioskClientServiceQRCodeUtilities
+    {
+        IGetQRCodeResponse GetQRCode(string valueToEncode);
+
+        BitmapImage GetQRCodeImage(string url, bool returnDefaultOnError);
+    }
+
+    public interface IGetQRCodeResponse
+    {
+        string QRCodeBitmapBase64String { get; set; }
+    }
+}
