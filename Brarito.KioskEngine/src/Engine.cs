@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Reflection;
+using System.Runtime.ExceptionServices;
+using System.Windows.Forms;
+using Brarito.Core;
+using Brarito.KioskEngine.ComponentModel;
+using Brarito.KioskEngine.Debugger;
+using Brarito.KioskEngine.Environment;
+using Brarito.KioskEngine.Kernel;
+using Brarito.Lua;
+
+namespace Brarito.KioskEngine
+{
+    /// <summary>
+    /// The engine application: its services in ServiceLocator, the kernel extensions and kernels, and the run of a
+    /// Lua script with the callbacks and timers that follow it.
+    /// </summary>
+    public sealed class Engine : IEngineApplication
+    {
+        private readonly CallbackService m_callbacks = new CallbackService();
+        private readonly TimerService m_timers;
+        private readonly SchedulerService m_scheduler;
+        private readonly KernelExtensionService m_extensions = new KernelExtensionService();
+        private volatile bool m_shutDown;
+
+        private Engine(string dataPath)
+        {
+            RunningPath = AppDomain.CurrentDomain.BaseDirectory;
+            DataPath = dataPath;
+            m_timers = new TimerService(m_callbacks);
+            m_scheduler = new SchedulerService(m_callbacks);
+        }
+
+        /// <summary>
+        /// The kernel extension hosts in the build, loaded in this order; one line each.
+        /// </summary>
+        private static IEnumerable<IKernelExtensionHost> CreateExtensionHosts()
+        {
+            return new IKernelExtensionHost[]
+            {
+            };
+        }
+
+        /// <summary>
+        /// The kernels that no extension host registers, one line each; the core kernel (003) registers itself.
+        /// </summary>
+        private static readonly Dictionary<Assembly, string> Kernels = new Dictionary<Assembly, string>
+        {
+        };
+
+        public string DataPath { get; }
+        public string RunningPath { get; }
+        public bool AppStarting { get; private set; }
+
+        public bool CanRestart()
+        {
+            return EnvironmentFunctions.CanRestart();
+        }
+
+        public bool CanShutDown()
+        {
+            return EnvironmentFunctions.CanShutdown();
+        }
+
+        public void FlagForSafeShutdown()
+        {
+            EnvironmentFunctions.FlagForSafeShutdown();
+        }
+
+        /// <summary>
+        /// Ends the run loop.
+        /// </summary>
+        public void ShutDown()
+        {
+            m_shutDown = true;
+        }
+
+        /// <summary>
+        /// Registers the engine services, starts the kernel and loads the kernel extensions (PreLoad, Load,
+        /// Reset, Activate) and the kernels' Lua functions.
+        /// </summary>
+        public static Engine Start(string dataPath)
+        {
+            var engine = new Engine(dataPath) { AppStarting = true };
+            var macros = new MacroService();
+            macros["RunningPath"] = engine.RunningPath;
+            macros["EngineVersion"] = typeof(Engine).Assembly.GetName().Version.ToString();
+
+            ServiceLocator locator = ServiceLocator.Instance;
+            locator.AddService(typeof(IEngineApplication), engine);
+            locator.AddService(typeof(ICallbackService), engine.m_callbacks);
+            locator.AddService(typeof(ITimerService), engine.m_timers);
+            locator.AddService(typeof(ISchedulerService), engine.m_scheduler);
+            locator.AddService(typeof(IKernelExtensionService), engine.m_extensions);
+            locator.AddService(typeof(IMacroService), macros);
+            locator.AddService(typeof(IDataStoreService), new DataStoreService(dataPath));
+            locator.AddService(typeof(IQueueService), new QueueService(dataPath));
+            locator.AddService(typeof(IMachineSettingsStore), new MachineSettingsStore(dataPath));
+            locator.AddService(typeof(IUserSettingsStore), new UserSettingsStore(dataPath));
+            locator.AddService(typeof(IKernelFunctionRegistryService), KernelFunctionRegistryService.Instance);
+            locator.AddService(typeof(IDebugService), new DebugService());
+
+            var errors = KernelService.Instance.Initialize();
+            errors.AddRange(engine.m_extensions.Load(CreateExtensionHosts()));
+            errors.AddRange(KernelFunctionRegistryService.Instance.Reset());
+            foreach (var kernel in Kernels)
+                KernelFunctionRegistryService.Instance.RegisterKernelFunctions(kernel.Key, kernel.Value);
+            errors.AddRange(engine.m_extensions.Reset());
+            KernelService.Instance.RegisterFunctions(KernelFunctionRegistryService.Instance.GetKernelFunctions());
+            errors.AddRange(engine.m_extensions.Activate());
+            errors.ToLogHelper();
+            engine.AppStarting = false;
+            return engine;
+        }
+
+        /// <summary>
+        /// Runs the script file, then the callbacks and timers on this thread until the script shuts the engine
+        /// down or nothing is left to run. Returns 0, or 1 after a script error, which is written to error with
+        /// its chunk, line and message.
+        /// </summary>
+        public int Run(string scriptFile, TextWriter error)
+        {
+            try
+            {
+                KernelService.Instance.ExecuteFunction("dofile", scriptFile);
+                RunLoop();
+                return 0;
+            }
+            catch (LuaException e)
+            {
+                error.WriteLine(Describe(e));
+                return 1;
+            }
+        }
+
+        /// <summary>
+        /// A message loop, so that Application.Exit (kernel.applyunsafeshutdown) ends it. It runs one callback
+        /// per tick, so that none runs after a callback called Application.Exit, and it calls Application.Exit
+        /// itself only in a tick that ran none, since a second call would end the next loop at once.
+        /// </summary>
+        private void RunLoop()
+        {
+            Exception failure = null;
+            using (var pump = new Timer { Interval = 1 })
+            {
+                pump.Tick += (o, e) =>
+                {
+                    try
+                    {
+                        if (m_callbacks.RunNext())
+                            return;
+                    }
+                    catch (Exception ex)
+                    {
+                        failure = ex;
+                    }
+                    if (failure != null || m_shutDown || !(m_callbacks.HasPending || m_timers.HasRunningTimers || m_scheduler.HasPendingJobs))
+                    {
+                        pump.Stop();
+                        Application.Exit();
+                    }
+                };
+                pump.Start();
+                Application.Run();
+            }
+            if (failure != null)
+                ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
+        private static string Describe(LuaException e)
+        {
+            var script = e as LuaScriptException;
+            bool fromNet = script != null && script.IsNetException;
+            var error = LuaError.FromString(fromNet ? script.Source : e.Message);
+            if (error.LineNumber == null)
+                return "Script error: " + error.RawMessage;
+            return string.Format("Script error in {0} at line {1}: {2}", error.ChunkName, error.LineNumber,
+                fromNet ? script.InnerException?.Message : error.Message);
+        }
+    }
+}
