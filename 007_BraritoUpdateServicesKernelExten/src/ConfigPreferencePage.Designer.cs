@@ -68,7 +68,7 @@ namespace Brarito.UpdateServices.KernelExtension
                 if(file != null && file != string.Empty)
                 {
                     var items = new System.Collections.Generic.List<string>();
-                    if(configService.GetCategoryNames(file, ref items))
+                    if(configService.GetCategoryNames(file, out items))
                     {
                         foreach(var item in items)
                             m_categoriesListBox.Items.Add(item, true);
@@ -93,13 +93,13 @@ namespace Brarito.UpdateServices.KernelExtension
                     foreach(string c in m_categoriesListBox.CheckedItems)
                     {
                         var settingNames = new System.Collections.Generic.List<string>();
-                        configService.GetSettingNames(file, c, ref settingNames);
+                        configService.GetSettingNames(file, c, out settingNames);
                         foreach(var settingName in settingNames)
                         {
                             if(m_checkboxActiveOnly.Checked)
                             {
                                 Brarito.KioskEngine.ComponentModel.ConfigurationData data = new Brarito.KioskEngine.ComponentModel.ConfigurationData();
-                                if(configService.TryGetConfigurationData(file, c, settingName, ref data))
+                                if(configService.TryGetConfigurationData(file, c, settingName, out data))
                                 {
                                     var item = CreateListItem(data);
                                     m_configValuesListView.Items.Add(item);
@@ -108,7 +108,7 @@ namespace Brarito.UpdateServices.KernelExtension
                             else
                             {
                                 var dataList = new System.Collections.Generic.List<Brarito.KioskEngine.ComponentModel.ConfigurationData>();
-                                configService.GetAllConfigurationData(file, c, settingName, ref dataList);
+                                configService.GetAllConfigurationData(file, c, settingName, out dataList);
                                 foreach(var data in dataList)
                                 {
                                     var item = CreateListItem(data);

@@ -5,6 +5,7 @@ using Brarito.Core;
 using Brarito.UpdateServices.Kernel;
 using Brarito.IPC.Framework;
 using Brarito.UpdateServices.Proxy;
+using Error = Brarito.KioskEngine.ComponentModel.Error;
 
 namespace Brarito.UpdateServices.KernelExtension
 {
