@@ -5,7 +5,8 @@ namespace Brarito.Rental.Model.KioskProduct
 	/// <summary>
 	/// Product format. The value is the product type id of the catalogue (see
 	/// TitleProduct.GetTitleTypeFromProductTypeId). The names after the first block are other
-	/// spellings the callers use for the same formats.
+	/// spellings the callers use for the same formats; they carry the same attributes, so a
+	/// lookup by whichever name ToString gives finds them.
 	/// </summary>
 	public enum TitleType
 	{
@@ -46,26 +47,26 @@ namespace Brarito.Rental.Model.KioskProduct
 		[TitleFamily(TitleFamily.Game)] Xbox360 = 35,
 		[TitleFamily(TitleFamily.Game)] XboxOne = 36,
 		[TitleFamily(TitleFamily.Movie)][Display(Name = "Digital Code")] DigitalCode = 17,
-		BD = BluRay,
-		Blu_ray = BluRay,
-		BLURAY = BluRay,
-		BRD = BluRay,
-		Dvd = DVD,
-		DCOD = DigitalCode,
-		Digital = DigitalCode,
-		_4K_HD = FourKUhd,
-		_4kUHD = FourKUhd,
-		BLURAY4K = FourKUhd,
-		FourK = FourKUhd,
-		FOURK = FourKUhd,
-		FourKBluRay = FourKUhd,
-		FourKuhd = FourKUhd,
-		UHD = FourKUhd,
-		Uhd = FourKUhd,
-		Nintendo_Switch = NintendoSwitch,
-		Switch = NintendoSwitch,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "Blu-ray")] BD = BluRay,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "Blu-ray")] Blu_ray = BluRay,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "Blu-ray")] BLURAY = BluRay,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "Blu-ray")] BRD = BluRay,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "DVD")] Dvd = DVD,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "Digital Code")] DCOD = DigitalCode,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "Digital Code")] Digital = DigitalCode,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "4K UHD")] _4K_HD = FourKUhd,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "4K UHD")] _4kUHD = FourKUhd,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "4K UHD")] BLURAY4K = FourKUhd,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "4K UHD")] FourK = FourKUhd,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "4K UHD")] FOURK = FourKUhd,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "4K UHD")] FourKBluRay = FourKUhd,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "4K UHD")] FourKuhd = FourKUhd,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "4K UHD")] UHD = FourKUhd,
+		[TitleFamily(TitleFamily.Movie)][Display(Name = "4K UHD")] Uhd = FourKUhd,
+		[TitleFamily(TitleFamily.Game)] Nintendo_Switch = NintendoSwitch,
+		[TitleFamily(TitleFamily.Game)] Switch = NintendoSwitch,
 		UNKNOWN = Unknown,
-		Game360 = Xbox360,
-		GameXboxOne = XboxOne
+		[TitleFamily(TitleFamily.Game)] Game360 = Xbox360,
+		[TitleFamily(TitleFamily.Game)] GameXboxOne = XboxOne
 	}
 }
