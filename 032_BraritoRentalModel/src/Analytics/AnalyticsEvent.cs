@@ -88,4 +88,17 @@ namespace Brarito.Rental.Model.Analytics
 		public int Timeout { get; }
 		public bool TTSEnabled { get; }
 	}
+
+	/// <summary>
+	/// A promotion that a discount restriction ruled out, replaced by the default promotion.
+	/// </summary>
+	public class DiscountRestrictionEvent : AnalyticsEvent
+	{
+		public DiscountRestrictionEvent(string promotionName, string defaultPromotionName) : base("DiscountRestriction", promotionName)
+		{
+			DefaultPromotionName = defaultPromotionName;
+		}
+
+		public string DefaultPromotionName { get; }
+	}
 }
