@@ -40,6 +40,7 @@ namespace Brarito.KioskEngine
         {
             return new IKernelExtensionHost[]
             {
+                new Brarito.UpdateServices.KernelExtension.UpdateServicesHost(),
             };
         }
 
