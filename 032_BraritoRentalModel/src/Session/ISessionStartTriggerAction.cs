@@ -7,6 +7,5 @@ namespace Brarito.Rental.Model.Session
 	{
 		string Name { get; set; }
 		bool StartedTimedSession { get; set; }
-		string ToString();
 	}
 }

@@ -8,8 +8,5 @@ namespace Brarito.Rental.Model.ShoppingCart
 	{
 		ISubscriptionProduct SubscriptionProduct { get; set; }
 		string TempPassword { get; set; }
-		string ToString();
-		decimal Price { get; set; }
-		decimal TaxRate { get; set; }
 	}
 }

@@ -32,12 +32,5 @@ namespace Brarito.Rental.Model.ShoppingCart
 		bool HasDeal { get; }
 		bool IsBraritoPlusFreeOneNightRental { get; set; }
 		int RentalPosition { get; set; }
-		string ToString();
-		RentalShoppingCartItemAction Action { get; set; }
-		decimal ExtendedPrice { get; }
-		decimal Price { get; set; }
-		decimal Quantity { get; set; }
-		RentalShoppingCartItemSequence Sequence { get; set; }
-		decimal TaxRate { get; set; }
 	}
 }
