@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Brarito.KioskEngine.ComponentModel;
 using Brarito.Rental.Model.ShoppingCart;

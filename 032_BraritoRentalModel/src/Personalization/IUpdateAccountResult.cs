@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using Brarito.KioskEngine.ComponentModel;
 
 namespace Brarito.Rental.Model.Personalization

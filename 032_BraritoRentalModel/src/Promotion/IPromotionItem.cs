@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using Brarito.Rental.Model.ShoppingCart;
 
 namespace Brarito.Rental.Model.Promotion

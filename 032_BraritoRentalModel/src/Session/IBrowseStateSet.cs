@@ -1,4 +1,3 @@
-using System;
 using System.Collections.Generic;
 using Brarito.Rental.Model.KioskProduct;
 using Brarito.Rental.Model.Browse;

@@ -1,6 +1,3 @@
-using System;
-using System.Collections.Generic;
-
 namespace Brarito.Rental.Model.Session
 {
 	public interface IRentalSessionService

@@ -1,5 +1,3 @@
-using System;
-using System.Collections.Generic;
 using Brarito.Rental.Model.KioskProduct;
 
 namespace Brarito.Rental.Model.ShoppingCart

@@ -1,5 +1,3 @@
-using System;
-
 namespace Brarito.Rental.Model.ShoppingCart
 {
 	public delegate void RentalShoppingCartChanged(IRentalShoppingCart rentalShoppingCart);
