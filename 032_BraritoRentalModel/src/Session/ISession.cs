@@ -5,7 +5,7 @@ using Brarito.Rental.Model.Personalization;
 
 namespace Brarito.Rental.Model.Session
 {
-	public interface ISession
+	public interface ISession : IRentalSession
 	{
 		Guid KioskSessionId { get; set; }
 		IBrowseState BrowseState { get; set; }
