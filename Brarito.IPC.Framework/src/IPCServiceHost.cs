@@ -62,7 +62,17 @@ namespace Brarito.IPC.Framework
             while (true)
             {
                 m_workers.WaitOne();
-                TcpClient client = m_listener.AcceptTcpClient();
+                TcpClient client;
+                try
+                {
+                    client = m_listener.AcceptTcpClient();
+                }
+                catch (SocketException ex)
+                {
+                    m_workers.Release();
+                    LogHelper.Instance.Log("Error accepting an IPC connection on " + Protocol, ex);
+                    continue;
+                }
                 ThreadPool.QueueUserWorkItem(_ => Serve(client));
             }
         }
