@@ -39,6 +39,15 @@ namespace Brarito.Rental.Model.Session
 		void PushBrowseStateSet();
 		IBrowseStateSet PopBrowseStateSet();
 		void PushNonBrowseViewBrowseStateSet();
+		/// <summary>
+		/// Pushes a set for the view that lists all collections.
+		/// </summary>
+		void PushCollectionsBrowseStateSet();
+		/// <summary>
+		/// Pushes a set for browsing the titles of one collection.
+		/// </summary>
+		void PushCollectionBrowseStateSet(ICollectionProduct collectionProduct);
+		bool CollectionsPopupShown { get; set; }
 		void UnwindBrowseStateSetStack();
 		bool IsNonBrowseView { get; set; }
 		void SetDefaultBrowseStateSet();
