@@ -56,7 +56,7 @@ namespace Brarito.Rental.Model.Reservation
 
         List<string> GiftCardIds { get; }
 
-        List<long> HistoryTitleIds { get; }
+        List<int> HistoryTitleIds { get; }
 
         List<IReservedTitle> ReservedTitles { get; }
     }
