@@ -41,6 +41,7 @@ namespace Brarito.KioskEngine
             return new IKernelExtensionHost[]
             {
                 new Brarito.UpdateServices.KernelExtension.UpdateServicesHost(),
+                new Brarito.BrokerServices.KernelExtension.BrokerServicesHost(),
             };
         }
 
