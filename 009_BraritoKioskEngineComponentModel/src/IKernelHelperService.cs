@@ -1,0 +1,7 @@
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public interface IKernelHelperService
+    {
+        void EnqueueStatistic(string name, string value);
+    }
+}

@@ -1,0 +1,11 @@
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public enum InventoryStatusCode
+    {
+        Good,
+        Thin,
+        Rebalance,
+        Return,
+        WrongTitle
+    }
+}
