@@ -878,9 +878,8 @@ namespace Brarito.Rental.Data
                 {
                     var barcodeCounts = new Dictionary<InventoryStatusCode, List<BarcodeAndTotalRents>>();
 
-                    // kioskProduct is passed by ref and reused across orders, so the product type
-                    // check below decides whether a title was found.
-                    dataService.GetProduct(order.TitleId, true, ref kioskProduct);
+                    // The product type check below decides whether a title was found.
+                    dataService.GetProduct(order.TitleId, true, out kioskProduct);
 
                     if (kioskProduct is ITitleProduct titleProduct)
                     {

@@ -1,5 +1,6 @@
 using Brarito.Rental.Model.KioskData;
 using System;
+using System.Collections.Generic;
 
 namespace Brarito.Rental.Data
 {
@@ -9,6 +10,8 @@ namespace Brarito.Rental.Data
     public class KioskDataInstance : IKioskDataInstance
     {
         public DateTime VersionTimeStamp { get; set; }
+
+        public List<Collection> Collections { get; } = new List<Collection>();
 
         public KioskDataInstance()
         {

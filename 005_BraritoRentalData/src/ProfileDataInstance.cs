@@ -138,6 +138,12 @@ namespace Brarito.Rental.Data
         /// </summary>
         public ProfileDataVersion ProfileDataVersion { get; set; }
 
+        public Dictionary<long, Genre> Genres { get; } = new Dictionary<long, Genre>();
+
+        public Dictionary<long, ProductRating> ProductRatings { get; } = new Dictionary<long, ProductRating>();
+
+        public List<ProfileVersion> ProfileVersion { get; } = new List<ProfileVersion>();
+
         private Dictionary<long, Market> _markets = new Dictionary<long, Market>();
         private Dictionary<long, Title> _titles = new Dictionary<long, Title>();
         private Dictionary<long, ProductFamily> _productFamilies = new Dictionary<long, ProductFamily>();

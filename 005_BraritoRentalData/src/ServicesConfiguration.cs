@@ -1,0 +1,13 @@
+// Stands in, inside this assembly only, for Brarito.Rental.Services.Configuration.Configuration of part 033
+// (not in the build): 033's Instance is the IConfiguration singleton the engine finds in ServiceLocator, so
+// this reads the same values from there.
+using Brarito.Core;
+using Brarito.Rental.Model;
+
+namespace Brarito.Rental.Services.Configuration
+{
+    internal static class Configuration
+    {
+        public static IConfiguration Instance => ServiceLocator.Instance.GetService<IConfiguration>();
+    }
+}
