@@ -1,6 +1,3 @@
-using System.Collections.Generic;
-using Brarito.KioskEngine.ComponentModel;
-
 namespace Brarito.Rental.Model.KioskClientService.Authentication
 {
     public interface IKioskClientServiceAuthentication
@@ -19,11 +16,8 @@ namespace Brarito.Rental.Model.KioskClientService.Authentication
         public string Username { get; set; }
     }
 
-    public class AuthenticateResponse
+    public class AuthenticateResponse : BaseResponse
     {
-        public bool Success { get; set; }
-
-        public List<Error> Errors { get; set; } = new List<Error>();
     }
 
     /// <summary>

@@ -1,0 +1,10 @@
+namespace Brarito.Rental.Model.Health
+{
+    public class HealthPingResponse : BaseResponse
+    {
+    }
+
+    public class HealthAlertResponse : BaseResponse
+    {
+    }
+}

@@ -1,0 +1,6 @@
+namespace Brarito.Rental.Model.UpdateClientService.Configuration
+{
+    public interface IUpdateClientServiceConfiguration
+    {
+    }
+}
