@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -10,5 +11,11 @@ namespace Brarito.Rental.Model.KioskClientService.Data
         Task KioskStatistics(int kioskId, IDictionary<string, string> statistics);
 
         Task KioskProperties(int kioskId, IDictionary<string, string> properties);
+
+        Task<BaseResponse> KioskAlert(Guid messageId, int kioskId, int alertType, string subAlertType, string message, DateTime dateTime);
+
+        Task<BaseResponse> AuditEvent(Guid messageId, int kioskId, string eventType, DateTime logDate, string userName, string message, string source);
+
+        Task<BaseResponse> KioskFunctionCheck(Guid messageId, long kioskId, string userName, DateTime reportTime, string verticalSlot, string initTest, string vendDoor, string trackTest, string snapDecode, string touchScreenDriver, string cameraDriver);
     }
 }
