@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 using Brarito.KioskEngine.ComponentModel.KioskServices;
@@ -29,5 +30,9 @@ namespace Brarito.Rental.Model.KioskClientService.Transactions
         void Reconcile(string sessionId, string customerProfileNumber, RemoteServiceCallback callback);
 
         Task<IReconcileResult> ReconcileAsync(string sessionId, string customerProfileNumber);
+
+        void ReturnPromoCheck(string barcode, Action<ReturnVisitPromotionInfo> completeCallback);
+
+        Task<ReturnVisitPromotionInfo> ReturnPromoCheckAsync(string barcode);
     }
 }

@@ -1,0 +1,38 @@
+using System;
+
+namespace Brarito.Rental.Model.KioskClientService.Transactions
+{
+    /// <summary>
+    /// The promotion offered for the customer's next visit when a disc is returned.
+    /// </summary>
+    public class ReturnVisitPromotionInfo
+    {
+        public bool Success { get; set; }
+
+        public bool IsLastDisc { get; set; }
+
+        public ReturnVisitPromo Promo { get; set; }
+    }
+
+    public class ReturnVisitPromo
+    {
+        public string PromoCode { get; set; }
+
+        public ReturnPromoType PromoType { get; set; }
+
+        public decimal? Amount { get; set; }
+
+        public DateTime ExpirationDate { get; set; }
+    }
+
+    /// <summary>
+    /// Amount and FreeRental carry the service's numbers (amount off, first night free).
+    /// </summary>
+    public enum ReturnPromoType
+    {
+        Amount = 0,
+        FreeRental = 1,
+        FIXED_AMOUNT = 2,
+        UPGRADE = 3
+    }
+}
