@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Brarito.Rental.Model.KioskClientService.Campaign
 {
     public interface IKioskClientServiceCampaign
@@ -11,5 +13,11 @@ namespace Brarito.Rental.Model.KioskClientService.Campaign
         void LoadCampaign();
 
         KioskInCartDetails GetInCart();
+
+        KioskStartScreenDetails GetStartScreen();
+
+        ICarouselControl GetCarouselControl();
+
+        IList<IStartAssetControl> GetStartAssetControls();
     }
 }

@@ -1,4 +1,5 @@
 using System;
+using System.Runtime.Serialization;
 
 namespace Brarito.Rental.Model.KioskClientService.Transactions
 {
@@ -26,11 +27,13 @@ namespace Brarito.Rental.Model.KioskClientService.Transactions
     }
 
     /// <summary>
-    /// Amount and FreeRental carry the service's numbers (amount off, first night free).
+    /// The kiosk client service sends the type by name: AmountOff or FirstNightFree.
     /// </summary>
     public enum ReturnPromoType
     {
+        [EnumMember(Value = "AmountOff")]
         Amount = 0,
+        [EnumMember(Value = "FirstNightFree")]
         FreeRental = 1,
         FIXED_AMOUNT = 2,
         UPGRADE = 3
