@@ -234,7 +234,7 @@ namespace Brarito.Rental.Data
             // A missing date falls back to the load time, so it changes on every load.
             titleCache.CreatedDate = DataExtensions.ToDateTime(data, "created_date", DateTime.Now).Value;
             titleCache.CurrentMaxOfr = DataExtensions.ToInt32(data, "current_max_ofr");
-            titleCache.LastMaxOfrDate = DataExtensions.ToDateTime(data, "product_type_name", DateTime.Now).Value;
+            titleCache.LastMaxOfrDate = DataExtensions.ToDateTime(data, "last_max_ofr_date", DateTime.Now).Value;
             titleCache.ThinnedOut = DataExtensions.ToBoolean(data, "thinned_out");
             titleCache.LastDateOutOfStock = DataExtensions.ToDateTime(data, "last_date_out_of_stock", null);
             titleCache.SoldOut = DataExtensions.ToDateTime(data, "sold_out", null);

@@ -1187,6 +1187,7 @@ namespace Brarito.Rental.Data
                 {
                     LogHelper.Instance.LogError("InventoryData.LoadRapidStatus", "An error occurred loading file. Deleting file.");
                     SafeDelete(_rapidStatusActivePath);
+                    return;
                 }
 
                 _plcModel = plcModel;
