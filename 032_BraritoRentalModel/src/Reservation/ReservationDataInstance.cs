@@ -7,7 +7,7 @@ namespace Brarito.Rental.Model.Reservation
     /// <summary>
     /// The reservation data files of the file store, keyed by file name (the reference number).
     /// </summary>
-    public class ReservationDataInstance : IReservationDataInstance
+    public partial class ReservationDataInstance : IReservationDataInstance
     {
         private readonly IDataFileStoreService _dataFileStoreService;
 
