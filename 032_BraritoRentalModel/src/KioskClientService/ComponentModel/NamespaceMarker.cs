@@ -1,0 +1,10 @@
+namespace Brarito.Rental.Model.KioskClientService.ComponentModel
+{
+    /// <summary>
+    /// Some parts import this namespace but use none of its types; this type makes the namespace
+    /// exist.
+    /// </summary>
+    internal static class NamespaceMarker
+    {
+    }
+}
