@@ -1,0 +1,144 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Threading;
+using Brarito.Core;
+using Brarito.KioskEngine;
+using Brarito.KioskEngine.ComponentModel;
+using Brarito.KioskEngine.Environment;
+using Brarito.KioskEngine.Kernel;
+using Xunit;
+
+namespace Brarito.Tests.Engine
+{
+    /// <summary>
+    /// Lua scripts run through the engine as its start builds it (services, kernels, run loop).
+    /// </summary>
+    [Collection("Kiosk engine")]
+    public class EngineTests : IDisposable
+    {
+        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "engine-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly KioskEngine.Engine m_engine;
+        private readonly StringWriter m_errors = new StringWriter();
+
+        public EngineTests()
+        {
+            m_engine = KioskEngine.Engine.Start(m_dataPath);
+        }
+
+        public void Dispose()
+        {
+            ServiceLocator.Instance.GetService<IQueueService>().StopQueueWorker();
+            Directory.Delete(m_dataPath, true);
+        }
+
+        [Fact]
+        public void ScriptStoresAndReadsBackDataStoreValue()
+        {
+            Assert.Equal(0, Run("kernel.datastoreset('kiosk', 'titles', 'last', 'Up')\nresult = kernel.datastoreget('kiosk', 'titles', 'last')"));
+            Assert.Equal("Up", Global("result"));
+            Assert.Equal("Up", new DataStoreService(m_dataPath).Get("kiosk", "titles", "last"));
+        }
+
+        [Fact]
+        public void MessageEnqueuedFromLuaReachesItsProcessor()
+        {
+            var processor = new Processor("Return", true);
+            ServiceLocator.Instance.GetService<IQueueService>().RegisterMessageProcessorService(processor);
+            RegisterTestFunctions();
+            Assert.Equal(0, Run("enginetest.enqueue('Return', 'disc 7')\nkernel.queuestartworker()"));
+            Assert.True(processor.Processed.Wait(5000));
+            Assert.Equal("disc 7", processor.Text);
+            Assert.Equal(0L, Convert.ToInt64(Chunk("return #kernel.queuegetmessages('Return')")));
+        }
+
+        [Fact]
+        public void MessageItsProcessorRefusesStaysQueued()
+        {
+            var processor = new Processor("Return", false);
+            ServiceLocator.Instance.GetService<IQueueService>().RegisterMessageProcessorService(processor);
+            RegisterTestFunctions();
+            Assert.Equal(0, Run("enginetest.enqueue('Return', 'disc 8')\nkernel.queuestartworker()"));
+            Assert.True(processor.Processed.Wait(5000));
+            Assert.Equal(1L, Convert.ToInt64(Chunk("return #kernel.queuegetmessages('Return')")));
+        }
+
+        [Fact]
+        public void TimerWithoutPeriodCallsItsLuaCallbackOnce()
+        {
+            Assert.Equal(0, Run("kernel.timercreate('once', 20, nil, function() fired = (fired or 0) + 1 end)"));
+            Assert.Equal(1L, Convert.ToInt64(Global("fired")));
+        }
+
+        [Fact]
+        public void UnsafeShutdownEndsTheRunWhileATimerRuns()
+        {
+            Assert.Equal(0, Run("kernel.timercreate('tick', 10, 10, function()\n ticks = (ticks or 0) + 1\n if ticks == 2 then kernel.applyunsafeshutdown() end\nend)"));
+            Assert.Equal(2L, Convert.ToInt64(Global("ticks")));
+        }
+
+        [Fact]
+        public void SyntaxErrorReportsItsLine()
+        {
+            Assert.Equal(1, Run("x = 1\nlocal = 2\n"));
+            Assert.Contains("test.lua at line 2:", m_errors.ToString());
+        }
+
+        [KernelFunction(Name = "enginetest.enqueue")]
+        internal static void Enqueue(string type, string text)
+        {
+            ServiceLocator.Instance.GetService<IQueueService>().Enqueue(100, type, new Dictionary<string, string> { { "Text", text } });
+        }
+
+        private static void RegisterTestFunctions()
+        {
+            KernelService.Instance.RegisterFunctions(KernelFunctionAttribute.GetKernelFunctionInfos(typeof(EngineTests).Assembly, "Tests"));
+        }
+
+        private int Run(string script)
+        {
+            string file = Path.Combine(m_dataPath, "test.lua");
+            Directory.CreateDirectory(m_dataPath);
+            File.WriteAllText(file, script);
+            return m_engine.Run(file, m_errors);
+        }
+
+        private static object Chunk(string chunk)
+        {
+            return KernelService.Instance.ExecuteChunk(chunk)[0];
+        }
+
+        private static object Global(string name)
+        {
+            return Chunk("return " + name);
+        }
+
+        private sealed class Processor : IQueueMessageProcessorService
+        {
+            private readonly bool m_accept;
+
+            public Processor(string type, bool accept)
+            {
+                SupportedMessageTypes = new List<string> { type };
+                m_accept = accept;
+            }
+
+            public ManualResetEventSlim Processed { get; } = new ManualResetEventSlim();
+            public string Text { get; private set; }
+            public string Name => "Test";
+            public bool IsDefault => false;
+            public List<string> SupportedMessageTypes { get; }
+            public BeforeMessageProcessingDelegate BeforeMessageProcessing => null;
+            public ProcessMessageDelegate ProcessMessage => OnProcessMessage;
+            public MessageProcessedSuccessfullyDelegate MessageProcessedSuccessfully => null;
+            public AfterMessageProcessedDelegate AfterMessageProcessed => (m, c) => Processed.Set();
+
+            private bool OnProcessMessage(IMessage message, out IDictionary<string, object> response)
+            {
+                response = null;
+                Text = ServiceLocator.Instance.GetService<IQueueService>().GetObjectFromMessageData<Dictionary<string, string>>(message)["Text"];
+                return m_accept;
+            }
+        }
+    }
+}
