@@ -28,5 +28,6 @@ namespace Brarito.KioskEngine.ComponentModel
         void Clear();
         void SuspendDrawing();
         void ResumeDrawing();
+        void PrcoessWPFHit();
     }
 }

@@ -1,0 +1,9 @@
+namespace Brarito.Controls
+{
+    public enum DocumentScaling
+    {
+        Default,
+        FitWidth,
+        FitHeight
+    }
+}
