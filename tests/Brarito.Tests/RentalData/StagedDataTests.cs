@@ -4,7 +4,6 @@ using System.IO;
 using Brarito.Core;
 using Brarito.KioskEngine.ComponentModel;
 using Brarito.Rental.Data;
-using Brarito.Rental.Model.Reservation;
 using Brarito.Rental.Model.Reservation.DataFile;
 using Xunit;
 
@@ -53,23 +52,16 @@ namespace Brarito.Tests.RentalData
         public void SavedReservationsLoadAgainAndUnreadableOnesAreSetAside()
         {
             var first = new ReservationData(m_dataPath).LoadData();
-            Assert.True(first.Save(new ReservationFile { FileName = "R100", HashedCardId = "card1" }));
+            Assert.True(first.Save(new ReservationDataFile_V002 { ReferenceNumber = "R100", HashedCardId = "card1" }));
             File.WriteAllText(Path.Combine(m_dataPath, "Reservations", "R200.dat"), "{ broken");
 
             var loaded = new ReservationData(m_dataPath).LoadData();
 
             var file = Assert.Single(loaded.DataFiles);
-            Assert.Equal("card1", ((ReservationFile)file.Value).HashedCardId);
+            Assert.Equal("card1", ((ReservationDataFile_V002)file.Value).HashedCardId);
             Assert.True(File.Exists(Path.Combine(m_dataPath, "Reservations", "R200.corrupt_dat")));
             loaded.Delete(file.Value);
             Assert.Empty(new ReservationData(m_dataPath).LoadData().DataFiles);
-        }
-
-        public class ReservationFile : IReservationDataFile
-        {
-            public string FileName { get; set; }
-
-            public string HashedCardId { get; set; }
         }
     }
 }
