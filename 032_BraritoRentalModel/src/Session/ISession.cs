@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Brarito.Rental.Model.Reservation;
 using Brarito.Rental.Model.Personalization;
+using Brarito.Rental.Model.Transaction;
 
 namespace Brarito.Rental.Model.Session
 {
@@ -25,6 +26,7 @@ namespace Brarito.Rental.Model.Session
 		string SessionStartTriggerAction { get; set; }
 		ISessionStartTriggerActionList SessionStartTriggerActions { get; }
 		bool WaitingForCardReaderConnection { get; set; }
+		ITransactionData TransactionData { get; set; }
 		TimeSpan RentalReturnTime { get; set; }
 		bool IsInZeroTouchMode { get; set; }
 		bool IsVendProcessStarted { get; set; }
