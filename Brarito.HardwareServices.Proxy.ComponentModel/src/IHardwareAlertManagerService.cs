@@ -1,0 +1,11 @@
+namespace Brarito.HardwareServices.Proxy.ComponentModel
+{
+    public interface IHardwareAlertManagerService
+    {
+        string FormatJobResult(IHardwareResult jobResult);
+        string FormatErrors(string jobId);
+        void SendJobAlert(string alertType, string source, string description, string jobId, string subType);
+        void SendAlert(string alertType, string source, string description, string jobResults, string jobErrors, string subType);
+        void SendAlert2(string typeOfSync, string jobId);
+    }
+}
