@@ -1,0 +1,66 @@
+using System;
+using Brarito.Rental.Model.KioskProduct;
+using Brarito.Rental.Model.Personalization;
+
+namespace Brarito.Rental.UI.Views
+{
+    public class ApplyPromoInfo
+    {
+        public Action<string> ApplyPromoCodeAction { get; set; }
+    }
+
+    public class BrowseViewParameters
+    {
+        public string ViewAnalyticsName { get; set; }
+    }
+
+    public class PleaseWaitParameters
+    {
+        public string MessageText { get; set; }
+    }
+
+    public class LeadGenerationOfferConfirmationViewParameters
+    {
+        public Action ContinueAction { get; set; }
+    }
+
+    public class AvodLeadGenerationOfferViewParameters
+    {
+        public string EmailAddress { get; set; }
+        public OptInConfirmationStatus OptInConfirmationStatus { get; set; }
+        public Action ContinueAction { get; set; }
+    }
+
+    public class BraritoPlusLeadGenerationOfferViewParameters
+    {
+        public string EmailAddress { get; set; }
+        public OptInConfirmationStatus OptInConfirmationStatus { get; set; }
+        public Action ContinueAction { get; set; }
+    }
+
+    public class MultiNightPricingPopupInfo
+    {
+        public ITitleProduct TitleProduct { get; set; }
+        public string ShownFromView { get; set; }
+        public string ViewAnalyticsName { get; set; }
+    }
+
+    public class OfferAbandonConfirmInfo
+    {
+        public bool IsInCart { get; set; }
+        public Action ContinueAction { get; set; }
+    }
+
+    public class PerksPopupInfo
+    {
+        public uint Points { get; set; }
+        public uint YearRentals { get; set; }
+        public string TierName { get; set; }
+    }
+
+    public class RemoveCardViewParameters
+    {
+        public bool IsQuickChip { get; set; }
+        public Action ContinueAction { get; set; }
+    }
+}
