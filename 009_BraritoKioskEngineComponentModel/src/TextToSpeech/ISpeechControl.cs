@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+
 namespace Brarito.KioskEngine.ComponentModel.TextToSpeech
 {
     /// <summary>
@@ -6,5 +8,7 @@ namespace Brarito.KioskEngine.ComponentModel.TextToSpeech
     public interface ISpeechControl
     {
         string Name { get; set; }
+
+        List<ISpeechPart> SpeechParts { get; }
     }
 }
