@@ -220,7 +220,7 @@ namespace Brarito.HAL.Client
                 Status = ToStatus(info.Status),
                 Priority = Enum<HardwareJobPriority>.ParseIgnoringCase(info.Priority, HardwareJobPriority.Normal),
                 StartTime = info.StartTime,
-                ExecutionTime = info.ExecutionTime
+                ExecutionTime = info.ExecutionTime == null ? (TimeSpan?)null : TimeSpan.Parse(info.ExecutionTime)
             };
         }
 
@@ -249,7 +249,7 @@ namespace Brarito.HAL.Client
             public string Status { get; set; }
             public string Priority { get; set; }
             public DateTime? StartTime { get; set; }
-            public TimeSpan? ExecutionTime { get; set; }
+            public string ExecutionTime { get; set; }
         }
     }
 }

@@ -1,0 +1,41 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Xml;
+using Brarito.HAL.Controller.Framework;
+using Brarito.HAL.DataStorage;
+using Brarito.IPC.Framework;
+
+namespace Brarito.HAL.Service
+{
+    /// <summary>
+    /// Sets up the controller framework from the configuration (Controller, Decks and VMZ elements; relative
+    /// folders are taken from the program's folder), then serves the HAL commands and starts the scheduler.
+    /// </summary>
+    public static class HalService
+    {
+        public const string Url = "rcp://localhost:7001";
+
+        public static void Start(XmlNode config)
+        {
+            ControllerConfiguration controller = ControllerConfiguration.Instance;
+            controller.Load(config.SelectSingleNode("Controller"));
+            controller.DataDirectory = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, controller.DataDirectory);
+            controller.KioskLogsPath = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, controller.KioskLogsPath);
+            Directory.CreateDirectory(controller.DataDirectory);
+            DecksManager.Instance.Load(config.SelectSingleNode("Decks"));
+            VMZ.Instance.Load(config.SelectSingleNode("VMZ"));
+
+            // The counters table comes with an installed database; a new data folder gets it here.
+            var counters = new VistaDBHelper(Path.Combine(controller.DataDirectory, "HALCounters.vdb3"), true);
+            if (!counters.TableExists("Counters"))
+                counters.CreateTable("CREATE TABLE [Counters] ( [Name] VarChar(64) NOT NULL, [Value] INT NOT NULL )");
+            CountersDBManager.Instance.CreateTables(Console.Out);
+            InventoryManager.UpdateInventoryDatabaseOnUpgrade(Console.Out, false, true);
+
+            CommandRepository.AssemblyPatterns = CommandRepository.AssemblyPatterns.Concat(new[] { Path.GetFileName(typeof(HalService).Assembly.Location) }).ToArray();
+            IPCServiceHost.Create(IPCProtocol.Parse(Url), "HAL Service", typeof(HalService).Assembly.GetName().Version.ToString(), string.Empty, 1, 8, 4096, 16, 60).Start();
+            Scheduler.Instance.Start();
+        }
+    }
+}
