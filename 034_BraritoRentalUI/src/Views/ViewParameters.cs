@@ -1,4 +1,5 @@
 using System;
+using Brarito.Rental.Model.KioskClientService.Transactions;
 using Brarito.Rental.Model.KioskProduct;
 using Brarito.Rental.Model.Personalization;
 
@@ -62,5 +63,35 @@ namespace Brarito.Rental.UI.Views
     {
         public bool IsQuickChip { get; set; }
         public Action ContinueAction { get; set; }
+    }
+
+    public class SignInThanksViewParameters
+    {
+        public int DelaySeconds { get; set; }
+        public string EmailAddress { get; set; }
+        public bool PopOnlyOnViewGoBack { get; set; }
+        public Action ContinueAction { get; set; }
+    }
+
+    public class ReturnVisitPromoOfferViewParameters
+    {
+        public string PromoCode { get; set; }
+        public ReturnPromoType PromoType { get; set; }
+        public decimal? Amount { get; set; }
+        public DateTime ExpirationDate { get; set; }
+        public Action CloseAction { get; set; }
+    }
+
+    public class RecommendedTitlesPopupInfo
+    {
+        public IRecommendedTitles RecommendedTitles { get; set; }
+        public int NumberOfTitlesToShow { get; set; }
+        public string ShownFromView { get; set; }
+    }
+
+    public enum SignInCancelButtonTypes
+    {
+        Cancel,
+        ContinueCancel
     }
 }
