@@ -5,6 +5,14 @@ namespace Brarito.KioskEngine.ComponentModel
 {
     public class ErrorList : List<Error>
     {
+        /// <summary>
+        /// The entries that are errors, not warnings.
+        /// </summary>
+        public int ErrorCount
+        {
+            get { return FindAll(e => !e.IsWarning).Count; }
+        }
+
         public bool ContainsError()
         {
             return Exists(e => !e.IsWarning);

@@ -7,5 +7,14 @@ namespace Brarito.KioskEngine.ComponentModel
     {
         int CurrentCameraGeneration { get; }
         int BarcodeDecoder { get; }
+        HardwareServices.AirExchangerStatus ExchangerStatus { get; }
+        string AirExchangerFanStatus { get; }
+        int MaxDeck { get; }
+        int MaxSlot { get; }
+        bool VMZConfigured { get; }
+        int BufferSlot { get; }
+        int? QlmDeckAsNumber { get; }
+        string QlmDeckAsString { get; }
+        string MerchandizeType { get; }
     }
 }

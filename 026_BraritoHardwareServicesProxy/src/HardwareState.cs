@@ -58,7 +58,7 @@ namespace Brarito.HardwareServices.Proxy
                 {
                     Initialize();
                 }
-                return _airExchangerStatus;
+                return (Brarito.KioskEngine.ComponentModel.HardwareServices.AirExchangerStatus)_airExchangerStatus;
             }
         }
         private Brarito.HAL.Component.Model.ExchangerFanStatus _exchangerFanStatus;

@@ -40,7 +40,7 @@ namespace Brarito.HardwareServices.Proxy
         /// Picks a start time in the daily window from timespanBegin to timespanEnd. A window that
         /// crosses midnight, such as 23:00 to 2:00, has its end moved to the next day (26:00).
         /// </summary>
-        protected DateTime ScheduleSyncTime(TimeSpan timespanBegin, TimeSpan timespanEnd, bool startIfInwindow, int delay)
+        protected DateTime ScheduleSyncTime(TimeSpan timespanBegin, TimeSpan timespanEnd, bool startIfInwindow, int delay = 0)
         {
             if (timespanBegin > timespanEnd)
             {
