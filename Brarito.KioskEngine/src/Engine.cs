@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
@@ -138,34 +139,37 @@ namespace Brarito.KioskEngine
         }
 
         /// <summary>
-        /// A message loop, so that Application.Exit (kernel.applyunsafeshutdown) ends it. It runs one callback
-        /// per tick, so that none runs after a callback called Application.Exit, and it calls Application.Exit
-        /// itself only in a tick that ran none, since a second call would end the next loop at once.
+        /// A message loop around a hidden form, so that Application.Exit (kernel.applyunsafeshutdown) ends it:
+        /// Exit closes the form, and no callback runs after that.
         /// </summary>
         private void RunLoop()
         {
             Exception failure = null;
+            bool exitCalled = false;
+            using (var form = new Form { ShowInTaskbar = false, FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.Manual, Location = new Point(-10, -10), Size = new Size(1, 1) })
             using (var pump = new Timer { Interval = 1 })
             {
+                form.FormClosing += (o, e) => exitCalled |= e.CloseReason == CloseReason.ApplicationExitCall;
                 pump.Tick += (o, e) =>
                 {
                     try
                     {
-                        if (m_callbacks.RunNext())
-                            return;
+                        while (!exitCalled && m_callbacks.RunNext())
+                        {
+                        }
                     }
                     catch (Exception ex)
                     {
                         failure = ex;
                     }
-                    if (failure != null || m_shutDown || !(m_callbacks.HasPending || m_timers.HasRunningTimers || m_scheduler.HasPendingJobs))
+                    if (!exitCalled && (failure != null || m_shutDown || !(m_callbacks.HasPending || m_timers.HasRunningTimers || m_scheduler.HasPendingJobs)))
                     {
                         pump.Stop();
-                        Application.Exit();
+                        form.Close();
                     }
                 };
                 pump.Start();
-                Application.Run();
+                Application.Run(form);
             }
             if (failure != null)
                 ExceptionDispatchInfo.Capture(failure).Throw();
