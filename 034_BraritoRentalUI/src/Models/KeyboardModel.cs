@@ -1,6 +1,4 @@
 using System;
-using System.ComponentModel;
-using System.Runtime.CompilerServices;
 using Brarito.KioskEngine.ComponentModel.TextToSpeech;
 using Brarito.Rental.UI.ControllersLogic;
 
@@ -10,10 +8,8 @@ namespace Brarito.Rental.UI.Models
     /// What a keyboard view shows: the typed text and code, the key states and the texts of the
     /// current mode. Changes reach a view already bound to the model.
     /// </summary>
-    public class KeyboardModel : INotifyPropertyChanged
+    public class KeyboardModel : ObservableModel
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
         public KeyboardLogic Logic { get; set; }
         public Func<ISpeechControl> ProcessGetSpeechControl { get; set; }
 
@@ -62,12 +58,6 @@ namespace Brarito.Rental.UI.Models
         {
             ControlTextMode = Logic?.KeyboardMode != Controls.KeyboardMode.MergedEmailAndPassword || string.IsNullOrEmpty(KeyboardText);
             return ControlTextMode;
-        }
-
-        private void Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
-        {
-            field = value;
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
 }

@@ -1,6 +1,4 @@
 using System;
-using System.ComponentModel;
-using Brarito.Rental.UI;
 
 namespace Brarito.Rental.UI.Models
 {
@@ -8,10 +6,8 @@ namespace Brarito.Rental.UI.Models
     /// The control panel login view: its title and error, whether the login button is enabled,
     /// and the actions behind its buttons.
     /// </summary>
-    public class LoginModel : INotifyPropertyChanged
+    public class LoginModel : ObservableModel
     {
-        public event PropertyChangedEventHandler PropertyChanged;
-
         private string m_title;
         private string m_errorMessage;
         private bool m_enableLogin = true;
@@ -19,19 +15,19 @@ namespace Brarito.Rental.UI.Models
         public string Title
         {
             get { return m_title; }
-            set { m_title = value; OnPropertyChanged(nameof(Title)); }
+            set { Set(ref m_title, value); }
         }
 
         public string ErrorMessage
         {
             get { return m_errorMessage; }
-            set { m_errorMessage = value; OnPropertyChanged(nameof(ErrorMessage)); }
+            set { Set(ref m_errorMessage, value); }
         }
 
         public bool EnableLogin
         {
             get { return m_enableLogin; }
-            set { m_enableLogin = value; OnPropertyChanged(nameof(EnableLogin)); }
+            set { Set(ref m_enableLogin, value); }
         }
 
         public UserData UserData { get; set; }
@@ -40,10 +36,5 @@ namespace Brarito.Rental.UI.Models
         public Action<UserData> AuthenticateAction { get; set; }
         public DynamicRoutedCommand CancelButtonCommand { get; set; }
         public DynamicRoutedCommand ContinueButtonCommand { get; set; }
-
-        private void OnPropertyChanged(string propertyName)
-        {
-            PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
-        }
     }
 }

@@ -27,4 +27,13 @@ namespace Brarito.Rental.UI.Views
             return (DataContext as RemoveCardViewModel)?.OnGetSpeechControl?.Invoke();
         }
     }
+
+    [ThemedControl(ThemeName = "Brarito Classic", ControlName = "ZipCodeView")]
+    public class ZipCodeViewUserControl : TextToSpeechUserControl, IWPFActor
+    {
+        public override ISpeechControl GetSpeechControl()
+        {
+            return (DataContext as ZipCodeViewModel)?.OnGetSpeechControl?.Invoke();
+        }
+    }
 }
