@@ -13,6 +13,11 @@ namespace Brarito.Rental.UI.Models
         protected void Set<T>(ref T field, T value, [CallerMemberName] string propertyName = null)
         {
             field = value;
+            OnPropertyChanged(propertyName);
+        }
+
+        protected void OnPropertyChanged(string propertyName)
+        {
             PropertyChanged?.Invoke(this, new PropertyChangedEventArgs(propertyName));
         }
     }
