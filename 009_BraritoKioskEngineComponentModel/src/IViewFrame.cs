@@ -1,3 +1,4 @@
+using System;
 using System.Drawing;
 
 namespace Brarito.KioskEngine.ComponentModel
@@ -7,6 +8,7 @@ namespace Brarito.KioskEngine.ComponentModel
     /// </summary>
     public interface IViewFrame
     {
+        string ViewName { get; }
         IScene Scene { get; }
         Rectangle? ViewWindow { get; }
     }
@@ -14,5 +16,7 @@ namespace Brarito.KioskEngine.ComponentModel
     public interface IViewFrameInstance
     {
         IViewFrame ViewFrame { get; }
+        Guid Id { get; }
+        object Parameter { get; }
     }
 }
