@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Brarito.KioskEngine.ComponentModel.TrackData;
 using Brarito.Rental.Model.Reservation;
 using Brarito.Rental.Model.Personalization;
 using Brarito.Rental.Model.Transaction;
@@ -16,6 +17,7 @@ namespace Brarito.Rental.Model.Session
 		IUserInfo UserInfo { get; set; }
 		IPromoOfferState PromoOfferState { get; set; }
 		string CustomerProfileNumber { get; }
+		ITrackData TrackData { get; set; }
 		void ClearTrackData();
 		List<IReservation> ValidatedReservations { get; set; }
 		bool LastCardReadAuthorizeSuccess { get; }
