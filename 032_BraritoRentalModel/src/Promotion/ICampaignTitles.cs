@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 
-namespace Brarito.Rental.Model.Promotion
+namespace Brarito.Rental.Model
 {
 	public interface ICampaignTitles
 	{

@@ -1,6 +1,6 @@
 using Brarito.Rental.Model.ShoppingCart;
 
-namespace Brarito.Rental.Model.Promotion
+namespace Brarito.Rental.Model
 {
 	public interface IPromotionItem
 	{

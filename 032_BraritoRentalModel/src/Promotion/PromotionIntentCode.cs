@@ -1,4 +1,4 @@
-namespace Brarito.Rental.Model.Promotion
+namespace Brarito.Rental.Model
 {
 	public enum PromotionIntentCode
 	{
