@@ -1,7 +1,9 @@
 using System;
+using System.Collections.ObjectModel;
 using System.Windows;
 using System.Windows.Media.Imaging;
 using Brarito.KioskEngine.ComponentModel.TextToSpeech;
+using Brarito.Rental.UI.ControllersLogic;
 
 namespace Brarito.Rental.UI.Models
 {
@@ -83,5 +85,43 @@ namespace Brarito.Rental.UI.Models
         public Action OnGotItButtonClicked { get; set; }
         public Action OnTimeout { get; set; }
         public Func<ISpeechControl> OnGetSpeechControl { get; set; }
+    }
+
+    /// <summary>
+    /// The perks sign-up information popup: how points are earned and used, and the OK button.
+    /// </summary>
+    public class PerksSignUpInfoPopupViewModel
+    {
+        public string TitleText { get; set; }
+        public string BalanceHeading { get; set; }
+        public string EarnHeading { get; set; }
+        public string EarnOption1Desc { get; set; }
+        public string EarnOption2Desc { get; set; }
+        public string EarnOption3Desc { get; set; }
+        public string EarnOption4Desc { get; set; }
+        public Visibility EarnOption4DescVisibility { get; set; }
+        public string UseHeading { get; set; }
+        public string UseOption1Desc { get; set; }
+        public string UseOption2Desc { get; set; }
+        public string VisitHeading { get; set; }
+        public string OKButtonText { get; set; }
+        public HorizontalAlignment OKButtonHorizontalAlignment { get; set; }
+        public DynamicRoutedCommand OKButtonCommand { get; set; }
+        public Func<ISpeechControl> ProcessGetSpeechControl { get; set; }
+    }
+
+    /// <summary>
+    /// The member perks popup: the member's tier, its benefits and what keeps or reaches the next
+    /// tier.
+    /// </summary>
+    public class MemberPerksPopupViewModel
+    {
+        public string Title { get; set; }
+        public TierType MemberTier { get; set; }
+        public ObservableCollection<string> BulletPoints { get; set; }
+        public string NextLevelRentals { get; set; }
+        public string CancelButtonText { get; set; }
+        public DynamicRoutedCommand CancelButtonCommand { get; set; }
+        public Func<ISpeechControl> ProcessGetSpeechControl { get; set; }
     }
 }
