@@ -1,16 +1,19 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
 using Brarito.HAL.Controller.Framework;
 using Brarito.HAL.DataStorage;
+using Brarito.HAL.ICameraPlugin.Vidcap;
+using Brarito.HAL.Script.Framework;
 using Brarito.IPC.Framework;
 
 namespace Brarito.HAL.Service
 {
     /// <summary>
     /// Sets up the controller framework from the configuration (Controller, Decks and VMZ elements; relative
-    /// folders are taken from the program's folder), then serves the HAL commands and starts the scheduler.
+    /// folders are taken from the program's folder), sets up the camera plug-in, then serves the HAL commands and starts the scheduler.
     /// </summary>
     public static class HalService
     {
@@ -32,6 +35,8 @@ namespace Brarito.HAL.Service
                 counters.CreateTable("CREATE TABLE [Counters] ( [Name] VarChar(64) NOT NULL, [Value] INT NOT NULL )");
             CountersDBManager.Instance.CreateTables(Console.Out);
             InventoryManager.UpdateInventoryDatabaseOnUpgrade(Console.Out, false, true);
+            CameraHelper.Camera = Provider.GetCameraPlugin();
+            CameraHelper.Camera.InitWithProperties(new Dictionary<string, object> { { "WorkingPath", controller.DataDirectory } });
 
             CommandRepository.AssemblyPatterns = CommandRepository.AssemblyPatterns.Concat(new[] { Path.GetFileName(typeof(HalService).Assembly.Location) }).ToArray();
             IPCServiceHost.Create(IPCProtocol.Parse(Url), "HAL Service", typeof(HalService).Assembly.GetName().Version.ToString(), string.Empty, 1, 8, 4096, 16, 60).Start();
