@@ -36,4 +36,13 @@ namespace Brarito.Rental.UI.Views
             return (DataContext as ZipCodeViewModel)?.OnGetSpeechControl?.Invoke();
         }
     }
+
+    [ThemedControl(ThemeName = "Brarito Classic", ControlName = "HelpViewUserControl")]
+    public class HelpViewUserControl : TextToSpeechUserControl, IWPFActor
+    {
+        public override ISpeechControl GetSpeechControl()
+        {
+            return (DataContext as HelpViewModel)?.OnGetSpeechControl?.Invoke();
+        }
+    }
 }
