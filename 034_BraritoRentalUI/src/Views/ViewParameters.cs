@@ -1,7 +1,9 @@
 using System;
+using System.Collections.Generic;
 using Brarito.Rental.Model.KioskClientService.Transactions;
 using Brarito.Rental.Model.KioskProduct;
 using Brarito.Rental.Model.Personalization;
+using Brarito.Rental.Model.Promotion;
 
 namespace Brarito.Rental.UI.Views
 {
@@ -93,5 +95,13 @@ namespace Brarito.Rental.UI.Views
     {
         Cancel,
         ContinueCancel
+    }
+
+    public class PresentOffersViewInfo
+    {
+        public List<CustomerOffer> CustomerOffers { get; set; }
+        public Action<CustomerOffer> ContinueAction { get; set; }
+        public Action CancelAction { get; set; }
+        public Action TimeoutAction { get; set; }
     }
 }
