@@ -13,7 +13,8 @@ namespace Brarito.HAL.Service
 {
     /// <summary>
     /// Sets up the controller framework from the configuration (Controller, Decks and VMZ elements; relative
-    /// folders are taken from the program's folder), sets up the camera plug-in, then serves the HAL commands and starts the scheduler.
+    /// folders are taken from the program's folder) and the camera plug-in, then serves the HAL commands and starts
+    /// the scheduler.
     /// </summary>
     public static class HalService
     {
