@@ -45,4 +45,13 @@ namespace Brarito.Rental.UI.Views
             return (DataContext as HelpViewModel)?.OnGetSpeechControl?.Invoke();
         }
     }
+
+    [ThemedControl(ThemeName = "Brarito Classic", ControlName = "ReservationDetailsView")]
+    public class ReservationDetailsView : TextToSpeechUserControl, IWPFActor
+    {
+        public override ISpeechControl GetSpeechControl()
+        {
+            return (DataContext as ReservationDetailsViewModel)?.OnGetSpeechControl?.Invoke();
+        }
+    }
 }
