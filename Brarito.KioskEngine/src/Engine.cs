@@ -105,6 +105,7 @@ namespace Brarito.KioskEngine
             locator.AddService(typeof(IUserSettingsStore), new UserSettingsStore(dataPath));
             locator.AddService(typeof(IKernelFunctionRegistryService), KernelFunctionRegistryService.Instance);
             locator.AddService(typeof(IDebugService), new DebugService());
+            locator.AddService(typeof(IPreferenceService), new PreferenceService());
 
             var errors = KernelService.Instance.Initialize();
             errors.AddRange(engine.m_extensions.Load(CreateExtensionHosts()));
