@@ -1,9 +1,11 @@
 using System;
 using System.Collections.Generic;
+using System.Security;
 using Brarito.Rental.Model.KioskClientService.Transactions;
 using Brarito.Rental.Model.KioskProduct;
 using Brarito.Rental.Model.Personalization;
 using Brarito.Rental.Model.Promotion;
+using Brarito.Rental.UI.Models;
 
 namespace Brarito.Rental.UI.Views
 {
@@ -103,5 +105,18 @@ namespace Brarito.Rental.UI.Views
         public Action<CustomerOffer> ContinueAction { get; set; }
         public Action CancelAction { get; set; }
         public Action TimeoutAction { get; set; }
+    }
+
+    public class PhoneAndPinInfo
+    {
+        public SignInCancelButtonTypes SignInCancelButtonType { get; set; }
+        public string MobilePhoneNumber { get; set; }
+        public bool IsSignUp { get; set; }
+        public SignUpFlowContext SignUpFlowContext { get; set; }
+        public bool ShowTextClubOption { get; set; }
+        public string IdleTimerName { get; set; }
+        public Action<string, SecureString, bool> SignInAction { get; set; }
+        public Action ContinueAction { get; set; }
+        public PhoneAndPinViewModel PhoneAndPinViewModel { get; set; }
     }
 }
