@@ -1,0 +1,14 @@
+using System.Collections.Generic;
+
+namespace Brarito.KioskEngine.ComponentModel
+{
+    /// <summary>
+    /// A view parameter that names the view for analytics (a popup shown for different reasons
+    /// reports each under its own name).
+    /// </summary>
+    public interface IViewAnalyticsName
+    {
+        List<string> AnalyticsContextList { get; }
+        string ViewAnalyticsName { get; }
+    }
+}
