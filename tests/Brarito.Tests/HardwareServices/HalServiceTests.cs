@@ -1,0 +1,126 @@
+using System;
+using System.Collections.ObjectModel;
+using System.IO;
+using System.Linq;
+using System.Threading;
+using Brarito.Core;
+using Brarito.HAL.Service;
+using Brarito.HardwareServices.Proxy;
+using Brarito.HardwareServices.Proxy.ComponentModel;
+using Brarito.IPC.Framework;
+using Brarito.KioskEngine.ComponentModel;
+using Brarito.KioskEngine.Kernel;
+using Brarito.Lua;
+using Brarito.Tests.HAL;
+using Xunit;
+
+namespace Brarito.Tests.HardwareServices
+{
+    /// <summary>
+    /// The HAL service started in this process on the emulated controller of the HAL tests, reached by the engine
+    /// as its start builds it: the hardware services extension (025), its proxy (026) and its kernel (024).
+    /// </summary>
+    [Collection("Kiosk engine")]
+    public class HalServiceTests : IDisposable
+    {
+        private static bool s_halStarted;
+        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "hal-service-tests-" + Guid.NewGuid().ToString("N"));
+
+        public HalServiceTests()
+        {
+            lock (typeof(HalServiceTests))
+            {
+                if (!s_halStarted)
+                {
+                    HalSetUp.Ensure();
+                    HalService.Start(HalSetUp.Xml($"<Hal><Controller DataDirectory='{HalSetUp.DataDirectory}' KioskLogsPath='{HalSetUp.DataDirectory}' Mode='Emulated' MerchandizingMode='VMZ_Gen2' />"
+                        + "<Decks><Deck Number='1' NumberOfSlots='10' /><Deck Number='2' NumberOfSlots='10' SellThruSlots='1,2' /><Deck Number='3' NumberOfSlots='5' IsQlm='true' /></Decks>"
+                        + "<VMZ><Zone Name='VMZ' Deck='2' StartSlot='8' EndSlot='10' /></VMZ></Hal>"));
+                    s_halStarted = true;
+                }
+            }
+            KioskEngine.Engine.Start(m_dataPath);
+            // The engine's update services extension sets the command assemblies of this process; the HAL's go beside them.
+            CommandRepository.AssemblyPatterns = CommandRepository.AssemblyPatterns.Concat(new[] { "Brarito.HAL.Service.exe" }).ToArray();
+        }
+
+        public void Dispose()
+        {
+            ServiceLocator.Instance.GetService<IQueueService>().StopQueueWorker();
+            if (Directory.Exists(m_dataPath))
+                Directory.Delete(m_dataPath, true);
+        }
+
+        private static IHardwareService Proxy
+        {
+            get { return ServiceLocator.Instance.GetService<IHardwareService>(); }
+        }
+
+        [Fact]
+        public void ProxyRunsACompiledProgramAsAJobOfTheHal()
+        {
+            Directory.CreateDirectory(m_dataPath);
+            string script = Path.Combine(m_dataPath, "stamp.hs");
+            File.WriteAllText(script, "TIMESTAMP\n");
+            Assert.Empty(HardwareService.Instance.Compile(script, "stamp"));
+            string jobId;
+            Assert.Empty(Proxy.ScheduleJob("stamp", "test", false, "High", null, new ReadOnlyCollection<object>(new object[] { "disc 7" }), null, null, true, out jobId));
+            IHardwareJob job = null;
+            for (int i = 0; i < 50 && (job == null || job.Status != "Completed"); i++)
+            {
+                Thread.Sleep(100);
+                ReadOnlyCollection<IHardwareJob> jobs;
+                Assert.Empty(Proxy.GetHardwareJobs(out jobs));
+                job = jobs.FirstOrDefault(j => j.ID == jobId);
+            }
+            Assert.Equal("Completed", job.Status);
+            Assert.Equal("stamp", job.ProgramName);
+        }
+
+        [Fact]
+        public void ScriptWithAnUnknownInstructionDoesNotCompile()
+        {
+            Directory.CreateDirectory(m_dataPath);
+            string script = Path.Combine(m_dataPath, "bad.hs");
+            File.WriteAllText(script, "TIMESTAMP\nNOSUCH 1\n");
+            Assert.Equal("C001", Assert.Single(HardwareService.Instance.Compile(script, "bad")).Code);
+            string jobId;
+            Assert.Equal("S001", Assert.Single(Proxy.ScheduleJob("bad", null, false, "High", null, new ReadOnlyCollection<object>(new object[0]), null, null, true, out jobId)).Code);
+        }
+
+        [Fact]
+        public void HardwareStateIsReadFromTheEmulatedMachine()
+        {
+            var state = ServiceLocator.Instance.GetService<IHardwareState>();
+            Assert.Equal(2, state.MaxDeck);
+            Assert.Equal(10, state.MaxSlot);
+            Assert.True(state.VMZConfigured);
+        }
+
+        [Fact]
+        public void LuaAsksTheHalSchedulerThroughTheHardwareKernel()
+        {
+            var result = (LuaTable)KernelService.Instance.ExecuteChunk("return kernel.hardwareisbusy()")[0];
+            Assert.Equal(true, result["success"]);
+            Assert.Equal("Idle", result["job_id"]);
+        }
+
+        [Fact]
+        public void ServiceNotRunningGivesErrorsNotExceptions()
+        {
+            HardwareService.Instance.Url = "rcp://localhost:7009";
+            try
+            {
+                string status;
+                ErrorList errors = Proxy.GetSchedulerStatus(out status);
+                Assert.Equal("IPC0003", Assert.Single(errors).Code);
+                string jobId;
+                Assert.Equal("IPC0003", Assert.Single(Proxy.CheckPicker(null, null, out jobId)).Code);
+            }
+            finally
+            {
+                HardwareService.Instance.Url = "rcp://localhost:7001";
+            }
+        }
+    }
+}
