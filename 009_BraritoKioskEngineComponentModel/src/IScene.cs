@@ -1,3 +1,5 @@
+using System;
+using System.Windows;
 using System.Collections.Generic;
 
 namespace Brarito.KioskEngine.ComponentModel
@@ -29,5 +31,10 @@ namespace Brarito.KioskEngine.ComponentModel
         void SuspendDrawing();
         void ResumeDrawing();
         void PrcoessWPFHit();
+
+        /// <summary>
+        /// The WPF control shown for the view frame with this id, or null.
+        /// </summary>
+        FrameworkElement GetWPFGridChild(Guid viewFrameId);
     }
 }
