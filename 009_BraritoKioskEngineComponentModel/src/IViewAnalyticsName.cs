@@ -1,5 +1,3 @@
-using System.Collections.Generic;
-
 namespace Brarito.KioskEngine.ComponentModel
 {
     /// <summary>
@@ -8,7 +6,6 @@ namespace Brarito.KioskEngine.ComponentModel
     /// </summary>
     public interface IViewAnalyticsName
     {
-        List<string> AnalyticsContextList { get; }
         string ViewAnalyticsName { get; }
     }
 }
