@@ -1,6 +1,5 @@
 using Newtonsoft.Json;
 using Brarito.KioskEngine.ComponentModel;
-using Brarito.KioskEngine.ComponentModel.Enumerations;
 using Brarito.Rental.Model.KioskProduct;
 using System.Collections.Generic;
 
