@@ -35,6 +35,7 @@ namespace Brarito.Rental.Model.ShoppingCart
 		IUpsellInfo UpsellInfo { get; }
 		IComingSoonOptinInfo ComingSoonOptInInfo { get; }
 		void ClearPromoCode();
+		Brarito.Rental.Model.IPromotion Promotion { get; }
 		decimal DefaultServiceFee { get; }
 		void UpdateServiceFee();
 		IPromoCodeValidationInfo ValidateAndUpdatePromoCode();
