@@ -537,5 +537,33 @@ namespace Brarito.Rental.Services.Configuration
                 return now >= startTime || now < endTime;
             }
         }
+
+        // Set by the preference pages that route calls to the services.
+        public string FraudServicesUrl { get; set; }
+        public string FraudServicesKey { get; set; }
+        public string AwsFraudServicesUrl { get; set; }
+        public string AwsFraudServicesKey { get; set; }
+        public bool AwsUploadDiscImageEnabled { get; set; }
+        public int UploadDiscImageMessagePriority { get; set; }
+        public bool SendAuditEventsToKioskDataService { get; set; }
+        public bool SendAuditEventsToKioskServices { get; set; }
+        public bool SendKioskAlertsToKioskDataService { get; set; }
+        public bool SendKioskAlertsToKioskServices { get; set; }
+        public bool SendKioskEventsToKioskDataService { get; set; }
+        public bool SendKioskEventsToKioskServices { get; set; }
+        public bool SendKioskFunctionChecksToKioskDataService { get; set; }
+        public bool SendKioskFunctionChecksToKioskServices { get; set; }
+        public bool SendKioskPropertiesToKioskDataService { get; set; }
+        public bool SendKioskStatisticsToKioskDataService { get; set; }
+        public bool SendKioskVersionsToKioskDataService { get; set; }
+        public bool SendAuthenticationApisToKioskClientService { get; set; }
+        public bool SendDiscActionToKioskClientService { get; set; }
+        public bool SendDiscFraudToKioskClientService { get; set; }
+        public bool SendInstallerApisToKioskClientService { get; set; }
+        public bool SendInventorySnapshotToKioskClientService { get; set; }
+        public bool SendMarketingApisToKioskClientService { get; set; }
+        public bool SendPromoCodeValidationToKioskClientService { get; set; }
+        public bool SendReturnToKioskClientService { get; set; }
+        public bool SendUpdateAccountToKioskClientService { get; set; }
     }
 }

@@ -596,6 +596,10 @@ namespace Brarito.Rental.Services.KioskProduct
 
 		public List<long> RequiredAdditionalTitles { get; private set; }
 
+		public List<long> Collections { get; } = new List<long>();
+
+		public decimal? DigitalRentPrice => _primaryTitle?.DigitalRentPrice;
+
 		public string TivoQueryId { get; set; }
 
 		public int SortOrderType { get; set; }

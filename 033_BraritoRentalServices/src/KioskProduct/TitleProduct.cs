@@ -228,6 +228,8 @@ namespace Brarito.Rental.Services.KioskProduct
 
             public List<long> RequiredAdditionalTitles { get; private set; }
 
+            public List<long> Collections { get; } = new List<long>();
+
             public string TivoQueryId { get; set; }
 
             public bool IsSellable

@@ -174,6 +174,8 @@ namespace Brarito.Rental.Services.KioskProduct
 
     public List<long> RequiredAdditionalTitles { get; private set; }
 
+    public List<long> Collections { get; } = new List<long>();
+
     public long ProductGroupId
     {
       get

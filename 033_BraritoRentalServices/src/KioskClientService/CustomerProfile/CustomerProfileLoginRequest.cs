@@ -5,6 +5,7 @@ using Brarito.Core;
 using Brarito.Rental.Model;
 using Brarito.Rental.Model.KioskClientService.CustomerProfile;
 using Brarito.Rental.Services.KioskClientService.Transactions;
+using Brarito.Rental.Services.App;
 
 namespace Brarito.Rental.Services.KioskClientService.CustomerProfile
 {

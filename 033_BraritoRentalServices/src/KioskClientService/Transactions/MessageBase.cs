@@ -1,6 +1,7 @@
 using System;
 using DeviceService.ComponentModel;
 using Brarito.Rental.Model;
+using Brarito.Rental.Services.App;
 
 namespace Brarito.Rental.Services.KioskClientService.Transactions
 {

@@ -2,6 +2,7 @@ using Newtonsoft.Json;
 using DeviceService.ComponentModel;
 using Brarito.Rental.Model.UpdateClientService.Reservation;
 using Brarito.Rental.Services.KioskClientService.Transactions;
+using Brarito.Rental.Services.App;
 
 namespace Brarito.Rental.Services.UpdateClientService.Reservation
 {

@@ -1,0 +1,9 @@
+namespace Brarito.Rental.Services.App
+{
+    /// <summary>
+    /// Marks a class that the persistent data cache stores on disk.
+    /// </summary>
+    public interface IPersistentData
+    {
+    }
+}
