@@ -20,6 +20,11 @@ namespace Brarito.KioskEngine.ComponentModel.TextToSpeech
         List<ISpeechPartEvent> Events { get; }
         Action Refresh { get; set; }
         IRegularExpression RegularExpression { get; set; }
+
+        /// <summary>
+        /// Removes the texts and key events, so Refresh can add them anew.
+        /// </summary>
+        void Clear();
     }
 
     public interface ITextPart

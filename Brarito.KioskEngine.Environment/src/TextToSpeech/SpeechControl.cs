@@ -23,6 +23,12 @@ namespace Brarito.KioskEngine.Environment.TextToSpeech
         public List<ISpeechPartEvent> Events { get; } = new List<ISpeechPartEvent>();
         public Action Refresh { get; set; }
         public IRegularExpression RegularExpression { get; set; }
+
+        public void Clear()
+        {
+            Texts.Clear();
+            Events.Clear();
+        }
     }
 
     public class TextPart : ITextPart
