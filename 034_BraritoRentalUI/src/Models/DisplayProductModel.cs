@@ -25,7 +25,10 @@ namespace Brarito.Rental.UI.Models
         ADAMiniCart,
         UpdateADACart,
         RecommendedTitlesPopup,
-        TitleDetail
+        TitleDetail,
+        Checkout,
+        RecommendationOnPickupCart,
+        Upsell
     }
 
     /// <summary>
@@ -44,6 +47,9 @@ namespace Brarito.Rental.UI.Models
         public void ConfigureForUpdateADACart() => DisplayMode = DisplayProductMode.UpdateADACart;
         public void ConfigureForRecommendedTitlesPopup() => DisplayMode = DisplayProductMode.RecommendedTitlesPopup;
         public void ConfigureForTitleDetail() => DisplayMode = DisplayProductMode.TitleDetail;
+        public void ConfigureForCheckout() => DisplayMode = DisplayProductMode.Checkout;
+        public void ConfigureForRecommendationOnPickupCart() => DisplayMode = DisplayProductMode.RecommendationOnPickupCart;
+        public void ConfigureForUpsell() => DisplayMode = DisplayProductMode.Upsell;
 
         public DisplayProductModelConstants DisplayProductModelConstants { get; set; }
         public string Header { get; set; }

@@ -119,4 +119,14 @@ namespace Brarito.Rental.UI.Views
         public Action ContinueAction { get; set; }
         public PhoneAndPinViewModel PhoneAndPinViewModel { get; set; }
     }
+
+    public class TitleDetailsFullDetailsPopupViewInfo
+    {
+        public DisplayProductModel DisplayProductModel { get; set; }
+    }
+
+    public class TitleDetailsWatchOptionsPopupViewParameter
+    {
+        public DisplayProductModel DisplayProductModel { get; set; }
+    }
 }
