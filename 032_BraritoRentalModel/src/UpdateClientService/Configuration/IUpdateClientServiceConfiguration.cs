@@ -1,6 +1,9 @@
+using System.Threading.Tasks;
+
 namespace Brarito.Rental.Model.UpdateClientService.Configuration
 {
     public interface IUpdateClientServiceConfiguration
     {
+        Task<GetConfigurationChangesResponse> GetConfigurationChanges();
     }
 }
