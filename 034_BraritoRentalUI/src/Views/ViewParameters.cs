@@ -129,4 +129,9 @@ namespace Brarito.Rental.UI.Views
     {
         public DisplayProductModel DisplayProductModel { get; set; }
     }
+
+    public class NewCartConfirmviewParameters
+    {
+        public CustomerOffer SelectedOffer { get; set; }
+    }
 }
