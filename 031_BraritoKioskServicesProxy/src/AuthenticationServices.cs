@@ -12,6 +12,7 @@ using Brarito.KioskServices.Proxy.ComponentModel;
 using Brarito.Rental.Model;
 using Brarito.Rental.Model.KioskClientService;
 using Brarito.Rental.Model.KioskClientService.Authentication;
+using Error = Brarito.Rental.Model.Error;
 
 namespace Brarito.KioskServices.Proxy
 {

@@ -20,7 +20,7 @@ namespace Brarito.KioskServices.Proxy
             {
                 errors = new ErrorList();
                 foreach (Brarito.Rental.Model.Error error in source)
-                    errors.Add(Brarito.KioskEngine.ComponentModel.Error.NewError(error.Code, error.Message, null));
+                    errors.Add(Brarito.KioskEngine.ComponentModel.Error.NewError(error.Code, error.Message, (string)null));
             }
 
             return errors;

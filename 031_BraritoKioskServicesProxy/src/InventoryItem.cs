@@ -1,4 +1,5 @@
 using Brarito.KioskServices.Proxy.ComponentModel;
+using Brarito.Rental.Model;
 
 namespace Brarito.KioskServices.Proxy
 {

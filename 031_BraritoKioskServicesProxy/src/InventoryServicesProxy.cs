@@ -15,6 +15,8 @@ using Brarito.Rental.Model.DataService;
 using Brarito.Rental.Model.KioskClientService;
 using Brarito.Rental.Model.KioskClientService.ComponentModel;
 using Brarito.Rental.Model.Local;
+using Brarito.Rental.Model.Transaction;
+using Error = Brarito.KioskEngine.ComponentModel.Error;
 
 namespace Brarito.KioskServices.Proxy
 {

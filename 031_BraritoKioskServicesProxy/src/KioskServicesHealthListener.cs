@@ -36,7 +36,7 @@ namespace Brarito.KioskServices.Proxy
 
             // Pinging is on by default, both when no health configuration is registered and when
             // its flag is null.
-            if (config?.KioskServicesPingEnabled ?? true)
+            if (config?.PingServiceEnabled ?? true)
             {
                 // The ping runs on a thread-pool thread so the caller is never blocked by the
                 // network call. Every exception is caught inside the work item, because an

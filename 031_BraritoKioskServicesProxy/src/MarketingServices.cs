@@ -6,6 +6,7 @@ using Brarito.Rental.Model;
 using Brarito.Rental.Model.KioskClientService;
 using Brarito.Rental.Model.Personalization;
 using Brarito.Rental.Model.Session;
+using Error = Brarito.KioskEngine.ComponentModel.Error;
 using System;
 using System.Collections;
 using System.Collections.Generic;

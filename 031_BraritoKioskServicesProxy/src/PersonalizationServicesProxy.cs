@@ -7,6 +7,7 @@ using Brarito.KioskEngine.ComponentModel;
 using Brarito.KioskEngine.ComponentModel.KioskServices;
 using Brarito.KioskEngine.Environment;
 using Brarito.KioskServices.Proxy.ComponentModel;
+using Brarito.Rental.Model.Personalization;
 
 namespace Brarito.KioskServices.Proxy
 {
@@ -76,7 +77,7 @@ namespace Brarito.KioskServices.Proxy
                             IDictionary<string, object> response;
                             if (sendToKioskClientService)
                             {
-                                response = await ServiceLocator.Instance.GetService<Brarito.Rental.Model.KioskClientService.IKioskClientService>().Loyalty.UpdateAccount(messageId, kioskId, customerProfileNumber, emailAddress, phoneNumber, pin, punchcardOptIn, textClubOptIn, source);
+                                response = await ServiceLocator.Instance.GetService<Brarito.Rental.Model.KioskClientService.IKioskClientService>().Loyalty.UpdateAccount(messageId, kioskId, customerProfileNumber, emailAddress, phoneNumber, pin, punchcardOptIn, textClubOptIn, source, false);
                             }
                             else
                             {

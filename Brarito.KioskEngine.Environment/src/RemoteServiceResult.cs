@@ -4,7 +4,7 @@ using Brarito.KioskEngine.ComponentModel.KioskServices;
 
 namespace Brarito.KioskEngine.Environment
 {
-    public class RemoteServiceResult : IRemoteServiceResult
+    public partial class RemoteServiceResult : IRemoteServiceResult
     {
         public bool Success { get; set; }
         public ErrorList Errors { get; } = new ErrorList();

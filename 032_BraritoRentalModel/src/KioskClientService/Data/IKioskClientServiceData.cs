@@ -4,7 +4,7 @@ using System.Threading.Tasks;
 
 namespace Brarito.Rental.Model.KioskClientService.Data
 {
-    public interface IKioskClientServiceData
+    public partial interface IKioskClientServiceData
     {
         Task KioskVersions(int kioskId, IDictionary<string, string> versions);
 

@@ -3,7 +3,7 @@ using System.Threading.Tasks;
 
 namespace Brarito.Rental.Model.KioskClientService.Inventory
 {
-    public interface IKioskClientServiceInventory
+    public partial interface IKioskClientServiceInventory
     {
         IGetMerchandizingOrdersResponse GetCurrentMerchandizingOrders();
 

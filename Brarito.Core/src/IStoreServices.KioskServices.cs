@@ -1,0 +1,18 @@
+namespace Brarito.Core
+{
+    /// <summary>
+    /// The store settings that the kiosk services proxy (031) keeps and its preference pages (030) show.
+    /// </summary>
+    public partial interface IStoreServices
+    {
+        bool IsStandAlone { get; set; }
+
+        int StoreNumberInteger { get; }
+
+        bool RunInitialSync { get; set; }
+
+        string InitialSyncType { get; set; }
+
+        bool SynchronizeTimeToServer { get; set; }
+    }
+}
