@@ -134,4 +134,20 @@ namespace Brarito.Rental.UI.Views
     {
         public CustomerOffer SelectedOffer { get; set; }
     }
+
+    /// <summary>
+    /// The parameter of the promo offer browse view: the products the offer applies to, its price
+    /// calculation, and the continue, cancel and timeout actions.
+    /// </summary>
+    public class PromoOfferBrowseInfo
+    {
+        public string OfferTitleText { get; set; }
+        public List<ITitleProduct> applicableProducts { get; set; }
+        public Func<decimal, decimal> DiscountedPriceCalc { get; set; }
+        public bool AllowMnp { get; set; }
+        public bool IsPurchase { get; set; }
+        public Action<ITitleProduct> ContinueAction { get; set; }
+        public Action CancelAction { get; set; }
+        public Action TimeoutAction { get; set; }
+    }
 }
