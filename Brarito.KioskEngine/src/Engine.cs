@@ -4,6 +4,8 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
+using System.Web.Http;
+using System.Web.Http.SelfHost;
 using System.Windows.Forms;
 using Brarito.Core;
 using Brarito.KioskEngine.ComponentModel;
@@ -25,6 +27,7 @@ namespace Brarito.KioskEngine
         private readonly SchedulerService m_scheduler;
         private readonly KernelExtensionService m_extensions = new KernelExtensionService();
         private volatile bool m_shutDown;
+        private HttpSelfHostServer m_api;
 
         private Engine(string dataPath)
         {
@@ -74,18 +77,19 @@ namespace Brarito.KioskEngine
         }
 
         /// <summary>
-        /// Ends the run loop.
+        /// Ends the run loop and stops the engine API.
         /// </summary>
         public void ShutDown()
         {
             m_shutDown = true;
+            m_api?.CloseAsync().Wait();
         }
 
         /// <summary>
         /// Registers the engine services, starts the kernel and loads the kernel extensions (PreLoad, Load,
-        /// Reset, Activate) and the kernels' Lua functions.
+        /// Reset, Activate) and the kernels' Lua functions; with apiBaseUrl, serves the engine API (028) there.
         /// </summary>
-        public static Engine Start(string dataPath)
+        public static Engine Start(string dataPath, string apiBaseUrl = null)
         {
             var engine = new Engine(dataPath) { AppStarting = true };
             var macros = new MacroService();
@@ -116,6 +120,15 @@ namespace Brarito.KioskEngine
             KernelService.Instance.RegisterFunctions(KernelFunctionRegistryService.Instance.GetKernelFunctions());
             errors.AddRange(engine.m_extensions.Activate());
             errors.ToLogHelper();
+            if (apiBaseUrl != null)
+            {
+                // The attribute routes are looked for in the loaded assemblies: load the controllers' one.
+                AppDomain.CurrentDomain.Load(typeof(API.Controllers.Configuration.ConfigurationController).Assembly.GetName());
+                var api = new HttpSelfHostConfiguration(apiBaseUrl);
+                api.MapHttpAttributeRoutes();
+                engine.m_api = new HttpSelfHostServer(api);
+                engine.m_api.OpenAsync().Wait();
+            }
             engine.AppStarting = false;
             return engine;
         }

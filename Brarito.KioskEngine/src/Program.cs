@@ -16,7 +16,7 @@ namespace Brarito.KioskEngine
                 Console.Error.WriteLine("Usage: Brarito.KioskEngine.exe <script.lua>");
                 return 2;
             }
-            return Engine.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data")).Run(args[0], Console.Error);
+            return Engine.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"), "http://localhost:9002").Run(args[0], Console.Error);
         }
     }
 }
