@@ -5,6 +5,7 @@ using System.Windows.Forms;
 using Brarito.Core;
 using Brarito.KioskEngine.ComponentModel;
 using Brarito.KioskEngine.ComponentModel.KioskServices;
+using Brarito.Rental.Model;
 
 namespace Brarito.KioskServices.KernelExtension
 {

@@ -8,7 +8,7 @@ namespace Brarito.KioskServices.Proxy.ComponentModel
     {
         bool IsServerBusy { get; set; }
 
-        void SendAlert(string storeNumber, string alertType, string subType, string message, DateTime dateTime, RemoteServiceCallback callback, Action action = null, bool skipQueue = false);
+        void SendAlert(string storeNumber, string alertType, string subType, string message, DateTime dateTime, RemoteServiceCallback callback = null, Action action = null, bool skipQueue = false);
 
         void UpdateOnlineStatus(IDictionary<string, object> response);
 
