@@ -47,6 +47,7 @@ namespace Brarito.KioskEngine
                 new Brarito.UpdateServices.KernelExtension.UpdateServicesHost(),
                 new Brarito.BrokerServices.KernelExtension.BrokerServicesHost(),
                 new Brarito.HardwareServices.KernelExtension.HardwareServicesHost(),
+                new Brarito.KioskServices.KernelExtension.KioskServicesHost(),
             };
         }
 
