@@ -58,6 +58,14 @@ namespace Brarito.Rental.Services
         }
 
         /// <summary>
+        /// Blocking request without a body.
+        /// </summary>
+        protected WebResult<T> ExecuteWebRequest<T>(Uri uri, string method, int timeout = 3000)
+        {
+            return ExecuteWebRequest<T>(uri, null, method, timeout);
+        }
+
+        /// <summary>
         /// Blocking request with the timeout in milliseconds, 3000 by default. Every exception is
         /// caught and turned into a 500 StatusCode, with ExceptionStatus set when it was a
         /// WebException.

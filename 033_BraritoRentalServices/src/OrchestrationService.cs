@@ -483,11 +483,11 @@ public static class OrchestrationService {
     /// <summary>
     /// Goes back to the previous view.
     /// </summary>
-    public static void ViewGoBack(System.Object context, bool popOnly) {
+    public static void ViewGoBack(System.Object context, bool popOnly = false) {
         Brarito.Core.ServiceLocator.Instance.GetService<Brarito.KioskEngine.ComponentModel.IViewService>()?.GoBack(context,popOnly);
     }
 
-    public static void ViewGoBackSafe(System.Object context, bool popOnly) {
+    public static void ViewGoBackSafe(System.Object context, bool popOnly = false) {
         Brarito.Core.ServiceLocator.Instance.GetService<Brarito.KioskEngine.ComponentModel.IViewService>()?.GoBackSafe(context,popOnly);
     }
 
