@@ -242,6 +242,22 @@ namespace Brarito.Rental.Services.Session
             _browseStateSetStack.Push(new BrowseStateSet());
         }
 
+        public bool CollectionsPopupShown { get; set; }
+
+        /// <summary>
+        /// The browse view of this version has no collection mode: the set pushed for the collections
+        /// (or one collection) keeps the stack in step with the views shown, so going back pops it.
+        /// </summary>
+        public void PushCollectionsBrowseStateSet()
+        {
+            PushBrowseStateSet();
+        }
+
+        public void PushCollectionBrowseStateSet(ICollectionProduct collectionProduct)
+        {
+            PushBrowseStateSet();
+        }
+
 
         /// <summary>
         /// Removes the top IBrowseStateSet off of the BrowseStateSet stack.
