@@ -13,7 +13,6 @@ using Brarito.Rental.Model.Session;
 using Brarito.Rental.Model.ShoppingCart;
 using Brarito.Rental.Model.TaxDisclosureService;
 using Brarito.Rental.Services.Commands;
-using Brarito.Rental.Services.ComponentModel;
 using Brarito.Rental.Services.Configuration;
 using Brarito.Rental.Services.KioskProduct;
 using Brarito.Rental.Services.Receipts;
