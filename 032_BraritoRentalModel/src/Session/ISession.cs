@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using Brarito.KioskEngine.ComponentModel.KioskServices;
 using Brarito.KioskEngine.ComponentModel.TrackData;
 using Brarito.Rental.Model.Reservation;
 using Brarito.Rental.Model.Personalization;
@@ -20,14 +21,17 @@ namespace Brarito.Rental.Model.Session
 		ITrackData TrackData { get; set; }
 		void ClearTrackData();
 		List<IReservation> ValidatedReservations { get; set; }
+		ICardReadAttemptCollection CardReadAttemptCollection { get; }
 		bool LastCardReadAuthorizeSuccess { get; }
 		bool LastCardReadAttemptSuccess { get; }
 		int CardReadTechnicalFallbackCount { get; set; }
+		FallbackType? LastFallbackType { get; set; }
 		bool HasReceivedUserInteraction { get; }
 		bool HasReceivedUserInteractionThatStartsTimedSession { get; }
 		string SessionStartTriggerAction { get; set; }
 		ISessionStartTriggerActionList SessionStartTriggerActions { get; }
 		bool WaitingForCardReaderConnection { get; set; }
+		IPreauthorizeResult PreauthorizeResult { get; set; }
 		ITransactionData TransactionData { get; set; }
 		TimeSpan RentalReturnTime { get; set; }
 		bool IsInZeroTouchMode { get; set; }
