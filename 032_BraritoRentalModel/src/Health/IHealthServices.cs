@@ -1,4 +1,5 @@
 using System;
+using Brarito.KioskEngine.ComponentModel.KioskServices;
 
 namespace Brarito.Rental.Model.Health
 {
@@ -9,6 +10,12 @@ namespace Brarito.Rental.Model.Health
     {
         void EnqueueProperty(string name, string value);
 
-        void SendAlert(string kioskId, string alertType, string subType, string message, DateTime time, string details);
+        void EnqueueStatistic(string name, string value);
+
+        /// <summary>
+        /// The callback gets the service's answer; with skipQueue the alert is sent at once rather than
+        /// queued.
+        /// </summary>
+        void SendAlert(string storeNumber, string alertType, string subType, string message, DateTime dateTime, RemoteServiceCallback callback, Action action = null, bool skipQueue = false);
     }
 }
