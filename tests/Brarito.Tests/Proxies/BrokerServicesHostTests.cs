@@ -25,7 +25,7 @@ namespace Brarito.Tests.Proxies
         public BrokerServicesHostTests()
         {
             ServiceLocator.Instance.AddService(typeof(IMachineSettingsStore), new MachineSettingsStore(m_dataPath));
-            ServiceLocator.Instance.AddService(typeof(IPreferenceService), Fake<IPreferenceService>.Of((name, args) =>
+            ServiceLocator.Instance.AddService(typeof(IPreferenceService), Stub<IPreferenceService>.Of((name, args) =>
             {
                 if ((string)args[0] == "BrokerServices_General" && (PreferencePageTarget)args[3] == PreferencePageTarget.AllDevices)
                     m_page = (IPreferencePageHost)args[4];

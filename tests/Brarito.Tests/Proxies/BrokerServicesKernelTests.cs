@@ -23,13 +23,13 @@ namespace Brarito.Tests.Proxies
         public BrokerServicesKernelTests()
         {
             KioskEngine.Engine.Start(m_dataPath);
-            var transaction = Fake<IKioskClientServiceTransaction>.Of((name, args) =>
+            var transaction = Stub<IKioskClientServiceTransaction>.Of((name, args) =>
             {
                 if (name == "CancelReservation")
                     m_cancelled = args;
                 return null;
             });
-            ServiceLocator.Instance.AddService(typeof(IKioskClientService), Fake<IKioskClientService>.Of((name, args) => name == "get_Transaction" ? transaction : null));
+            ServiceLocator.Instance.AddService(typeof(IKioskClientService), Stub<IKioskClientService>.Of((name, args) => name == "get_Transaction" ? transaction : null));
         }
 
         public void Dispose()

@@ -96,10 +96,10 @@ namespace Brarito.Tests.Proxies
                 { "get_AwsUploadDiscImageEnabled", aws },
                 { "get_UploadDiscImageMessagePriority", 5 }
             };
-            ServiceLocator.Instance.AddService(typeof(IConfiguration), Fake<IConfiguration>.Of((name, args) => configuration.TryGetValue(name, out var value) ? value : null));
-            ServiceLocator.Instance.AddService(typeof(IStoreManager), Fake<IStoreManager>.Of((name, args) => name == "get_KioskId" ? (object)42L : null));
-            ServiceLocator.Instance.AddService(typeof(IHardwareState), Fake<IHardwareState>.Of((name, args) => name == "get_CurrentCameraGeneration" ? (object)4 : null));
-            ServiceLocator.Instance.AddService(typeof(IApplicationState), Fake<IApplicationState>.Of((name, args) =>
+            ServiceLocator.Instance.AddService(typeof(IConfiguration), Stub<IConfiguration>.Of((name, args) => configuration.TryGetValue(name, out var value) ? value : null));
+            ServiceLocator.Instance.AddService(typeof(IStoreManager), Stub<IStoreManager>.Of((name, args) => name == "get_KioskId" ? (object)42L : null));
+            ServiceLocator.Instance.AddService(typeof(IHardwareState), Stub<IHardwareState>.Of((name, args) => name == "get_CurrentCameraGeneration" ? (object)4 : null));
+            ServiceLocator.Instance.AddService(typeof(IApplicationState), Stub<IApplicationState>.Of((name, args) =>
             {
                 if (name != "get_IsStandAlone")
                     return null;

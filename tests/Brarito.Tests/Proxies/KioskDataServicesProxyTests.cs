@@ -27,10 +27,10 @@ namespace Brarito.Tests.Proxies
         public KioskDataServicesProxyTests()
         {
             ServiceLocator.Instance.AddService(typeof(IQueueService), Queue);
-            ServiceLocator.Instance.AddService(typeof(IConfiguration), Fake<IConfiguration>.Of((name, args) =>
+            ServiceLocator.Instance.AddService(typeof(IConfiguration), Stub<IConfiguration>.Of((name, args) =>
                 name == "get_KioskDataServicesUrl" ? Service.Url + "kioskdata" : name == "get_KioskDataServicesKey" ? "data-key" : null));
-            ServiceLocator.Instance.AddService(typeof(IStoreManager), Fake<IStoreManager>.Of((name, args) => name == "get_KioskId" ? (object)42L : null));
-            ServiceLocator.Instance.AddService(typeof(IApplicationState), Fake<IApplicationState>.Of((name, args) =>
+            ServiceLocator.Instance.AddService(typeof(IStoreManager), Stub<IStoreManager>.Of((name, args) => name == "get_KioskId" ? (object)42L : null));
+            ServiceLocator.Instance.AddService(typeof(IApplicationState), Stub<IApplicationState>.Of((name, args) =>
             {
                 if (name != "get_IsStandAlone")
                     return null;

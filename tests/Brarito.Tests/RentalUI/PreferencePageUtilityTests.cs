@@ -5,7 +5,6 @@ using Brarito.Rental.Model;
 using Brarito.Rental.Model.KioskClientService;
 using Brarito.Rental.Model.KioskClientService.TestData;
 using Brarito.Rental.UI.Controls.PreferencePages;
-using Brarito.Tests.Proxies;
 using Xunit;
 
 namespace Brarito.Tests.RentalUI
@@ -22,7 +21,7 @@ namespace Brarito.Tests.RentalUI
 
         public PreferencePageUtilityTests()
         {
-            var testData = Fake<IKioskClientServiceTestData>.Of((name, args) =>
+            var testData = Stub<IKioskClientServiceTestData>.Of((name, args) =>
             {
                 if (name == "ReadPropertyValue")
                     return Result<IReadTestDataValueResult>(m_readSucceeds, m_readSucceeds ? null : new List<IError> { Error("E1", "down") });
@@ -33,7 +32,7 @@ namespace Brarito.Tests.RentalUI
                 }
                 return null;
             });
-            ServiceLocator.Instance.AddService(typeof(IKioskClientService), Fake<IKioskClientService>.Of((name, args) => name == "get_TestData" ? testData : null));
+            ServiceLocator.Instance.AddService(typeof(IKioskClientService), Stub<IKioskClientService>.Of((name, args) => name == "get_TestData" ? testData : null));
         }
 
         public void Dispose()
@@ -43,12 +42,12 @@ namespace Brarito.Tests.RentalUI
 
         private static T Result<T>(bool success, List<IError> errors)
         {
-            return Fake<T>.Of((name, args) => name == "get_Success" ? (object)success : name == "get_Errors" ? errors : null);
+            return Stub<T>.Of((name, args) => name == "get_Success" ? (object)success : name == "get_Errors" ? errors : null);
         }
 
         private static IError Error(string code, string message)
         {
-            return Fake<IError>.Of((name, args) => name == "get_Code" ? code : name == "get_Message" ? (object)message : null);
+            return Stub<IError>.Of((name, args) => name == "get_Code" ? code : name == "get_Message" ? (object)message : null);
         }
 
         [Fact]

@@ -3,7 +3,7 @@ using System.Reflection;
 using System.Runtime.Remoting.Messaging;
 using System.Runtime.Remoting.Proxies;
 
-namespace Brarito.Tests.RentalData
+namespace Brarito.Tests
 {
     /// <summary>
     /// An interface answered by a function of (member name, arguments); the function may set out
