@@ -13,7 +13,6 @@ using Brarito.KioskEngine.ComponentModel.KioskServices;
 using Brarito.KioskEngine.Environment;
 using Brarito.KioskServices.Proxy;
 using Brarito.Rental.Model;
-using Brarito.Tests.RentalData;
 using Xunit;
 
 namespace Brarito.Tests.KioskServices
