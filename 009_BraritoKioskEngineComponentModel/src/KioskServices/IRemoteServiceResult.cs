@@ -7,7 +7,7 @@ namespace Brarito.KioskEngine.ComponentModel.KioskServices
     /// </summary>
     public interface IRemoteServiceResult
     {
-        bool Success { get; }
+        bool Success { get; set; }
         ErrorList Errors { get; }
         IDictionary<string, object> Properties { get; }
     }
