@@ -611,7 +611,7 @@ namespace Brarito.Rental.Services.Health
                 foreach (var error in source)
                 {
                     // The details are always null, and only the code and message are carried over.
-                    destination.Add(KioskEngine.ComponentModel.Error.NewError(error.Code, error.Message, null));
+                    destination.Add(KioskEngine.ComponentModel.Error.NewError(error.Code, error.Message, (string)null));
                 }
             }
 
