@@ -33,5 +33,10 @@ namespace Brarito.KioskEngine.ComponentModel
         Font GetFont(string name, out bool found);
         byte[] GetSound(string name);
         XpsDocument GetXpsDocument(string name);
+
+        /// <summary>
+        /// The text of the bundle's JSON resource of that name.
+        /// </summary>
+        string GetJsonFile(string name);
     }
 }
