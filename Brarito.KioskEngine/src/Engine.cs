@@ -5,6 +5,7 @@ using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
 using System.Web.Http;
+using System.Web.Http.Dispatcher;
 using System.Web.Http.SelfHost;
 using System.Windows.Forms;
 using Brarito.Core;
@@ -123,9 +124,8 @@ namespace Brarito.KioskEngine
             errors.ToLogHelper();
             if (apiBaseUrl != null)
             {
-                // The attribute routes are looked for in the loaded assemblies: load the controllers' one.
-                AppDomain.CurrentDomain.Load(typeof(API.Controllers.Configuration.ConfigurationController).Assembly.GetName());
                 var api = new HttpSelfHostConfiguration(apiBaseUrl);
+                api.Services.Replace(typeof(IAssembliesResolver), new ApiAssemblies());
                 api.MapHttpAttributeRoutes();
                 engine.m_api = new HttpSelfHostServer(api);
                 engine.m_api.OpenAsync().Wait();
@@ -189,6 +189,17 @@ namespace Brarito.KioskEngine
             }
             if (failure != null)
                 ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
+        /// <summary>
+        /// The controllers are looked for in the engine API's assembly only.
+        /// </summary>
+        private sealed class ApiAssemblies : IAssembliesResolver
+        {
+            public ICollection<Assembly> GetAssemblies()
+            {
+                return new[] { typeof(API.Controllers.Configuration.ConfigurationController).Assembly };
+            }
         }
 
         private static string Describe(LuaException e)
