@@ -18,6 +18,11 @@ namespace Brarito.Core
             return string.Join(separator, source);
         }
 
+        public static string Join<T>(this IEnumerable<T> source, string separator)
+        {
+            return string.Join(separator, source);
+        }
+
         public static Dictionary<TKey, TValue> ShallowCopy<TKey, TValue>(this Dictionary<TKey, TValue> source)
         {
             return new Dictionary<TKey, TValue>(source, source.Comparer);
