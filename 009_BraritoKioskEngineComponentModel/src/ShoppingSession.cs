@@ -17,10 +17,24 @@ namespace Brarito.KioskEngine.ComponentModel
         void SetType(ShoppingCartType type);
     }
 
+    public enum ShoppingSessionStatus
+    {
+        Open,
+        WaitingReconcile,
+        Complete,
+        Abandoned
+    }
+
     public interface IShoppingSession
     {
         IShoppingCart ShoppingCart { get; }
         void AddEvent(ShoppingSessionEventType type, string description);
+        ShoppingSessionStatus Status { get; }
+
+        /// <summary>
+        /// Marks a session that ends without a completed transaction, with the reason.
+        /// </summary>
+        void Abandon(string reason);
         void End();
     }
 
@@ -32,5 +46,6 @@ namespace Brarito.KioskEngine.ComponentModel
         string StartNewSession(string storeNumber, string sessionId);
         IShoppingSession GetSession(string sessionId);
         void SetCurrentSession(string sessionId);
+        IShoppingSession GetCurrentSession();
     }
 }
