@@ -1,0 +1,95 @@
+using System;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using Brarito.Core;
+using Brarito.KioskEngine.ComponentModel;
+using Xunit;
+
+namespace Brarito.Tests.EngineApi
+{
+    /// <summary>
+    /// The engine API (028) as the engine start serves it, on a free loopback port. No rental services are in the
+    /// engine here, so each controller answers with its own failure path.
+    /// </summary>
+    [Collection("Kiosk engine")]
+    public class EngineApiTests : IDisposable
+    {
+        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "engine-api-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly string m_baseUrl;
+        private readonly KioskEngine.Engine m_engine;
+
+        public EngineApiTests()
+        {
+            var listener = new TcpListener(IPAddress.Loopback, 0);
+            listener.Start();
+            m_baseUrl = "http://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port;
+            listener.Stop();
+            Directory.CreateDirectory(m_dataPath);
+            m_engine = KioskEngine.Engine.Start(m_dataPath, m_baseUrl);
+        }
+
+        public void Dispose()
+        {
+            m_engine.ShutDown();
+            ServiceLocator.Instance.GetService<IQueueService>().StopQueueWorker();
+            Directory.Delete(m_dataPath, true);
+        }
+
+        [Fact]
+        public void EngineProcessIdAndShutdownFailWithoutApplicationService()
+        {
+            Assert.Equal((HttpStatusCode.InternalServerError, "null"), Send("GET", "/api/engine/processid"));
+            Assert.Equal((HttpStatusCode.InternalServerError, "{\"ProcessId\":null,\"Error\":\"Unable to find FileSetsService.\"}"), Send("POST", "/api/engine/shutdown"));
+        }
+
+        [Fact]
+        public void KioskHealthReportsMissingPingServiceInBodyOnly()
+        {
+            var ping = Send("POST", "/api/kioskhealth/ping");
+            Assert.Equal(HttpStatusCode.OK, ping.Item1);
+            Assert.Contains("\"Message\":\"PingService is null.\"", ping.Item2);
+            Assert.Contains("\"StatusCode\":500", ping.Item2);
+            Assert.Equal((HttpStatusCode.OK, "{\"PingInterval\":0,\"Enabled\":false}"), Send("GET", "/api/kioskhealth/getpingserviceinfo"));
+        }
+
+        [Fact]
+        public void ProfileDataWithoutDataServiceAnswers500WithError()
+        {
+            var answer = Send("GET", "/api/profiledata/kioskproductids");
+            Assert.Equal(HttpStatusCode.InternalServerError, answer.Item1);
+            Assert.Contains("\"Errors\":[{\"Code\":\"InternalServerError\",\"Message\":\"Unable to get kiosk product ids.\"}]", answer.Item2);
+        }
+
+        [Fact]
+        public void UnknownRouteIsNotFound()
+        {
+            Assert.Equal(HttpStatusCode.NotFound, Send("GET", "/api/enginecore/nothing").Item1);
+        }
+
+        private (HttpStatusCode, string) Send(string method, string path)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(m_baseUrl + path);
+            request.Method = method;
+            if (method == "POST")
+            {
+                // Mono's self-host leaves a POST without a content type unanswered.
+                request.ContentType = "application/json";
+                request.ContentLength = 0;
+                request.GetRequestStream().Close();
+            }
+            HttpWebResponse response;
+            try
+            {
+                response = (HttpWebResponse)request.GetResponse();
+            }
+            catch (WebException e) when (e.Response != null)
+            {
+                response = (HttpWebResponse)e.Response;
+            }
+            using (response)
+            using (var reader = new StreamReader(response.GetResponseStream()))
+                return (response.StatusCode, reader.ReadToEnd());
+        }
+    }
+}
