@@ -9,6 +9,7 @@ using Brarito.Rental.Model;
 using Brarito.Rental.Model.Reservation;
 using Brarito.Rental.Model.UpdateClientService.Reservation;
 using Brarito.Core;
+using Error = Brarito.Rental.Model.Error;
 using Swashbuckle.Swagger.Annotations;
 
 namespace Brarito.KioskEngine.API.Controllers.Reservation
