@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.Threading.Tasks;
 
 namespace Brarito.KioskEngine.ComponentModel
@@ -12,6 +13,8 @@ namespace Brarito.KioskEngine.ComponentModel
         TaskScheduler UITaskScheduler { get; }
 
         void Push(string viewName);
+        void Push(string viewName, object parameter, bool clear);
+        void PushCriticalErrorView(string viewName, object parameter);
         string Pop();
         string PopDiscard();
         string Peek();
@@ -19,8 +22,20 @@ namespace Brarito.KioskEngine.ComponentModel
         IViewFrameInstance PeekViewFrame();
         void Show();
         void EnterTopOfStock();
-        void GoBack(object context, bool popOnly);
-        void GoBackSafe(object context, bool popOnly);
+        void GoBack(object context, bool popOnly = false);
+        void GoBackSafe(object context, bool popOnly = false);
+
+        /// <summary>
+        /// Pops views until viewName is on top; the safe form does nothing while a view change is
+        /// not safe.
+        /// </summary>
+        void UnwindTo(string viewName, bool popOnly, object context);
+        void UnwindToSafe(string viewName, bool popOnly, object context);
+        IEnumerable<IViewFrameInstance> Stack { get; }
+        int ViewStackCount { get; }
+        string GetMaintenanceViewName();
+        bool IsMaintenanceViewShowing();
+        string GetCurrentViewAnalyticsName();
         bool IsSafeToChangeView();
         string GetLastShownView();
         string GetStartOverViewName();
