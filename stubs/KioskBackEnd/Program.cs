@@ -1,6 +1,7 @@
 // Stands in for the back-ends that 013 (KioskClientService.API) calls: the cloud proxy API under
 // /proxy, inventory API /inventory, transaction API /transaction, kiosk-data service /kioskdata,
-// product reels /reels, update client service /updateclient and ad server /adserver.
+// product reels /reels, update client service /updateclient and ad server /adserver; customer offers and
+// return promo checks are computed from the customers and rentals it keeps.
 // It keeps what it is given: PUT /_data/{path} stores the document that GET {path} answers (a
 // document stored for {path}?{query} answers that query only; a stored document also answers
 // a POST to {path}); every POST body is kept and listed by
@@ -56,6 +57,8 @@ namespace KioskBackEnd
             app.MapPost("/proxy/api/inventory/kiosktitlescount", (HttpRequest request, JsonNode body) => KioskTitlesCount(request, body));
             app.MapPost("/updateclient/api/dataupdate/changes", (HttpRequest request, JsonNode body) => DataUpdateChanges(request, body));
             app.MapPost("/reels/products/reels/bulkmorelikethis", (HttpRequest request, JsonNode body) => MoreLikeThis(request, body));
+            app.MapPost("/transaction/api/customeroffers", (HttpRequest request, JsonNode body) => CustomerOffers(request, body));
+            app.MapGet("/transaction/api/transaction/return/{barcode}/promocheck", (string barcode) => ReturnPromoCheck(barcode));
 
             app.MapGet("/{**path}", (string path, HttpRequest request) =>
                 Data.TryGetValue(path + request.QueryString, out var doc) || Data.TryGetValue(path, out doc) ? Results.Bytes(doc.Body, doc.ContentType) : Results.NotFound());
@@ -262,6 +265,47 @@ namespace KioskBackEnd
                 ["MessageId"] = (Get(body, "MessageId") as JsonNode)?.DeepClone(),
                 ["KioskTitlesCount"] = new JsonArray(counts.ToArray<JsonNode>())
             });
+        }
+
+        /// <summary>
+        /// The customer of the card sent (by its last four digits) from transaction/customers/{lastFour}:
+        /// account, profile number, e-mail, and its stored and new offers (none for an unknown card).
+        /// </summary>
+        private static IResult CustomerOffers(HttpRequest request, JsonNode body)
+        {
+            Keep(request, body);
+            var lastFour = (Get(Get(body, "CreditCard") as JsonNode, "LastFour") as JsonNode)?.ToString();
+            var customer = (lastFour == null ? null : Stored("transaction/customers/" + lastFour)) as JsonObject ?? new JsonObject();
+            var answer = new JsonObject { ["MessageId"] = (Get(body, "MessageId") as JsonNode)?.DeepClone(), ["Success"] = true };
+            foreach (var name in new[] { "AccountNumber", "CustomerProfileNumber", "EmailAddress" })
+            {
+                answer[name] = (Get(customer, name) as JsonNode)?.DeepClone();
+            }
+            answer["StoredOffers"] = (Get(customer, "StoredOffers") as JsonNode)?.DeepClone() ?? new JsonArray();
+            answer["NewOffers"] = (Get(customer, "NewOffers") as JsonNode)?.DeepClone() ?? new JsonArray();
+            return Results.Json(answer);
+        }
+
+        /// <summary>
+        /// The rental of the barcode from the rentals stored under transaction/rentals (each with its
+        /// Discs' barcodes and a Promotion): every disc of it, returned when a return of it was posted,
+        /// and the rental's promotion. A barcode of no stored rental is a rental of that disc alone.
+        /// </summary>
+        private static IResult ReturnPromoCheck(string barcode)
+        {
+            var rental = ((Stored("transaction/rentals") as JsonArray) ?? new JsonArray())
+                .FirstOrDefault(r => ((Get(r, "Discs") as JsonArray) ?? new JsonArray()).Any(d => d?.ToString() == barcode));
+            var discs = rental == null ? new[] { barcode } : ((JsonArray)Get(rental, "Discs")).Select(d => d.ToString()).ToArray();
+            var returns = Sent.TryGetValue("transaction/api/transaction/return", out var sent) ? sent : new List<JsonNode>();
+            lock (returns)
+            {
+                var returned = returns.Select(r => (Get(r, "Barcode") as JsonNode)?.ToString()).ToList();
+                return Results.Json(new JsonObject
+                {
+                    ["Discs"] = new JsonArray(discs.Select(d => (JsonNode)new JsonObject { ["Barcode"] = d, ["IsReturned"] = returned.Contains(d) }).ToArray()),
+                    ["Promotion"] = (Get(rental, "Promotion") as JsonNode)?.DeepClone()
+                });
+            }
         }
     }
 }

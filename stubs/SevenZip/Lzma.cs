@@ -40,9 +40,13 @@ namespace SevenZip.Compression.LZMA
             this.properties = properties;
         }
 
-        /// <summary>Decodes outSize bytes of raw LZMA data from inStream into outStream.</summary>
+        /// <summary>Decodes outSize bytes of raw LZMA data from inStream into outStream (none for outSize 0).</summary>
         public void Code(Stream inStream, Stream outStream, long inSize, long outSize, object progress)
         {
+            if (outSize == 0)
+            {
+                return;
+            }
             using (var lzma = new LzmaStream(properties, inStream, inSize, outSize))
             {
                 lzma.CopyTo(outStream);

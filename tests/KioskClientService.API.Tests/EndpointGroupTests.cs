@@ -187,6 +187,45 @@ namespace KioskClientService.API.Tests
         }
 
         [Fact]
+        public async Task Disc_action_made_while_the_back_end_is_down_is_replayed_once_it_is_back()
+        {
+            var id = Guid.NewGuid();
+            await _f.StopBackEnd();
+            HttpStatusCode status;
+            try
+            {
+                status = (await _f.Call(HttpMethod.Post, "api/inventory/discaction", new { MessageId = id, KioskId = 1001, JobName = "thin", Actions = new[] { new { Barcode = "B9" } } })).Status;
+            }
+            finally
+            {
+                await _f.StartBackEnd();
+            }
+            var sent = await Eventually(() => _f.Sent("inventory/api/disc/discaction"), s => s.Any(a => (Guid)a["MessageId"] == id));
+
+            Assert.NotEqual(HttpStatusCode.OK, status);
+            Assert.Single(sent, a => (Guid)a["MessageId"] == id);
+        }
+
+        [Fact]
+        public async Task Customer_offers_and_return_promotion_come_from_the_back_end()
+        {
+            await _f.Keep("transaction/customers/4242", "{\"EmailAddress\":\"a@b.c\",\"StoredOffers\":[{\"OfferId\":11,\"ExpirationDate\":\"2027-01-01T00:00:00+00:00\"}]}");
+            await _f.Keep("transaction/rentals", "[{\"Discs\":[\"R1\",\"R2\"],\"Promotion\":{\"PromoCode\":\"SC6123\",\"Amount\":1.5}}]");
+
+            var offers = await _f.Call(HttpMethod.Post, "api/Transaction/GetCustomerOffers", new { MessageId = Guid.NewGuid(), KioskId = 1001, CreditCard = new { LastFour = "4242" } });
+            var first = await _f.Call(HttpMethod.Get, "api/Transaction/return/R1/promocheck");
+            var last = await _f.Call(HttpMethod.Get, "api/Transaction/return/R2/promocheck");
+
+            Assert.Equal(HttpStatusCode.OK, offers.Status);
+            Assert.Equal(11, (long)offers.Body["storedOffers"][0]["offerId"]);
+            Assert.Empty(offers.Body["newOffers"]);
+            Assert.False((bool)first.Body["isLastDisc"]);
+            Assert.True(first.Body["promotion"] == null || first.Body["promotion"].Type == JTokenType.Null);
+            Assert.True((bool)last.Body["isLastDisc"]);
+            Assert.Equal("SC6123", (string)last.Body["promotion"]["promoCode"]);
+        }
+
+        [Fact]
         public async Task Dual_kiosk_title_counts()
         {
             await _f.Keep("proxy/api/inventory/kiosk/2002/titles", "{\"555\":2,\"556\":0}");

@@ -101,10 +101,12 @@ namespace KioskClientService.API.Tests
         public async Task Invalid_models_are_answered_with_400()
         {
             var pricing = await _f.Call(HttpMethod.Post, "api/pricing/product", new { ProductId = 555 });
+            var productId = await _f.Call(HttpMethod.Post, "api/pricing/product", new { ProductId = 0, State = "WA" });
             var dual = await _f.Call(HttpMethod.Post, "api/dual/updatetitles", new { DualKioskId = 0, TitleIds = new long[0] });
 
             Assert.Equal(HttpStatusCode.BadRequest, pricing.Status);
             Assert.Equal("State is required", (string)pricing.Body["errors"]["State"][0]);
+            Assert.StartsWith("ProductId value 0 is not within", (string)productId.Body["errors"]["ProductId"][0]);
             Assert.Equal(HttpStatusCode.BadRequest, dual.Status);
             Assert.NotNull(dual.Body["errors"]["DualKioskId"]);
         }

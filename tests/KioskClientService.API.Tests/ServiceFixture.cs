@@ -22,6 +22,7 @@ namespace KioskClientService.API.Tests
     public sealed class ServiceFixture : IAsyncLifetime
     {
         private WebApplication _backEnd;
+        private string _backEndUrl;
         private IWebHost _service;
 
         public HttpClient Service { get; private set; }
@@ -30,10 +31,9 @@ namespace KioskClientService.API.Tests
 
         public async Task InitializeAsync()
         {
-            var backEnd = "http://127.0.0.1:" + FreePort();
+            var backEnd = _backEndUrl = "http://127.0.0.1:" + FreePort();
             var service = "http://127.0.0.1:" + FreePort();
-            _backEnd = KioskBackEnd.Program.Create(new[] { "--urls", backEnd });
-            await _backEnd.StartAsync();
+            await StartBackEnd();
 
             var settings = new Dictionary<string, string>
             {
@@ -67,6 +67,15 @@ namespace KioskClientService.API.Tests
             await _service.StopAsync();
             await _backEnd.StopAsync();
             Directory.Delete(DataPath, true);
+        }
+
+        /// <summary>The back ends go down; what they keep stays for the next start.</summary>
+        public Task StopBackEnd() => _backEnd.StopAsync();
+
+        public async Task StartBackEnd()
+        {
+            _backEnd = KioskBackEnd.Program.Create(new[] { "--urls", _backEndUrl });
+            await _backEnd.StartAsync();
         }
 
         /// <summary>Stores a document in the stand-in, as the back-ends' own data.</summary>

@@ -37,6 +37,12 @@ namespace Brarito.Tests.Compression
         }
 
         [Fact]
+        public void LzmaRoundTripsEmptyInput()
+        {
+            Assert.Empty(new byte[0].Compress(CompressionType.LZMA).Decompress(CompressionType.LZMA));
+        }
+
+        [Fact]
         public void ZipKeepsMetadataAndExtracts()
         {
             var zip = Path.Combine(work, "out.zip");

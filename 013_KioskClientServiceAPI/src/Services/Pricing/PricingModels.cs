@@ -73,7 +73,7 @@ namespace KioskClientService.API.Services.Pricing
         /// Validation rejects ids below 1, though the property is a long and the upper bound is
         /// int.MaxValue.
         /// </summary>
-        [Range(1, int.MaxValue, ErrorMessage = "ProductId value {0} is not within the valid range of {1} and {2}")]
+        [ValueRange(1, int.MaxValue, ErrorMessage = "ProductId value {0} is not within the valid range of {1} and {2}")]
         public long ProductId { get; set; }
         public PriceLevelType PriceLevelType { get; set; }
         public decimal RentalTaxRate { get; set; }

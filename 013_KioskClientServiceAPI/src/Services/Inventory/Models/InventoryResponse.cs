@@ -6,7 +6,7 @@ using Newtonsoft.Json;
 
 namespace KioskClientService.API.Services.Inventory.Models
 {
-    public class InventoryResponse : BaseResponse
+    public class InventoryResponse : BaseResponse, IReplayableApiCall
     {
         public InventoryResponse() : base(StatusCodes.Status200OK)
         {
@@ -24,7 +24,7 @@ namespace KioskClientService.API.Services.Inventory.Models
         }
 
         /// <summary>
-        /// Replayable is true, but this class does not declare IReplayableApiCall.
+        /// Always true: a failed disc action or disc fraud call is queued and replayed later.
         /// </summary>
         public bool Replayable => true;
     }
