@@ -62,6 +62,10 @@ namespace Brarito.HardwareServices.KernelExtension
             // initialize the hardware service
             list.AddRange( _hardwareService.Initialize() ); // get the errors from the initialize
             HardwareAlertManagerService.Instance.Initialize();
+            ServiceLocator.Instance.AddService(typeof(ISyncUnknownProcessor), SyncUnknownProcessor.Instance);
+            ServiceLocator.Instance.AddService(typeof(ISyncEmptiesProcessor), SyncEmptiesProcessor.Instance);
+            SyncUnknownProcessor.Instance.Initialize();
+            SyncEmptiesProcessor.Instance.Initialize();
             IPreferenceService service = ServiceLocator.Instance.GetService<IPreferenceService>();
             // With no preference service, no pages are added and Load still returns only the
             // initialize errors.

@@ -156,7 +156,7 @@ namespace Brarito.HardwareServices.Proxy
             // A new client is built before the old jobs are disconnected, so the next call goes to
             // the current Url. Jobs tracked under the old client are disconnected and forgotten
             // rather than moved over.
-            this.Service = new Brarito.HAL.Client.HardwareService(IPCProtocol.Parse(this.Url));
+            this.Service = new Brarito.HAL.Client.HardwareService(IPCProtocol.Parse(this.Url), this.Timeout);
             try
             {
                 // An exception from one Disconnect skips the rest and also skips the Clear, so the
@@ -1518,8 +1518,7 @@ namespace Brarito.HardwareServices.Proxy
             set
             {
                 ServiceLocator.Instance.GetService<IMachineSettingsStore>().SetValue("Remote Services\\Store Services", "HardwareServiceTimeout", value);
-                // Timeout is stored and Reset runs, but the client in Reset is built only from
-                // Url.
+                // Reset builds the client again with the new timeout.
                 this.Reset();
             }
         }       

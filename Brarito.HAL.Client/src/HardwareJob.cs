@@ -76,7 +76,9 @@ namespace Brarito.HAL.Client
         {
             string answer;
             HardwareCommandResult result = Service.Execute("job get-errors " + ID, out answer);
-            errors = answer.ToObject<ErrorList>() ?? new ErrorList();
+            // Read as a plain list: Mono's JavaScriptSerializer does not fill a type derived from List<T>.
+            errors = new ErrorList();
+            errors.AddRange(answer.ToObject<List<Error>>() ?? new List<Error>());
             return result;
         }
 

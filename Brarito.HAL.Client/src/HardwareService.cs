@@ -16,9 +16,12 @@ namespace Brarito.HAL.Client
         private const int Timeout = 30000;
         private readonly IPCServiceClient m_client;
 
-        public HardwareService(IPCProtocol protocol)
+        /// <summary>
+        /// Each command waits up to timeout milliseconds for its answer.
+        /// </summary>
+        public HardwareService(IPCProtocol protocol, int timeout = Timeout)
         {
-            m_client = new IPCServiceClient(protocol, Timeout);
+            m_client = new IPCServiceClient(protocol, timeout);
         }
 
         public bool HasABEDevice { get { return GetValue("HasABEDevice", false); } }

@@ -14,12 +14,12 @@ namespace Brarito.HAL.Service
     internal static class CommandParameters
     {
         /// <summary>
-        /// The word after a keyword ("name:" ...), without the quotes of 'value' or @'value'.
+        /// The word after a keyword ("name:" ...); the command parser has taken off its quotes.
         /// </summary>
         public static string Value(this CommandContext context, string keyword)
         {
             int index = Array.FindIndex(context.Parameters, p => string.Equals(p, keyword, StringComparison.OrdinalIgnoreCase));
-            return index < 0 || index + 1 >= context.Parameters.Length ? null : context.Parameters[index + 1].TrimStart('@').Trim('\'');
+            return index < 0 || index + 1 >= context.Parameters.Length ? null : context.Parameters[index + 1];
         }
 
         /// <summary>

@@ -34,7 +34,7 @@ namespace Brarito.IPC.Framework
         public static CommandResult Execute(string commandLine)
         {
             var result = new CommandResult();
-            string[] words = Regex.Matches(commandLine ?? string.Empty, "\"[^\"]*\"|\\S+").Cast<Match>().Select(m => m.Value.Trim('"')).ToArray();
+            string[] words = Regex.Matches(commandLine ?? string.Empty, "\"(?<w>[^\"]*)\"|@?'(?<w>[^']*)'|(?<w>\\S+)").Cast<Match>().Select(m => m.Groups["w"].Value).ToArray();
             MethodInfo method;
             if (words.Length < 2 || !GetForms().TryGetValue(Key(words[0], words[1]), out method))
             {

@@ -60,7 +60,7 @@ namespace Brarito.Tests.HardwareServices
         public void ProxyRunsACompiledProgramAsAJobOfTheHal()
         {
             Directory.CreateDirectory(m_dataPath);
-            string script = Path.Combine(m_dataPath, "stamp.hs");
+            string script = Path.Combine(m_dataPath, "stamp job.hs");
             File.WriteAllText(script, "TIMESTAMP\n");
             Assert.Empty(HardwareService.Instance.Compile(script, "stamp"));
             string jobId;
@@ -86,6 +86,22 @@ namespace Brarito.Tests.HardwareServices
             Assert.Equal("C001", Assert.Single(HardwareService.Instance.Compile(script, "bad")).Code);
             string jobId;
             Assert.Equal("S001", Assert.Single(Proxy.ScheduleJob("bad", null, false, "High", null, new ReadOnlyCollection<object>(new object[0]), null, null, true, out jobId)).Code);
+        }
+
+        [Fact]
+        public void LuaReadsTheErrorsOfAFinishedJob()
+        {
+            var job = (LuaTable)KernelService.Instance.ExecuteChunk("return kernel.hardwaregetjoberrors('" + ImmediateJobWithAnError() + "')")[0];
+            var first = (LuaTable)((LuaTable)job["results"])[1];
+            Assert.Equal(true, job["success"]);
+            Assert.Equal("C001", first["code"]);
+        }
+
+        private static string ImmediateJobWithAnError()
+        {
+            Brarito.HAL.Client.HardwareJob job;
+            new Brarito.HAL.Client.HardwareService(IPCProtocol.Parse("rcp://localhost:7001")).ExecuteImmediate("NOSUCH 1", out job);
+            return job.ID;
         }
 
         [Fact]
