@@ -124,7 +124,9 @@ namespace Brarito.KioskEngine
             errors.ToLogHelper();
             if (apiBaseUrl != null)
             {
-                var api = new HttpSelfHostConfiguration(apiBaseUrl);
+                // Under Mono each receive the self-host keeps outstanding holds a pool thread (its default is 100 per
+                // processor), which leaves timers, callbacks and HAL calls waiting for new pool threads: one at a time.
+                var api = new HttpSelfHostConfiguration(apiBaseUrl) { MaxConcurrentRequests = 1 };
                 api.Services.Replace(typeof(IAssembliesResolver), new ApiAssemblies());
                 api.MapHttpAttributeRoutes();
                 engine.m_api = new HttpSelfHostServer(api);

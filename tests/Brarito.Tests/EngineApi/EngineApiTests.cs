@@ -37,6 +37,18 @@ namespace Brarito.Tests.EngineApi
         }
 
         [Fact]
+        public void PoolThreadsStayFreeWhileTheApiIsUp()
+        {
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            for (int i = 0; i < 5; i++)
+                Send("GET", "/api/kioskhealth/getpingserviceinfo");
+            var started = new System.Threading.ManualResetEvent(false);
+            System.Threading.ThreadPool.QueueUserWorkItem(_ => started.Set());
+            Assert.True(started.WaitOne(300));
+            Assert.InRange(watch.ElapsedMilliseconds, 0, 2000);
+        }
+
+        [Fact]
         public void EngineProcessIdAndShutdownFailWithoutApplicationService()
         {
             Assert.Equal((HttpStatusCode.InternalServerError, "null"), Send("GET", "/api/engine/processid"));
