@@ -58,6 +58,15 @@ namespace Brarito.HAL.Controller.Framework
         public bool WidenArcusTolerance { get; set; }
         public bool EnableTouchScreenMonitor { get; set; }
 
+        /// <summary>
+        /// The devices the machine has, as the HAL's clients ask for them by name.
+        /// </summary>
+        public bool HasABEDevice { get; set; }
+        public bool SupportsRouterReset { get; set; }
+        public string IRHardwareInstalled { get; set; }
+        public string CameraGeneration { get; set; } = "None";
+        public string BarcodeDecoder { get; set; } = "None";
+
         public GearRatio GearX { get; } = new GearRatio();
         public AxisSpeed InitAxisXSpeed { get; } = new AxisSpeed();
         public AxisSpeed InitAxisYSpeed { get; } = new AxisSpeed();

@@ -15,9 +15,10 @@ namespace Brarito.HAL.DirectShow.Frame.Plugin
     /// it; calling Start, Snap, Stop or the properties before that call dereferences a null
     /// m_plugin.
     /// </summary>
-    internal sealed class Service : ICameraPlugin
+    internal sealed class Service : ICameraPlugin, Brarito.HAL.Core.ICameraPlugin
     {
         private ICameraPlugin m_plugin;
+        private string m_workingPath;
 
         public bool Start()
         {
@@ -27,6 +28,16 @@ namespace Brarito.HAL.DirectShow.Frame.Plugin
         public void Snap(string file)
         {
             m_plugin.Snap(file);
+        }
+
+        /// <summary>
+        /// The HAL's form of Snap: a frame saved under the working path, its file name, or null when none was saved.
+        /// </summary>
+        public string Snap()
+        {
+            string file = Path.Combine(m_workingPath ?? Path.GetTempPath(), "snap-" + DateTime.Now.Ticks + ".jpg");
+            m_plugin.Snap(file);
+            return File.Exists(file) ? file : null;
         }
 
         public bool Stop()
@@ -40,6 +51,9 @@ namespace Brarito.HAL.DirectShow.Frame.Plugin
             // can be changed after the first initialization.
             if (m_plugin != null)
                 return;
+            object workingPath;
+            if (properties.TryGetValue("WorkingPath", out workingPath))
+                m_workingPath = workingPath as string;
             Implementors impl = Implementors.Legacy;
             // A missing key or a name that doesn't parse (case ignored) falls back to Legacy; a
             // non-string value throws on the cast.

@@ -198,7 +198,8 @@ namespace Brarito.HAL.Service
     internal class ConfigurationCommand
     {
         /// <summary>
-        /// "config get controller" gives the machine's layout; "config get name: X" the controller setting X.
+        /// "config get controller" gives the machine's layout; "config get name: X" the controller setting X, or the
+        /// value the service keeps under X (set by "config set" or a program).
         /// </summary>
         [CommandForm(Name = Constants.ConfigurationCommand.GetForm)]
         private static string Get(CommandContext context)
@@ -207,12 +208,27 @@ namespace Brarito.HAL.Service
                 return MachineLayout().ToJson();
             string name = context.Value(Constants.ParameterNames.Name);
             PropertyInfo property = typeof(ControllerConfiguration).GetProperty(name ?? string.Empty);
-            if (property == null)
-            {
-                context.Errors.Add(new IpcError { Code = "S004", Description = "There is no setting named " + name + "." });
-                return null;
-            }
-            return Convert.ToString(property.GetValue(ControllerConfiguration.Instance));
+            string value;
+            if (property != null)
+                return property.GetValue(ControllerConfiguration.Instance)?.ToString();
+            if (HalProgram.State.TryGetValue(name ?? string.Empty, out value))
+                return value;
+            context.Errors.Add(new IpcError { Code = "S004", Description = "There is no setting named " + name + "." });
+            return null;
+        }
+
+        /// <summary>
+        /// "config set name: X value: V" sets the controller setting X, or keeps V under X.
+        /// </summary>
+        [CommandForm(Name = Constants.ConfigurationCommand.SetForm)]
+        private static void Set(CommandContext context)
+        {
+            string name = context.Value(Constants.ParameterNames.Name) ?? string.Empty, value = context.Value(Constants.ParameterNames.Value);
+            PropertyInfo property = typeof(ControllerConfiguration).GetProperty(name);
+            if (property != null && property.CanWrite)
+                property.SetValue(ControllerConfiguration.Instance, ConversionHelper.ChangeType(value, property.PropertyType));
+            else
+                HalProgram.State[name] = value;
         }
 
         private static object MachineLayout()

@@ -1,10 +1,12 @@
 using System;
+using System.Collections;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Xml;
 using Brarito.HAL.Controller.Framework;
 using Brarito.HAL.DataStorage;
+using Brarito.HAL.DirectShow.Frame.Plugin;
 using Brarito.HAL.ICameraPlugin.Vidcap;
 using Brarito.HAL.Script.Framework;
 using Brarito.IPC.Framework;
@@ -13,7 +15,7 @@ namespace Brarito.HAL.Service
 {
     /// <summary>
     /// Sets up the controller framework from the configuration (Controller, Decks and VMZ elements; relative
-    /// folders are taken from the program's folder) and the camera plug-in, then serves the HAL commands and starts
+    /// folders are taken from the program's folder) and the camera plug-in the configuration names, then serves the HAL commands and starts
     /// the scheduler.
     /// </summary>
     public static class HalService
@@ -36,8 +38,14 @@ namespace Brarito.HAL.Service
                 counters.CreateTable("CREATE TABLE [Counters] ( [Name] VarChar(64) NOT NULL, [Value] INT NOT NULL )");
             CountersDBManager.Instance.CreateTables(Console.Out);
             InventoryManager.UpdateInventoryDatabaseOnUpgrade(Console.Out, false, true);
-            CameraHelper.Camera = Provider.GetCameraPlugin();
-            CameraHelper.Camera.InitWithProperties(new Dictionary<string, object> { { "WorkingPath", controller.DataDirectory } });
+            // The Camera element names the plug-in (DirectShow: 021, else 004's Vidcap); its other attributes are the
+            // plug-in's properties.
+            XmlNode camera = config.SelectSingleNode("Camera");
+            var properties = new Dictionary<string, object> { { "WorkingPath", controller.DataDirectory } };
+            foreach (XmlAttribute attribute in camera?.Attributes ?? (IEnumerable)new XmlAttribute[0])
+                properties[attribute.Name] = attribute.Value;
+            CameraHelper.Camera = camera?.Attributes["Plugin"]?.Value == "DirectShow" ? (Core.ICameraPlugin)Factory.GetCameraPlugin() : Provider.GetCameraPlugin();
+            CameraHelper.Camera.InitWithProperties(properties);
 
             CommandRepository.AssemblyPatterns = CommandRepository.AssemblyPatterns.Concat(new[] { Path.GetFileName(typeof(HalService).Assembly.Location) }).ToArray();
             IPCServiceHost.Create(IPCProtocol.Parse(Url), "HAL Service", typeof(HalService).Assembly.GetName().Version.ToString(), string.Empty, 1, 8, 4096, 16, 60).Start();

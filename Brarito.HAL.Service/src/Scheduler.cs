@@ -48,7 +48,7 @@ namespace Brarito.HAL.Service
 
         public IEnumerable<string> Programs
         {
-            get { lock (m_programs) return m_programs.Keys.ToList(); }
+            get { lock (m_programs) return m_programs.Keys.Union(HalProgram.Names, StringComparer.OrdinalIgnoreCase).ToList(); }
         }
 
         public Job Schedule(string program, ErrorList errors)
@@ -56,13 +56,14 @@ namespace Brarito.HAL.Service
             List<string> lines;
             lock (m_programs)
                 m_programs.TryGetValue(program ?? string.Empty, out lines);
-            if (lines == null)
+            HalProgram native = lines == null ? HalProgram.Create(program) : null;
+            if (lines == null && native == null)
             {
                 errors.Add(Error.NewError("S001", "There is no program named " + program + ".", null));
                 return null;
             }
             var result = new ExecutionResult();
-            var job = new Job { ProgramName = program, Program = Parse(lines, result) };
+            var job = new Job { ProgramName = program, Program = native == null ? Parse(lines, result) : new List<Instruction> { new NativeInstruction(native) } };
             lock (m_jobs)
                 m_jobs.Add(job);
             return job;
@@ -173,6 +174,30 @@ namespace Brarito.HAL.Service
 
         private Scheduler()
         {
+        }
+
+        /// <summary>
+        /// Runs one of the programs the service holds (022's HalProgram) as the job's single statement.
+        /// </summary>
+        private sealed class NativeInstruction : Instruction
+        {
+            private readonly HalProgram m_program;
+
+            public NativeInstruction(HalProgram program)
+            {
+                m_program = program;
+            }
+
+            public override string Mnemonic
+            {
+                get { return "NATIVE"; }
+            }
+
+            protected override void OnExecute(ExecutionResult result)
+            {
+                m_program.Execute();
+                result.Errors.AddRange(m_program.Errors);
+            }
         }
     }
 }

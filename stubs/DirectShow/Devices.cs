@@ -1,7 +1,10 @@
 // Stand-in for the DirectShow capture graphs of the capture library 021 uses (Windows COM, not here).
-// A started device makes one plain grey frame of the chosen resolution per trigger.
+// A started device makes one plain grey frame of the chosen resolution per trigger, with the picture of what is
+// before it (Scene: a file, such as a disc's code) drawn in its middle when that file exists.
+using System;
 using System.Drawing;
 using System.Drawing.Imaging;
+using System.IO;
 
 namespace Brarito.DirectShow
 {
@@ -52,6 +55,8 @@ namespace Brarito.DirectShow
 
         public event PlayingFinishedEventHandler PlayingFinished;
 
+        public static string Scene { get; set; } = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "camera-scene.png");
+
         public VideoCapabilities[] VideoCapabilities { get; private set; }
 
         public VideoCapabilities VideoResolution { get; set; }
@@ -80,7 +85,12 @@ namespace Brarito.DirectShow
         {
             var frame = new Bitmap(VideoResolution.FrameSize.Width, VideoResolution.FrameSize.Height);
             using (var graphics = Graphics.FromImage(frame))
+            {
                 graphics.Clear(Color.Gray);
+                if (File.Exists(Scene))
+                    using (var scene = Image.FromFile(Scene))
+                        graphics.DrawImage(scene, (frame.Width - scene.Width) / 2, (frame.Height - scene.Height) / 2, scene.Width, scene.Height);
+            }
             return frame;
         }
     }

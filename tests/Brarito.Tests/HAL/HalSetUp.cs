@@ -8,13 +8,14 @@ using Xunit;
 
 namespace Brarito.Tests.HAL
 {
-    [CollectionDefinition("HAL")]
+    [CollectionDefinition("HAL", DisableParallelization = true)]
     public class HalCollection
     {
     }
 
     /// <summary>
-    /// One emulated controller for every HAL test (its managers are process-wide singletons):
+    /// One emulated controller for every HAL test (its managers, the camera and the active job context are
+    /// process-wide singletons, so these tests run apart from the others):
     /// decks 1 and 2 of 10 slots (deck 2 has sell-thru slots 1 and 2), QLM deck 3 of 5 slots,
     /// the VMZ on deck 2 slots 8 to 10, all stores in a temporary folder.
     /// </summary>

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Brarito.Tests.HALScript
 {
+    [Collection("HAL")]
     public class CameraPluginTests
     {
         [Fact]
@@ -11,7 +12,8 @@ namespace Brarito.Tests.HALScript
         {
             string dir = Path.Combine(Path.GetTempPath(), "hal-snap-" + Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
-            var plugin = Brarito.HAL.DirectShow.Frame.Plugin.Factory.GetCameraPlugin();
+            // A plug-in of its own: the factory's one is the HAL service's camera in these tests.
+            var plugin = (Brarito.HAL.Component.Model.ICameraPlugin)System.Activator.CreateInstance(typeof(Brarito.HAL.DirectShow.Frame.Plugin.Factory).Assembly.GetType("Brarito.HAL.DirectShow.Frame.Plugin.Service"), true);
             plugin.InitWithProperties(new Dictionary<string, object> { { "WorkingPath", dir }, { "WakeupPause", 0 }, { "SnapTimeout", "2000" } });
 
             Assert.True(plugin.Start());

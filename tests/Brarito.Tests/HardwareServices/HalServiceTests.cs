@@ -35,7 +35,7 @@ namespace Brarito.Tests.HardwareServices
                     HalSetUp.Ensure();
                     HalService.Start(HalSetUp.Xml($"<Hal><Controller DataDirectory='{HalSetUp.DataDirectory}' KioskLogsPath='{HalSetUp.DataDirectory}' Mode='Emulated' MerchandizingMode='VMZ_Gen2' />"
                         + "<Decks><Deck Number='1' NumberOfSlots='10' /><Deck Number='2' NumberOfSlots='10' SellThruSlots='1,2' /><Deck Number='3' NumberOfSlots='5' IsQlm='true' /></Decks>"
-                        + "<VMZ><Zone Name='VMZ' Deck='2' StartSlot='8' EndSlot='10' /></VMZ></Hal>"));
+                        + "<VMZ><Zone Name='VMZ' Deck='2' StartSlot='8' EndSlot='10' /></VMZ><Camera Plugin='DirectShow' Implementor='Slim' WakeupPause='0' /></Hal>"));
                     s_halStarted = true;
                 }
             }
@@ -102,6 +102,83 @@ namespace Brarito.Tests.HardwareServices
             Brarito.HAL.Client.HardwareJob job;
             new Brarito.HAL.Client.HardwareService(IPCProtocol.Parse("rcp://localhost:7001")).ExecuteImmediate("NOSUCH 1", out job);
             return job.ID;
+        }
+
+        private static readonly Brarito.HAL.Client.HardwareService Client = new Brarito.HAL.Client.HardwareService(IPCProtocol.Parse("rcp://localhost:7001"));
+
+        /// <summary>
+        /// Schedules a program through the HAL client, resumes it and waits for its end; its RESULT lines.
+        /// </summary>
+        private static Brarito.HAL.Client.ProgramResult[] Run(Func<Brarito.HAL.Client.HardwareJobSchedule, Brarito.HAL.Client.HardwareJob> schedule)
+        {
+            Brarito.HAL.Client.HardwareJob job = schedule(new Brarito.HAL.Client.HardwareJobSchedule());
+            Assert.True(job.Resume().Success);
+            for (int i = 0; i < 100 && (job.Status == Brarito.HAL.Client.HardwareJobStatus.Initial || job.Status == Brarito.HAL.Client.HardwareJobStatus.Suspended || job.Status == Brarito.HAL.Client.HardwareJobStatus.Running); i++)
+            {
+                Thread.Sleep(50);
+                Client.GetJob(job.ID, out job);
+            }
+            Brarito.HAL.Client.ProgramResult[] results;
+            job.GetResults(out results);
+            return results;
+        }
+
+        /// <summary>
+        /// The disc before the stand-in camera: a picture of its data matrix code.
+        /// </summary>
+        private void ShowDisc(string barcode)
+        {
+            Directory.CreateDirectory(m_dataPath);
+            string scene = Path.Combine(m_dataPath, "disc.png");
+            var writer = new ZXing.BarcodeWriter { Format = ZXing.BarcodeFormat.DATA_MATRIX, Options = { Width = 200, Height = 200, Margin = 4 } };
+            using (var picture = writer.Write(barcode))
+                picture.Save(scene, System.Drawing.Imaging.ImageFormat.Png);
+            Brarito.DirectShow.StandInDevice.Scene = scene;
+        }
+
+        private static string IdAt(Brarito.HAL.Client.ProgramResult result)
+        {
+            return Brarito.HAL.Controller.Framework.DecksManager.Instance.GetDeck(result.Deck).GetIdForSlot(result.Slot);
+        }
+
+        [Fact]
+        public void ReturnPutsTheDiscTheCameraReadsInAnEmptySlotAndVendEmptiesItAgain()
+        {
+            string barcode = "D" + Guid.NewGuid().ToString("N").Substring(0, 8);
+            ShowDisc(barcode);
+            Brarito.HAL.Client.HardwareJob job;
+            var returned = Run(s => { Client.Return(s, out job); return job; }).Single(r => r.Code == "ItemReturned");
+            Assert.Equal(barcode, returned.ItemID.Barcode);
+            Assert.Equal(barcode, IdAt(returned));
+
+            int before = Brarito.HAL.Controller.Framework.CounterManager.Instance.Find("Vends").Value;
+            var vended = Run(s => { Client.Vend(new[] { barcode }, s, out job); return job; }).Single(r => r.Code == "ItemVended");
+            Assert.Equal((returned.Deck, returned.Slot), (vended.Deck, vended.Slot));
+            Assert.Equal("EMPTY", IdAt(vended));
+            Assert.Equal(before + 1, Brarito.HAL.Controller.Framework.CounterManager.Instance.Find("Vends").Value);
+        }
+
+        [Fact]
+        public void HardSyncReadsAnUnknownDiscIntoTheInventory()
+        {
+            Brarito.HAL.Client.HardwareJob job;
+            var unknown = Run(s => { Client.ReturnUnknown(s, DateTime.Now.ToString("s"), out job); return job; }).Single(r => r.Code == "ItemReturned");
+            Assert.Equal("UNKNOWN", IdAt(unknown));
+            ShowDisc("SYNC42");
+            var range = new Brarito.HAL.Client.SyncRange(unknown.Deck, unknown.Deck, new Brarito.HAL.Client.SlotRange(unknown.Slot, unknown.Slot));
+            var synced = Run(s => { Client.HardSync(range, s, out job); return job; }).Single(r => r.Code == "InventoryState");
+            Assert.Equal("SYNC42", synced.ItemID.Barcode);
+            Assert.Equal("SYNC42", IdAt(unknown));
+        }
+
+        [Fact]
+        public void ConfigSetIsReadBackByConfigGet()
+        {
+            var service = new IPCServiceClient(IPCProtocol.Parse("rcp://localhost:7001"), 5000);
+            Assert.True(Client.NotifyMaintModeState(true).Success);
+            Assert.Equal("True", service.ExecuteCommand("config get name: MaintenanceMode").CommandMessages.Single());
+            Assert.False(Client.HasABEDevice);
+            Assert.Equal("S004", service.ExecuteCommand("config get name: NoSuchSetting").Errors.Single().Code);
         }
 
         [Fact]
