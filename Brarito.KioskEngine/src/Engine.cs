@@ -112,6 +112,7 @@ namespace Brarito.KioskEngine
             locator.AddService(typeof(IKernelFunctionRegistryService), KernelFunctionRegistryService.Instance);
             locator.AddService(typeof(IDebugService), new DebugService());
             locator.AddService(typeof(IPreferenceService), new PreferenceService());
+            locator.AddService(typeof(IViewService), new ViewService(engine.m_callbacks));
 
             var errors = KernelService.Instance.Initialize();
             errors.AddRange(engine.m_extensions.Load(CreateExtensionHosts()));

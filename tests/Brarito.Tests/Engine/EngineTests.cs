@@ -41,6 +41,15 @@ namespace Brarito.Tests.Engine
         }
 
         [Fact]
+        public void GoingBackFromTheSecondOfTwoViewsShowsTheFirst()
+        {
+            Assert.Equal(0, Run("kernel.pushview('Start')\nkernel.showview()\nkernel.pushview('Browse')\nkernel.showview()\nkernel.view_goback(nil, false)"));
+            Assert.Equal("Start", Chunk("return kernel.peekview()"));
+            Assert.Equal("Start", Chunk("return kernel.getlastshownview()"));
+            Assert.Equal(1, ServiceLocator.Instance.GetService<IViewService>().ViewStackCount);
+        }
+
+        [Fact]
         public void MessageEnqueuedFromLuaReachesItsProcessor()
         {
             var processor = new Processor("Return", true);

@@ -182,6 +182,23 @@ namespace Brarito.Tests.HardwareServices
         }
 
         [Fact]
+        public void CardReaderPageFillsItsValuesThroughTheViewServiceScheduler()
+        {
+            var page = new Brarito.HardwareServices.KernelExtension.CardReaderPage();
+            var loading = (System.Windows.Forms.Control)typeof(Brarito.HardwareServices.KernelExtension.CardReaderPage)
+                .GetField("panelLoadingData", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(page);
+            page.LoadValues(null);
+            var callbacks = (Brarito.KioskEngine.Environment.CallbackService)ServiceLocator.Instance.GetService<ICallbackService>();
+            Assert.True(loading.Visible);
+            for (int i = 0; i < 50 && loading.Visible; i++)
+            {
+                callbacks.WaitForCallback(TimeSpan.FromMilliseconds(100));
+                callbacks.RunPending();
+            }
+            Assert.False(loading.Visible);
+        }
+
+        [Fact]
         public void HardwareStateIsReadFromTheEmulatedMachine()
         {
             var state = ServiceLocator.Instance.GetService<IHardwareState>();
