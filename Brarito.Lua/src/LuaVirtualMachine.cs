@@ -21,12 +21,21 @@ namespace Brarito.Lua
         /// runtime can still call them.
         /// </summary>
         private readonly List<KeraLua.LuaFunction> m_methods = new List<KeraLua.LuaFunction>();
+        /// <summary>
+        /// Wraps a native callback in a Lua function that raises the error the callback returns: lua_error
+        /// called from a .NET callback unwinds (longjmp) through the runtime's managed frames, which corrupts
+        /// Mono's state, so the callback returns instead (true and its results, or false and the error).
+        /// </summary>
+        private readonly NLua.LuaFunction m_raiseErrors;
 
         public LuaVirtualMachine()
         {
             m_lua.State.Encoding = Encoding.UTF8;
             m_lua.HookException += (o, e) => HookException?.Invoke(this, new HookExceptionEventArgs(e.Exception));
             Compiler = new LuaCompiler((string)m_lua["_VERSION"], RuntimeInformation.ProcessArchitecture.ToString());
+            m_raiseErrors = (NLua.LuaFunction)m_lua.DoString(
+                "local function check(ok, ...) if ok then return ... end error((...), 0) end\n" +
+                "return function(native) return function(...) return check(native(...)) end end", "raise errors")[0];
         }
 
         /// <summary>
@@ -78,7 +87,7 @@ namespace Brarito.Lua
                 return;
             KeraLua.LuaFunction callback = state => Invoke(state, method);
             m_methods.Add(callback);
-            m_lua[luaName] = new NLua.LuaFunction(callback, m_lua);
+            m_lua[luaName] = m_raiseErrors.Call(new NLua.LuaFunction(callback, m_lua))[0];
         }
 
         public void Dispose()
@@ -123,8 +132,8 @@ namespace Brarito.Lua
         }
 
         /// <summary>
-        /// The native Lua function behind a registered method. An exception becomes a Lua error; Error() is
-        /// called outside the catch block because it does not return.
+        /// The native Lua function behind a registered method: true and the method's results, or false and the
+        /// error its exception becomes (raised by the Lua wrapper).
         /// </summary>
         private int Invoke(IntPtr statePointer, MethodInfo method)
         {
@@ -151,25 +160,27 @@ namespace Brarito.Lua
                 object[] results = method.ReturnType == typeof(void) ? new object[0]
                     : method.ReturnType == typeof(object[]) ? (object[])result ?? new object[0]
                     : new[] { result };
+                state.PushBoolean(true);
                 foreach (object value in results)
                 {
                     m_lua.Push(LuaValue.ToLua(value));
                     m_lua.State.XMove(state, 1);
                 }
-                return results.Length;
+                return results.Length + 1;
             }
             catch (Exception e)
             {
                 error = ToLuaError(state, e is TargetInvocationException && e.InnerException != null ? e.InnerException : e);
             }
+            state.PushBoolean(false);
             m_lua.Push(error);
             m_lua.State.XMove(state, 1);
-            return state.Error();
+            return 2;
         }
 
         /// <summary>
         /// A script error raised further down keeps its own text (and so its location); a .NET exception is
-        /// wrapped with the location of the Lua code that called the method.
+        /// wrapped with the location of the Lua code that called the method (level 2: level 1 is the wrapper).
         /// </summary>
         private static object ToLuaError(KeraLua.Lua state, Exception e)
         {
@@ -178,7 +189,7 @@ namespace Brarito.Lua
                 return scriptException.Message;
             if (scriptException != null)
                 return new NLua.Exceptions.LuaScriptException(scriptException.InnerException, scriptException.Source);
-            state.Where(1);
+            state.Where(2);
             string where = state.ToString(-1);
             state.Pop(1);
             return new NLua.Exceptions.LuaScriptException(e, where);

@@ -50,6 +50,16 @@ namespace Brarito.Tests.Engine
         }
 
         [Fact]
+        public void PcallCatchesExceptionsOfDifferentKernelFunctionsOneAfterAnother()
+        {
+            Assert.Equal(0, Run("local caught = 0\n" +
+                "for _, call in ipairs({ { kernel.random, 5, 5 }, { kernel.dateadd, nil, 'x' }, { kernel.round, 'abc', 'x' }, { kernel.writealltext, '/nonexistent/dir/file', 'x' }, { kernel.random, 5, 5 } }) do\n" +
+                "  if not pcall(table.unpack(call)) then caught = caught + 1 end\n" +
+                "end\nresult = caught"));
+            Assert.Equal(5L, Convert.ToInt64(Global("result")));
+        }
+
+        [Fact]
         public void MessageEnqueuedFromLuaReachesItsProcessor()
         {
             var processor = new Processor("Return", true);
