@@ -113,6 +113,8 @@ namespace Brarito.KioskEngine
             locator.AddService(typeof(IDebugService), new DebugService());
             locator.AddService(typeof(IPreferenceService), new PreferenceService());
             locator.AddService(typeof(IViewService), new ViewService(engine.m_callbacks));
+            ResourceBundleService.Instance.BundlesPath = Path.Combine(dataPath, "Bundles");
+            locator.AddService(typeof(IResourceBundleService), ResourceBundleService.Instance);
 
             var errors = KernelService.Instance.Initialize();
             errors.AddRange(engine.m_extensions.Load(CreateExtensionHosts()));

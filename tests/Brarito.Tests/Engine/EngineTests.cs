@@ -41,6 +41,21 @@ namespace Brarito.Tests.Engine
         }
 
         [Fact]
+        public void BundleActivatedFromLuaServesItsResourcesAndNamesTheProduct()
+        {
+            string bundle = Path.Combine(m_dataPath, "Bundles", "Test Application", "1.2.0");
+            Directory.CreateDirectory(Path.Combine(bundle, "scripts"));
+            File.WriteAllText(Path.Combine(bundle, "titles.xml"), "<table><row><column name='title'>Up</column><column name='count' type='System.Int32'>3</column></row></table>");
+            File.WriteAllText(Path.Combine(bundle, "scripts", "greet.lua"), "return 'hello ' .. kernel.gettable('titles')[1].title");
+
+            Assert.Equal(0, Run("kernel.activatebundle('Test Application', '*')\n" +
+                "count = kernel.gettable('titles')[1].count\ngreeting = kernel.executescript('greet')\nproduct = kernel.expandmacros('${ProductName} ${ProductVersion}')"));
+            Assert.Equal(3L, Convert.ToInt64(Global("count")));
+            Assert.Equal("hello Up", Global("greeting"));
+            Assert.Equal("Test Application 1.2.0", Global("product"));
+        }
+
+        [Fact]
         public void GoingBackFromTheSecondOfTwoViewsShowsTheFirst()
         {
             Assert.Equal(0, Run("kernel.pushview('Start')\nkernel.showview()\nkernel.pushview('Browse')\nkernel.showview()\nkernel.view_goback(nil, false)"));
