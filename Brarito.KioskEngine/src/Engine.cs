@@ -97,6 +97,9 @@ namespace Brarito.KioskEngine
             var macros = new MacroService();
             macros["RunningPath"] = engine.RunningPath;
             macros["EngineVersion"] = typeof(Engine).Assembly.GetName().Version.ToString();
+            // The engine's own name and version until a bundle is activated.
+            macros["ProductName"] = AssemblyInfoHelper.GetProductName(typeof(Engine).Assembly);
+            macros["ProductVersion"] = macros["EngineVersion"];
 
             ServiceLocator locator = ServiceLocator.Instance;
             locator.AddService(typeof(IEngineApplication), engine);
