@@ -116,6 +116,7 @@ namespace Brarito.KioskEngine
             locator.AddService(typeof(IDebugService), new DebugService());
             locator.AddService(typeof(IPreferenceService), new PreferenceService());
             locator.AddService(typeof(IViewService), new ViewService(engine.m_callbacks));
+            locator.AddService(typeof(IShoppingSessionService), new ShoppingSessionService());
             ResourceBundleService.Instance.BundlesPath = Path.Combine(dataPath, "Bundles");
             locator.AddService(typeof(IResourceBundleService), ResourceBundleService.Instance);
 

@@ -56,6 +56,20 @@ namespace Brarito.Tests.Engine
         }
 
         [Fact]
+        public void ShoppingSessionStartedFromLuaEndsCompleteOrAbandoned()
+        {
+            Assert.Equal(0, Run("ended = kernel.sessionstartnew2('1001')\nkernel.sessionend2(ended)\nabandoned = kernel.sessionstartnew2('1001')"));
+            var sessions = ServiceLocator.Instance.GetService<IShoppingSessionService>();
+            IShoppingSession abandoned = sessions.GetCurrentSession();
+            abandoned.Abandon("timed out");
+            abandoned.End();
+
+            Assert.Same(sessions.GetSession((string)Global("abandoned")), abandoned);
+            Assert.Equal(ShoppingSessionStatus.Abandoned, abandoned.Status);
+            Assert.Equal(ShoppingSessionStatus.Complete, sessions.GetSession((string)Global("ended")).Status);
+        }
+
+        [Fact]
         public void GoingBackFromTheSecondOfTwoViewsShowsTheFirst()
         {
             Assert.Equal(0, Run("kernel.pushview('Start')\nkernel.showview()\nkernel.pushview('Browse')\nkernel.showview()\nkernel.view_goback(nil, false)"));
