@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using Brarito.Core;
 using Brarito.KioskEngine.ComponentModel;
 using Brarito.UpdateManager.Client;
@@ -36,6 +37,13 @@ namespace Brarito.UpdateServices.Proxy
             try
             {
                 ConfigurationClient.Instance.Initialize();
+                // The update manager delivers each configuration as <key>.json in the engine's Configuration folder.
+                string delivered = Path.Combine(ServiceLocator.Instance.GetService<IEngineApplication>()?.DataPath ?? string.Empty, "Configuration");
+                if (Directory.Exists(delivered))
+                {
+                    foreach (string file in Directory.GetFiles(delivered, "*.json"))
+                        ConfigurationClient.Instance.Add(Path.GetFileNameWithoutExtension(file), file, "General");
+                }
                 // Registration runs only after the client initialized, so a failing client leaves
                 // no IConfigurationService in the locator and the exception comes back as CS0001.
                 ServiceLocator.Instance.AddService(typeof(IConfigurationService), Instance);

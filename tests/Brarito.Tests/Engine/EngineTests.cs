@@ -23,6 +23,9 @@ namespace Brarito.Tests.Engine
 
         public EngineTests()
         {
+            Directory.CreateDirectory(Path.Combine(m_dataPath, "Configuration"));
+            File.WriteAllText(Path.Combine(m_dataPath, "Configuration", "system.json"),
+                "[{\"CategoryName\":\"General\",\"SettingName\":\"BurnInTimeout\",\"SettingDataType\":\"System.Int32\",\"Value\":\"1800000\",\"EffectiveTime\":\"2020-01-01T00:00:00\"}]");
             m_engine = KioskEngine.Engine.Start(m_dataPath);
         }
 
@@ -67,6 +70,13 @@ namespace Brarito.Tests.Engine
             Assert.Same(sessions.GetSession((string)Global("abandoned")), abandoned);
             Assert.Equal(ShoppingSessionStatus.Abandoned, abandoned.Status);
             Assert.Equal(ShoppingSessionStatus.Complete, sessions.GetSession((string)Global("ended")).Status);
+        }
+
+        [Fact]
+        public void ConfigurationTheUpdateManagerDeliveredIsReadFromLua()
+        {
+            Assert.Equal(1800000L, Convert.ToInt64(Chunk("return kernel.config_getvalue('system', 'General', 'BurnInTimeout')")));
+            Assert.Null(Chunk("return kernel.config_getvalue('system', 'General', 'NoSuchSetting')"));
         }
 
         [Fact]
