@@ -9,6 +9,10 @@ using System.Web.Http.Dispatcher;
 using System.Web.Http.SelfHost;
 using System.Windows.Forms;
 using Brarito.Core;
+using Brarito.FraudServices.Proxy;
+using Brarito.FraudServices.Proxy.ComponentModel;
+using Brarito.KioskDataServices.Proxy;
+using Brarito.KioskDataServices.Proxy.ComponentModel;
 using Brarito.KioskEngine.ComponentModel;
 using Brarito.KioskEngine.Debugger;
 using Brarito.KioskEngine.Environment;
@@ -119,6 +123,11 @@ namespace Brarito.KioskEngine
             locator.AddService(typeof(IShoppingSessionService), new ShoppingSessionService());
             ResourceBundleService.Instance.BundlesPath = Path.Combine(dataPath, "Bundles");
             locator.AddService(typeof(IResourceBundleService), ResourceBundleService.Instance);
+
+            // The fraud (002) and kiosk-data (027) proxies take their queue messages once created and active.
+            locator.AddService(typeof(IUploadDiscImageService), UploadDiscImageService.Instance);
+            UploadDiscImageService.Instance.IsActive = true;
+            locator.AddService(typeof(IKioskSessionJsonAnalyticsService), KioskSessionJsonAnalyticsService.Instance);
 
             var errors = KernelService.Instance.Initialize();
             errors.AddRange(engine.m_extensions.Load(CreateExtensionHosts()));

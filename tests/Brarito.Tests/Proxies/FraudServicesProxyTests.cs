@@ -83,10 +83,13 @@ namespace Brarito.Tests.Proxies
             Assert.Equal(1, QueuedMessages());
         }
 
+        /// <summary>
+        /// The engine start activates the upload service with the configuration registered before it; the stores'
+        /// stand-ins replace what the engine's extensions registered.
+        /// </summary>
         private void Start(bool standAlone, bool aws)
         {
-            KioskEngine.Engine.Start(m_dataPath);
-            m_queue = ServiceLocator.Instance.GetService<IQueueService>();
+            UploadDiscImageService.Instance.IsActive = false;
             var configuration = new Dictionary<string, object>
             {
                 { "get_FraudServicesUrl", m_service.Url + "fraud" },
@@ -97,6 +100,8 @@ namespace Brarito.Tests.Proxies
                 { "get_UploadDiscImageMessagePriority", 5 }
             };
             ServiceLocator.Instance.AddService(typeof(IConfiguration), Stub<IConfiguration>.Of((name, args) => configuration.TryGetValue(name, out var value) ? value : null));
+            KioskEngine.Engine.Start(m_dataPath);
+            m_queue = ServiceLocator.Instance.GetService<IQueueService>();
             ServiceLocator.Instance.AddService(typeof(IStoreManager), Stub<IStoreManager>.Of((name, args) => name == "get_KioskId" ? (object)42L : null));
             ServiceLocator.Instance.AddService(typeof(IHardwareState), Stub<IHardwareState>.Of((name, args) => name == "get_CurrentCameraGeneration" ? (object)4 : null));
             ServiceLocator.Instance.AddService(typeof(IApplicationState), Stub<IApplicationState>.Of((name, args) =>
@@ -106,7 +111,6 @@ namespace Brarito.Tests.Proxies
                 m_standAloneRead.Set();
                 return standAlone;
             }));
-            UploadDiscImageService.Instance.IsActive = true;
         }
 
         /// <summary>

@@ -13,7 +13,7 @@ namespace Brarito.Tests.Proxies
 {
     /// <summary>
     /// Kiosk sessions go through the engine's queue to the kiosk data service (a local listener here). The
-    /// analytics service registers its processor once, and the proxy keeps the first URL it reads, so the queue and
+    /// analytics service registers its processor when it is made, and the proxy keeps the first URL it reads, so the queue and
     /// the service are shared by these tests.
     /// </summary>
     [Collection("Kiosk engine")]
@@ -23,6 +23,7 @@ namespace Brarito.Tests.Proxies
         private static readonly QueueService Queue = new QueueService(Path.Combine(Path.GetTempPath(), "kioskdata-tests-" + Guid.NewGuid().ToString("N")));
         private readonly ManualResetEventSlim m_standAloneRead = new ManualResetEventSlim();
         private bool m_standAlone;
+        private static bool s_registered;
 
         public KioskDataServicesProxyTests()
         {
@@ -37,7 +38,10 @@ namespace Brarito.Tests.Proxies
                 m_standAloneRead.Set();
                 return m_standAlone;
             }));
-            Assert.NotNull(KioskSessionJsonAnalyticsService.Instance);
+            // The engine start creates the service on its own queue; one made here registers with this queue.
+            if (!s_registered)
+                Assert.NotNull(Activator.CreateInstance(typeof(KioskSessionJsonAnalyticsService), true));
+            s_registered = true;
         }
 
         public void Dispose()
