@@ -16,6 +16,11 @@ namespace Brarito.KioskEngine.Environment
         private readonly string m_file;
         private readonly Dictionary<string, Dictionary<string, JToken>> m_sections;
 
+        /// <summary>
+        /// Raised after a value is set ("set") or removed ("remove"): action, path, key, new value.
+        /// </summary>
+        public event Action<string, string, string, object> Changed;
+
         protected SettingsStore(string file)
         {
             m_file = file;
@@ -54,6 +59,7 @@ namespace Brarito.KioskEngine.Environment
                 section[key] = value == null ? JValue.CreateNull() : JToken.FromObject(value);
                 Save();
             }
+            Changed?.Invoke("set", path, key, value);
         }
 
         /// <summary>
@@ -77,6 +83,7 @@ namespace Brarito.KioskEngine.Environment
                 if (m_sections.TryGetValue(path, out var section) && section.Remove(key))
                     Save();
             }
+            Changed?.Invoke("remove", path, key, null);
         }
 
         private void Save()

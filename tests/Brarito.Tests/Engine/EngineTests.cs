@@ -80,6 +80,16 @@ namespace Brarito.Tests.Engine
         }
 
         [Fact]
+        public void StaffAccountLocksAfterThreeFailedLogins()
+        {
+            Assert.Equal(0, Run("kernel.securitycreateuser('staff', 's3cret', 30)\nfirst = kernel.securityauthenticate('staff', 's3cret')\n" +
+                "for i = 1, 3 do kernel.securityauthenticate('staff', 'wrong') end\nlocked = kernel.securityisaccountlocked('staff')\nafter = kernel.securityauthenticate('staff', 's3cret')"));
+            Assert.Equal(true, Global("first"));
+            Assert.Equal(true, Global("locked"));
+            Assert.Equal(false, Global("after"));
+        }
+
+        [Fact]
         public void GoingBackFromTheSecondOfTwoViewsShowsTheFirst()
         {
             Assert.Equal(0, Run("kernel.pushview('Start')\nkernel.showview()\nkernel.pushview('Browse')\nkernel.showview()\nkernel.view_goback(nil, false)"));
