@@ -1,22 +1,34 @@
 using System;
 using System.IO;
+using System.Windows.Forms;
+using Brarito.Core;
+using Brarito.KioskEngine.ComponentModel;
+using Brarito.KioskEngine.Environment;
 
 namespace Brarito.KioskEngine
 {
     internal static class Program
     {
         /// <summary>
-        /// Runs the Lua script file given on the command line; the exit code is 1 after a script error.
+        /// Runs the Lua script file given on the command line (the exit code is 1 after a script error), or with
+        /// --preferences shows the preference pages of the engine's extensions.
         /// </summary>
         [STAThread]
         private static int Main(string[] args)
         {
             if (args.Length != 1)
             {
-                Console.Error.WriteLine("Usage: Brarito.KioskEngine.exe <script.lua>");
+                Console.Error.WriteLine("Usage: Brarito.KioskEngine.exe <script.lua> | --preferences");
                 return 2;
             }
-            return Engine.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"), "http://localhost:9002").Run(args[0], Console.Error);
+            Engine engine = Engine.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"), "http://localhost:9002");
+            if (args[0] == "--preferences")
+            {
+                Application.Run(new PreferenceWindow((PreferenceService)ServiceLocator.Instance.GetService<IPreferenceService>()));
+                engine.ShutDown();
+                return 0;
+            }
+            return engine.Run(args[0], Console.Error);
         }
     }
 }

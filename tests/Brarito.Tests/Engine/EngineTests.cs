@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using Brarito.Core;
 using Brarito.KioskEngine;
@@ -87,6 +88,38 @@ namespace Brarito.Tests.Engine
             Assert.Equal(true, Global("first"));
             Assert.Equal(true, Global("locked"));
             Assert.Equal(false, Global("after"));
+        }
+
+        [Fact]
+        public void PreferencePageValueSavedOnOkIsLoadedWhenThePageOpensAgain()
+        {
+            var preferences = (PreferenceService)ServiceLocator.Instance.GetService<IPreferenceService>();
+            PreferenceService.Page general = preferences.Pages.Single(p => p.Id == "UpdateServices_General");
+            var url = (System.Windows.Forms.TextBox)general.Host.GetType().GetField("m_updateManagerServiceUrlTextBox", System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.NonPublic).GetValue(general.Host);
+
+            using (var window = OpenPage(preferences, general))
+            {
+                url.Text = "rcp://localhost:7014";
+                window.Controls.OfType<System.Windows.Forms.FlowLayoutPanel>().Single().Controls.OfType<System.Windows.Forms.Button>().Single(b => b.Text == "OK").PerformClick();
+                Assert.Equal(System.Windows.Forms.DialogResult.OK, window.DialogResult);
+            }
+            url.Text = "changed";
+            using (OpenPage(preferences, general))
+                Assert.Equal("rcp://localhost:7014", url.Text);
+        }
+
+        private static PreferenceWindow OpenPage(PreferenceService preferences, PreferenceService.Page page)
+        {
+            var window = new PreferenceWindow(preferences);
+            window.Show();
+            var tree = window.Controls.OfType<System.Windows.Forms.TreeView>().Single();
+            tree.SelectedNode = Flatten(tree.Nodes).Single(n => n.Tag == page);
+            return window;
+        }
+
+        private static IEnumerable<System.Windows.Forms.TreeNode> Flatten(System.Windows.Forms.TreeNodeCollection nodes)
+        {
+            return nodes.Cast<System.Windows.Forms.TreeNode>().SelectMany(n => new[] { n }.Concat(Flatten(n.Nodes)));
         }
 
         [Fact]

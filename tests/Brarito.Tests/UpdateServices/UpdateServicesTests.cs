@@ -68,7 +68,7 @@ namespace Brarito.Tests.UpdateServices
         {
             int port = FreePort();
             m_settings.SetValue("Local Services\\Update Services", "KioskEngineServiceUrl", "rcp://localhost:" + port);
-            ServiceLocator.Instance.AddService(typeof(IPreferenceService), new PreferenceService());
+            ServiceLocator.Instance.AddService(typeof(IPreferenceService), new Brarito.KioskEngine.Environment.PreferenceService());
             Assert.Empty(m_host.Load());
             return port;
         }
@@ -194,13 +194,6 @@ namespace Brarito.Tests.UpdateServices
             public bool CanShutDown() => false;
             public void ShutDown() => Calls += "shut down";
             public void FlagForSafeShutdown() => Calls += "flagged";
-        }
-
-        private class PreferenceService : IPreferenceService
-        {
-            public void AddPreferencePage(string id, string treePath, string title, PreferencePageTarget target, IPreferencePageHost host)
-            {
-            }
         }
     }
 }
