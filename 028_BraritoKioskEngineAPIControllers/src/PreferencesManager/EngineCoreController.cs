@@ -6,6 +6,7 @@ namespace Brarito.KioskEngine.API.Controllers.PreferencesManager
   using Brarito.KioskEngine.ComponentModel.ApiService.EngineCore;
   using Brarito.Rental.Model;
   using Brarito.Rental.Model.DataService;
+  using Brarito.Rental.Model.Profile;
   using Swashbuckle.Swagger.Annotations;
   using System;
   using System.Net.Http;

@@ -74,6 +74,19 @@ namespace Brarito.Tests.EngineApi
         }
 
         [Fact]
+        public void EngineCoreReadsAPreferencePageValueAndTheVersions()
+        {
+            ServiceLocator.Instance.GetService<IMachineSettingsStore>().SetValue("Remote Services\\Store Services", "UpdateManagerServiceURL", "rcp://localhost:7014");
+
+            var value = Send("GET", "/api/enginecore/getpreferencevalue?pageName=UpdateServices_General&settingName=UpdateManagerServiceURL");
+            var versions = Send("GET", "/api/enginecore/getkioskengineversions");
+
+            Assert.Equal(HttpStatusCode.OK, value.Item1);
+            Assert.Contains("rcp://localhost:7014", value.Item2);
+            Assert.Contains("{\"Name\":\"Brarito.KioskEngine\",\"Version\":\"1.0.0.0\"}", versions.Item2);
+        }
+
+        [Fact]
         public void UnknownRouteIsNotFound()
         {
             Assert.Equal(HttpStatusCode.NotFound, Send("GET", "/api/enginecore/nothing").Item1);
