@@ -158,8 +158,7 @@ namespace Brarito.KioskEngine
                 var api = new HttpSelfHostConfiguration(apiBaseUrl) { MaxConcurrentRequests = 1 };
                 api.Services.Replace(typeof(IAssembliesResolver), new ApiAssemblies());
                 api.MapHttpAttributeRoutes();
-                engine.m_api = new HttpSelfHostServer(api);
-                engine.m_api.OpenAsync().Wait();
+                engine.m_api = OpenApi(api);
             }
             engine.AppStarting = false;
             return engine;
@@ -220,6 +219,35 @@ namespace Brarito.KioskEngine
             }
             if (failure != null)
                 ExceptionDispatchInfo.Capture(failure).Throw();
+        }
+
+        /// <summary>
+        /// Opens the engine API's server. Mono's channel listener can hand the self-host a null result for its first
+        /// accept when that accept completes at once (a race in its BeginAcceptChannel); the server is opened again.
+        /// </summary>
+        private static HttpSelfHostServer OpenApi(HttpSelfHostConfiguration configuration)
+        {
+            for (int attempt = 1; ; attempt++)
+            {
+                var server = new HttpSelfHostServer(configuration);
+                try
+                {
+                    server.OpenAsync().Wait();
+                    return server;
+                }
+                catch (AggregateException e) when (attempt < 5 && e.InnerException is NullReferenceException)
+                {
+                    LogHelper.Instance.Log("The engine API did not open; opening it again.", e);
+                    try
+                    {
+                        server.CloseAsync().Wait(5000);
+                    }
+                    catch (AggregateException)
+                    {
+                    }
+                    server.Dispose();
+                }
+            }
         }
 
         /// <summary>
