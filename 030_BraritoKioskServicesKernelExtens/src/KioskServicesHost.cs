@@ -43,7 +43,9 @@ namespace Brarito.KioskServices.KernelExtension
             locator.AddInventoryServices();
             locator.AddAuthenticationServices();
             locator.AddMarketingServices();
+            // One service answers both names of the health reporting (the rental model's and the kiosk services').
             locator.AddService(typeof(IHealthServices), HealthServicesProxy.Instance);
+            locator.AddService(typeof(Brarito.Rental.Model.Health.IHealthServices), HealthServicesProxy.Instance);
             locator.AddService(typeof(IPromotionServices), PromotionServices.Instance);
             // The same choice as the personalization page's live call box.
             locator.AddService(typeof(IPersonalizationServices), PersonalizationServicesProxySimulator.Instance.LiveCall

@@ -1,14 +1,13 @@
-using System;
 using System.Collections.Generic;
-using Brarito.KioskEngine.ComponentModel.KioskServices;
 
 namespace Brarito.KioskServices.Proxy.ComponentModel
 {
-    public interface IHealthServices
+    /// <summary>
+    /// The kiosk services' health reporting: 032's IHealthServices, and whether the health server is busy.
+    /// </summary>
+    public interface IHealthServices : Brarito.Rental.Model.Health.IHealthServices
     {
         bool IsServerBusy { get; set; }
-
-        void SendAlert(string storeNumber, string alertType, string subType, string message, DateTime dateTime, RemoteServiceCallback callback = null, Action action = null, bool skipQueue = false);
 
         void UpdateOnlineStatus(IDictionary<string, object> response);
 

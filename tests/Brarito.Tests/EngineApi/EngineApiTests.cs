@@ -87,6 +87,29 @@ namespace Brarito.Tests.EngineApi
         }
 
         [Fact]
+        public void HealthAlertRouteSendsATestAlertThroughTheHealthService()
+        {
+            var calls = new System.Collections.Generic.List<string>();
+            ServiceLocator.Instance.AddService(typeof(IStoreServices), Stub<IStoreServices>.Of((name, args) => name == "get_StoreNumberString" ? "1001" : null));
+            ServiceLocator.Instance.AddService(typeof(Brarito.Rental.Model.Health.IHealthServices), Stub<Brarito.Rental.Model.Health.IHealthServices>.Of((name, args) =>
+            {
+                lock (calls)
+                    calls.Add(name + " " + string.Join(",", args));
+                return null;
+            }));
+            try
+            {
+                Assert.Equal(HttpStatusCode.OK, Send("POST", "/api/health/alert").Item1);
+                Assert.StartsWith("SendAlert 1001,QLM,TestSubAlertType,", Assert.Single(calls));
+            }
+            finally
+            {
+                ServiceLocator.Instance.RemoveService(typeof(IStoreServices));
+                ServiceLocator.Instance.RemoveService(typeof(Brarito.Rental.Model.Health.IHealthServices));
+            }
+        }
+
+        [Fact]
         public void UnknownRouteIsNotFound()
         {
             Assert.Equal(HttpStatusCode.NotFound, Send("GET", "/api/enginecore/nothing").Item1);
