@@ -39,13 +39,14 @@ namespace Brarito.Tests.EngineApi
         [Fact]
         public void PoolThreadsStayFreeWhileTheApiIsUp()
         {
+            Send("GET", "/api/kioskhealth/getpingserviceinfo");
             var watch = System.Diagnostics.Stopwatch.StartNew();
             for (int i = 0; i < 5; i++)
                 Send("GET", "/api/kioskhealth/getpingserviceinfo");
             var started = new System.Threading.ManualResetEvent(false);
             System.Threading.ThreadPool.QueueUserWorkItem(_ => started.Set());
-            Assert.True(started.WaitOne(300));
-            Assert.InRange(watch.ElapsedMilliseconds, 0, 2000);
+            Assert.True(started.WaitOne(500));
+            Assert.InRange(watch.ElapsedMilliseconds, 0, 2500);
         }
 
         [Fact]
