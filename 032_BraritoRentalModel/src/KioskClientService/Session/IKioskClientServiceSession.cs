@@ -5,8 +5,6 @@ namespace Brarito.Rental.Model.KioskClientService.Session
 {
     public interface IKioskClientServiceSession
     {
-        Guid KioskSessionId { get; set; }
-
         Task<bool> Start(SessionType sessionType);
 
         Task<bool> End();
