@@ -1,6 +1,6 @@
 namespace Brarito.KioskServices.Proxy.ComponentModel
 {
-    public interface IAuthenticationServices
+    public interface IAuthenticationServices : Brarito.Rental.Model.Authentication.IAuthenticationServices
     {
     }
 
