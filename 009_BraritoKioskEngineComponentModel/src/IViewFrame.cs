@@ -6,9 +6,13 @@ namespace Brarito.KioskEngine.ComponentModel
     /// <summary>
     /// The window a view draws in; actor positions of the view are relative to ViewWindow.
     /// </summary>
-    public interface IViewFrame
+    public interface IBaseViewFrame
     {
         string ViewName { get; }
+    }
+
+    public interface IViewFrame : IBaseViewFrame
+    {
         IScene Scene { get; }
         Rectangle? ViewWindow { get; }
     }
