@@ -469,6 +469,23 @@ namespace Brarito.Rental.Services
             return errors;
         }
 
+        /// <summary>
+        /// Every format of the family (TitleType.Cart asks the view for all formats), with no other filter.
+        /// </summary>
+        public ErrorList GetProducts(BrowseViewFilter filter, BrowseSort browseSort, TitleFamily titleFamily, out List<IKioskProduct> products)
+        {
+            return GetProducts(filter, titleFamily, TitleType.Cart, browseSort, null, null, null, null, false, null, null, out products);
+        }
+
+        /// <summary>
+        /// The collections to browse; the kiosk data this service loads holds none, so the list is empty.
+        /// </summary>
+        public ErrorList GetCollectionProducts(out List<IKioskProduct> products)
+        {
+            products = new List<IKioskProduct>();
+            return new ErrorList();
+        }
+
         public List<ITitleProduct> GetMovieBrowseProducts()
         {
             WaitForFirstLoad();

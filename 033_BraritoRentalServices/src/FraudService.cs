@@ -7,6 +7,7 @@ using Brarito.Rental.Model;
 using Brarito.KioskEngine.ComponentModel;
 using Brarito.Rental.Model.Catalog;
 using Brarito.Rental.Model.DataService;
+using Brarito.Rental.Model.KioskProduct;
 using Brarito.Rental.Model.Health;
 using System.Linq;
 using Newtonsoft.Json;
@@ -24,6 +25,42 @@ namespace Brarito.Rental.Services
         private FraudService()
         {
            
+        }
+
+        /// <summary>
+        /// The IR scan is supported once the HAL reports an install date for the IR hardware.
+        /// </summary>
+        public bool HardwareSupportsIRScan
+        {
+            get
+            {
+                DateTime? installDate = null;
+                ServiceLocator.Instance.GetService<Brarito.HardwareServices.Proxy.ComponentModel.IHardwareService>()?.IRHardwareInstalled(out installDate);
+                return installDate != null;
+            }
+        }
+
+        public bool IsIRSecurityEnabled => GetFraudSetting("IRSecurityEnabled", false);
+
+        public bool IsFraudImageEnabled => GetFraudSetting("FraudImageEnabled", false);
+
+        /// <summary>
+        /// Comma-separated title types of the system configuration's Fraud category.
+        /// </summary>
+        public IEnumerable<TitleType> FraudPaperExcludedFormats => GetFormats("FraudPaperExcludedFormats");
+
+        public IEnumerable<TitleType> FraudPeelIncludeFormats => GetFormats("FraudPeelIncludeFormats");
+
+        private static T GetFraudSetting<T>(string setting, T defaultValue)
+        {
+            var configService = ServiceLocator.Instance.GetService<IConfigurationService>();
+            return configService != null && configService.TryGetValue("system", "Fraud", setting, out T value) ? value : defaultValue;
+        }
+
+        private static IEnumerable<TitleType> GetFormats(string setting)
+        {
+            return GetFraudSetting(setting, string.Empty).Split(new[] { ',' }, StringSplitOptions.RemoveEmptyEntries)
+                .Select(format => (TitleType)Enum.Parse(typeof(TitleType), format.Trim(), true)).ToList();
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Brarito.BrokerServices.Proxy.ComponentModel;
 using Brarito.Core;
 
@@ -31,6 +32,51 @@ namespace Brarito.BrokerServices.Proxy
         /// </summary>
         public void Reset()
         {
+        }
+
+        /// <summary>
+        /// The store, prices and callbacks given at registration; the broker's requests are answered through them.
+        /// </summary>
+        public string StoreId { get; private set; }
+        public IDictionary<string, IDictionary<string, IDictionary<string, decimal>>> Prices { get; private set; }
+        public CreateReservationCallback CreateReservation { get; private set; }
+        public CancelReservationCallback CancelReservation { get; private set; }
+
+        public void Register(string storeId, IDictionary<string, IDictionary<string, IDictionary<string, decimal>>> prices, CreateReservationCallback createReservation, CancelReservationCallback cancelReservation)
+        {
+            LogHelper.Instance.Log($"Registering store {storeId} with the reservation broker");
+            StoreId = storeId;
+            Prices = prices;
+            CreateReservation = createReservation;
+            CancelReservation = cancelReservation;
+        }
+
+        public IReservationResult NewReservationResult()
+        {
+            return new Result();
+        }
+
+        public IReservedItem NewReservedItem()
+        {
+            return new ReservedItem();
+        }
+
+        public ILocalCancelReservationResult NewCancelReservationResult()
+        {
+            return new Result();
+        }
+
+        private class Result : IReservationResult, ILocalCancelReservationResult
+        {
+            public bool Success { get; set; }
+            public string ErrorMessage { get; set; }
+            public List<IReservedItem> Items { get; set; }
+        }
+
+        private class ReservedItem : IReservedItem
+        {
+            public string Barcode { get; set; }
+            public int ProductId { get; set; }
         }
     }
 }

@@ -19,7 +19,7 @@ using System.Windows.Input;
 using Brarito.Core;
 using AnalyticsService = Brarito.Rental.Services.Session.AnalyticsService;
 using ProductAvailability = Brarito.Rental.Model.ProductAvailability;
-using BraritoPlusFunctions = Brarito.Rental.Services.Functions.BraritoPlusFunctions;
+using BraritoPlusFunctions = Brarito.Rental.Services.Controllers.BraritoPlusFunctions;
 
 namespace Brarito.Rental.Services.Controllers
 {

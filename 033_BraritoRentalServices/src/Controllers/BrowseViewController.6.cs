@@ -32,7 +32,7 @@ using System.Web;
 using System.Windows;
 using System.Windows.Controls;
 using System.Windows.Media;
-using TitleRollupUtilities;
+using static Brarito.Rental.Services.Controllers.TitleRollupUtilities;
 
 namespace Brarito.Rental.Services.Controllers
 {

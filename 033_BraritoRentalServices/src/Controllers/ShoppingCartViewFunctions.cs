@@ -7,7 +7,7 @@ using Brarito.Rental.Model.KioskClientService;
 using Brarito.Rental.Model.KioskProduct;
 using Brarito.Rental.Model.Session;
 using Brarito.Rental.Model.ShoppingCart;
-using Brarito.Rental.Services.Promotion.PromotionRule;
+using static Brarito.Rental.Services.Promotion.PromotionRule;
 using Brarito.Rental.Services.Session;
 using Brarito.Rental.Services.ViewDefinitions;
 using Brarito.Rental.UI;

@@ -29,7 +29,7 @@ using Brarito.Rental.Model.ShoppingCart;
 using Brarito.Rental.Services.Configuration;
 using Brarito.Rental.Services.KioskProduct;
 using Brarito.Rental.Services.Session;
-using Brarito.Rental.UI.DynamicRouting;
+using Brarito.Rental.UI;
 using Brarito.Rental.UI.Models;
 using Brarito.Rental.UI.Properties;
 using Brarito.Rental.UI.Views;

@@ -37,6 +37,20 @@ namespace Brarito.Rental.Services.Marketing
     internal class MarketingServices : IMarketingServices
     {
         /// <summary>
+        /// The simulation settings of 030's marketing preference page, kept for it; this service always calls the
+        /// kiosk client service.
+        /// </summary>
+        public bool LiveCall { get; set; } = true;
+        public bool SimulateCommunicationsFailure { get; set; }
+        public ConfirmationStatus ConfirmationStatusCode { get; set; }
+        public string CustomerProfileNumber { get; set; }
+        public string MobilePhoneNumber { get; set; }
+        public bool? EmailVerified { get; set; }
+        public bool PromptForPerks { get; set; }
+        public bool PromptForEarlyId { get; set; }
+        public bool TextClubEnabled { get; set; }
+
+        /// <summary>
         /// Wraps the raw remote result into an IEmailConfirmResult before the caller sees it; that
         /// wrapper may be null if mapping throws.
         /// </summary>

@@ -37,6 +37,15 @@ namespace Brarito.Rental.Services.StoreServices
         }
 
         /// <summary>
+        /// Should the kiosk's clock follow the server's (031's health listener reads it)
+        /// </summary>
+        public bool SynchronizeTimeToServer
+        {
+            get => ServiceLocator.Instance.GetService<global::Brarito.KioskEngine.ComponentModel.IMachineSettingsStore>().GetValue("Store", "SynchronizeTimeToServer", true);
+            set => ServiceLocator.Instance.GetService<global::Brarito.KioskEngine.ComponentModel.IMachineSettingsStore>().SetValue("Store", "SynchronizeTimeToServer", value);
+        }
+
+        /// <summary>
         /// Is this kiosk in StandAlone mode
         /// </summary>
         public bool IsStandAlone

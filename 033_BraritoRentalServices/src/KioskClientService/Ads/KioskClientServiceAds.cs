@@ -3,6 +3,7 @@ using Brarito.Rental.Model;
 using Brarito.Rental.Model.Ads;
 using Brarito.Rental.Model.KioskClientService.Ads;
 using Brarito.Rental.Services.App;
+using BaseResponse = Brarito.Rental.Model.BaseResponse;
 using Brarito.Rental.Services.Configuration;
 using System;
 using System.Net;

@@ -4,6 +4,7 @@ using Brarito.KioskEngine.ComponentModel;
 using Brarito.Rental.Model;
 using Brarito.Rental.Model.KioskClientService.Application;
 using Brarito.Rental.Services.App;
+using BaseResponse = Brarito.Rental.Model.BaseResponse;
 using System;
 using System.Net.Http;
 using System.Threading.Tasks;

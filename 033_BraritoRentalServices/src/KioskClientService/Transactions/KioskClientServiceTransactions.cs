@@ -13,6 +13,7 @@ using Brarito.Rental.Model.KioskClientService.Products;
 using Brarito.Rental.Model.KioskClientService.Transactions;
 using Brarito.Rental.Model.Transactions;
 using Brarito.Rental.Services.App;
+using BaseResponse = Brarito.Rental.Model.BaseResponse;
 using Brarito.Rental.Services.Session;
 
 namespace Brarito.Rental.Services.KioskClientService.Transactions
