@@ -6,6 +6,8 @@ namespace Brarito.KioskEngine.ComponentModel
         Rental,
         RentalSessionReturnVisit,
         Return,
-        Browse
+        Browse,
+        Search,
+        PersonalizedOffers
     }
 }

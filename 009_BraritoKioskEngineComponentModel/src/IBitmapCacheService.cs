@@ -21,5 +21,15 @@ namespace Brarito.KioskEngine.ComponentModel
         /// Converts a drawing image for use in WPF views.
         /// </summary>
         BitmapImage ToBitmapImage(Image image);
+
+        /// <summary>
+        /// The WPF image registered under name, or null.
+        /// </summary>
+        BitmapImage GetBitmapImage(string name);
+
+        /// <summary>
+        /// Keeps the encoded image content as a WPF image under name (replacing one of that name) and returns it.
+        /// </summary>
+        BitmapImage RegisterBitmapImage(string name, byte[] content);
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using System.Threading.Tasks;
 
@@ -41,5 +42,38 @@ namespace Brarito.KioskEngine.ComponentModel
         string GetStartOverViewName();
         void SetAnalyticsEventProperty(string name, string value);
         void ClearCache(bool all);
+
+        /// <summary>
+        /// The topmost view frame of that name and its depth below the top (index), or null and -1.
+        /// </summary>
+        IViewFrameInstance PeekViewFrameByName(string viewName, out int index);
+
+        /// <summary>
+        /// Raised when a view is shown (VisibleChanged) or a shown view is taken off the stack (RemovedFromScreen).
+        /// </summary>
+        event EventHandler<ViewStateChangedArgs> ViewStateChanged;
+    }
+
+    public enum ViewStateChangedType
+    {
+        Reset,
+        ShowErrors,
+        Pop,
+        ClearCache,
+        PopDiscard,
+        EnterTopOfStock,
+        Push,
+        VisibleChanged,
+        RemovedFromScreen
+    }
+
+    /// <summary>
+    /// A change of the view stack, from one view to another; posted by name to the kiosk client service.
+    /// </summary>
+    public class ViewStateChangedArgs : EventArgs
+    {
+        public ViewStateChangedType Type { get; set; }
+        public string FromView { get; set; }
+        public string ToView { get; set; }
     }
 }

@@ -1,13 +1,17 @@
+using System;
 namespace Brarito.KioskEngine.ComponentModel
 {
     public enum ShoppingSessionEventType
     {
-        Other
+        Other,
+        ShoppingCartCommit
     }
 
     public enum ShoppingCartType
     {
-        Brarito
+        Brarito,
+        Offline,
+        Subscription
     }
 
     public interface IShoppingCart
@@ -15,6 +19,30 @@ namespace Brarito.KioskEngine.ComponentModel
         void SetEmail(string email);
         void SetPostalCode(string postalCode);
         void SetType(ShoppingCartType type);
+
+        string Email { get; }
+        string PostalCode { get; }
+        ShoppingCartType Type { get; }
+        long ReferenceNumber { get; }
+        void SetReferenceNumber(long referenceNumber);
+
+        /// <summary>
+        /// The variable authorization of the cart: whether the customer accepted the hold, its rule and amount.
+        /// </summary>
+        bool AuthAcceptFlag { get; }
+        int AuthRuleId { get; }
+        decimal AuthAmount { get; }
+        bool SkipAuthRule { get; }
+        void SetVariableAuthValues(bool authAcceptFlag, int authRuleId, decimal authAmount, bool skipAuthRule);
+
+        bool PlayPassPromptAccepted { get; set; }
+        int PlayPassPointsEarned { get; set; }
+
+        /// <summary>
+        /// Named values the checkout keeps with the cart (e.g. "EarlyIdIndicator"); null when not set.
+        /// </summary>
+        string GetPropertyBagEntry(string name);
+        void SetPropertyBagEntry(string name, string value);
     }
 
     public enum ShoppingSessionStatus
@@ -27,7 +55,14 @@ namespace Brarito.KioskEngine.ComponentModel
 
     public interface IShoppingSession
     {
+        Guid Id { get; }
+        string StoreNumber { get; }
         IShoppingCart ShoppingCart { get; }
+
+        /// <summary>
+        /// Records the cart as committed (the customer's transaction is done), with the reason.
+        /// </summary>
+        void Commit(string reason);
         void AddEvent(ShoppingSessionEventType type, string description);
         ShoppingSessionStatus Status { get; }
 
@@ -47,5 +82,10 @@ namespace Brarito.KioskEngine.ComponentModel
         IShoppingSession GetSession(string sessionId);
         void SetCurrentSession(string sessionId);
         IShoppingSession GetCurrentSession();
+
+        /// <summary>
+        /// Starts a new session for a customer's first touch: false while the current session is still open.
+        /// </summary>
+        bool StartUserInteraction();
     }
 }

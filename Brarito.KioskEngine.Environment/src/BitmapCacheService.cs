@@ -16,6 +16,7 @@ namespace Brarito.KioskEngine.Environment
     public class BitmapCacheService : IBitmapCacheService
     {
         private readonly List<KeyValuePair<string, Image>> m_images = new List<KeyValuePair<string, Image>>();
+        private readonly Dictionary<string, BitmapImage> m_bitmapImages = new Dictionary<string, BitmapImage>();
 
         public Image GetImage(string name)
         {
@@ -60,6 +61,23 @@ namespace Brarito.KioskEngine.Environment
             bitmap.BeginInit();
             bitmap.StreamSource = stream;
             bitmap.EndInit();
+            return bitmap;
+        }
+
+        public BitmapImage GetBitmapImage(string name)
+        {
+            lock (m_bitmapImages)
+                return m_bitmapImages.TryGetValue(name, out BitmapImage image) ? image : null;
+        }
+
+        public BitmapImage RegisterBitmapImage(string name, byte[] content)
+        {
+            var bitmap = new BitmapImage();
+            bitmap.BeginInit();
+            bitmap.StreamSource = new MemoryStream(content);
+            bitmap.EndInit();
+            lock (m_bitmapImages)
+                m_bitmapImages[name] = bitmap;
             return bitmap;
         }
 

@@ -16,7 +16,9 @@ namespace Brarito.KioskEngine.Environment
         public string StartNewSession(string storeNumber, string sessionId)
         {
             string id = sessionId ?? Guid.NewGuid().ToString();
-            m_sessions[id] = new ShoppingSession(storeNumber);
+            // A session started under a name (the kernel's legacy active session) gets a new Guid as its Id.
+            Guid guid;
+            m_sessions[id] = new ShoppingSession(Guid.TryParse(id, out guid) ? guid : Guid.NewGuid(), storeNumber);
             m_current = id;
             return id;
         }
@@ -37,6 +39,15 @@ namespace Brarito.KioskEngine.Environment
             return GetSession(m_current);
         }
 
+        public bool StartUserInteraction()
+        {
+            var current = GetCurrentSession();
+            if (current != null && current.Status == ShoppingSessionStatus.Open)
+                return false;
+            StartNewSession(current?.StoreNumber, null);
+            return true;
+        }
+
         /// <summary>
         /// A session is open until it ends (complete) or is abandoned; its cart holds the customer's e-mail, postal
         /// code and cart type.
@@ -44,13 +55,23 @@ namespace Brarito.KioskEngine.Environment
         private sealed class ShoppingSession : IShoppingSession, IShoppingCart
         {
             private readonly List<KeyValuePair<ShoppingSessionEventType, string>> m_events = new List<KeyValuePair<ShoppingSessionEventType, string>>();
+            private readonly ConcurrentDictionary<string, string> m_propertyBag = new ConcurrentDictionary<string, string>();
 
-            public ShoppingSession(string storeNumber)
+            public ShoppingSession(Guid id, string storeNumber)
             {
+                Id = id;
                 StoreNumber = storeNumber;
             }
 
+            public Guid Id { get; }
             public string StoreNumber { get; }
+            public long ReferenceNumber { get; private set; }
+            public bool AuthAcceptFlag { get; private set; }
+            public int AuthRuleId { get; private set; }
+            public decimal AuthAmount { get; private set; }
+            public bool SkipAuthRule { get; private set; }
+            public bool PlayPassPromptAccepted { get; set; }
+            public int PlayPassPointsEarned { get; set; }
             public string Email { get; private set; }
             public string PostalCode { get; private set; }
             public ShoppingCartType Type { get; private set; }
@@ -95,6 +116,35 @@ namespace Brarito.KioskEngine.Environment
             public void SetType(ShoppingCartType type)
             {
                 Type = type;
+            }
+
+            public void SetReferenceNumber(long referenceNumber)
+            {
+                ReferenceNumber = referenceNumber;
+            }
+
+            public void SetVariableAuthValues(bool authAcceptFlag, int authRuleId, decimal authAmount, bool skipAuthRule)
+            {
+                AuthAcceptFlag = authAcceptFlag;
+                AuthRuleId = authRuleId;
+                AuthAmount = authAmount;
+                SkipAuthRule = skipAuthRule;
+            }
+
+            public string GetPropertyBagEntry(string name)
+            {
+                string value;
+                return m_propertyBag.TryGetValue(name, out value) ? value : null;
+            }
+
+            public void SetPropertyBagEntry(string name, string value)
+            {
+                m_propertyBag[name] = value;
+            }
+
+            public void Commit(string reason)
+            {
+                AddEvent(ShoppingSessionEventType.ShoppingCartCommit, reason);
             }
         }
     }

@@ -361,6 +361,14 @@ namespace Brarito.Rental.Services.Controllers
 
     private static IAnalyticsService AnalyticsService => ServiceLocator.Instance.GetService<IAnalyticsService>();
 
+    /// <summary>
+    /// A login by the phone wallet's pass, which carries the customer's profile number.
+    /// </summary>
+    public static void StartLoginProcess(string vasIdentifier, WalletType walletType, Action<LoginType, ILoginResult> afterLoginAction)
+    {
+      StartLoginProcess(null, null, null, null, vasIdentifier, walletType, afterLoginAction);
+    }
+
     public static void StartLoginProcess(string emailAddress, System.Security.SecureString password, string phoneNumber,
       System.Security.SecureString pin, string customerProfileNumber, WalletType walletType, Action<LoginType, ILoginResult> afterLoginAction)
     {

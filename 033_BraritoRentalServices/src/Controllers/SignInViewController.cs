@@ -345,7 +345,7 @@ namespace Brarito.Rental.Services.Controllers
                 Task.Factory.StartNew(() =>
                     {
                         PersonalizationFunctions.StartLoginProcess(
-                        trackData: details.VasData,
+                        vasIdentifier: details.VasData,
                         walletType: details.TrackData.WalletType,
                         afterLoginAction: (loginType, loginResult) => afterMobilePassLoginAction(loginType, loginResult)
                     );

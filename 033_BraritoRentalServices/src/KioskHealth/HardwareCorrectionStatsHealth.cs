@@ -3,6 +3,7 @@ using Brarito.Core;
 using Brarito.HardwareServices.Proxy.ComponentModel;
 using Brarito.KioskEngine.ComponentModel;
 using Brarito.Rental.Model.KioskEvents;
+using KioskEvent = Brarito.Rental.Model.KioskEvent;
 using Brarito.Rental.Model.KioskHealth;
 using Brarito.Rental.Services.Configuration;
 

@@ -7,6 +7,7 @@ namespace Brarito.Rental.Services.KioskHealth
     using Brarito.Core;
     using Brarito.KioskEngine.ComponentModel;
     using Brarito.Rental.Model.KioskEvents;
+    using KioskEvent = Brarito.Rental.Model.KioskEvent;
     using Brarito.Rental.Services.Configuration;
 
     /// <summary>

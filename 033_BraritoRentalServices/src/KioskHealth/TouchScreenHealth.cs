@@ -7,6 +7,7 @@ namespace Brarito.Rental.Services.KioskHealth
     using Brarito.KioskEngine.ComponentModel.KioskServices;
     using Brarito.Rental.Model.Health;
     using Brarito.Rental.Model.KioskEvents;
+    using KioskEvent = Brarito.Rental.Model.KioskEvent;
     using Brarito.Rental.Model.KioskHealth;
     using Brarito.Rental.Services.Configuration;
 

@@ -76,8 +76,23 @@ namespace Brarito.KioskEngine.Environment
             bool shown = m_shown != null && PeekViewFrame() == m_shown;
             ViewFrameInstance top = Remove();
             if (top != null && shown)
+            {
                 Definition(top.ViewFrame.ViewName)?.OnLeave?.Invoke(top);
+                ViewStateChanged?.Invoke(this, new ViewStateChangedArgs { Type = ViewStateChangedType.RemovedFromScreen, FromView = top.ViewFrame.ViewName, ToView = Peek() });
+            }
             return top?.ViewFrame.ViewName;
+        }
+
+        public event EventHandler<ViewStateChangedArgs> ViewStateChanged;
+
+        public IViewFrameInstance PeekViewFrameByName(string viewName, out int index)
+        {
+            lock (m_stack)
+            {
+                int position = m_stack.FindLastIndex(frame => frame.ViewFrame.ViewName == viewName);
+                index = position < 0 ? -1 : m_stack.Count - 1 - position;
+                return position < 0 ? null : m_stack[position];
+            }
         }
 
         /// <summary>
@@ -118,8 +133,10 @@ namespace Brarito.KioskEngine.Environment
                 return;
             if (m_shown != null && m_shown != top && Stack.Contains(m_shown))
                 Definition(m_shown.ViewFrame.ViewName)?.OnLeave?.Invoke(m_shown);
+            string from = m_shown?.ViewFrame.ViewName;
             m_shown = top;
             m_lastShownView = top.ViewFrame.ViewName;
+            ViewStateChanged?.Invoke(this, new ViewStateChangedArgs { Type = ViewStateChangedType.VisibleChanged, FromView = from, ToView = m_lastShownView });
             m_criticalErrorShowing = false;
             m_analyticsProperties.Clear();
             Definition(top.ViewFrame.ViewName)?.OnEnter?.Invoke(top);
