@@ -26,9 +26,6 @@ namespace Brarito.Rental.Model.ProductAvailability { internal static class Names
 namespace Brarito.Rental.Model.Personalization.Transaction { internal static class NamespaceMarker { } }
 namespace Brarito.Rental.Engine { internal static class NamespaceMarker { } }
 namespace Brarito.REDS.Framework.Libraries.Environment { internal static class NamespaceMarker { } }
-namespace Brarito.KioskEngine.Environment.Messages { internal static class NamespaceMarker { } }
-namespace Brarito.KioskEngine.Environment.KioskServices { internal static class NamespaceMarker { } }
-namespace Brarito.KioskEngine.Environment.InstrumentationData { internal static class NamespaceMarker { } }
 namespace Brarito.KioskEngine.Configuration { internal static class NamespaceMarker { } }
 namespace Brarito.KioskEngine.ComponentModel.UserControls { internal static class NamespaceMarker { } }
 namespace Brarito.KioskEngine.ComponentModel.UI { internal static class NamespaceMarker { } }

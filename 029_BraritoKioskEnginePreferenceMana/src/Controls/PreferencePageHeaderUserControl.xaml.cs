@@ -74,9 +74,12 @@ namespace Brarito.KioskEngine.PreferenceManager.Controls
 
         #region Public Methods
 
-        public void SetStatusText(string value)
+        /// <summary>
+        /// Sets the status line on the UI thread (no text clears it); the task ends once it is shown.
+        /// </summary>
+        public System.Threading.Tasks.Task SetStatusText(string value = null)
         {
-            StatusText.Text = value;
+            return Dispatcher.InvokeAsync(() => StatusText.Text = value).Task;
         }
 
         /// <summary>

@@ -12,6 +12,7 @@ using Brarito.KioskEngine.PreferenceManager.Controls;
 using System.Linq;
 using Brarito.Rental.Services.KioskClientService.Subscriptions;
 using Brarito.Rental.Model.KioskClientService.Subscriptions;
+using KioskClientServiceSubscriptions = Brarito.KioskEngine.PreferenceManager.KioskClientServiceClient.Subscriptions.KioskClientServiceSubscriptions;
 
 namespace Brarito.KioskEngine.PreferenceManager.ProxyService
 {

@@ -1,5 +1,6 @@
 using Newtonsoft.Json;
 using Brarito.KioskEngine.ComponentModel.KioskServices;
+using PromotionIntentCode = Brarito.Rental.Model.PromotionIntentCode;
 using Brarito.KioskEngine.PreferenceManager.KioskClientServiceClient.TestData;
 using Brarito.KioskEngine.PreferenceManager.Preferences;
 using System;

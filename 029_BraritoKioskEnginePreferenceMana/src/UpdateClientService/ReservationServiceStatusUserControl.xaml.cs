@@ -5,6 +5,7 @@ using Brarito.Rental.Model;
 using Brarito.Rental.Model.Reservation;
 using Brarito.Rental.Model.UpdateClientService.Reservation;
 using Brarito.Rental.Services.App;
+using Error = Brarito.Rental.Model.Error;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -9,15 +9,7 @@ namespace Brarito.Rental.Model.Reservation
     {
     }
 
-    public class GetReservationsResponse : ApiServiceBaseResponse<List<IReservation>>
-    {
-    }
-
     public class GetReservableTitlesResponse : ApiServiceBaseResponse<List<ReservableTitle>>
-    {
-    }
-
-    public class CreateReservationResponse : ApiServiceBaseResponse<IReservationRequestResult>
     {
     }
 
@@ -61,5 +53,20 @@ namespace Brarito.Rental.Model.Reservation
         public decimal PurchasePrice { get; set; }
 
         public decimal OneNightRentalPrice { get; set; }
+    }
+}
+
+namespace Brarito.Rental.Model
+{
+    using Brarito.Rental.Model.Reservation;
+
+    // The engine API's reservation list and create responses, beside the rental model rather than with the
+    // reservation types, so that the preference manager's own response classes of these names (029) stay apart.
+    public class GetReservationsResponse : ApiServiceBaseResponse<List<IReservation>>
+    {
+    }
+
+    public class CreateReservationResponse : ApiServiceBaseResponse<IReservationRequestResult>
+    {
     }
 }

@@ -5,11 +5,11 @@ namespace Brarito.KioskEngine.PreferenceManager.KioskClientServiceClient.TestDat
 	/// <summary>Helps keep related data elements together, for example of a property in KCS TestData, the related UI element, the read action to update the UI after reading the value, etc</summary>
 	public class TestDataReadPropertyItem
 	{
-		public TestDataReadPropertyItem(string propertyName, Action<ReadTestDataValueResult> readSuccessAction, Action readFailureAction)
+		public TestDataReadPropertyItem(string propertyName, Action<ReadTestDataValueResult> readFromKCS, Action defaultAction)
 		{
 			PropertyName = propertyName;
-			ReadSuccessAction = readSuccessAction;
-			ReadFailAction = readFailureAction;
+			ReadSuccessAction = readFromKCS;
+			ReadFailAction = defaultAction;
 		}
 
 		public string PropertyName { get; set; }

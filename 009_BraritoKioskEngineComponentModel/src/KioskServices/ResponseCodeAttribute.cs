@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Reflection;
 
-namespace Brarito.KioskEngine.ComponentModel
+namespace Brarito.KioskEngine.ComponentModel.KioskServices
 {
     /// <summary>
     /// The error code a server gives for an enum field. A field without the attribute answers to its own name.
