@@ -2,6 +2,7 @@ using Brarito.Core;
 using Brarito.KioskEngine.ComponentModel;
 using Brarito.KioskServices.Proxy.ComponentModel;
 using Brarito.Rental.Model.Personalization;
+using ConfirmationStatus = Brarito.Rental.Model.Personalization.ConfirmationStatus;
 using System;
 using System.ComponentModel;
 using System.Drawing;

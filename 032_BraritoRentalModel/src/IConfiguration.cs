@@ -104,7 +104,7 @@ namespace Brarito.Rental.Model
         bool SendInventorySnapshotToKioskClientService { get; }
         bool SendMarketingApisToKioskClientService { get; }
         bool SendPromoCodeValidationToKioskClientService { get; }
-        bool SendReturnToKioskClientService { get; }
+        bool SendReturnToKioskClientService { get; set; }
         bool SendUpdateAccountToKioskClientService { get; }
 
         void SessionReload();
