@@ -24,6 +24,7 @@ using System.Threading.Tasks;
 using System.Web.UI.HtmlControls;
 
 using MaintenanceModeSource = Brarito.Rental.Model.MaintenanceModeSource;
+using Error = Brarito.KioskEngine.ComponentModel.Error;
 
 
 namespace Brarito.Rental.Services

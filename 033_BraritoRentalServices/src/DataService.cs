@@ -15,6 +15,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Threading;
+using Error = Brarito.KioskEngine.ComponentModel.Error;
 
 namespace Brarito.Rental.Services
 {

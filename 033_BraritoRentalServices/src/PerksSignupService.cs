@@ -16,6 +16,7 @@ namespace Brarito.Rental.Services
   using Brarito.Rental.UI.Controls;
   using Brarito.Rental.UI.Properties;
   using Brarito.Rental.UI.Views;
+  using Error = Brarito.KioskEngine.ComponentModel.Error;
 
   /// <summary>
   /// Singleton that runs the sign-up screens as a chain of continuations. Each Show* method sets

@@ -10,6 +10,7 @@ using Brarito.Rental.Model;
 using Brarito.Rental.Model.KioskClientService;
 using Brarito.Rental.Model.Personalization;
 using Brarito.Rental.Model.Session;
+using Error = Brarito.KioskEngine.ComponentModel.Error;
 
 namespace Brarito.Rental.Services.Marketing
 {

@@ -18,6 +18,7 @@ using Brarito.Rental.Services.Controllers;
 using Brarito.Rental.Services.UpdateClientService.Reservation;
 using Brarito.Rental.Services.UpdateClientService.Reservation.Models;
 using Timer = System.Timers.Timer;
+using Error = Brarito.Rental.Model.Error;
 
 namespace Brarito.Rental.Services.Reservations
 {

@@ -24,6 +24,7 @@ using Brarito.Rental.Model.ShoppingCart;
 using Brarito.Rental.Model.Transaction;
 using Brarito.Rental.Services.Session;
 using Brarito.Lua;
+using Error = Brarito.Rental.Model.Error;
 
 namespace Brarito.Rental.Services.KioskClientService.Transactions
 {
