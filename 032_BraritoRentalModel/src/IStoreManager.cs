@@ -8,7 +8,7 @@ namespace Brarito.Rental.Model
 
         string Banner { get; }
 
-        bool SellThru { get; }
+        bool SellThru { get; set; }
 
         bool CanSellUsed { get; }
 
@@ -16,7 +16,7 @@ namespace Brarito.Rental.Model
 
         bool CanSellUsedGames { get; }
 
-        decimal PurchasePrice { get; }
+        decimal PurchasePrice { get; set; }
 
         string ApplicationDataPath { get; }
 

@@ -15,7 +15,6 @@ namespace Brarito.Rental.Services.Inventory { internal static class NamespaceMar
 namespace Brarito.Rental.Services.Interfaces { internal static class NamespaceMarker { } }
 namespace Brarito.Rental.Services.Functions { internal static class NamespaceMarker { } }
 namespace Brarito.Rental.Services.Factories { internal static class NamespaceMarker { } }
-namespace Brarito.Rental.Services.Exceptions { internal static class NamespaceMarker { } }
 namespace Brarito.Rental.Services.DataAccess { internal static class NamespaceMarker { } }
 namespace Brarito.Rental.Services.Controllers.TextToSpeech { internal static class NamespaceMarker { } }
 namespace Brarito.Rental.Services.Container { internal static class NamespaceMarker { } }

@@ -25,10 +25,10 @@ namespace Brarito.KioskEngine.ComponentModel.KioskServices
         bool IsOnline { get; }
         bool StandAlone { get; }
         string ServerName { get; }
-        long ReferenceNumber { get; }
+        string ReferenceNumber { get; }
         string Email { get; }
-        string FirstName { get; }
-        string LastName { get; }
+        string FirstName { get; set; }
+        string LastName { get; set; }
         bool HasProfile { get; }
         bool IsRBI { get; }
         string AccountNumber { get; }

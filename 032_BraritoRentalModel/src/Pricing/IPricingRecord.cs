@@ -11,11 +11,11 @@ namespace Brarito.Rental.Model.Pricing
 		TitleType TitleType { get; set; }
 		long ProductPricingId { get; set; }
 		int? PriceSetId { get; set; }
-		int InitialDays { get; set; }
+		int? InitialDays { get; set; }
 		decimal InitialNight { get; set; }
 		decimal ExtraNight { get; set; }
-		decimal DefaultInitialNightPrice { get; set; }
-		decimal DefaultExtraNightPrice { get; set; }
+		decimal? DefaultInitialNightPrice { get; set; }
+		decimal? DefaultExtraNightPrice { get; set; }
 		int NonReturnDays { get; set; }
 		decimal NonReturn { get; set; }
 		decimal ExpirationPrice { get; set; }

@@ -8,11 +8,11 @@ namespace Brarito.Rental.Model.Pricing
 		public TitleType TitleType { get; set; }
 		public long ProductPricingId { get; set; }
 		public int? PriceSetId { get; set; }
-		public int InitialDays { get; set; }
+		public int? InitialDays { get; set; }
 		public decimal InitialNight { get; set; }
 		public decimal ExtraNight { get; set; }
-		public decimal DefaultInitialNightPrice { get; set; }
-		public decimal DefaultExtraNightPrice { get; set; }
+		public decimal? DefaultInitialNightPrice { get; set; }
+		public decimal? DefaultExtraNightPrice { get; set; }
 		public int NonReturnDays { get; set; }
 		public decimal NonReturn { get; set; }
 		public decimal ExpirationPrice { get; set; }

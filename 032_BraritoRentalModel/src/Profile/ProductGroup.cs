@@ -12,6 +12,11 @@ namespace Brarito.Rental.Model.Profile
 		public long ProductGroupId { get; set; }
 		public string ProductGroupName { get; set; }
 		public int ProductGroupTypeId { get; set; }
+
+		/// <summary>
+		/// The group's place in the browse order the kiosk loads (0 first).
+		/// </summary>
+		public int SortOrderPosition { get; set; }
 		public List<long> ProductIds { get; set; }
 	}
 }

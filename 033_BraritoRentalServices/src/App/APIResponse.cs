@@ -22,6 +22,11 @@ namespace Brarito.Rental.Services.App
 
 		public List<Error> Errors { get; set; } = new List<Error>();
 		public HttpRequestMessage HttpRequest { get; set; }
+
+		/// <summary>
+		/// The server that answered: the host the body names, else the host the request went to.
+		/// </summary>
+		public string HostName => (Response as Brarito.Rental.Model.BaseResponse)?.HostName ?? HttpRequest?.RequestUri?.Host;
 		public HttpResponseMessage HttpResponse { get; set; }
 		public T Response { get; set; }
 		public string RequestContent { get; set; }

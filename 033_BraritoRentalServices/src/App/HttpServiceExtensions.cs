@@ -21,6 +21,14 @@ namespace Brarito.Rental.Services.App
             return httpService.GenerateRequest(baseUrl, controller, body, method, headers, bodyIsFormUrlEncoded);
         }
 
+        /// <summary>
+        /// Sends the request, logging payload as the request's content.
+        /// </summary>
+        public static System.Threading.Tasks.Task<APIResponse<T>> SendRequestAsync<T>(this IHttpService httpService, HttpRequestMessage request, int? timeout, object payload)
+        {
+            return httpService.SendRequestAsync<T>(request, timeout, originalRequestObject: payload);
+        }
+
         public static HttpRequestMessage GenerateRequest(this IHttpService httpService, string httpServiceUrl, string requestUri, object content, HttpMethod method)
         {
             return httpService.GenerateRequest(httpServiceUrl, requestUri, content, method, null, false);

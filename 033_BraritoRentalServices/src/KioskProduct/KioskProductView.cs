@@ -404,8 +404,8 @@ namespace Brarito.Rental.Services.KioskProduct
     /// finally the requested sort.
     /// </summary>
     public List<IKioskProduct> GetProducts(BrowseViewFilter browseFilter, TitleFamily titleFamily,
-        TitleType titleType, BrowseSort browseSort, long? genreFilter, long? ratingFilter, List<long> include, List<long> exclude,
-        bool isADAView, decimal? priceRangeLow, decimal? priceRangeHigh, string studio = null, List<TitleType> excludeTitleTypes = null, bool excludeDiscountRestriction = false)
+        TitleType titleType, BrowseSort browseSort, long? genreFilter = null, long? ratingFilter = null, List<long> include = null, List<long> exclude = null,
+        bool isADAView = false, decimal? priceRangeLow = null, decimal? priceRangeHigh = null, string studio = null, List<TitleType> excludeTitleTypes = null, bool excludeDiscountRestriction = false)
     {
       List<ITitleProduct> list = new List<ITitleProduct>();
       list = FilterByTitleFamily(browseFilter, titleFamily, new List<TitleType>() { titleType }, list);

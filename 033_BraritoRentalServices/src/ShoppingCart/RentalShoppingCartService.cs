@@ -434,7 +434,7 @@ namespace Brarito.Rental.Services.ShoppingCart
                                 {
                                     // The status is copied only when the result carries one.
                                     // Otherwise the item keeps its current status.
-                                    titleItemFound.Status = (short)eachBarcodeForProductResult.Status;
+                                    titleItemFound.Status = (LineItemStatus)eachBarcodeForProductResult.Status;
                                 }
                             }
                         }

@@ -26,6 +26,14 @@ namespace Brarito.Rental.Model.KioskClientService.CustomerProfile
         public KioskRecommendedTitles Recommendations { get; set; }
         public List<KioskStoredPromoCode> PromoCodes { get; set; }
         public List<AcceptedOffer> AcceptedOffers { get; set; }
+
+        /// <summary>
+        /// Masks the customer's profile number, name, e-mail and phone for the log.
+        /// </summary>
+        public void ScrubData()
+        {
+            Customer?.ScrubData();
+        }
     }
 
     public class KioskCustomer
@@ -37,6 +45,15 @@ namespace Brarito.Rental.Model.KioskClientService.CustomerProfile
         public bool? PromptForPerks { get; set; }
         public bool? PromptForEarlyId { get; set; }
         public bool? TextClubEnabled { get; set; }
+
+        public void ScrubData()
+        {
+            var helper = new Brarito.Core.ObfuscationHelper();
+            CPN = helper.ObfuscateStringData(CPN, 1, 1);
+            FirstName = helper.ObfuscateStringData(FirstName, 1, 0);
+            LoginEmail = helper.ObfuscateStringData(LoginEmail, 1, 0);
+            MobilePhoneNumber = helper.ObfuscateStringData(MobilePhoneNumber, 1, 1);
+        }
     }
 
     public class KioskLoyalty
@@ -58,10 +75,10 @@ namespace Brarito.Rental.Model.KioskClientService.CustomerProfile
 
     public class KioskSubscription
     {
-        public string CustomerSubscriptionId { get; set; }
+        public long CustomerSubscriptionId { get; set; }
         public string SubscriptionId { get; set; }
         public string SubscriptionPlanId { get; set; }
-        public string CampaignId { get; set; }
+        public long CampaignId { get; set; }
         public string SubscriptionTier { get; set; }
         public DateTime? EndDate { get; set; }
         public string status { get; set; }

@@ -35,5 +35,7 @@ namespace Brarito.Rental.Model.KioskClientService.Kiosk
         public bool IsDual { get; set; }
 
         public string Label { get; set; }
+
+        public decimal DistanceMiles { get; set; }
     }
 }

@@ -14,7 +14,7 @@ namespace Brarito.Rental.Model.KioskClientService.Products
 
     public class SortOrder
     {
-        public int ProductGroupId { get; set; }
+        public long ProductGroupId { get; set; }
 
         public int ForecastedRents { get; set; }
 

@@ -11,6 +11,8 @@ namespace Brarito.Rental.Model.KioskClientService.Utilities
 
     public interface IGetQRCodeResponse
     {
+        bool Success { get; }
+
         string QRCodeBitmapBase64String { get; set; }
     }
 }

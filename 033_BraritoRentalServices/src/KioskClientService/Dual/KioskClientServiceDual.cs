@@ -143,7 +143,7 @@
 
                 LogHelper.Instance.Log($"{nameof(KioskClientServiceDual)}.{nameof(Refresh)} - sending request of {identification.ToJson()}");
 
-                var result = ExecuteWebRequest<RefreshResponse>(new Uri($"{KioskClientServiceBaseUrl}/{_apiPath}/refresh"), identification, "POST", Configuration.Configuration.Instance.KioskSession.Dual.RefreshTimeout);
+                var result = ExecuteWebRequest<RefreshResponse>(new Uri($"{KioskClientServiceBaseUrl}/{_apiPath}/refresh"), identification, "POST", Services.Configuration.Configuration.Instance.KioskSession.Dual.RefreshTimeout);
 
                 LogHelper.Instance.Log($"{nameof(KioskClientServiceDual)}.{nameof(Refresh)} - response: {result.ToJson()}");
 
@@ -197,7 +197,7 @@
 
                 LogHelper.Instance.Log($"{nameof(KioskClientServiceDual)}.UpdateTitle - sending request of {identification.ToJson()}");
 
-                var result = ExecuteWebRequest<UpdateTitlesResponse>(new Uri($"{KioskClientServiceBaseUrl}/{_apiPath}/updatetitles"), identification, "POST", Configuration.Configuration.Instance.KioskSession.Dual.UpdateTitlesTimeout);
+                var result = ExecuteWebRequest<UpdateTitlesResponse>(new Uri($"{KioskClientServiceBaseUrl}/{_apiPath}/updatetitles"), identification, "POST", Services.Configuration.Configuration.Instance.KioskSession.Dual.UpdateTitlesTimeout);
 
                 switch (result.ExceptionStatus)
                 {
@@ -249,7 +249,7 @@
 
                 LogHelper.Instance.Log($"{nameof(KioskClientServiceDual)}.{nameof(InStockInOther)} - sending request of {identification.ToJson()}");
 
-                var result = ExecuteWebRequest<InStockInOtherResponse>(new Uri($"{KioskClientServiceBaseUrl}/{_apiPath}/instockinother"), identification, "POST", Configuration.Configuration.Instance.KioskSession.Dual.InStockInOtherTimeout);
+                var result = ExecuteWebRequest<InStockInOtherResponse>(new Uri($"{KioskClientServiceBaseUrl}/{_apiPath}/instockinother"), identification, "POST", Services.Configuration.Configuration.Instance.KioskSession.Dual.InStockInOtherTimeout);
 
                 LogHelper.Instance.Log($"{nameof(KioskClientServiceDual)}.{nameof(InStockInOther)} - response: {result.ToJson()}");
 

@@ -395,7 +395,7 @@ namespace Brarito.Rental.Services.KioskClientService.Inventory
                 Brarito.Core.LogHelper.Instance.Log("KioskClientServiceInventory.KioskTitlesCount - sending request of {0}", message.ToJson());               
                 
                 // Execute the API request
-                var apiWebRequest = ExecuteWebRequest<KioskTitlesCountResponse>(new System.Uri(KioskClientServiceBaseUrl + "/" + _apiPath + "/kiosktitlescount"), message, "POST", Configuration.Configuration.Instance.KioskSession.Inventory.KioskTitlesCountTimeout);
+                var apiWebRequest = ExecuteWebRequest<KioskTitlesCountResponse>(new System.Uri(KioskClientServiceBaseUrl + "/" + _apiPath + "/kiosktitlescount"), message, "POST", Services.Configuration.Configuration.Instance.KioskSession.Inventory.KioskTitlesCountTimeout);
                 // The raw web result object is logged here, not the request or response JSON as in
                 // the other calls.
                 Brarito.Core.LogHelper.Instance.Log("KioskClientServiceInventory.KioskTitlesCount - api response: {0}", apiWebRequest);

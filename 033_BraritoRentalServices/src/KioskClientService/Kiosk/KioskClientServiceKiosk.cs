@@ -58,7 +58,7 @@ namespace Brarito.Rental.Services.KioskClientService.Kiosk
                 var data = new { response.MessageId, KioskId = kioskId };
                 LogHelper.Instance.Log($"KioskClientServiceKiosk.GetNearbyKiosks - sending request of {data.ToJson()}");
                 var web_result = ExecuteWebRequest<KioskClientServiceNearbyKiosksResponse>(new Uri(KioskClientServiceBaseUrl + $"/{_apiPath}/nearby"),
-                    data, "POST", Configuration.Configuration.Instance.KioskSession.Kiosk.NearbyKiosksTimeout);
+                    data, "POST", Services.Configuration.Configuration.Instance.KioskSession.Kiosk.NearbyKiosksTimeout);
                 LogHelper.Instance.Log("KioskClientServiceKiosk.GetNearbyKiosks - response: " + web_result.ToJson());
                 // Kiosks are copied only when the web status is Success. Otherwise the list stays
                 // empty and Error holds the status.

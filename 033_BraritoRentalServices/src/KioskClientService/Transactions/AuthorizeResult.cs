@@ -17,7 +17,7 @@ namespace Brarito.Rental.Services.KioskClientService.Transactions
         public string ServerName { get; set; }
         public string Response { get; set; }
         public string Email { get; set; }
-        public long ReferenceNumber { get; set; }
+        public string ReferenceNumber { get; set; }
         public bool HasProfile { get; set; }
         public bool IsRBI { get; set; }
         public string FirstName { get; set; }

@@ -48,6 +48,10 @@ namespace Brarito.Rental.Services.KioskClientService.Transactions
 
 	public class ReturnResult : BaseResponse, IReturnResult, IMessageScrub
 	{
+		public DateTime? AdjustedReturnDate { get; set; }
+
+		public string ErrorCode => Errors?.Count > 0 ? Errors[0].Code : null;
+
 		/// <summary>
 		/// Nothing is scrubbed, so this result is logged exactly as received.
 		/// </summary>

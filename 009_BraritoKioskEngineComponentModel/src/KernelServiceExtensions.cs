@@ -1,0 +1,16 @@
+using System.Collections.Generic;
+using Brarito.Core;
+
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public static class KernelServiceExtensions
+    {
+        /// <summary>
+        /// The items as a Lua array of the running kernel (1, 2, ...); null without a kernel or items.
+        /// </summary>
+        public static object ToLuaTable<T>(this IEnumerable<T> items)
+        {
+            return ServiceLocator.Instance.GetService<IKernelService>()?.ToLuaTable(items);
+        }
+    }
+}
