@@ -26,5 +26,21 @@ namespace Brarito.KioskEngine.ComponentModel
         void ToggleTouchScreen();
         TouchScreenState TouchScreenStatus();
         string TouchScreenDriver();
+
+        /// <summary>
+        /// Whether a track data service is registered, and the kind the last one that went away was.
+        /// </summary>
+        bool IsTrackDataServiceRegistered { get; }
+        bool PreviousTrackDataServiceWasDeviceServiceTrackDataService { get; }
+        bool PreviousTrackDataServiceWasClassicTrackDataService { get; }
+
+        /// <summary>
+        /// Called when card reader detection finds a reader, loses one (with the track data service it had), finds
+        /// the reader tampered, or the engine finds its database corrupt.
+        /// </summary>
+        void RegisterCardReaderConnectedCallback(System.Action callback);
+        void RegisterCardReaderDisconnectedCallback(System.Action<ITrackDataService> callback);
+        void RegisterTamperedCardReaderCallback(System.Action callback);
+        void RegisterCorruptDbCallback(System.Action callback);
     }
 }

@@ -14,3 +14,18 @@ namespace Brarito.KioskEngine.ComponentModel
         }
     }
 }
+
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public static class ResourceBundleServiceExtensions
+    {
+        /// <summary>
+        /// The active bundle's manifest, for callers that take it as an out value.
+        /// </summary>
+        public static void GetManifest(this IResourceBundleService resourceBundleService, out Brarito.REDS.Framework.IManifestInfo manifestInfo)
+        {
+            manifestInfo = null;
+            resourceBundleService.GetManifest(ref manifestInfo);
+        }
+    }
+}

@@ -65,5 +65,8 @@ namespace Brarito.HardwareServices.Proxy.ComponentModel
         ErrorList ResetTouchScreenController(HardwareEventHandler eventHandler, HardwareStatusChangeHandler statusChangeHandler, out string jobId);
         ErrorList PowerCycleRouter(HardwareEventHandler eventHandler, HardwareStatusChangeHandler statusChangeHandler, out string jobId);
         ErrorList IRHardwareInstalled(out DateTime? installDate);
+        ErrorList SupportsRouterReset(out bool isSupported);
+        ErrorList GetHardwareCorrectionStats(out System.Collections.ObjectModel.ReadOnlyCollection<IHardwareCorrectionStatistic> stats);
+        ErrorList RemoveHardwareCorrectionStats(HardwareEventHandler eventHandler, HardwareStatusChangeHandler statusChangeHandler, out string jobId);
     }
 }

@@ -29,11 +29,51 @@ namespace Brarito.KioskEngine.Environment
             return new ValidateVersionModel { IsCompatible = IsConnectedToDeviceService };
         }
 
+        /// <summary>
+        /// Shuts the simulated service down unless the registered check holds it back (force overrides it).
+        /// </summary>
         public bool ShutDownDeviceService(bool force, ShutDownReason reason)
         {
+            if (!force && m_canShutDown != null && !m_canShutDown())
+                return false;
             IsConnectedToDeviceService = false;
+            DeviceServiceShutDownInfo = new DeviceServiceShutDownInfo { ShutDownReason = reason, ShutDownTime = DateTime.Now };
             return true;
         }
+
+        public bool SupportsVas { get; set; }
+
+        public DeviceServiceShutDownInfo DeviceServiceShutDownInfo { get; private set; }
+
+        /// <summary>
+        /// Whether the simulated card is still in the reader.
+        /// </summary>
+        public bool CardInserted { get; set; }
+
+        public void CheckDeviceActivation()
+        {
+        }
+
+        public void CheckDeviceStatus()
+        {
+        }
+
+        public void ReportAuthorizeResult(bool success)
+        {
+            LogHelper.Instance.Log("Simulated device service: authorize result {0}.", success);
+        }
+
+        public void RegisterOnDeviceServiceCanShutDownHandler(Func<bool> canShutDown)
+        {
+            m_canShutDown = canShutDown;
+        }
+
+        public void GetCardInsertedStatus(Action<GetCardInsertedStatusResponseEvent> complete)
+        {
+            complete?.Invoke(new GetCardInsertedStatusResponseEvent { CardInsertedStatus = CardInserted ? DeviceService.ComponentModel.InsertedStatus.Inserted : DeviceService.ComponentModel.InsertedStatus.Removed });
+        }
+
+        private Func<bool> m_canShutDown;
 
         public void SendTamperedCardReaderKioskAlertMessage()
         {

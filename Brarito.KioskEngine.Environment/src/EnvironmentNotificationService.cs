@@ -39,8 +39,61 @@ namespace Brarito.KioskEngine.Environment
         /// </summary>
         public void DetectCardReaderAndRegisterTrackDataService()
         {
-            HasValidCardReader = CardReaderDetector.IsUSBCardReaderAttached() || (ServiceLocator.Instance.GetService<IDeviceServiceClientHelper>()?.IsCardReaderConnected ?? false);
+            bool usbReader = CardReaderDetector.IsUSBCardReaderAttached();
+            var deviceService = ServiceLocator.Instance.GetService<IDeviceServiceClientHelper>();
+            bool hadReader = HasValidCardReader;
+            HasValidCardReader = usbReader || (deviceService?.IsCardReaderConnected ?? false);
             LogHelper.Instance.Log("Card reader found: {0}", HasValidCardReader);
+            if (deviceService?.IsCardReaderTampered ?? false)
+                m_tamperedCardReader?.Invoke();
+            if (usbReader && !IsTrackDataServiceRegistered)
+                ServiceLocator.Instance.AddService(typeof(ITrackDataService), new CardDataReader.ClassicTrackDataService());
+            if (HasValidCardReader && !hadReader)
+                m_cardReaderConnected?.Invoke();
+            if (!HasValidCardReader && IsTrackDataServiceRegistered)
+            {
+                var previous = ServiceLocator.Instance.GetService<ITrackDataService>();
+                PreviousTrackDataServiceWasDeviceServiceTrackDataService = previous is ComponentModel.TrackData.IDeviceServiceTrackDataService;
+                PreviousTrackDataServiceWasClassicTrackDataService = previous is ComponentModel.TrackData.IClassicTrackDataService;
+                ServiceLocator.Instance.RemoveService(typeof(ITrackDataService));
+                m_cardReaderDisconnected?.Invoke(previous);
+            }
+        }
+
+        public bool IsTrackDataServiceRegistered
+        {
+            get { return ServiceLocator.Instance.GetService<ITrackDataService>() != null; }
+        }
+
+        public bool PreviousTrackDataServiceWasDeviceServiceTrackDataService { get; private set; }
+        public bool PreviousTrackDataServiceWasClassicTrackDataService { get; private set; }
+
+        private System.Action m_cardReaderConnected;
+        private System.Action<ITrackDataService> m_cardReaderDisconnected;
+        private System.Action m_tamperedCardReader;
+        private System.Action m_corruptDb;
+
+        public void RegisterCardReaderConnectedCallback(System.Action callback)
+        {
+            m_cardReaderConnected = callback;
+        }
+
+        public void RegisterCardReaderDisconnectedCallback(System.Action<ITrackDataService> callback)
+        {
+            m_cardReaderDisconnected = callback;
+        }
+
+        public void RegisterTamperedCardReaderCallback(System.Action callback)
+        {
+            m_tamperedCardReader = callback;
+        }
+
+        /// <summary>
+        /// The engine's stores are files it rewrites whole, so nothing here finds one corrupt; the callback is kept.
+        /// </summary>
+        public void RegisterCorruptDbCallback(System.Action callback)
+        {
+            m_corruptDb = callback;
         }
 
         public void LaunchSecureBrowser(Dictionary<string, string> approvedUrls, NavigateUrlCallback navigateUrlCallback)

@@ -52,6 +52,13 @@ namespace DeviceService.ComponentModel
         UserCancel
     }
 
+    public enum InsertedStatus
+    {
+        Unknown,
+        Inserted,
+        Removed
+    }
+
     /// <summary>
     /// Why a card read is stopped.
     /// </summary>

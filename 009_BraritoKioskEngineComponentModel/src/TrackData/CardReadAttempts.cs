@@ -40,5 +40,15 @@ namespace Brarito.KioskEngine.ComponentModel.TrackData
         void Add(ICardReadAttempt attempt);
         ICardReadAttempt GetMostRecent();
         ICardReadAttempt GetByCardReadJobCommandRequestId(Guid? requestId);
+
+        /// <summary>
+        /// Whether the session's reads tell a chip read from a fallback swipe (a chip read was asked for).
+        /// </summary>
+        bool SupportsTechnicalFallbackTracking { get; }
+
+        /// <summary>
+        /// Whether a read of the session fell back from the chip to the stripe.
+        /// </summary>
+        bool IsInTrackableTechnicalFallback { get; }
     }
 }

@@ -43,3 +43,14 @@ namespace Brarito.KioskEngine.ComponentModel.TrackData
     {
     }
 }
+
+namespace Brarito.KioskEngine.ComponentModel.TrackData
+{
+    /// <summary>
+    /// The certificate card data is encrypted with; RefreshCertificate fetches the current one.
+    /// </summary>
+    public interface ITrackDataEncryptionService
+    {
+        void RefreshCertificate();
+    }
+}

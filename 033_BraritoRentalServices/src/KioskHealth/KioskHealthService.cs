@@ -103,7 +103,7 @@ namespace Brarito.Rental.Services.KioskHealth
         /// </summary>
         private void ReadConfiguration()
         {
-            _kioskHealthActive = Configuration.Configuration.Instance.Current.KioskHealth.KioskHealthActive;
+            _kioskHealthActive = Services.Configuration.Configuration.Instance.Current.KioskHealth.KioskHealthActive;
             LogHelper.Instance.Log("KioskHealthService Active {0}", _kioskHealthActive);
         }
     }

@@ -415,7 +415,7 @@ namespace Brarito.Rental.Services.KioskHealth
         {
             // These values are read on Start and Restart only. Changes to the settings take effect
             // on the next Restart.
-            var section = Configuration.Configuration.Instance.Current.KioskHealth;
+            var section = Services.Configuration.Configuration.Instance.Current.KioskHealth;
             _routerActive = section.RouterActive;
             _routerReporting = section.RouterReporting;
             _routerHealing = section.RouterHealing;

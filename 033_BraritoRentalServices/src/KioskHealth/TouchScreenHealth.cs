@@ -454,7 +454,7 @@ namespace Brarito.Rental.Services.KioskHealth
         /// </summary>
         private void ReadConfiguration()
         {
-            var section = Configuration.Configuration.Instance.Current.KioskHealth;
+            var section = Services.Configuration.Configuration.Instance.Current.KioskHealth;
             _touchScreenActive = section.TouchScreenActive;
             _touchScreenReporting = section.TouchScreenReporting;
             _touchScreenHealing = section.TouchScreenHealing;

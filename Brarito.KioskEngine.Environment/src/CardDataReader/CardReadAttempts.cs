@@ -15,6 +15,8 @@ namespace Brarito.KioskEngine.Environment.CardDataReader
         public bool AttemptedCancel { get; set; }
         public ITrackData TrackData { get; set; }
         public IAuthorizeResult AuthorizeResult { get; set; }
+        public DeviceService.ComponentModel.DeviceInputType DeviceInputType { get; set; }
+        public DateTime? StartDateTime { get; set; }
     }
 
     /// <summary>
@@ -47,6 +49,16 @@ namespace Brarito.KioskEngine.Environment.CardDataReader
             {
                 return _attempts.LastOrDefault(a => a.CardReadJobCommandRequestId == requestId);
             }
+        }
+
+        public bool SupportsTechnicalFallbackTracking
+        {
+            get { lock (_attempts) return _attempts.OfType<CardReadAttempt>().Any(a => a.DeviceInputType.HasFlag(DeviceService.ComponentModel.DeviceInputType.EMV)); }
+        }
+
+        public bool IsInTrackableTechnicalFallback
+        {
+            get { lock (_attempts) return _attempts.Any(a => a.TrackData?.IsInTechnicalFallback ?? false); }
         }
 
         public IEnumerator<ICardReadAttempt> GetEnumerator()

@@ -141,5 +141,8 @@ namespace Brarito.KioskEngine.Environment
 
         public int GetTimeout(string timeoutType, int defaultTimeout) { return defaultTimeout; }
         public void TTSRepeatSequence() { }
+        public event AudioDeviceConnectionChanged OnAudioDeviceConnectionChanged;
+        public void ClearOnAudioDeviceConnectionChanged() { OnAudioDeviceConnectionChanged = null; }
+        public void ClearAudioDeviceConnected() { }
     }
 }

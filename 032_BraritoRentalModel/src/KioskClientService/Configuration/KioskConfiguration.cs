@@ -106,6 +106,32 @@ namespace Brarito.Rental.Model.KioskClientService.Configuration
     {
         public bool KioskHealthActive { get; set; }
 
+        public bool RouterActive { get; set; }
+
+        public bool RouterReporting { get; set; }
+
+        public bool RouterHealing { get; set; }
+
+        public int RouterResetRetryMinutes { get; set; }
+
+        public int RouterResetAfterXMessageFailures { get; set; }
+
+        public int RouterResetMaxAttempts { get; set; }
+
+        public bool TouchScreenActive { get; set; }
+
+        public bool TouchScreenReporting { get; set; }
+
+        public bool TouchScreenHealing { get; set; }
+
+        public string TouchScreenStartCheck { get; set; }
+
+        public string TouchScreenEndCheck { get; set; }
+
+        public int TouchScreenInActivity { get; set; }
+
+        public int TouchScreenResetsToAlert { get; set; }
+
         public int KioskEventsUnloadInterval { get; set; }
 
         public bool ArcusActive { get; set; }

@@ -6,7 +6,7 @@ using Brarito.Rental.Model;
 using Brarito.Rental.Model.KioskClientService.Transactions;
 using Brarito.Rental.Model.ShoppingCart;
 
-namespace Brarito.Rental.Services.KioskClientService.Transactions
+namespace Brarito.Rental.Services
 {
     /// <summary>
     /// Builds the transaction message's cart from the rental shopping cart.
