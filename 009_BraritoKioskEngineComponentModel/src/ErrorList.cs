@@ -6,6 +6,14 @@ namespace Brarito.KioskEngine.ComponentModel
     public class ErrorList : List<Error>
     {
         /// <summary>
+        /// Whether an entry has that code.
+        /// </summary>
+        public bool ContainsCode(string code)
+        {
+            return Exists(error => error.Code == code);
+        }
+
+        /// <summary>
         /// The entries that are errors, not warnings.
         /// </summary>
         public int ErrorCount

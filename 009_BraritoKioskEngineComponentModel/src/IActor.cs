@@ -12,6 +12,11 @@ namespace Brarito.KioskEngine.ComponentModel
 
         string Name { get; set; }
         object Tag { get; set; }
+
+        /// <summary>
+        /// The WPF view the actor shows, for actors of WPF views; null otherwise.
+        /// </summary>
+        System.Windows.FrameworkElement WPFFrameworkElement { get; }
         int X { get; set; }
         int Y { get; set; }
         int Width { get; set; }

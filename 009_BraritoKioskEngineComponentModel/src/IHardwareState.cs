@@ -5,6 +5,12 @@ namespace Brarito.KioskEngine.ComponentModel
     /// </summary>
     public interface IHardwareState
     {
+        /// <summary>
+        /// Whether the state has been read from the HAL; Initialize reads it, Refresh reads it again.
+        /// </summary>
+        bool IsInitialized { get; }
+        void Initialize();
+        void Refresh();
         int CurrentCameraGeneration { get; }
         int BarcodeDecoder { get; }
         HardwareServices.AirExchangerStatus ExchangerStatus { get; }

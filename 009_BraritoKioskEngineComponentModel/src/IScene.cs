@@ -19,6 +19,7 @@ namespace Brarito.KioskEngine.ComponentModel
         IActor CreateActor();
         IActor GetActor(string name);
         IEnumerable<IActor> GetActorByTag(string tag);
+        IActor GetActorByNameAndTag(string name, string tag);
         IActor GetActorByTabOrder(int tabOrder);
         void AddFirst(IActor actor);
         void AddLast(IActor actor);

@@ -4,6 +4,10 @@ namespace Brarito.KioskEngine.ComponentModel
     {
         int? Period { get; set; }
         int? DueTime { get; set; }
+        /// <summary>
+        /// Whether the timer is running.
+        /// </summary>
+        bool Enabled { get; }
         void Start();
         void Stop();
     }

@@ -21,6 +21,6 @@ namespace Brarito.KioskEngine.ComponentModel
     {
         IViewFrame ViewFrame { get; }
         Guid Id { get; }
-        object Parameter { get; }
+        object Parameter { get; set; }
     }
 }

@@ -11,6 +11,7 @@ namespace Brarito.KioskEngine.ComponentModel
         IgnoreSize = 4,
         PreserveAspectRatio = 8,
         Sharpen = 16,
-        ResourceError = 32
+        ResourceError = 32,
+        Error = 64
     }
 }

@@ -57,14 +57,4 @@ namespace Brarito.BrokerServices.Proxy.ComponentModel
     {
         bool Success { get; set; }
     }
-
-    /// <summary>
-    /// A disc of a reservation picked up, with its vend status.
-    /// </summary>
-    public interface IProductItem
-    {
-        string Barcode { get; set; }
-        bool MultiDisc { get; set; }
-        Brarito.KioskEngine.ComponentModel.LineItemStatus Status { get; set; }
-    }
 }

@@ -132,6 +132,8 @@ namespace Brarito.KioskEngine.Environment
 
             public bool IsRunning { get; private set; }
 
+            public bool Enabled => IsRunning;
+
             public int? Period
             {
                 get { return m_period; }

@@ -26,10 +26,10 @@ namespace Brarito.KioskEngine.ComponentModel.KioskServices
         bool StandAlone { get; }
         string ServerName { get; }
         string ReferenceNumber { get; }
-        string Email { get; }
+        string Email { get; set; }
         string FirstName { get; set; }
         string LastName { get; set; }
-        bool HasProfile { get; }
+        bool HasProfile { get; set; }
         bool IsRBI { get; }
         string AccountNumber { get; }
         string CustomerProfileNumber { get; }

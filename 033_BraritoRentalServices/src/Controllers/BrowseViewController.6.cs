@@ -51,7 +51,7 @@ namespace Brarito.Rental.Services.Controllers
       // product is added only after a valid address is entered.
       if (string.IsNullOrEmpty(comingSoonOptInInfo.EmailAddress))
       {
-        BaseViewController.OrchestrationService.ViewShow("keyboard_email_coming_soon_view", new KeyboardInfo()
+        OrchestrationService.ViewShow("keyboard_email_coming_soon_view", new KeyboardInfo()
         {
           MaxLength = 64,
           KeyboardText = comingSoonOptInInfo.EmailAddress,
@@ -93,7 +93,7 @@ namespace Brarito.Rental.Services.Controllers
         return;
       // The culture is set before any Resources text is read below, so labels come out in the
       // session's language.
-      BaseViewController.OrchestrationService.SetCurrentUICulture();
+      OrchestrationService.SetCurrentUICulture();
       BrowseControlModel browseControlModel = new BrowseControlModel();
       browseControlModel.OnAddBrowseItemModel += new BrowseItemModelEvent(BrowseProductControl_OnAddDisplayProductModel);
       browseControlModel.BackgroundColor = Colors.Transparent;
@@ -249,7 +249,7 @@ namespace Brarito.Rental.Services.Controllers
               {
                 Name = product.ProductName,
                 Data = (object) shoppingCartItem,
-                Image = BaseViewController.OrchestrationService.GetProductBitmapImage(product)
+                Image = OrchestrationService.GetProductBitmapImage(product)
               };
               displayProductModel.ConfigureForMiniCart();
               // In title marketing mode the first item, with sequence Zero, cannot be cancelled
@@ -391,7 +391,7 @@ namespace Brarito.Rental.Services.Controllers
             DisplayProductWithPriceModel con = new DisplayProductWithPriceModel();
             ((BrowseItemModel) con).Name = kioskProduct.ProductName;
             ((BrowseItemModel) con).Data = (object) kioskProduct;
-            con.Image = BaseViewController.OrchestrationService.GetProductBitmapImage(kioskProduct);
+            con.Image = OrchestrationService.GetProductBitmapImage(kioskProduct);
             con.LockAspectRatio = true;
             con.Header = title;
             con.DisplayProductModelConstants = displayProductConstants;
@@ -403,7 +403,7 @@ namespace Brarito.Rental.Services.Controllers
             DisplayProductWithPriceModel con = new DisplayProductWithPriceModel();
             ((BrowseItemModel) con).Name = kioskProduct.ProductName;
             ((BrowseItemModel) con).Data = (object) kioskProduct;
-            con.Image = BaseViewController.OrchestrationService.GetProductBitmapImage(kioskProduct);
+            con.Image = OrchestrationService.GetProductBitmapImage(kioskProduct);
             con.LockAspectRatio = true;
             con.Header = title;
             con.DisplayProductModelConstants = displayProductConstants;
@@ -416,7 +416,7 @@ namespace Brarito.Rental.Services.Controllers
             DisplayProductModel con = new DisplayProductModel();
             ((BrowseItemModel) con).Name = kioskProduct.ProductName;
             ((BrowseItemModel) con).Data = (object) kioskProduct;
-            con.Image = BaseViewController.OrchestrationService.GetProductBitmapImage(kioskProduct);
+            con.Image = OrchestrationService.GetProductBitmapImage(kioskProduct);
             con.LockAspectRatio = true;
             con.Header = title;
             con.DisplayProductModelConstants = displayProductConstants;

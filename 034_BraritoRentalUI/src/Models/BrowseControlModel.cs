@@ -71,6 +71,26 @@ namespace Brarito.Rental.UI.Models
 
         public int PageNumber => m_pageNumber;
 
+        public int ItemsPerPage => VisibleItemCount;
+
+        public int ItemsOnCurrentPage => CurrentPageItems.Count;
+
+        /// <summary>
+        /// The page (from 1) that shows the item at that index.
+        /// </summary>
+        public int GetPageOfBrowseItemIndex(int index)
+        {
+            return Math.Max(index, 0) / VisibleItemCount + 1;
+        }
+
+        /// <summary>
+        /// Moves from one page to another, as the page buttons do.
+        /// </summary>
+        public void ProcessPageChanged(int fromPageNumber, int toPageNumber, PageChangeSource pageChangeSource)
+        {
+            SetPageNumber(toPageNumber, pageChangeSource);
+        }
+
         public List<IBrowseItemModel> CurrentPageItems => BrowseItems.Skip((PageNumber - 1) * VisibleItemCount).Take(VisibleItemCount).ToList();
 
         /// <summary>
@@ -87,12 +107,12 @@ namespace Brarito.Rental.UI.Models
             OnNotifyBrowseItemsShown?.Invoke(CurrentPageItems, pageChangeSource);
         }
 
-        public void ProcessAddBrowseItemModel(IBrowseItemModel browseItemModel, object parameter)
+        public void ProcessAddBrowseItemModel(IBrowseItemModel browseItemModel, object parameter = null)
         {
             OnAddBrowseItemModel?.Invoke(browseItemModel, parameter);
         }
 
-        public void ProcessBrowseItemModelSelected(IBrowseItemModel browseItemModel, object parameter)
+        public void ProcessBrowseItemModelSelected(IBrowseItemModel browseItemModel, object parameter = null)
         {
             OnBrowseItemModelSelected?.Invoke(browseItemModel, parameter);
         }

@@ -1057,5 +1057,37 @@ namespace Brarito.Rental.UI.Properties
         public static string zip_code_header_text2 => ResourceManager.GetString("zip_code_header_text2", Culture);
         public static string zip_code_next_button_text => ResourceManager.GetString("zip_code_next_button_text", Culture);
         public static string zip_code_note_text => ResourceManager.GetString("zip_code_note_text", Culture);
+        public static string apply_promo_amount_off_button => ResourceManager.GetString("apply_promo_amount_off_button", Culture);
+        public static string brarito_plus_qr_code_url => ResourceManager.GetString("brarito_plus_qr_code_url", Culture);
+        public static string email_optin_offer_message => ResourceManager.GetString("email_optin_offer_message", Culture);
+        public static string format_filter_popup_text => ResourceManager.GetString("format_filter_popup_text", Culture);
+        public static string privacy_notice_text => ResourceManager.GetString("privacy_notice_text", Culture);
+        public static string promo_code_discount_restriction_warning_title => ResourceManager.GetString("promo_code_discount_restriction_warning_title", Culture);
+        public static string promo_code_error_invalid_cart_items_message => ResourceManager.GetString("promo_code_error_invalid_cart_items_message", Culture);
+        public static string promo_code_error_invalid_cart_items_title => ResourceManager.GetString("promo_code_error_invalid_cart_items_title", Culture);
+        public static string promo_code_first_night_free_game => ResourceManager.GetString("promo_code_first_night_free_game", Culture);
+        public static string promo_code_first_night_free_item => ResourceManager.GetString("promo_code_first_night_free_item", Culture);
+        public static string promo_code_first_night_free_message => ResourceManager.GetString("promo_code_first_night_free_message", Culture);
+        public static string promo_code_first_night_free_movie => ResourceManager.GetString("promo_code_first_night_free_movie", Culture);
+        public static string promo_code_first_night_free_or => ResourceManager.GetString("promo_code_first_night_free_or", Culture);
+        public static string promo_code_validating_message => ResourceManager.GetString("promo_code_validating_message", Culture);
+        public static string sign_in => ResourceManager.GetString("sign_in", Culture);
+        public static string sign_in_already_member_text => ResourceManager.GetString("sign_in_already_member_text", Culture);
+        public static string sign_in_bottom_message_text => ResourceManager.GetString("sign_in_bottom_message_text", Culture);
+        public static string sign_in_brarito_plus_header_text => ResourceManager.GetString("sign_in_brarito_plus_header_text", Culture);
+        public static string sign_in_brarito_plus_message_text => ResourceManager.GetString("sign_in_brarito_plus_message_text", Culture);
+        public static string sign_in_cancel_button_text => ResourceManager.GetString("sign_in_cancel_button_text", Culture);
+        public static string sign_in_email_and_password_button_text => ResourceManager.GetString("sign_in_email_and_password_button_text", Culture);
+        public static string sign_in_header_text => ResourceManager.GetString("sign_in_header_text", Culture);
+        public static string sign_in_mobile_button_text => ResourceManager.GetString("sign_in_mobile_button_text", Culture);
+        public static string sign_in_mobile_message_text => ResourceManager.GetString("sign_in_mobile_message_text", Culture);
+        public static string sign_in_phone_and_pin_button_text => ResourceManager.GetString("sign_in_phone_and_pin_button_text", Culture);
+        public static string sign_in_point_one_text => ResourceManager.GetString("sign_in_point_one_text", Culture);
+        public static string sign_in_point_one_text_updated => ResourceManager.GetString("sign_in_point_one_text_updated", Culture);
+        public static string sign_in_point_three_text => ResourceManager.GetString("sign_in_point_three_text", Culture);
+        public static string sign_in_point_two_text => ResourceManager.GetString("sign_in_point_two_text", Culture);
+        public static string sign_up_info_button_text => ResourceManager.GetString("sign_up_info_button_text", Culture);
+        public static string title_details_cc_text => ResourceManager.GetString("title_details_cc_text", Culture);
+        public static string title_details_directors_text => ResourceManager.GetString("title_details_directors_text", Culture);
     }
 }

@@ -53,7 +53,7 @@ namespace Brarito.KioskEngine.Environment.TextToSpeech
     public class MapKeyPressToAction : MapKeyPress
     {
         public Action Action { get; set; }
-        public string ActionText { get; set; }
+        public Func<string> ActionText { get; set; }
     }
 
     public class RegularExpression : IRegularExpression

@@ -284,7 +284,7 @@ namespace Brarito.KioskEngine.Environment
 
             public IViewFrame ViewFrame { get; }
             public Guid Id { get; } = Guid.NewGuid();
-            public object Parameter { get; }
+            public object Parameter { get; set; }
         }
 
         private sealed class ViewFrame : IViewFrame

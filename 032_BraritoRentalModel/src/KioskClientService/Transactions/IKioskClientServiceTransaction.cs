@@ -7,6 +7,16 @@ namespace Brarito.Rental.Model.KioskClientService.Transactions
 {
     public interface IKioskClientServiceTransaction
     {
+        /// <summary>
+        /// Authorizes the session's card (or gift card) for its cart; the callback's result carries "AuthorizeResult".
+        /// </summary>
+        void Authorize(Guid sessionId, AuthorizeType authorizeType, string customerProfileNumber, RemoteServiceCallback completeCallback);
+
+        /// <summary>
+        /// Reports the discs of a reservation picked up, by action.
+        /// </summary>
+        void ReservationPickup(string sessionId, string customerProfileNumber, string emailAddress, long referenceNumber, IDictionary<string, System.Collections.ObjectModel.ReadOnlyCollection<Brarito.BrokerServices.Proxy.ComponentModel.IProductItem>> pickupResults, RemoteServiceCallback callback);
+
         void PickupAuthorize(string sessionId, string customerProfileNumber, long referenceNumber, bool cartWasModified, RemoteServiceCallback completeCallback);
 
         void ReservationAuthorize(string sessionId, string customerProfileNumber, long referenceNumber, RemoteServiceCallback completeCallback);
