@@ -9,5 +9,12 @@ namespace Brarito.Rental.Model.Profile
         public string Value { get; set; }
         public long BannerId { get; set; }
         public string BannerName { get; set; }
+
+        /// <summary>
+        /// For a product banner of the browse tiles: its kind, its brush and the resource of its text.
+        /// </summary>
+        public Browse.BannerType BannerType { get; set; }
+        public string BannerStyleName { get; set; }
+        public string TextResourceName { get; set; }
     }
 }

@@ -41,6 +41,11 @@ namespace Brarito.Rental.Services.Controllers
     /// </summary>
     public partial class BrowseViewController : BaseViewController
     {
+        /// <summary>
+        /// The name the view is shown by.
+        /// </summary>
+        public const string ViewName = "browse_view";
+
         #region Private Members
 
         public static void CacheProductImages()

@@ -25,6 +25,11 @@ namespace Brarito.Rental.Services.Controllers
 {
     public class MemberPerksViewController : BaseViewController
     {
+        /// <summary>
+        /// The name the view is shown by.
+        /// </summary>
+        public const string ViewName = "member_perks_view";
+
         private static MemberPerksLogic GetPerksLogic()
         {
             var model = GetViewModel<MemberPerksModel>();

@@ -23,6 +23,11 @@ namespace Brarito.Rental.Services.Controllers
     /// </summary>
     public class MemberPointsViewController : BaseLoyaltyController
     {
+        /// <summary>
+        /// The name the view is shown by.
+        /// </summary>
+        public const string ViewName = "member_points_view";
+
         private static MemberPointsLogic GetPointsLogic() => GetViewModel<MemberPointsModel>()?.Logic;
 
         /// <summary>

@@ -17,6 +17,11 @@ namespace Brarito.Rental.Services.Controllers
   /// </summary>
   public class PerksConfirmViewController : BaseViewController
   {
+      /// <summary>
+      /// The name the view is shown by.
+      /// </summary>
+      public const string ViewName = "perks_confirm_view";
+
     public static void ConfigureView(PerksConfirmViewParameters parameters)
     {
       FrameworkElement viewUserControl = GetViewUserControl();

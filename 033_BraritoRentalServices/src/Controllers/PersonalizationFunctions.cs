@@ -381,7 +381,7 @@ namespace Brarito.Rental.Services.Controllers
           ? LoginType.Email
           : LoginType.PhoneAndPin;
 
-      OrchestrationService.ViewShow(PleaseWaitViewController.ViewName, loginType == LoginType.CustomerProfile
+      OrchestrationService.ViewShow(PleaseWaitController.ViewName, loginType == LoginType.CustomerProfile
         ? new PleaseWaitParameters {MessageText = Resources.please_wait_processing_perks_pass}
         : null);
 
@@ -832,7 +832,7 @@ namespace Brarito.Rental.Services.Controllers
         var loyaltySession = Session.Session.Instance?.PersonalizationSession?.LoyaltySession;
         if (null != loyaltySession)
         {
-          OrchestrationService.ViewShow(PerksMemberViewController.ViewName, new PerksMemberInfo
+          OrchestrationService.ViewShow(MemberPerksViewController.ViewName, new PerksMemberInfo
           {
             CancelAction = () => { OrchestrationService.ViewGoBackSafe("Member Perks cancel"); },
             ExpireDate = loyaltySession.PointsExpirationDate,
@@ -874,7 +874,7 @@ namespace Brarito.Rental.Services.Controllers
               if (success)
               {
                 pointsMemberInfo.EstimateRedemptionPoints = estimatePointsAccruedResult;
-                OrchestrationService.ViewShow(PerksMemberPointsViewController.ViewName, pointsMemberInfo);
+                OrchestrationService.ViewShow(MemberPointsViewController.ViewName, pointsMemberInfo);
               }
               else
               {
@@ -887,7 +887,7 @@ namespace Brarito.Rental.Services.Controllers
             }
           });
 
-          OrchestrationService.ViewShow(PleaseWaitViewController.ViewName, null);
+          OrchestrationService.ViewShow(PleaseWaitController.ViewName, null);
         }
       }
     }

@@ -22,6 +22,11 @@ namespace Brarito.Rental.Services.Controllers
 	/// </summary>
 	public class PhoneAndPinViewController : BaseViewController
 	{
+	    /// <summary>
+	    /// The name the view is shown by.
+	    /// </summary>
+	    public const string ViewName = "phone_and_pin_view";
+
 		/// <summary>
 		/// Builds and binds the view model, or rebinds the one saved by LeavePhoneAndPinView. In
 		/// sign-up mode the same screen asks for the PIN twice and offers the text-club opt-in. In

@@ -16,6 +16,11 @@ namespace Brarito.Rental.Services.Controllers
     public class PleaseWaitController : BaseViewController
     {
         /// <summary>
+        /// The name the view is shown by.
+        /// </summary>
+        public const string ViewName = "please_wait_view";
+
+        /// <summary>
         /// Configure/load the please wait view
         /// </summary>
         /// <param name="parameters">The please wait view parameters</param>

@@ -29,6 +29,11 @@ namespace Brarito.Rental.Services.Controllers
 {
 	public class RecommendedTitlesPopupViewController : BaseViewController
 	{
+	    /// <summary>
+	    /// The name the view is shown by.
+	    /// </summary>
+	    public const string ViewName = "recommended_titles_popup_view";
+
 		/// <summary>
 		/// Static state shared by every handler, set on each configure. A handler that fires after
 		/// another popup is configured sees the latest caller's view name.

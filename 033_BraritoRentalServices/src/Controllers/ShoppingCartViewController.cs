@@ -45,6 +45,11 @@ namespace Brarito.Rental.Services.Controllers
     public class ShoppingCartViewController : BaseLoyaltyController
     {
         /// <summary>
+        /// The name the view is shown by.
+        /// </summary>
+        public const string ViewName = "shopping_cart_view";
+
+        /// <summary>
         /// Serializes every write to the shopping cart view model. The loyalty estimate callbacks
         /// can run while ConfigureShoppingCartView is still filling the model, so each of them
         /// takes this lock before touching the model or the cart's points records.

@@ -14,6 +14,11 @@ namespace Brarito.Rental.Services.Controllers
     /// </summary>
     public class SignInThanksViewController : BaseViewController
     {
+        /// <summary>
+        /// The name the view is shown by.
+        /// </summary>
+        public const string ViewName = "sign_in_thanks_view";
+
         public static void ConfigureView(SignInThanksViewParameters parameters)
         {
             var view = GetViewUserControl();

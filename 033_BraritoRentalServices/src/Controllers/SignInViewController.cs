@@ -32,6 +32,11 @@ namespace Brarito.Rental.Services.Controllers
     public class SignInViewController : BaseViewController
     {
         /// <summary>
+        /// The name the view is shown by.
+        /// </summary>
+        public const string ViewName = "sign_in_view";
+
+        /// <summary>
         /// Holds the job of the read started last, so a completion for an earlier request can be
         /// told apart and ignored. Static, so it is shared by every sign in view.
         /// </summary>

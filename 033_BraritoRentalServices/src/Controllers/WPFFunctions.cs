@@ -4,9 +4,9 @@ using System.Windows.Media;
 
 namespace Brarito.Rental.Services.Controllers
 {
-    public class WPFFunctions
+    public static class WPFFunctions
     {
-        public static Style GetStyle(FrameworkElement frameworkElement, string styleName)
+        public static Style GetStyle(this FrameworkElement frameworkElement, string styleName)
         {
             Style style = null;
             if (!String.IsNullOrEmpty(styleName))
@@ -23,7 +23,7 @@ namespace Brarito.Rental.Services.Controllers
             return style;
         }
 
-        public static Brush GetBrush(FrameworkElement frameworkElement, string brushName)
+        public static Brush GetBrush(this FrameworkElement frameworkElement, string brushName)
         {
             Brush brush = null;
         

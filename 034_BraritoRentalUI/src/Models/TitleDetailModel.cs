@@ -69,6 +69,7 @@ namespace Brarito.Rental.UI.Models
     public class NewCartConfirmViewModel
     {
         public List<DisplayCheckoutProductModel> DisplayProductModels { get; set; }
+        public PricingModel PricingModel { get; set; } = new PricingModel();
         public string ServiceFeeText { get; set; }
         public Visibility ServiceFeeTextVisibility { get; set; }
         public DynamicRoutedCommand SubmitButtonCommand { get; set; }
