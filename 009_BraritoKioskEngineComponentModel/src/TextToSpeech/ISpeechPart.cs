@@ -12,8 +12,8 @@ namespace Brarito.KioskEngine.ComponentModel.TextToSpeech
         string Name { get; set; }
         int Sequence { get; set; }
         bool Loop { get; set; }
-        int StartPause { get; set; }
-        int EndPause { get; set; }
+        double StartPause { get; set; }
+        double EndPause { get; set; }
         int KeySequenceDelay { get; set; }
         ISpeechControl SpeechControl { get; set; }
         List<ITextPart> Texts { get; }

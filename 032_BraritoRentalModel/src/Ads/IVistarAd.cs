@@ -1,6 +1,6 @@
 namespace Brarito.Rental.Model.Ads
 {
-	public interface IVistarAd
+	public interface IVistarAd : IAd
 	{
 		string AdvertisementId { get; set; }
 		string ImageName { get; set; }

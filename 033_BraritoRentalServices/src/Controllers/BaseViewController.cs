@@ -125,6 +125,26 @@ namespace Brarito.Rental.Services.Controllers
       OrchestrationService.SetCurrentUICulture();
     }
 
+    protected static void ViewShow(string viewName, object parameter = null)
+    {
+      OrchestrationService.ViewShow(viewName, parameter);
+    }
+
+    protected static void ViewGoBack(object context, bool popOnly = false)
+    {
+      OrchestrationService.ViewGoBack(context, popOnly);
+    }
+
+    protected static void ViewGoBackSafe(object context, bool popOnly = false)
+    {
+      OrchestrationService.ViewGoBackSafe(context, popOnly);
+    }
+
+    protected static System.Windows.Media.Imaging.BitmapImage GetProductBitmapImage(Rental.Model.KioskProduct.IKioskProduct kioskProduct)
+    {
+      return OrchestrationService.GetProductBitmapImage(kioskProduct);
+    }
+
     protected static void StartIdleTimer(bool reset = false)
     {
       OrchestrationService.StartIdleTimer(IdleTimerName, reset);

@@ -15,8 +15,8 @@ namespace Brarito.KioskEngine.Environment.TextToSpeech
         public string Name { get; set; }
         public int Sequence { get; set; }
         public bool Loop { get; set; }
-        public int StartPause { get; set; }
-        public int EndPause { get; set; }
+        public double StartPause { get; set; }
+        public double EndPause { get; set; }
         public int KeySequenceDelay { get; set; }
         public ISpeechControl SpeechControl { get; set; }
         public List<ITextPart> Texts { get; } = new List<ITextPart>();
@@ -37,14 +37,21 @@ namespace Brarito.KioskEngine.Environment.TextToSpeech
     }
 
     /// <summary>
-    /// A key that runs a speech function, such as skipping to the speech part named by Value.
+    /// An event of a speech part, fired by a key of the keypad.
     /// </summary>
-    public class MapKeyPress : ISpeechPartEvent
+    public class SpeechPartEvent : ISpeechPartEvent
     {
         public string KeyCode { get; set; }
         public string Function { get; set; }
         public string Value { get; set; }
         public string Text { get; set; }
+    }
+
+    /// <summary>
+    /// A key that runs a speech function, such as skipping to the speech part named by Value.
+    /// </summary>
+    public class MapKeyPress : SpeechPartEvent
+    {
     }
 
     /// <summary>
