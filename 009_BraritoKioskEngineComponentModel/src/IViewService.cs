@@ -14,7 +14,7 @@ namespace Brarito.KioskEngine.ComponentModel
         TaskScheduler UITaskScheduler { get; }
 
         void Push(string viewName);
-        void Push(string viewName, object parameter, bool clear);
+        void Push(string viewName, object parameter, bool clear = false);
         void PushCriticalErrorView(string viewName, object parameter);
         string Pop();
         string PopDiscard();
@@ -31,7 +31,7 @@ namespace Brarito.KioskEngine.ComponentModel
         /// not safe.
         /// </summary>
         void UnwindTo(string viewName, bool popOnly, object context);
-        void UnwindToSafe(string viewName, bool popOnly, object context);
+        void UnwindToSafe(string viewName, bool popOnly, object context = null);
         IEnumerable<IViewFrameInstance> Stack { get; }
         int ViewStackCount { get; }
         string GetMaintenanceViewName();

@@ -9,7 +9,7 @@ namespace Brarito.FraudServices.Proxy.ComponentModel
     /// </summary>
     public interface IBarcodeTrackingService
     {
-        void AddBarcodeTrackingInfoToQueue(IBarcodeTrackingInfo barcodeTrackingInfo, RemoteServiceCallback completeCallback);
+        void AddBarcodeTrackingInfoToQueue(IBarcodeTrackingInfo barcodeTrackingInfo, RemoteServiceCallback completeCallback = null);
         /// <summary>
         /// Moves barcode records already held in the cache onto the message queue.
         /// </summary>

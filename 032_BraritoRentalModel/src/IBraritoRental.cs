@@ -6,7 +6,7 @@ namespace Brarito.Rental.Model
 
         void StartTheRentalApplication();
 
-        void CloseOpenSessionAndStartNewRentalSession(string newSessionContext, bool clearAudioDeviceConnected = true);
+        void CloseOpenSessionAndStartNewRentalSession(string newSessionContext = null, bool clearAudioDeviceConnected = true);
 
         void EnterMaintenanceModeBecauseOfDisconnectedCardReader();
 

@@ -256,7 +256,7 @@ namespace Brarito.Rental.Services
         /// </summary>
         private static void ErrorMessageAction(string cardReadViewName, string cardReadAction, Action onError)
         {
-            OrchestrationService.UnwindToSafe(cardReadViewName, hideRestricted: true, cardReadAction);
+            OrchestrationService.UnwindToSafe(cardReadViewName, true, cardReadAction);
             if (onError != null)
             {
                 onError();

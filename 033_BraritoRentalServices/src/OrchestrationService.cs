@@ -497,7 +497,7 @@ public static class OrchestrationService {
     /// <param name="unwindToViewName">The name of the view to unwind too.</param>
     /// <param name="discard">if set to true indicates that the operation is destructive; all views are removed.</param>
     /// <param name="context">The context.</param>
-    public static void UnwindToSafe(System.String unwindToViewName, System.Boolean discard, System.Object context) {
+    public static void UnwindToSafe(System.String unwindToViewName, System.Boolean discard = false, System.Object context = null) {
         Core.ServiceLocator.Instance.GetService<Brarito.KioskEngine.ComponentModel.IViewService>()?.UnwindToSafe(unwindToViewName,discard,context);
     }
 
@@ -763,7 +763,7 @@ public static class OrchestrationService {
         return list.ToArray();
     }
 
-    public static void SuspendIdleTimer(System.String idleTimerName) {
+    public static void SuspendIdleTimer(System.String idleTimerName = null) {
         var timer = Brarito.Core.ServiceLocator.Instance.GetService<Brarito.KioskEngine.ComponentModel.IIdleTimerService>()?.GetIdleTimer(idleTimerName);
         if(timer == null) {
             return;

@@ -74,7 +74,7 @@ namespace Brarito.Rental.Services
         }
 
         public static void SetNewAccountLoggedInState(IUpdateAccountResult updateAccountResult, string emailAddress,
-            string mobilePhoneNumber, bool textClubEnabled)
+            string mobilePhoneNumber = null, bool textClubEnabled = false)
         {
             if (Session.Session.Instance != null)
             {
@@ -160,7 +160,7 @@ namespace Brarito.Rental.Services
             }
         }
 
-        public static void ReturnToShoppingCartOrBrowseView(string context)
+        public static void ReturnToShoppingCartOrBrowseView(string context = null)
         {
             // The cart view wins if both views are on the stack. If neither is, nothing navigates.
             if (OrchestrationService.PeekViewFrameByName("shopping_cart_view", out _) != null)

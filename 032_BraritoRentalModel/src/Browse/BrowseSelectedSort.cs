@@ -66,6 +66,7 @@ namespace Brarito.Rental.Model.Browse
 		TitleNameAscWiiU,
 		TitleNameAscXbo,
 		TitleNameAscXboxOne,
+		TitleNameAscXbox360,
 		TitleTypeBluray,
 		TitleTypeDigitalCode,
 		TitleTypeDvd,

@@ -8,6 +8,7 @@ namespace Brarito.Rental.Model.Browse
 		string Name { get; set; }
 		object Data { get; set; }
 		bool IsBorderItem { get; set; }
+		bool CanAdd { get; set; }
 	}
 
 	public delegate void BrowseItemModelEvent(IBrowseItemModel browseItemModel, object parameter);

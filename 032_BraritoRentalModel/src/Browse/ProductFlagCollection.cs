@@ -35,9 +35,9 @@ namespace Brarito.Rental.Model.Browse
     }
 }
 
-namespace Brarito.Rental.Model.Profile
+namespace Brarito.Rental.Model.Browse
 {
-    using Brarito.Rental.Model.Browse;
+    using Brarito.Rental.Model.Profile;
 
     /// <summary>
     /// The banners a product's tile can show (blu-ray, coming soon, in store, ...), each styled "&lt;Type&gt;BannerBrush"
@@ -56,6 +56,36 @@ namespace Brarito.Rental.Model.Profile
                 BannerStyleName = type + "BannerBrush",
                 TextResourceName = "banner_" + Regex.Replace(type.ToString(), "(?<=[a-z])(?=[A-Z])", "_").ToLower()
             }));
+        }
+    }
+}
+
+namespace Brarito.Rental.Model.Browse
+{
+    using Brarito.Rental.Model.KioskProduct;
+
+    public static class BrowseSelectedSortExtensions
+    {
+        /// <summary>
+        /// The product order of the sort the customer chose: by name, newest or oldest release, popularity, price
+        /// or the loaded sort order; the others keep the default order.
+        /// </summary>
+        public static BrowseSort ConvertToBrowseSort(this BrowseSelectedSort selectedSort, BrowseViewFilter browseFilter)
+        {
+            string name = selectedSort.ToString();
+            if (name.StartsWith("TitleName") || name.StartsWith("Alpha") || name.StartsWith("AToZ") || name.StartsWith("AtoZ") || selectedSort == BrowseSelectedSort.Title)
+                return BrowseSort.Alphabetical;
+            if (selectedSort == BrowseSelectedSort.OldestRelease)
+                return BrowseSort.OldestRelease;
+            if (name.StartsWith("New"))
+                return BrowseSort.ReleaseDate;
+            if (name.StartsWith("Top") || name.Contains("Rank") || selectedSort == BrowseSelectedSort.MostPopular)
+                return BrowseSort.Popularity;
+            if (name.Contains("Price"))
+                return BrowseSort.Price;
+            if (selectedSort == BrowseSelectedSort.SortOrder)
+                return BrowseSort.Sequence;
+            return BrowseSort.Default;
         }
     }
 }

@@ -19,7 +19,7 @@ namespace Brarito.Rental.Model.Personalization
 		bool PromptForEarlyId { get; set; }
 		bool TextClubEnabled { get; set; }
 		void SendEmailConfirm(long kioskId, string emailAddress, string accountNumber, SendEmailConfirmCallback completeCallback);
-		void KioskOptIn(long kioskId, List<IOptInItem> optInItems, RemoteServiceCallback callback);
+		void KioskOptIn(long kioskId, List<IOptInItem> optInItems, RemoteServiceCallback callback = null);
 		IOptInItem NewOptInItem();
 	}
 }

@@ -20,7 +20,7 @@ namespace Brarito.Rental.Model.ShoppingCart
 		IRentalShoppingCartTitleItem CreateRentalShoppingCartItemFromTitleProduct(ITitleProduct titleProduct);
 		IRentalShoppingCartSubscriptionItem CreateRentalShoppingCartItemFromSubscriptionProduct(ISubscriptionProduct subscriptionProduct);
 		bool CurrentRentalShoppingCartIsFull { get; }
-		void RemoveItemFromRentalShoppingCartByProductId(Guid shoppingCartSessionId, long productId, bool userRemoved);
+		void RemoveItemFromRentalShoppingCartByProductId(Guid shoppingCartSessionId, long productId, bool userRemoved = true);
 		void SendRentalShoppingCartToAnalytics(IRentalShoppingCart rentalShoppingCart);
 		IRentalShoppingCart CurrentRentalShoppingCart { get; }
 		List<string> AssignBarcodesToVend(IRentalShoppingCart rentalShoppingCart);

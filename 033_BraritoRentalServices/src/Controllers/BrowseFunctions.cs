@@ -871,7 +871,7 @@ namespace Brarito.Rental.Services.Controllers
 
     public static void PromptToRemoveItem(
       IBaseRentalShoppingCartItem deleteRentalShoppingCartItem,
-      bool userRemoved)
+      bool userRemoved = true)
     {
       IRentalShoppingCart shoppingCart = BrowseFunctions.RentalShoppingCartService.CurrentRentalShoppingCart;
       if (shoppingCart == null)

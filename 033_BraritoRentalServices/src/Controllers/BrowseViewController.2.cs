@@ -55,7 +55,7 @@ namespace Brarito.Rental.Services.Controllers
                 // When top filter buttons are enabled, the method builds the six check-mark
                 // buttons and the A-Z button, then returns early, so the genre menu buttons
                 // further down are never added in that mode.
-                if (Configuration.Instance.KioskSession.Browse.ShowTopFilterButtons)
+                if (Services.Configuration.Configuration.Instance.KioskSession.Browse.ShowTopFilterButtons)
                 {
                     Style unselectedStyle = WPFFunctions.GetStyle(GetViewUserControl(), "button_selectable_unselected_style");
                     Style selectedStyle = WPFFunctions.GetStyle(GetViewUserControl(), "button_selectable_selected_style");

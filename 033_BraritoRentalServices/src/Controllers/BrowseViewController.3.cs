@@ -20,6 +20,7 @@ using Brarito.Core;
 using AnalyticsService = Brarito.Rental.Services.Session.AnalyticsService;
 using ProductAvailability = Brarito.Rental.Model.ProductAvailability;
 using BraritoPlusFunctions = Brarito.Rental.Services.Controllers.BraritoPlusFunctions;
+using IRentalShoppingCartService = Brarito.Rental.Model.ShoppingCart.IRentalShoppingCartService;
 
 namespace Brarito.Rental.Services.Controllers
 {

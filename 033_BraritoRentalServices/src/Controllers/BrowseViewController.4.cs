@@ -15,6 +15,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Windows;
+using IAnalyticsService = Brarito.Rental.Model.Analytics.IAnalyticsService;
 
 namespace Brarito.Rental.Services.Controllers
 {

@@ -94,9 +94,9 @@ namespace Brarito.Rental.Services.Controllers {
                     int newStartProductIndex = newPageNumber < prevPageNumber ? newPageNumber - 1 : newPageNumber + 1;
                     // The main control and the mini cart each keep their own cache of configured
                     // item models, so their pages are configured separately.
-                    ConfigureDisplayProductModelsForPage(browseProductControl, newStartProductIndex, isMiniCart: false, BrowseViewController._configuredBrowseItemModels);
+                    ConfigureDisplayProductModelsForPage(browseProductControl, newStartProductIndex, isADAMiniCart: false, BrowseViewController._configuredBrowseItemModels);
                     if (IsADAMode) {
-                        ConfigureDisplayProductModelsForPage(browseViewModel.MiniCartControlModel, newStartProductIndex, isMiniCart: true, BrowseViewController._configuredADAMiniCartBrowseItemModels);
+                        ConfigureDisplayProductModelsForPage(browseViewModel.MiniCartControlModel, newStartProductIndex, isADAMiniCart: true, BrowseViewController._configuredADAMiniCartBrowseItemModels);
                     }
 
                     // The message popup and the quit button text depend on the page now shown, so
@@ -188,10 +188,10 @@ namespace Brarito.Rental.Services.Controllers {
                 // Items are built from the final row and column counts and the starting page. For
                 // this reason they must be created after the layout branches above have run.
                 browseProductControl.BrowseItems = CreateBrowseItemsFromKioskProducts(BaseViewController.ApplicationState.BrowseProducts,
-                    isBorderItems: BrowseState?.BrowseSelectedSort == BrowseSelectedSort.AToZ,
-                    isMiniCart: false,
+                    createAlphaGroups: BrowseState?.BrowseSelectedSort == BrowseSelectedSort.AToZ,
+                    isADAMiniCart: false,
                     visibleItemCount: browseProductControl.VisibleItemCount,
-                    startPageNumber: browseProductControl.PageNumber,
+                    pageNumber: browseProductControl.PageNumber,
                     configuredBrowseItemModels: BrowseViewController._configuredBrowseItemModels);
                     
                 // The browse state keeps the same list instance that the control binds to.

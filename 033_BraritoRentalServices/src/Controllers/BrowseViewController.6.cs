@@ -37,6 +37,7 @@ using static Brarito.Rental.Services.Controllers.TitleRollupUtilities;
 namespace Brarito.Rental.Services.Controllers
 {
   using Configuration = Brarito.Rental.Services.Configuration.Configuration;
+  using Banner = Brarito.Rental.Model.Profile.Banner;
 
   public partial class BrowseViewController : BaseViewController
   {
@@ -209,7 +210,7 @@ namespace Brarito.Rental.Services.Controllers
       BrowseViewController.ConfigureBrowseMessagePopupUserControl(viewModel);
     }
 
-    private static void UpdateDisplayProductModels( List<IBrowseItemModel> displayProductModels, bool isADAMiniCart)
+    private static void UpdateDisplayProductModels( List<IBrowseItemModel> displayProductModels, bool isADAMiniCart = false)
     {
       DisplayProductModelConstants displayProductConstants = BrowseViewController.GetDisplayProductModelConstants();
       foreach (IBrowseItemModel displayProductModel in displayProductModels)

@@ -104,7 +104,7 @@ namespace Brarito.Rental.Services.Controllers
                {
                   foreach (var item in rentalShoppingCart.TitleItems.Where(i => string.IsNullOrEmpty(i.Barcode)))
                   {
-                     rentalShoppingCart.RemoveItem(item, refreshCostSummary: false);
+                     rentalShoppingCart.RemoveItem(item, false);
                   }
                }
 
@@ -1442,7 +1442,7 @@ namespace Brarito.Rental.Services.Controllers
       /// An unchanged address goes straight to the receipt step. Cancelling resets the opt-in
       /// status and also goes to the receipt step.
       /// </summary>
-      public static void PromptForEmailAddress(IAuthorizeResult authorizeResult, string defaultEmailAddress, string errorMessage)
+      public static void PromptForEmailAddress(IAuthorizeResult authorizeResult, string defaultEmailAddress, string errorMessage = null)
       {
          Action<string> continueCallback = delegate(string enteredEmailAddress)
          {

@@ -119,7 +119,7 @@ namespace Brarito.Rental.Services.Controllers
       // expires the session the same way the idle timer does.
       void OnPerksSignupConfirm(ISignupFlowResult signupFlowResult)
       {
-        OrchestrationService.UnwindToSafe(viewName: parentView, true, message: "SignInViewController sign up");
+        OrchestrationService.UnwindToSafe(parentView, true, "SignInViewController sign up");
       }
 
       void OnPerksSignupExit(ISignupFlowResult signupFlowResult)
@@ -225,7 +225,7 @@ namespace Brarito.Rental.Services.Controllers
           };
 
           var perksConfirmService = ServiceLocator.Instance.GetService<IPerksSignupService>();
-          perksConfirmService?.StartSignupFlow(onSignUpComplete, exitCallback: onSignUpComplete);
+          perksConfirmService?.StartSignupFlow(onSignUpComplete, default(SignUpFlowContext), onSignUpComplete);
         }
         else if (IsSignedIn && loginType == LoginType.CustomerProfile)
         {

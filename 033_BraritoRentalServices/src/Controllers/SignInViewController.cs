@@ -190,7 +190,7 @@ namespace Brarito.Rental.Services.Controllers
             {
                 OrchestrationService.ViewGoBackSafe("SignInViewController email sign in", true);
             }
-            PersonalizationFunctions.ShowEmailLogin(afterSignInAction: signInViewParameters?.AfterSignInAction);
+            PersonalizationFunctions.ShowEmailLogin(SignInCancelButtonTypes.Cancel, signInViewParameters?.AfterSignInAction);
         }
 
 
@@ -204,7 +204,7 @@ namespace Brarito.Rental.Services.Controllers
             {
                 OrchestrationService.ViewGoBackSafe("SignInViewController phone sign in", true);
             }
-            PersonalizationFunctions.ShowPhoneNumberLogin(afterSignInAction: signInViewParameters?.AfterSignInAction);
+            PersonalizationFunctions.ShowPhoneNumberLogin(SignInCancelButtonTypes.Cancel, signInViewParameters?.AfterSignInAction);
         }
 
 

@@ -42,7 +42,7 @@ namespace Brarito.Rental.Services.Controllers
                 // The DataContext is set last, so the view binds to a model whose text, commands
                 // and speech callback are already filled in.
                 view.DataContext = starzOfferDetailViewModel;
-                StartIdleTimer(isMainMemuTransition: false);
+                StartIdleTimer();
             }
         }
 
@@ -162,12 +162,12 @@ namespace Brarito.Rental.Services.Controllers
                     // nothing else happens.
                     if (OrchestrationService.PeekViewFrameByName("shopping_cart_view", out int shoppingCartFrame) != null)
                     {
-                        OrchestrationService.UnwindToSafe("shopping_cart_view", isHistoryUpdateMandatory: true, pageTag: "StarzOfferDetailViewInBagButton");
+                        OrchestrationService.UnwindToSafe("shopping_cart_view", true, "StarzOfferDetailViewInBagButton");
                         return;
                     }
                     else if (OrchestrationService.PeekViewFrameByName("browse_view", out int browseFrame) != null)
                     {
-                        OrchestrationService.UnwindToSafe("browse_view", isHistoryUpdateMandatory: true, pageTag: "StarzOfferDetailViewInBagButton");
+                        OrchestrationService.UnwindToSafe("browse_view", true, "StarzOfferDetailViewInBagButton");
                         return;
                     }
                 }
@@ -214,8 +214,7 @@ namespace Brarito.Rental.Services.Controllers
                     .GetService<IKioskClientService>()?
                     .QRCodeUtilities?
                     .GetQRCodeImage(
-                        hyperlinkUrl,
-                        showPoweredByLogo: true);
+                        hyperlinkUrl);
 
                 if(qrCodeBitmap != null)
                 {

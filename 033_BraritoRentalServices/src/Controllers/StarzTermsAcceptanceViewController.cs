@@ -38,7 +38,7 @@ namespace Brarito.Rental.Services.Controllers
                 starzTermsAcceptanceViewModel.TermsAndPrivacyButtonCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), TermsAndPrivacyButtonCommand_Execute);
 
                 view.DataContext = starzTermsAcceptanceViewModel;
-                StartIdleTimer(isMainMemuTransition: false);
+                StartIdleTimer();
             }
         }
 
@@ -113,7 +113,7 @@ namespace Brarito.Rental.Services.Controllers
         {
             AnalyticsService?.AddButtonPressEvent("StarzTermsAcceptanceBackButton");
             // Returns to the offer detail frame even if other views were opened in between.
-            OrchestrationService.UnwindToSafe("starz_offer_detail_view", isHistoryUpdateMandatory: true, pageTag: "StarzTermsAcceptanceBackButton");
+            OrchestrationService.UnwindToSafe("starz_offer_detail_view", true, "StarzTermsAcceptanceBackButton");
         }
 
         private static void TermsAndPrivacyButtonCommand_Execute()

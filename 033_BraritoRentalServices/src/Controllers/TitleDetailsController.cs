@@ -285,11 +285,7 @@ namespace Brarito.Rental.Services.Controllers
                 AnalyticsService?.AddButtonPressEvent("TitleDetailsBuy");
                 BrowseFunctions.ShowPurchasePopupView(
                     product,
-                    playSoundOnTitleSelected: true,
-                    selectedTitleTypeClicked: null,
-                    isPurchase: true,
-                    selectedPurchaseTitleType: null,
-                    fromOosSelection: false);
+                    isPurchase: true);
             }
         }
         #endregion
@@ -373,7 +369,7 @@ namespace Brarito.Rental.Services.Controllers
                     if ((kioskTitleProduct.HasMultiNightPrice || sellableAndInStock) && !inCartSelect)
                     {
                         BrowseFunctions.AddMultiNightPricedProductToCart(kioskTitleProduct, 
-                            fromWhere: "product_detail_view");
+                            shownFromView: "product_detail_view");
                     }
                     else
 					{
@@ -576,7 +572,7 @@ namespace Brarito.Rental.Services.Controllers
         /// flag. Later calls with loadAd or loadMoreLikeThis set do nothing, so a neighbour page
         /// prepared without an ad keeps none until the page-change handler sets it.
         /// </summary>
-        public static void PopulateTitleDetailProperties(DisplayProductModel displayProductModel, bool loadAd, bool loadMoreLikeThis)
+        public static void PopulateTitleDetailProperties(DisplayProductModel displayProductModel, bool loadAd, bool loadMoreLikeThis = false)
 		{
             if (!displayProductModel.TitleDetailPropertiesInitialized)
             {

@@ -10,5 +10,6 @@ namespace Brarito.Rental.UI.Models
         public string Name { get; set; }
         public object Data { get; set; }
         public bool IsBorderItem { get; set; }
+        public bool CanAdd { get; set; }
     }
 }

@@ -70,6 +70,7 @@ namespace Brarito.Rental.UI.Models
         public double DescriptionMaxHeight { get; set; }
 
         public Banner Banner { get; set; }
+        public Style SeparatorLineStyle { get; set; }
         public string BannerText { get; set; }
         public Brush BannerBackgroundBrush { get; set; }
         public Visibility BannerVisibility { get; set; }
@@ -80,8 +81,7 @@ namespace Brarito.Rental.UI.Models
         public string DealText { get; set; }
         public Visibility DealTextVisibility { get; set; }
 
-        public bool CanAdd { get; set; }
-        public bool ShowBuy { get; set; }
+        public Visibility ShowBuy { get; set; }
         public string AddButtonLabelText { get; set; }
         public Style AddButtonStyle { get; set; }
         public Visibility AddButtonBarVisibility { get; set; }

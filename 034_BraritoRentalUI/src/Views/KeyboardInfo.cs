@@ -15,6 +15,7 @@ namespace Brarito.Rental.UI.Views
         public KeyboardMode KeyboardMode { get; set; }
         public string KeyboardText { get; set; }
         public string KeyboardCode { get; set; }
+        public SignInCancelButtonTypes SignInCancelButtonType { get; set; }
         public int MaxLength { get; set; }
         public string ErrorMessage { get; set; }
         public bool KeepKeyboardTextOnInitialErrorMessage { get; set; }

@@ -6,7 +6,7 @@ namespace Brarito.Rental.Model.KioskClientService.Utilities
     {
         IGetQRCodeResponse GetQRCode(string valueToEncode);
 
-        BitmapImage GetQRCodeImage(string url, bool returnDefaultOnError);
+        BitmapImage GetQRCodeImage(string url, bool returnDefaultOnError = false);
     }
 
     public interface IGetQRCodeResponse
