@@ -77,3 +77,4 @@ namespace Brarito.Rental.UI.Proxy.ComponentModel { internal static class Namespa
 namespace Brarito.Rental.UI.Services.Commands { internal static class NamespaceMarker { } }
 namespace Brarito.Rental.UI.Services.Navigation { internal static class NamespaceMarker { } }
 namespace Brarito.KioskDataServices.ComponentModel.TitleSearch { internal static class NamespaceMarker { } }
+namespace Brarito.HardwareServices.ComponentModel { internal static class NamespaceMarker { } }

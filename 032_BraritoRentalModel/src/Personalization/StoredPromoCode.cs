@@ -9,7 +9,7 @@ namespace Brarito.Rental.Model.Personalization
 	public interface IStoredPromoCode
 	{
 		string PromoCode { get; set; }
-		long? CampaignId { get; set; }
+		int CampaignId { get; set; }
 		string CampaignName { get; set; }
 		string UsageDescription { get; set; }
 		string RedemptionTypeDescription { get; set; }
@@ -21,7 +21,7 @@ namespace Brarito.Rental.Model.Personalization
 	public class StoredPromoCode : IStoredPromoCode
 	{
 		public string PromoCode { get; set; }
-		public long? CampaignId { get; set; }
+		public int CampaignId { get; set; }
 		public string CampaignName { get; set; }
 		public string UsageDescription { get; set; }
 		public string RedemptionTypeDescription { get; set; }
@@ -32,5 +32,13 @@ namespace Brarito.Rental.Model.Personalization
 
 	public class StoredPromoCodeCollection : List<IStoredPromoCode>
 	{
+		/// <summary>
+		/// The stored promo codes of a Brarito+ promo campaign (one the data service knows by the code's campaign).
+		/// </summary>
+		public List<IStoredPromoCode> GetBraritoPlusPromos()
+		{
+			var dataService = Brarito.Core.ServiceLocator.Instance.GetService<DataService.IDataService>();
+			return FindAll(code => dataService?.GetBraritoPlusPromoCampaign(code.CampaignId) != null);
+		}
 	}
 }

@@ -22,6 +22,21 @@ namespace Brarito.Rental.UI.Views
     public class PleaseWaitParameters
     {
         public string MessageText { get; set; }
+
+        /// <summary>
+        /// Called with the view once it shows the message.
+        /// </summary>
+        public System.Action<System.Windows.FrameworkElement> CallbackAction { get; set; }
+    }
+
+    /// <summary>
+    /// The animated disc return: what to do when it times out or the customer presses "Got it".
+    /// </summary>
+    public class AnimatedDiscReturnViewParameter
+    {
+        public System.Action TimeoutAction { get; set; }
+        public System.Action GotItButtonAction { get; set; }
+        public string ViewAnalyticsName { get; set; }
     }
 
     public class LeadGenerationOfferConfirmationViewParameters
