@@ -8,6 +8,13 @@ namespace Brarito.Rental.Services.App
 			Value = value;
 		}
 
+		/// <summary>
+		/// A header whose value is given as an object: its text.
+		/// </summary>
+		public Header(string key, object value) : this(key, value?.ToString())
+		{
+		}
+
 		public string Key { get; set; }
 		public string Value { get; set; }
 	}

@@ -120,7 +120,7 @@ namespace Brarito.Rental.Services.Personalization
                         // Incremented inside the try so the decrement in the nested finally always
                         // pairs with it.
                         Interlocked.Increment(ref m_working);
-                        if (!ServiceLocator.Instance.GetService<M.IStoreServices>().IsStandAlone)
+                        if (!ServiceLocator.Instance.GetService<Brarito.Core.IStoreServices>().IsStandAlone)
                         {
                             Guid id = Guid.NewGuid();
                             string sKCSURL = ServiceLocator.Instance.GetService<Model.IConfiguration>().KioskClientServiceBaseUrl;
@@ -187,7 +187,7 @@ namespace Brarito.Rental.Services.Personalization
                             result.ExecutionTime = executionTimer.Elapsed;
                             // Read again here so the flag is recorded even when an exception
                             // happened before the stand-alone check.
-                            result.Properties["stand_alone"] = ServiceLocator.Instance.GetService<M.IStoreServices>().IsStandAlone;
+                            result.Properties["stand_alone"] = ServiceLocator.Instance.GetService<Brarito.Core.IStoreServices>().IsStandAlone;
                             LogHelper.Instance.Log("IRemoteServiceResult: {0}", result?.ToObfuscatedString());
                             ICallbackService callbackService = ServiceLocator.Instance.GetService<ICallbackService>();
                             if (callbackService != null)
@@ -237,7 +237,7 @@ namespace Brarito.Rental.Services.Personalization
                 {
                     Interlocked.Increment(ref m_working);
                     Guid id = Guid.NewGuid();
-                    string sKCSURL = ServiceLocator.Instance.GetService<Model.IConfiguration>().KioskClientServiceBaseUrl;
+                    string sKCSURL = Brarito.Core.ServiceLocator.Instance.GetService<Model.IConfiguration>().KioskClientServiceBaseUrl;
                     LogHelper.Instance.Log("Enqueue call to remote IPersonalizationServices.QueueAccountUpdate, URL: " + sKCSURL);
                     ServiceLocator ServiceLocator = ServiceLocator.Instance;
                     Model.KioskClientService.IKioskClientService KCSvc = ServiceLocator.GetService<Model.KioskClientService.IKioskClientService>();

@@ -146,7 +146,13 @@ namespace Brarito.Rental.UI.ControllersLogic
         {
             Model = model;
             m_pointsInfo = pointsInfo;
+            Info = pointsInfo;
         }
+
+        /// <summary>
+        /// The member's points of the points view last set up.
+        /// </summary>
+        public static PointsMemberInfo Info { get; private set; }
 
         public MemberPointsModel Model { get; }
         public string Name { get; set; }

@@ -182,8 +182,10 @@ namespace Brarito.Rental.UI.Views
     public class PerksMemberInfo
     {
         public string TierName { get; set; }
-        public int Points { get; set; }
-        public int YearRentals { get; set; }
+        public uint Points { get; set; }
+        public uint YearRentals { get; set; }
+        public DateTime? ExpireDate { get; set; }
+        public uint ExpirePoints { get; set; }
         public Action CancelAction { get; set; }
         public MemberPerksModel PerksModel { get; set; }
         public MemberPerksLogic PerksLogic { get; set; }
@@ -194,8 +196,9 @@ namespace Brarito.Rental.UI.Views
     /// </summary>
     public class PointsMemberInfo
     {
-        public decimal Points { get; set; }
+        public uint Points { get; set; }
         public int RemainingPoints { get; set; }
+        public Action ContinueAction { get; set; }
         public Brarito.Rental.Model.Loyalty.IEstimateRedemptionPointsResult EstimateRedemptionPoints { get; set; }
         public Action CancelAction { get; set; }
         public MemberPointsModel PointsModel { get; set; }
