@@ -9,5 +9,6 @@ namespace Brarito.KioskEngine.ComponentModel
         void Suspend();
         void Resume();
         void Flush();
+        void LogCallbackTracking();
     }
 }

@@ -9,5 +9,9 @@ namespace Brarito.KioskEngine.ComponentModel
         bool CanShutDown();
         void ShutDown();
         void FlagForSafeShutdown();
+        /// <summary>
+        /// Runs the update on the host's (script) thread.
+        /// </summary>
+        void ThreadSafeHostUpdate(System.Windows.Forms.MethodInvoker update);
     }
 }

@@ -36,6 +36,6 @@ namespace Brarito.KioskEngine.ComponentModel
         /// <summary>
         /// The WPF control shown for the view frame with this id, or null.
         /// </summary>
-        FrameworkElement GetWPFGridChild(Guid viewFrameId);
+        FrameworkElement GetWPFGridChild(Guid? viewFrameId);
     }
 }

@@ -13,6 +13,7 @@ namespace Brarito.KioskEngine.ComponentModel
         Reservation,
         UpsellChildBluRay,
         UpsellChildUhd,
-        WalkUp
+        WalkUp,
+        OnHand
     }
 }

@@ -28,6 +28,7 @@ namespace Brarito.KioskEngine.ComponentModel
         ErrorExceeded,
         TechnicalFallBack,
         ClevelandDropFail,
-        DisabledByCustomer
+        DisabledByCustomer,
+        Available
     }
 }

@@ -10,4 +10,15 @@ namespace Brarito.Rental.Model
         Cart,
         MobilePerksPassLogin
     }
+
+    public static class SwipeViewTypeExtensions
+    {
+        /// <summary>
+        /// A card read on the start view picks up the card's reservations.
+        /// </summary>
+        public static bool IsReservation(this SwipeViewType swipeType)
+        {
+            return swipeType == SwipeViewType.Start || swipeType == SwipeViewType.ZeroTouch;
+        }
+    }
 }

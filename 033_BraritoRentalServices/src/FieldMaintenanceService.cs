@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using Brarito.Constants;
 using Brarito.Rental.Model;
 using Brarito.Rental.Model.Utility;
 

@@ -43,7 +43,6 @@ namespace Brarito.KioskEngine.ComponentModel.Controllers { internal static class
 namespace Brarito.KioskEngine.ComponentModel.AudioVideo { internal static class NamespaceMarker { } }
 namespace Brarito.KioskEngine.ComponentModel.Analytics { internal static class NamespaceMarker { } }
 namespace Brarito.KioskDataServices.ComponentModel { internal static class NamespaceMarker { } }
-namespace Brarito.Constants { internal static class NamespaceMarker { } }
 // Files that only import these two keep compiling while Configuration.cs and Session.cs are out of
 // the build.
 namespace Brarito.Rental.Services.Configuration { internal static class NamespaceMarker { } }

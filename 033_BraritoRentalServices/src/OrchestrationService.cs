@@ -527,6 +527,13 @@ public static class OrchestrationService {
         return valid;
     }
 
+    /// <summary>
+    /// The collections popup shows only while marketing's collections and their popup are on.
+    /// </summary>
+    public static System.Boolean IsCollectionsPopupEnabled() {
+        return Core.ServiceLocator.Instance.GetService<Model.IMarketingConfigurationManager>()?.ShowCollectionsPopUp ?? false;
+    }
+
     public static System.Boolean IsCultureSpanish() {
         // This matches only the exact string "es-MX", case-sensitive. Other Spanish cultures
         // return false.

@@ -1,6 +1,7 @@
-using Brarito.KioskEngine.ComponentModel;
+using Brarito.HardwareServices.Proxy.ComponentModel;
 
-namespace Brarito.HardwareServices.Proxy.ComponentModel
+// In the engine's namespace, which the health monitors import (they name the hardware service in full).
+namespace Brarito.KioskEngine.ComponentModel
 {
     /// <summary>
     /// The health monitors' form of the reset jobs, which hand the job id back by reference.

@@ -12,5 +12,6 @@ namespace Brarito.HardwareServices.Proxy.ComponentModel
         string Timestamp { get; }
         string PreviousItem { get; }
         string ReturnTime { get; }
+        System.Collections.Generic.IDictionary<string, object> MessageData { get; }
     }
 }

@@ -6,7 +6,7 @@ namespace Brarito.KioskEngine.Environment
     /// <summary>
     /// A queued call of engine code (a timer or scheduler job firing) that has to run on the script thread.
     /// </summary>
-    internal sealed class ActionCallback : ICallbackEntry
+    public sealed class ActionCallback : ICallbackEntry
     {
         private readonly Action m_action;
 

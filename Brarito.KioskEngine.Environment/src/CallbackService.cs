@@ -98,6 +98,18 @@ namespace Brarito.KioskEngine.Environment
             return timeout > TimeSpan.Zero && m_enqueued.WaitOne(timeout);
         }
 
+        /// <summary>
+        /// Logs the callbacks waiting to run, by name (the view health check's record of a stuck
+        /// script thread).
+        /// </summary>
+        public void LogCallbackTracking()
+        {
+            lock (m_entries)
+            {
+                Brarito.Core.LogHelper.Instance.Log("Callbacks waiting: {0}{1} [{2}]", m_entries.Count, m_suspended ? " (suspended)" : "", string.Join(", ", System.Linq.Enumerable.Select(m_entries, e => e.Name)));
+            }
+        }
+
         private ICallbackEntry Dequeue(bool evenIfSuspended)
         {
             lock (m_entries)

@@ -77,6 +77,11 @@ namespace Brarito.KioskEngine
             return EnvironmentFunctions.CanShutdown();
         }
 
+        public void ThreadSafeHostUpdate(MethodInvoker update)
+        {
+            m_callbacks.EnqueueCallback(new ActionCallback("ThreadSafeHostUpdate", () => update()));
+        }
+
         public void FlagForSafeShutdown()
         {
             EnvironmentFunctions.FlagForSafeShutdown();

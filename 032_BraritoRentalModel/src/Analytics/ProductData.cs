@@ -34,6 +34,26 @@ namespace Brarito.Rental.Model.Analytics
 		{
 			return item == null ? null : new ProductData { ProductId = item.ProductId, ProductName = item.TitleProduct?.ProductName, TitleType = item.TitleType.ToString(), Action = item.Action.ToString(), Price = item.Price };
 		}
+
+		public static ProductData ToProductData(IBaseRentalShoppingCartItem item)
+		{
+			if (item is IRentalShoppingCartTitleItem titleItem)
+				return ToProductData(titleItem);
+			return item == null ? null : new ProductData { ProductName = (item as IRentalShoppingCartSubscriptionItem)?.SubscriptionProduct?.ProductName, Action = item.Action.ToString(), Price = item.Price };
+		}
+
+		public static ProductData ToProductData(ISubscriptionProduct subscriptionProduct)
+		{
+			return subscriptionProduct == null ? null : new ProductData { ProductName = subscriptionProduct.ProductName, Price = subscriptionProduct.Price };
+		}
+
+		/// <summary>
+		/// A product known only by its product group id.
+		/// </summary>
+		public static ProductData ToProductData(long productGroupId)
+		{
+			return new ProductData { ProductId = productGroupId };
+		}
 	}
 
 	public class NameValueData : AnalyticsData

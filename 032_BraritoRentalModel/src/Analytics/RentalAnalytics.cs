@@ -50,6 +50,8 @@ namespace Brarito.Rental.Model.Analytics
         public decimal InitialNightPrice { get; set; }
         public decimal MultiNightPrice { get; set; }
         public int? MultipNightInitialDays { get; set; }
+        public bool ShowBuyButton { get; set; }
+        public decimal PurchasePrice { get; set; }
     }
 
     /// <summary>

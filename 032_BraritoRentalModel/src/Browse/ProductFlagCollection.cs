@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using System.Text.RegularExpressions;
+using Brarito.Rental.Model.Session;
 
 namespace Brarito.Rental.Model.Browse
 {

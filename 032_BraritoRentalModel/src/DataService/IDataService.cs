@@ -26,6 +26,10 @@ namespace Brarito.Rental.Model.DataService
 
         ErrorList GetSubscriptionProducts(out List<ISubscriptionProduct> subscriptionProducts);
 
+        List<IBraritoPlusSubscriptionProduct> GetBraritoPlusSubscriptionProducts();
+
+        List<SubPlatform> GetSubPlatforms();
+
         ErrorList GetProduct(long productId, bool excludeTitleRollup, out IKioskProduct kioskProduct);
 
         ErrorList GetProductByBarcode(string barcode, out IKioskProduct kioskProduct);
@@ -36,7 +40,7 @@ namespace Brarito.Rental.Model.DataService
 
         ErrorList GetProducts(BrowseViewFilter filter, BrowseSort browseSort, TitleFamily titleFamily, out List<IKioskProduct> products);
 
-        List<IBarcodeForProductResult> GetBarcodesForProducts(List<ISearchBarcodeForProduct> searchProducts, List<string> excludeBarcodesList);
+        List<IBarcodeForProductResult> GetBarcodesForProducts(List<ISearchBarcodeForProduct> searchProducts, List<string> excludeBarcodesList = null);
 
         ErrorList GetCarouselProducts(int maxCarouselItems, out List<IKioskProduct> products);
 

@@ -16,6 +16,11 @@ namespace Brarito.Rental.Model.Personalization
 		RequestSMSOnly,
 		Suppressed,
 		Unconfirmed,
-		Unknown
+		Unknown,
+
+		// The cart's marketing opt-in answer (OptInConfirmationStatus)
+		No,
+		NotConfirmed,
+		YES
 	}
 }

@@ -42,5 +42,10 @@ namespace Brarito.Rental.Model.Profile
 		public decimal? DigitalSDRentPrice { get; set; }
 		public DateTime? BraritoPlusEligibleDate { get; set; }
 		public DiscountRestriction DiscountRestriction { get; set; }
+
+		/// <summary>
+		/// Rentable until its do-not-rent date (as a title product's DoNotRent).
+		/// </summary>
+		public bool IsRentable => !(DoNotRentDate.HasValue && DoNotRentDate.Value <= DateTime.Now);
 	}
 }

@@ -48,6 +48,7 @@ namespace Brarito.Rental.Model.Session
 		/// </summary>
 		void PushCollectionBrowseStateSet(ICollectionProduct collectionProduct);
 		bool CollectionsPopupShown { get; set; }
+		bool IsStarzTermsAcceptanceCheckMarkChecked { get; set; }
 		void UnwindBrowseStateSetStack();
 		bool IsNonBrowseView { get; set; }
 		void SetDefaultBrowseStateSet();

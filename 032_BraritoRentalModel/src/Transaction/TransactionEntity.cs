@@ -1,18 +1,17 @@
 using System;
-using Brarito.Rental.Model.KioskClientService.Transactions;
 
 namespace Brarito.Rental.Model.Transaction
 {
     /// <summary>
-    /// A name/value fact recorded against a transaction, optionally tied to a disc and title.
+    /// A name/value fact of the session's transaction, tied to a disc and title (0 when none).
     /// </summary>
-    public class TransactionEntity : ITransactionEntity
+    public class TransactionEntity
     {
         public long TransactionEntityId { get; set; }
 
         public long TransactionId { get; set; }
 
-        public long? DiscId { get; set; }
+        public long DiscId { get; set; }
 
         public string Name { get; set; }
 
@@ -20,6 +19,6 @@ namespace Brarito.Rental.Model.Transaction
 
         public DateTime? LastUpdate { get; set; }
 
-        public long? TitleId { get; set; }
+        public long TitleId { get; set; }
     }
 }

@@ -170,15 +170,15 @@ namespace Brarito.Rental.Services.Controllers
         private static void ValidateStoredPromoWillNotConflictWithBraritoPlusBenefit(StoredPromoCodeModel model, Action<string> applyPromoAction)
         {
             BraritoPlusFunctions.ValidatePromoWillNotConflictWithBraritoPlusBenefit(
-                onValidationFailure: () => OrchestrationService.ViewGoBackSafe("ApplyPromoView DeclinedStoredPromo because of Brarito+ conflict."),
-                onPromoRemoved: () =>
+                cancelAction: () => OrchestrationService.ViewGoBackSafe("ApplyPromoView DeclinedStoredPromo because of Brarito+ conflict."),
+                continueInSpiteOfConflictAction: () =>
                 {
                     // When the conflicting benefit was removed, this screen is left first, then
                     // the confirmation is shown.
                     OrchestrationService.ViewGoBackSafe("ApplyPromoView StoredPromoSelected");
                     ConfirmPromo(model, applyPromoAction);
                 },
-                onNoConflict: () => ConfirmPromo(model, applyPromoAction)
+                noConflictContinue: () => ConfirmPromo(model, applyPromoAction)
                 );
         }
 
@@ -215,8 +215,8 @@ namespace Brarito.Rental.Services.Controllers
             }
 
             OrchestrationService.UnwindToSafe(
-                target: "shopping_cart_view",
-                inclusive: true,
+                unwindToViewName: "shopping_cart_view",
+                discard: true,
                              context: isFreeOneNightRental ? 
                                       "ApplyPromoView Removed Brarito+ Free 1 night rental discount" : 
                                       "ApplyPromoView Removed Brarito+ purchase discount");
@@ -235,14 +235,14 @@ namespace Brarito.Rental.Services.Controllers
                 LogHelper.Instance.Log(failReason, Array.Empty<object>());
                 Action goBackSafe = () => OrchestrationService.ViewGoBackSafe(failReason);
                 // Closing, timing out and cancelling the popup all take the same route back.
-                MessagePopupViewController.ShowMissingBraritoPlusRentalItemMessage(onPopupClose: goBackSafe, onTimeout: goBackSafe, onCancel: goBackSafe);
+                MessagePopupViewController.ShowMissingBraritoPlusRentalItemMessage(continueAction: goBackSafe, timeOutAction: goBackSafe, backAction: goBackSafe);
                 return;
             }
 
             BraritoPlusFunctions.ValidateAndSetFreeOneNightRental(
-                titleToApplyDiscount: rentalItem, 
-                isAutoApply: true, 
-                context: "shopping_cart_view");
+                bestFreeOneNightRentalEligibleItem: rentalItem, 
+                showConfirmationMessage: true, 
+                afterSuccessUnwindToViewName: "shopping_cart_view");
         }
 
         /// <summary>
@@ -261,21 +261,21 @@ namespace Brarito.Rental.Services.Controllers
                     MaxLength = 31,
                     KeyboardText = "",
                     IsValidEntry = ValidationServices.IsValidPromoCode,
-                    CancelAction = () => { OrchestrationService.ViewGoBack(); },
+                    CancelAction = () => { OrchestrationService.ViewGoBack("ApplyPromoView EnterPromo cancel"); },
                     ContinueAction = applyPromoAction
                 });
             };
 
             BraritoPlusFunctions.ValidatePromoWillNotConflictWithBraritoPlusBenefit(
-                onValidationFailure: () => OrchestrationService.ViewGoBackSafe("ApplyPromoView DeclinedEnterPromo because of Brarito+ conflict."),
-                onPromoRemoved: () =>
+                cancelAction: () => OrchestrationService.ViewGoBackSafe("ApplyPromoView DeclinedEnterPromo because of Brarito+ conflict."),
+                continueInSpiteOfConflictAction: () =>
                 {
                     // As with stored promos, this screen is left before the keyboard is shown once
                     // the conflicting benefit has been removed.
                     OrchestrationService.ViewGoBackSafe("ApplyPromoView EnterPromoSelected");
                     showEnterPromoCodeKeyboardScreen();
                 },
-                onNoConflict: showEnterPromoCodeKeyboardScreen
+                noConflictContinue: showEnterPromoCodeKeyboardScreen
                 );
         }
 

@@ -75,7 +75,7 @@ namespace Brarito.Rental.Services.Controllers
 
     public static void AddProductToCart(
       ITitleProduct titleProduct,
-      bool isPurchase)
+      bool isPurchase = false)
     {
       BrowseFunctions.AddProductToCart(new AddProductToCartParameters()
       {
@@ -920,7 +920,7 @@ namespace Brarito.Rental.Services.Controllers
 
     public static void ShowRentalPopupView(
       TitleRollupProduct titleRollupProduct,
-      bool isPurchase,
+      bool isPurchase = false,
       Action cancelAction = null,
       bool showMnp = true,
       Func<Decimal, Decimal> discountedPriceCalc = null,
@@ -1041,6 +1041,26 @@ namespace Brarito.Rental.Services.Controllers
           }));
       }));
       return result;
+    }
+
+    /// <summary>
+    /// A collection tile of the collections popup: the collection's name over the box art of its
+    /// first three available titles.
+    /// </summary>
+    public static DisplayCollectionModel CreateDisplayCollectionModelFromCollectionProduct(CollectionProduct collectionProduct)
+    {
+      if (collectionProduct == null)
+        return null;
+      List<IKioskProduct> titles = collectionProduct.AvailableKioskProducts ?? new List<IKioskProduct>();
+      return new DisplayCollectionModel
+      {
+        Name = collectionProduct.Name,
+        Data = collectionProduct,
+        Text = collectionProduct.Name,
+        TopImage = OrchestrationService.GetProductBitmapImage(titles.ElementAtOrDefault(0)),
+        MiddleImage = OrchestrationService.GetProductBitmapImage(titles.ElementAtOrDefault(1)),
+        BottomImage = OrchestrationService.GetProductBitmapImage(titles.ElementAtOrDefault(2))
+      };
     }
 
     public class Constants

@@ -395,6 +395,70 @@ namespace Brarito.Rental.Services.Controllers
 			});
 		}
 
+		public static void ShowStarzGenericErrorMessage(Action continueAction)
+		{
+			ShowModal(new ModalParameters(ModalType.Error)
+			{
+				TitleText = Resources.starz_signup_generic_error_title,
+				MessageText = Resources.starz_signup_generic_error_message,
+				Button1Text = Resources.okay.ToUpper(),
+				Button1Action = continueAction,
+				TimeOutAction = continueAction,
+				AnalyticsContextList = new List<string>
+				{
+					"Starz signup generic error"
+				}
+			});
+		}
+
+		public static void ShowStarzExistingSubscriptionErrorMessage(Action continueAction)
+		{
+			ShowModal(new ModalParameters(ModalType.Error)
+			{
+				TitleText = Resources.starz_signup_existing_subscription_error_title,
+				MessageText = Resources.starz_signup_existing_subscription_error_message,
+				Button1Text = Resources.okay.ToUpper(),
+				Button1Action = continueAction,
+				TimeOutAction = continueAction,
+				AnalyticsContextList = new List<string>
+				{
+					"Starz signup existing subscription error"
+				}
+			});
+		}
+
+		public static void ShowStarzEligibilityErrorMessage(Action continueAction)
+		{
+			ShowModal(new ModalParameters(ModalType.Error)
+			{
+				TitleText = Resources.starz_signup_eligibility_error_title,
+				MessageText = Resources.starz_signup_eligibility_error_message,
+				Button1Text = Resources.okay.ToUpper(),
+				Button1Action = continueAction,
+				TimeOutAction = continueAction,
+				AnalyticsContextList = new List<string>
+				{
+					"Starz signup eligibility error"
+				}
+			});
+		}
+
+		public static void ShowStarzExistingAccountErrorMessage(Action continueAction)
+		{
+			ShowModal(new ModalParameters(ModalType.Error)
+			{
+				TitleText = Resources.starz_signup_existing_account_error_title,
+				MessageText = Resources.starz_signup_existing_account_error_message,
+				Button1Text = Resources.okay.ToUpper(),
+				Button1Action = continueAction,
+				TimeOutAction = continueAction,
+				AnalyticsContextList = new List<string>
+				{
+					"Starz signup error existing Brarito Account"
+				}
+			});
+		}
+
 		public static void ShowBraritoPlusExistingSubscriptionErrorMessage(Action continueAction)
 		{
 			ShowModal(new ModalParameters(ModalType.Error)

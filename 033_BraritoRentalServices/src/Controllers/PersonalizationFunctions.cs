@@ -87,6 +87,24 @@ namespace Brarito.Rental.Services.Controllers
       OrchestrationService.ViewShow(SignInViewController.ViewName, signInViewParameters);
     }
 
+    /// <summary>
+    /// As the Brarito+ dialog: signing in or signing up both go on to the Starz sign-up of the product.
+    /// </summary>
+    public static void ShowStarzSignInSignUpDialog(IStarzSubscriptionProduct starzSubscriptionProduct)
+    {
+      var signInViewParameters = new SignInViewParameters
+      {
+        AfterSignInAction = (LoginType loginType, ILoginResult loginResult) =>
+        {
+          AfterEmailOrPhoneAndPinSignInAction(loginType, loginResult, (type, result) => Starz.StarzSignupService.StartStarzSignup(starzSubscriptionProduct));
+        },
+        SignUpAction = () => Starz.StarzSignupService.StartStarzSignup(starzSubscriptionProduct),
+        SignUpType = SignUpType.Starz
+      };
+
+      OrchestrationService.ViewShow(SignInViewController.ViewName, signInViewParameters);
+    }
+
     public static bool IsLoyaltySignInError => IsSignedIn && IsLoyaltyEnabled && Session.Session.Instance?.PersonalizationSession?.LoyaltySession?.SignInError == true;
 
     public static int? LoyaltyPointsBalance => !IsSignedIn ? null : Session.Session.Instance?.PersonalizationSession?.LoyaltySession?.PointsBalance;

@@ -5,6 +5,7 @@ using Brarito.Rental.UI;
 using Brarito.Rental.UI.Models;
 using Brarito.Rental.UI.Properties;
 using System.Windows;
+using Brarito.Core;
 
 namespace Brarito.Rental.Services.Controllers
 {

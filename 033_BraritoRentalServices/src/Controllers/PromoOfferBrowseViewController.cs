@@ -748,7 +748,7 @@ namespace Brarito.Rental.Services.Controllers
             
             // The ADA mini cart lists every available title, so the customer can pick from it. The
             // normal mini cart shows only the pick.
-            if (ApplicationState.Instance.IsADAAccessible)
+            if (ApplicationState.IsADAAccessible)
             {
                 browseControlModel.SetPageNumber(browseViewModel.PageNumber, PageChangeSource.PageNumber);
                 browseControlModel.BrowseItems = CreateBrowseItemsFromTitleProducts(_availableProducts,true, true);

@@ -34,7 +34,7 @@ namespace Brarito.Rental.Services.Controllers
             // without a CreditCard entry are skipped.
             queue.ForEach(m =>
             {
-                var message = StringExtensions.ToDictionary(Encoding.ASCII.GetString(m.Data));
+                var message = Brarito.Core.StringExtensions.ToDictionary(Encoding.ASCII.GetString(m.Data));
                 if (!message.ContainsKey("CreditCard"))
                 {
                     return;

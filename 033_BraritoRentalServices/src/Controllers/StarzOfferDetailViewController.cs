@@ -219,10 +219,10 @@ namespace Brarito.Rental.Services.Controllers
                 if(qrCodeBitmap != null)
                 {
                     MessagePopupViewController.ShowQRCodeDialog(
-                        qrCodeImageSource: qrCodeBitmap,
-                        displayUrl: displayUrl,
-                        clearStyleMessagePopup: OnPopupClear,
-                        clearStateStyleMessagePopup: OnPopupClear);
+                        qrCodeImage: qrCodeBitmap,
+                        url: displayUrl,
+                        backAction: OnPopupClear,
+                        timeOutAction: OnPopupClear);
                 }
                 else
                 {

@@ -345,6 +345,22 @@ namespace Brarito.Rental.Services.Controllers
         }
     }
 
+    /// <summary>
+    /// The texts of a title rollup's format buttons in the rollup overlay and the format selection
+    /// popup.
+    /// </summary>
+    public class TitleRollupOverlayButtonTextValues : ITitleRollupFormatButtonTextValues
+    {
+        public string Unavailable => Resources.title_rollup_format_selection_unavailable_text;
+        public string InCartFormat => Resources.title_rollup_format_selection_cart_text;
+        public string OutOfStockFormat => Resources.title_rollup_format_selection_oos_text;
+        public string Rent => Resources.movie_button_rent_label;
+        public string Buy => Resources.format_selection_buy_button_text;
+        public string CurrencySymbol => Resources.currency_symbol;
+        public string OutOfStockText => Resources.title_rollup_format_selection_oos_text;
+        public string InCartText => Resources.title_rollup_format_selection_cart_text;
+    }
+
     public class TitleRollupOverlayButtonProperties
     {
         public string ButtonText { get; set; }

@@ -21,6 +21,21 @@ namespace Brarito.Rental.Services.KioskProduct
         }
 
         /// <summary>
+        /// The titles an in-cart offer allows: of its family (All keeps every family) and format (Cart
+        /// keeps every format), then of the include list when it has entries, else not of the exclude
+        /// list, as the browse view's in-cart filter.
+        /// </summary>
+        public static List<ITitleProduct> InCartTitleProductFilters(this List<ITitleProduct> products, TitleFamily titleFamily, TitleType titleType, List<long> include, List<long> exclude)
+        {
+            IEnumerable<ITitleProduct> result = products.Where(p => (titleFamily == TitleFamily.All || p.TitleFamily == titleFamily) && (titleType == TitleType.Cart || p.TitleType == titleType));
+            if (include != null && include.Count > 0)
+                result = result.Where(p => p.HasTitle(include));
+            else if (exclude != null && exclude.Count > 0)
+                result = result.Where(p => !p.HasTitle(exclude));
+            return result.ToList();
+        }
+
+        /// <summary>
         /// The browse order: by name, by release or merchandise date (newest first, or oldest for the "old" sorts),
         /// by box office (the popularity sorts), by the loaded sort order position, or by price; the other sorts
         /// keep the list's order.

@@ -40,8 +40,10 @@ namespace Brarito.Rental.Services.Promotion
         public decimal Percent { get; set; }
         public byte RentQuantity { get; set; }
         public PromotionRentFormat? RentFormat { get; set; }
+        public int? RentInDays { get; set; }
         public byte GetQuantity { get; set; }
         public PromotionGetFormat? GetFormat { get; set; }
+        public int? GetInDays { get; set; }
         public ICampaignTitles CampaignTitles { get; set; }
         public int? ProductTypeId { get; set; }
         public List<int> FormatIds { get; set; }

@@ -244,6 +244,8 @@ namespace Brarito.Rental.Services.Session
 
         public bool CollectionsPopupShown { get; set; }
 
+        public bool IsStarzTermsAcceptanceCheckMarkChecked { get; set; }
+
         /// <summary>
         /// The browse view of this version has no collection mode: the set pushed for the collections
         /// (or one collection) keeps the stack in step with the views shown, so going back pops it.

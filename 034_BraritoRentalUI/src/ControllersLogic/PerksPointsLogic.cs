@@ -43,6 +43,7 @@ namespace Brarito.Rental.UI.ControllersLogic
                     MaskedPromoCode = Mask(code.PromoCode, maskCharacter),
                     PromoCodeDescription = code.CampaignName,
                     PromoCodeExpirationText = code.ExpirationText,
+                    ExpirationDate = code.ExpirationDate ?? DateTime.MinValue,
                     IsBraritoPlusPromo = braritoPlusPromos.Contains(code),
                     IsAdded = !string.IsNullOrEmpty(selectedPromoName) && code.PromoCode == selectedPromoName
                 }).ToList();

@@ -36,6 +36,7 @@ namespace Brarito.Rental.UI.Models
         public string MaskedPromoCode { get; set; }
         public string PromoCodeDescription { get; set; }
         public string PromoCodeExpirationText { get; set; }
+        public DateTime ExpirationDate { get; set; }
     }
 
     /// <summary>

@@ -4,6 +4,7 @@ using System.Windows;
 using System.Windows.Media.Imaging;
 using Brarito.KioskEngine.ComponentModel.TextToSpeech;
 using Brarito.Rental.UI.ControllersLogic;
+using Brarito.Rental.UI.Views;
 
 namespace Brarito.Rental.UI.Models
 {

@@ -39,6 +39,7 @@ namespace Brarito.Rental.UI.Models
         private DisplayType m_displayTypeFocus;
         private bool m_pinsObfuscated;
         private bool m_isSignInButtonEnabled;
+        private bool m_isStartButtonEnabled = true;
         private string m_errorMessageText;
         private string m_mobilePhoneErrorMessageText;
         private LabelControlState m_confirmPinButtonState;
@@ -68,6 +69,7 @@ namespace Brarito.Rental.UI.Models
         public string PhoneDisplayText { get => m_phoneDisplayText; set => Set(ref m_phoneDisplayText, value); }
         public DisplayType DisplayTypeFocus { get => m_displayTypeFocus; set => Set(ref m_displayTypeFocus, value); }
         public bool IsSignInButtonEnabled { get => m_isSignInButtonEnabled; set => Set(ref m_isSignInButtonEnabled, value); }
+        public bool IsStartButtonEnabled { get => m_isStartButtonEnabled; set => Set(ref m_isStartButtonEnabled, value); }
         public string ErrorMessageText { get => m_errorMessageText; set => Set(ref m_errorMessageText, value); }
         public string MobilePhoneErrorMessageText { get => m_mobilePhoneErrorMessageText; set => Set(ref m_mobilePhoneErrorMessageText, value); }
         public LabelControlState ConfirmPinButtonState { get => m_confirmPinButtonState; set => Set(ref m_confirmPinButtonState, value); }

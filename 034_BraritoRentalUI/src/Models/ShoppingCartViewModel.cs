@@ -61,6 +61,8 @@ namespace Brarito.Rental.UI.Models
         public Visibility ADASpacerVisibility { get; set; }
         public Visibility AddMovieButtonVisibility { get; set; }
         public Visibility BraritoPlusOfferVisibility { get; set; }
+        public Visibility BraritoPlusMovieInfoVisibility { get; set; }
+        public string BraritoPlusMovieInfoButtonText { get; set; }
         public Visibility LoyaltySystemErrorTextVisibility { get; set; }
         public Visibility MDVFootnoteVisibility { get; set; }
         public Visibility OfferSeparatorLineVisibility { get; set; }

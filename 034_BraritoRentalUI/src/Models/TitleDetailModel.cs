@@ -74,5 +74,6 @@ namespace Brarito.Rental.UI.Models
         public Visibility ServiceFeeTextVisibility { get; set; }
         public DynamicRoutedCommand SubmitButtonCommand { get; set; }
         public DynamicRoutedCommand CancelButtonCommand { get; set; }
+        public Func<Brarito.KioskEngine.ComponentModel.TextToSpeech.ISpeechControl> ProcessGetSpeechControl { get; set; }
     }
 }

@@ -1089,5 +1089,13 @@ namespace Brarito.Rental.UI.Properties
         public static string sign_up_info_button_text => ResourceManager.GetString("sign_up_info_button_text", Culture);
         public static string title_details_cc_text => ResourceManager.GetString("title_details_cc_text", Culture);
         public static string title_details_directors_text => ResourceManager.GetString("title_details_directors_text", Culture);
+        public static string starz_signup_generic_error_title => ResourceManager.GetString("starz_signup_generic_error_title", Culture);
+        public static string starz_signup_generic_error_message => ResourceManager.GetString("starz_signup_generic_error_message", Culture);
+        public static string starz_signup_existing_subscription_error_title => ResourceManager.GetString("starz_signup_existing_subscription_error_title", Culture);
+        public static string starz_signup_existing_subscription_error_message => ResourceManager.GetString("starz_signup_existing_subscription_error_message", Culture);
+        public static string starz_signup_eligibility_error_title => ResourceManager.GetString("starz_signup_eligibility_error_title", Culture);
+        public static string starz_signup_eligibility_error_message => ResourceManager.GetString("starz_signup_eligibility_error_message", Culture);
+        public static string starz_signup_existing_account_error_title => ResourceManager.GetString("starz_signup_existing_account_error_title", Culture);
+        public static string starz_signup_existing_account_error_message => ResourceManager.GetString("starz_signup_existing_account_error_message", Culture);
     }
 }

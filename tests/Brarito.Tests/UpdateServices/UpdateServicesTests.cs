@@ -194,6 +194,7 @@ namespace Brarito.Tests.UpdateServices
             public bool CanShutDown() => false;
             public void ShutDown() => Calls += "shut down";
             public void FlagForSafeShutdown() => Calls += "flagged";
+            public void ThreadSafeHostUpdate(System.Windows.Forms.MethodInvoker update) => update();
         }
     }
 }

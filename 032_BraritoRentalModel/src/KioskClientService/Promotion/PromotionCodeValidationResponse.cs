@@ -13,9 +13,9 @@ namespace Brarito.Rental.Model.KioskClientService.Promotion
 
         public string RentFormat { get; set; }
 
-        public int? RentQty { get; set; }
+        public byte? RentQty { get; set; }
 
-        public int? GetQty { get; set; }
+        public byte? GetQty { get; set; }
 
         public string GetFormat { get; set; }
 

@@ -49,6 +49,24 @@ namespace Brarito.Rental.Services
             return message;
         }
 
+        /// <summary>
+        /// The loyalty estimate's message (estimateType names the call in the log): the kiosk, the customer and
+        /// the current cart with its promotion.
+        /// </summary>
+        public static CartMessage CreateCartMessage(string customerProfileNumber, string estimateType)
+        {
+            var cart = ServiceLocator.Instance.GetService<IRentalShoppingCartService>()?.CurrentRentalShoppingCart;
+            var message = new CartMessage
+            {
+                MessageId = Guid.NewGuid(),
+                KioskId = ServiceLocator.Instance.GetService<IStoreManager>()?.KioskId ?? 0,
+                CustomerProfileNumber = customerProfileNumber,
+                ShoppingCart = CreateShoppingCart(cart, cart?.Promotion, false)
+            };
+            LogHelper.Instance.Log("{0} cart message {1}", estimateType, message.MessageId);
+            return message;
+        }
+
         private static MessageLineItemGroup NewGroup<T>(int groupType, IEnumerable<T> items, Func<T, long> productId) where T : IBaseRentalShoppingCartItem
         {
             var group = new MessageLineItemGroup { GroupType = groupType };

@@ -28,4 +28,19 @@ namespace Brarito.Rental.UI.Views.Constants
         public static BitmapImage OrangeBackground => Images.Load("maintenance-orange-background.png");
         public static BitmapImage RedBackground => Images.Load("maintenance-red-background.png");
     }
+
+    /// <summary>
+    /// A game's sub-platform, by the id of the rental data's SubPlatform table.
+    /// </summary>
+    public enum SubPlatforms
+    {
+    }
+
+    /// <summary>
+    /// The sub-platform logo of a game (a blank placeholder for every sub-platform).
+    /// </summary>
+    public static class SubPlatformImages
+    {
+        public static BitmapImage GetSubPlatformImage(SubPlatforms subPlatform) => Images.Load("sub-platform.png");
+    }
 }

@@ -1,4 +1,4 @@
-namespace Brarito.Rental.Model.Browse
+namespace Brarito.Rental.Model.Session
 {
 	public enum BrowseSelectedSort
 	{
@@ -35,6 +35,7 @@ namespace Brarito.Rental.Model.Browse
 		LowToHighPrice,
 		MostPopular,
 		NONE,
+		NotSorted,
 		New,
 		New4k,
 		NewReleaseAll,

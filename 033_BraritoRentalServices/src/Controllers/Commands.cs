@@ -1,4 +1,8 @@
-namespace Brarito.Rental.UI.Views
+using Brarito.Rental.UI;
+
+// In the controllers' own namespace: there, Commands names this class and not the
+// Brarito.Rental.Services.Commands namespace.
+namespace Brarito.Rental.Services.Controllers
 {
     /// <summary>
     /// The commands of the standard view buttons; the controller of the view on screen registers

@@ -1,4 +1,4 @@
-namespace Brarito.Rental.UI.Models
+namespace Brarito.Rental.UI.Views
 {
     /// <summary>
     /// What a view reports to its owner's analytics action: the view shown or the button pressed.
