@@ -25,13 +25,15 @@ namespace Brarito.KioskEngine.ComponentModel
         string Text { get; set; }
         string Html { get; set; }
         Font Font { get; set; }
+        IStyleSheetStyle Style { get; set; }
+        string StyleName { get; set; }
         Image Image { get; set; }
         int FrameNumber { get; set; }
         Color BackgroundColor { get; set; }
         Color ForegroundColor { get; set; }
-        Color BorderColor { get; set; }
-        Color GradientTargetColor { get; set; }
-        float GradientAngle { get; set; }
+        Color? BorderColor { get; set; }
+        Color? GradientTargetColor { get; set; }
+        float? GradientAngle { get; set; }
         float Opacity { get; set; }
         float StrokeWeight { get; set; }
         Size? CornerSize { get; set; }

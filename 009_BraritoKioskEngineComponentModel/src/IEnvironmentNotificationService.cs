@@ -42,5 +42,6 @@ namespace Brarito.KioskEngine.ComponentModel
         void RegisterCardReaderDisconnectedCallback(System.Action<ITrackDataService> callback);
         void RegisterTamperedCardReaderCallback(System.Action callback);
         void RegisterCorruptDbCallback(System.Action callback);
+        void RaiseCorruptDb();
     }
 }

@@ -34,6 +34,11 @@ namespace Brarito.KioskEngine.ComponentModel
         void PrcoessWPFHit();
 
         /// <summary>
+        /// Marks the area to be drawn again.
+        /// </summary>
+        void MakeDirty(System.Drawing.Rectangle area);
+
+        /// <summary>
         /// The WPF control shown for the view frame with this id, or null.
         /// </summary>
         FrameworkElement GetWPFGridChild(Guid? viewFrameId);

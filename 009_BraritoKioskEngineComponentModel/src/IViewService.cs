@@ -32,7 +32,7 @@ namespace Brarito.KioskEngine.ComponentModel
         /// </summary>
         void UnwindTo(string viewName, bool popOnly, object context);
         void UnwindToSafe(string viewName, bool popOnly, object context = null);
-        IEnumerable<IViewFrameInstance> Stack { get; }
+        IReadOnlyCollection<IViewFrameInstance> Stack { get; }
         int ViewStackCount { get; }
         string GetMaintenanceViewName();
         bool IsMaintenanceViewShowing();

@@ -1,5 +1,8 @@
+using System.Collections;
 using System.Collections.Generic;
+using System.Linq;
 using Brarito.Core;
+using Brarito.Lua;
 
 namespace Brarito.KioskEngine.ComponentModel
 {
@@ -8,9 +11,28 @@ namespace Brarito.KioskEngine.ComponentModel
         /// <summary>
         /// The items as a Lua array of the running kernel (1, 2, ...); null without a kernel or items.
         /// </summary>
-        public static object ToLuaTable<T>(this IEnumerable<T> items)
+        public static LuaTable ToLuaTable<T>(this IEnumerable<T> items)
         {
-            return ServiceLocator.Instance.GetService<IKernelService>()?.ToLuaTable(items);
+            return (LuaTable)ServiceLocator.Instance.GetService<IKernelService>()?.ToLuaTable(items);
+        }
+
+        public static LuaTable ToLuaTable(this IEnumerable items)
+        {
+            return items == null ? null : items.Cast<object>().ToLuaTable();
+        }
+
+        /// <summary>
+        /// The entries as a Lua table keyed by their names; null without a kernel or entries.
+        /// </summary>
+        public static LuaTable ToLuaTable(this IDictionary<string, object> entries)
+        {
+            var table = entries == null ? null : (LuaTable)ServiceLocator.Instance.GetService<IKernelService>()?.NewTable();
+            if (table != null)
+            {
+                foreach (var entry in entries)
+                    table[entry.Key] = entry.Value;
+            }
+            return table;
         }
     }
 }
@@ -26,6 +48,51 @@ namespace Brarito.KioskEngine.ComponentModel
         {
             manifestInfo = null;
             resourceBundleService.GetManifest(ref manifestInfo);
+        }
+    }
+}
+
+namespace Brarito.KioskEngine.ComponentModel
+{
+    public static class RemoteServiceResultExtensions
+    {
+        /// <summary>
+        /// The result as a Lua table for a script's callback: success, errors (a list of
+        /// { code, description, details }) and each of its named values.
+        /// </summary>
+        public static Brarito.Lua.LuaTable AsTable(this KioskServices.IRemoteServiceResult result)
+        {
+            return AsTable(result, false);
+        }
+
+        /// <summary>
+        /// As AsTable, with the named values that are themselves name/value sets or lists given as
+        /// Lua tables too.
+        /// </summary>
+        public static Brarito.Lua.LuaTable AsTableExtended(this KioskServices.IRemoteServiceResult result)
+        {
+            return AsTable(result, true);
+        }
+
+        private static Brarito.Lua.LuaTable AsTable(KioskServices.IRemoteServiceResult result, bool extended)
+        {
+            if (result == null)
+                return null;
+            var table = new Dictionary<string, object>();
+            foreach (var property in result.Properties)
+                table[property.Key] = extended ? ToLuaValue(property.Value) : property.Value;
+            table["success"] = result.Success;
+            table["errors"] = result.Errors.Select(e => (object)new Dictionary<string, object> { ["code"] = e.Code, ["description"] = e.Description, ["details"] = e.Details }.ToLuaTable()).ToLuaTable();
+            return table.ToLuaTable();
+        }
+
+        private static object ToLuaValue(object value)
+        {
+            if (value is IDictionary<string, object> entries)
+                return entries.ToDictionary(e => e.Key, e => ToLuaValue(e.Value)).ToLuaTable();
+            if (value is IEnumerable items && !(value is string) && !(value is Brarito.Lua.LuaTable))
+                return items.Cast<object>().Select(ToLuaValue).ToLuaTable();
+            return value;
         }
     }
 }

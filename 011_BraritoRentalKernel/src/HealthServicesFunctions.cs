@@ -88,8 +88,8 @@ namespace Brarito.Rental.Kernel
       {
         // The device service versions are written back into the macro service, not into the
         // returned table.
-        service1["DeviceServiceVersion"] = (object) (service4?.DeviceServiceVersion?.ToString() ?? "Not Found");
-        service1["DeviceServiceClientVersion"] = (object) (service4?.DeviceServiceClientVersion?.ToString() ?? "Not Found");
+        service1["DeviceServiceVersion"] = (service4?.DeviceServiceVersion?.ToString() ?? "Not Found");
+        service1["DeviceServiceClientVersion"] = (service4?.DeviceServiceClientVersion?.ToString() ?? "Not Found");
       }
       return luaTable;
     }

@@ -308,7 +308,7 @@ namespace Brarito.Rental.Kernel
             Action lastAction = () =>
             {
                 completeAction?.Invoke();
-                OrchestrationService.StartUserInteraction(SessionStartTriggerActionList.Instance.FindByName(SessionStartTriggerActionConstants.ShowBrowseView), AnalyticsSessionType.Browse, false);
+                OrchestrationService.StartUserInteraction(SessionStartTriggerActionList.Instance.FindByName(SessionStartTriggerActionConstants.ShowBrowseView), AnalyticsSessionType.Browse);
                 Session.Instance?.BrowseState?.SetDefaultBrowseStateSet();
                 OrchestrationService.ViewShow("browse_view", BrowseFunctions.GetBrowseViewparameters());
             };

@@ -69,7 +69,7 @@ namespace Brarito.Rental.Kernel
         [KernelFunction(Name = "kernel.set_session_value")]
         public static void SetPropertyValue(string propertyName, object value)
         {
-            Session session = Session.Instance;
+            Session session = (Session)Session.Instance;
 
             object propertyObject = null;
             PropertyInfo propertyInfo = null;

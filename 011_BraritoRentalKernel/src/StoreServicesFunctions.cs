@@ -129,7 +129,7 @@ namespace Brarito.Rental.Kernel
                 string kaseyaServer = serverNameLine.Split(periodChar, 3)[0].Substring(2, 1).Insert(0, "Kaseya");
                 LogHelper.Instance.Log("KaseyaD.ini parsed values: ops_market = {0}, kaseya_server = {1}", opsMarket, kaseyaServer);
 
-                LuaTable returnValue = ServiceLocator.Instance.GetService<IKernelService>().NewTable();
+                LuaTable returnValue = (LuaTable)ServiceLocator.Instance.GetService<IKernelService>().NewTable();
                 returnValue["ops_market"] = opsMarket;
                 returnValue["kaseya_server"] = kaseyaServer;
                 return returnValue;

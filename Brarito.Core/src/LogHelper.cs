@@ -71,6 +71,14 @@ namespace Brarito.Core
             Log(message, exception, LogEntryType.Error);
         }
 
+        /// <summary>
+        /// As LogEntireException, with the name of the operation that failed.
+        /// </summary>
+        public void LogEntireException(string message, Exception exception, string context)
+        {
+            Log(message + " [" + context + "]", exception, LogEntryType.Error);
+        }
+
         private void Write(string logName, string text)
         {
             var line = DateTime.Now.ToString("yyyy-MM-dd HH:mm:ss.fff") + " " + text + Environment.NewLine;

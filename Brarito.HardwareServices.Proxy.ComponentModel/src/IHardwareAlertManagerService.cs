@@ -5,7 +5,7 @@ namespace Brarito.HardwareServices.Proxy.ComponentModel
         string FormatJobResult(IHardwareResult jobResult);
         string FormatErrors(string jobId);
         void SendJobAlert(string alertType, string source, string description, string jobId, string subType);
-        void SendAlert(string alertType, string source, string description, string jobResults, string jobErrors, string subType);
+        void SendAlert(string alertType, string source, string description, string jobResults = null, string jobErrors = null, string errorCode = null);
         void SendAlert2(string typeOfSync, string jobId);
     }
 }

@@ -89,11 +89,17 @@ namespace Brarito.KioskEngine.Environment
         }
 
         /// <summary>
-        /// The engine's stores are files it rewrites whole, so nothing here finds one corrupt; the callback is kept.
+        /// The engine's stores are files it rewrites whole, so nothing here finds one corrupt; the callback runs
+        /// when a caller that failed to read its data raises it.
         /// </summary>
         public void RegisterCorruptDbCallback(System.Action callback)
         {
             m_corruptDb = callback;
+        }
+
+        public void RaiseCorruptDb()
+        {
+            m_corruptDb?.Invoke();
         }
 
         public void LaunchSecureBrowser(Dictionary<string, string> approvedUrls, NavigateUrlCallback navigateUrlCallback)

@@ -129,6 +129,8 @@ namespace Brarito.KioskEngine
             locator.AddService(typeof(IScreenService), new ScreenService());
             locator.AddService(typeof(ISecurityService), new SecurityService(dataPath));
             locator.AddService(typeof(IRenderingService), new RenderingService());
+            locator.AddService(typeof(IStyleSheetService), new StyleSheetService());
+            locator.AddService(typeof(IFontCacheService), new FontCacheService());
             locator.AddService(typeof(IInputService), new InputService());
             locator.AddService(typeof(ITweenService), new TweenService());
             locator.AddService(typeof(IScreenSaverService), new ScreenSaverService());

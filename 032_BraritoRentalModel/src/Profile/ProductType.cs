@@ -6,5 +6,6 @@ namespace Brarito.Rental.Model.Profile
 		public string Value { get; set; }
 		public long ProductTypeId { get; set; }
 		public string ProductTypeName { get; set; }
+		public long ProductFamilyId { get; set; }
 	}
 }

@@ -31,6 +31,14 @@ namespace Brarito.Rental.Services.Controllers
             _cardReadImmediateAction = cardReadImmediateAction;
         }
 
+        /// <summary>
+        /// The scripts' form: the swipe view type by name (Cart when the name is unknown), with no immediate action.
+        /// </summary>
+        public static void SetSwipeViewParameters(Action cancelAction, Action continueAction, string swipeViewType)
+        {
+            SetSwipeViewParameters2(cancelAction, continueAction, Brarito.Core.Enum<SwipeViewType>.ParseIgnoringCase(swipeViewType, SwipeViewType.Cart), null);
+        }
+
         public static void ConfigureSwipeView()
         {
             SetCurrentUICulture();

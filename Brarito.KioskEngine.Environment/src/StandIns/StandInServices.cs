@@ -146,3 +146,42 @@ namespace Brarito.KioskEngine.Environment
         public void ClearAudioDeviceConnected() { }
     }
 }
+
+namespace Brarito.KioskEngine.Environment
+{
+    /// <summary>
+    /// Stand-in style sheets (they style what the renderer draws): every sheet holds every style it is asked
+    /// for, by name, with nothing to draw.
+    /// </summary>
+    public class StyleSheetService : IStyleSheetService
+    {
+        public IStyleSheet GetStyleSheet(string name)
+        {
+            return new StyleSheet();
+        }
+
+        private class StyleSheet : IStyleSheet
+        {
+            public IStyleSheetStyle GetStyle(string name)
+            {
+                return new Style { Name = name };
+            }
+        }
+
+        private class Style : IStyleSheetStyle
+        {
+            public string Name { get; set; }
+        }
+    }
+
+    /// <summary>
+    /// The font cache hands on to the resource bundles' fonts.
+    /// </summary>
+    public class FontCacheService : IFontCacheService
+    {
+        public System.Drawing.Font GetFont(string name)
+        {
+            return ServiceLocator.Instance.GetService<IResourceBundleService>()?.GetFont(name, out _);
+        }
+    }
+}

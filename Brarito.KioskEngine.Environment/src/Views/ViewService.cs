@@ -35,7 +35,7 @@ namespace Brarito.KioskEngine.Environment
         public string LastHitActorName { get; set; }
         public TaskScheduler UITaskScheduler { get; }
 
-        public IEnumerable<IViewFrameInstance> Stack
+        public IReadOnlyCollection<IViewFrameInstance> Stack
         {
             get { lock (m_stack) return Enumerable.Reverse(m_stack).ToList(); }
         }

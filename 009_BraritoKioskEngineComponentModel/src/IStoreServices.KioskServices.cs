@@ -1,3 +1,5 @@
+using System;
+
 namespace Brarito.Core
 {
     /// <summary>
@@ -14,5 +16,18 @@ namespace Brarito.Core
         string InitialSyncType { get; set; }
 
         bool SynchronizeTimeToServer { get; set; }
+
+        DateTime? GetRebootTime();
+
+        bool ShouldRunInitialSync();
+
+        string GetInitialSyncType();
+
+        void SetRunInitialSync(bool flag);
+
+        /// <summary>
+        /// The store's market and remote-management server, handed to the callback.
+        /// </summary>
+        void GetOpsMarket(string storeNumber, Brarito.KioskEngine.ComponentModel.KioskServices.RemoteServiceCallback completeCallback);
     }
 }
