@@ -9,11 +9,12 @@ namespace Brarito.KioskEngine.ComponentModel
     public static class KernelServiceExtensions
     {
         /// <summary>
-        /// The items as a Lua array of the running kernel (1, 2, ...); null without a kernel or items.
+        /// The items as a Lua array of the running kernel (1, 2, ...), name/value sets among them as tables; null
+        /// without a kernel or items.
         /// </summary>
         public static LuaTable ToLuaTable<T>(this IEnumerable<T> items)
         {
-            return (LuaTable)ServiceLocator.Instance.GetService<IKernelService>()?.ToLuaTable(items);
+            return (LuaTable)ServiceLocator.Instance.GetService<IKernelService>()?.ToLuaTable(items?.Select(item => item is IDictionary<string, object> entries ? entries.ToLuaTable() : (object)item));
         }
 
         public static LuaTable ToLuaTable(this IEnumerable items)
@@ -22,7 +23,8 @@ namespace Brarito.KioskEngine.ComponentModel
         }
 
         /// <summary>
-        /// The entries as a Lua table keyed by their names; null without a kernel or entries.
+        /// The entries as a Lua table keyed by their names (inner name/value sets as tables); null without a
+        /// kernel or entries.
         /// </summary>
         public static LuaTable ToLuaTable(this IDictionary<string, object> entries)
         {
@@ -30,7 +32,7 @@ namespace Brarito.KioskEngine.ComponentModel
             if (table != null)
             {
                 foreach (var entry in entries)
-                    table[entry.Key] = entry.Value;
+                    table[entry.Key] = entry.Value is IDictionary<string, object> inner ? inner.ToLuaTable() : entry.Value;
             }
             return table;
         }

@@ -29,7 +29,7 @@ using Error = Brarito.KioskEngine.ComponentModel.Error;
 
 namespace Brarito.Rental.Services
 {
-  public class BraritoRentalService : IBraritoRental
+  public partial class BraritoRentalService : IBraritoRental
   {
     public class Constants
     {
@@ -64,6 +64,9 @@ namespace Brarito.Rental.Services
 
     public void SetupTheRentalApplication()
     {
+      RegisterServices();
+      Initialize();
+
       HardwareHelper.TurnOnAirExchangerFanIfConfigured(ServiceLocator.Instance.GetService<IConfiguration>()?.ForcedAirExchangerConfigured ?? true, ServiceLocator.Instance.GetService<IResourceBundleService>()?.CurrentBundleName);
 
       ServiceLocator.Instance.GetService<IRentalHealthService>()?.KioskFunctionCheck();
@@ -89,6 +92,7 @@ namespace Brarito.Rental.Services
         OrchestrationService.SendHealthServicesMinutesInMaintenanceModeStatistics(0);
       }
       CheckForTamperedCardReader();
+      OrchestrationService.ViewShow("start_view");
     }
 
     public void CloseOpenSessionAndStartNewRentalSession(string newSessionContext, bool clearAudioDeviceConnected = true)

@@ -61,6 +61,7 @@ namespace Brarito.KioskEngine
         /// </summary>
         private static readonly Dictionary<Assembly, string> Kernels = new Dictionary<Assembly, string>
         {
+            { typeof(Brarito.Rental.Kernel.SessionFunctions).Assembly, "Rental" },
         };
 
         public string DataPath { get; }
@@ -140,6 +141,10 @@ namespace Brarito.KioskEngine
             locator.AddService(typeof(IDebugService), new DebugService());
             locator.AddService(typeof(IPreferenceService), new PreferenceService());
             locator.AddService(typeof(IViewService), new ViewService(engine.m_callbacks));
+            locator.AddService(typeof(IIdleTimerService), new IdleTimerService(engine.m_callbacks));
+            locator.AddService(typeof(IKernelHelperService), new KernelHelperService());
+            // The rental application: its setup (kernel.setup_the_rental_application) registers its services.
+            locator.AddService(typeof(Brarito.Rental.Model.IBraritoRental), new Brarito.Rental.Services.BraritoRentalService());
             locator.AddService(typeof(IShoppingSessionService), new ShoppingSessionService());
             ResourceBundleService.Instance.BundlesPath = Path.Combine(dataPath, "Bundles");
             locator.AddService(typeof(IResourceBundleService), ResourceBundleService.Instance);

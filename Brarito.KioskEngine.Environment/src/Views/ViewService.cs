@@ -132,14 +132,30 @@ namespace Brarito.KioskEngine.Environment
             if (top == null)
                 return;
             if (m_shown != null && m_shown != top && Stack.Contains(m_shown))
-                Definition(m_shown.ViewFrame.ViewName)?.OnLeave?.Invoke(m_shown);
+                Run(Definition(m_shown.ViewFrame.ViewName)?.OnLeave, m_shown);
             string from = m_shown?.ViewFrame.ViewName;
             m_shown = top;
             m_lastShownView = top.ViewFrame.ViewName;
             ViewStateChanged?.Invoke(this, new ViewStateChangedArgs { Type = ViewStateChangedType.VisibleChanged, FromView = from, ToView = m_lastShownView });
             m_criticalErrorShowing = false;
             m_analyticsProperties.Clear();
-            Definition(top.ViewFrame.ViewName)?.OnEnter?.Invoke(top);
+            Run(Definition(top.ViewFrame.ViewName)?.OnEnter, top);
+        }
+
+        /// <summary>
+        /// Runs a view's enter or leave work. Under Mono, which has no WPF, the controller of a WPF view can't be
+        /// compiled: that view is logged as not drawn here, and the stack stays as it is.
+        /// </summary>
+        private static void Run(Action<IViewFrameInstance> handler, IViewFrameInstance frame)
+        {
+            try
+            {
+                handler?.Invoke(frame);
+            }
+            catch (Exception e) when (e is TypeLoadException || e is MissingMemberException || e is System.IO.FileNotFoundException)
+            {
+                Brarito.Core.LogHelper.Instance.Log("View " + frame.ViewFrame.ViewName + " needs WPF, which this runtime lacks: " + e.Message);
+            }
         }
 
         public void EnterTopOfStock()
