@@ -1,8 +1,13 @@
 // Stand-in for the WPF types that the rental services name (WPF is not on Mono): the button type the theme's
-// animation setting is kept on loads, and nothing is drawn.
+// animation setting is kept on, and the element, user control and margin types in the view controllers'
+// signatures load; nothing is drawn.
 namespace System.Windows.Controls
 {
     public class Button : DependencyObject
+    {
+    }
+
+    public class UserControl
     {
     }
 }
@@ -12,6 +17,21 @@ namespace System.Windows
     public class FrameworkPropertyMetadata : PropertyMetadata
     {
         public FrameworkPropertyMetadata(object defaultValue) : base(defaultValue)
+        {
+        }
+    }
+
+    public class FrameworkElement
+    {
+    }
+
+    public struct Thickness
+    {
+        public Thickness(double uniformLength)
+        {
+        }
+
+        public Thickness(double left, double top, double right, double bottom)
         {
         }
     }

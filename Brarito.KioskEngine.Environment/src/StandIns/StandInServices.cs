@@ -1,5 +1,5 @@
-// Stand-ins for the engine's renderer, input, tweens, screen saver, sound and text to speech: the screen, the
-// touch input and the audio of a kiosk are devices this engine does not drive. They keep what scripts hand them
+// Stand-ins for the engine's renderer, style sheets, font cache, input, tweens, screen saver, sound and text to
+// speech: the screen, the touch input and the audio of a kiosk are devices this engine does not drive. They keep what scripts hand them
 // and report that nothing is drawn, played or spoken.
 using System.Collections.Generic;
 using Brarito.Core;

@@ -77,7 +77,7 @@ namespace Brarito.KioskEngine.Environment
             ViewFrameInstance top = Remove();
             if (top != null && shown)
             {
-                Definition(top.ViewFrame.ViewName)?.OnLeave?.Invoke(top);
+                Run(Definition(top.ViewFrame.ViewName)?.OnLeave, top);
                 ViewStateChanged?.Invoke(this, new ViewStateChangedArgs { Type = ViewStateChangedType.RemovedFromScreen, FromView = top.ViewFrame.ViewName, ToView = Peek() });
             }
             return top?.ViewFrame.ViewName;
@@ -162,7 +162,7 @@ namespace Brarito.KioskEngine.Environment
         {
             IViewFrameInstance top = PeekViewFrame();
             if (top != null)
-                Definition(top.ViewFrame.ViewName)?.OnEnter?.Invoke(top);
+                Run(Definition(top.ViewFrame.ViewName)?.OnEnter, top);
         }
 
         public void GoBack(object context, bool popOnly = false)

@@ -8,6 +8,12 @@ using Xunit;
 
 namespace Brarito.Tests.EngineApi
 {
+    /// <summary>The engine tests share the service locator and the pool threads: they run alone.</summary>
+    [CollectionDefinition("Kiosk engine", DisableParallelization = true)]
+    public class KioskEngineCollection
+    {
+    }
+
     /// <summary>
     /// The engine API (028) as the engine start serves it, on a free loopback port. No rental services are in the
     /// engine here, so each controller answers with its own failure path.

@@ -115,7 +115,7 @@ namespace Brarito.Tests.PreferenceManager
         /// 013 as built beside this repository, on its own port (9001), with test data on and its data in dataPath;
         /// stopped when disposed.
         /// </summary>
-        private static IDisposable StartClientService(string dataPath)
+        internal static IDisposable StartClientService(string dataPath)
         {
             string dll = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../013_KioskClientServiceAPI/bin/Debug/net10.0/KioskClientService.API.dll"));
             var start = new ProcessStartInfo("dotnet", $"\"{dll}\" --AppSettings:DataFilePath=\"{dataPath}\" --KioskConfigurationSettings:TestData:TestDataEnabled=true")

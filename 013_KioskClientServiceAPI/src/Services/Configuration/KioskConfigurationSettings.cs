@@ -65,6 +65,10 @@ namespace KioskClientService.API.Services.Configuration
     [Category(Name = "KioskHealth")]
     public class KioskHealthConfiguration : BaseCategorySetting
     {
+        /// <summary>Milliseconds between the kiosk's pings (033's PingService timer).</summary>
+        public int PingInterval { get; set; } = 60000;
+
+        public bool PingServiceEnabled { get; set; }
     }
 
     [Category(Name = "Pricing")]

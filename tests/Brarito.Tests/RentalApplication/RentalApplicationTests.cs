@@ -1,0 +1,99 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using Brarito.Core;
+using Brarito.KioskEngine.ComponentModel;
+using Brarito.KioskEngine.Kernel;
+using Brarito.Rental.Model;
+using Brarito.Rental.Model.ShoppingCart;
+using Brarito.Rental.Services;
+using Xunit;
+
+namespace Brarito.Tests.RentalApplication
+{
+    /// <summary>
+    /// The rental application as the engine start joins it: set up from Lua with the kiosk client service (013)
+    /// running, on a profile, cache and reservation of two discs written into the engine's data folder.
+    /// </summary>
+    [Collection("Kiosk engine")]
+    public class RentalApplicationTests : IDisposable
+    {
+        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "rental-application-tests-" + Guid.NewGuid().ToString("N"));
+        private readonly string m_clientServiceData = Path.Combine(Path.GetTempPath(), "rental-application-kcs-" + Guid.NewGuid().ToString("N"));
+        private readonly IDisposable m_clientService;
+        private readonly KioskEngine.Engine m_engine;
+        private readonly System.Collections.Generic.Dictionary<Type, object> m_services;
+
+        public RentalApplicationTests()
+        {
+            Directory.CreateDirectory(Path.Combine(m_dataPath, "Reservations"));
+            File.WriteAllText(Path.Combine(m_dataPath, "Profile.staged"), @"{ ""Stores"": { ""0"": { ""StoreId"": 1001 } },
+  ""Titles"": { ""101"": { ""ProductId"": 101, ""ProductTypeId"": 1, ""LongName"": ""First"", ""SortName"": ""first"", ""Genres"": [] },
+              ""102"": { ""ProductId"": 102, ""ProductTypeId"": 6, ""LongName"": ""Second"", ""SortName"": ""second"", ""Genres"": [] } } }");
+            File.WriteAllText(Path.Combine(m_dataPath, "Reservations", "R-1.dat"), @"{ ""$type"": ""Brarito.Rental.Model.Reservation.DataFile.ReservationDataFile_V002, Brarito.Rental.Model"",
+  ""ReferenceNumber"": ""R-1"", ""ReservationDetails"": { ""$type"": ""Brarito.Rental.Model.Reservation.ReservationDetails, Brarito.Rental.Model"", ""ReservedTitles"": [
+    { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 101, ""Action"": ""Rent"", ""Barcode"": ""B101"" },
+    { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 102, ""Action"": ""Rent"", ""Barcode"": ""B102"" } ] } }");
+            m_clientService = PreferenceManager.PreferenceManagerTests.StartClientService(m_clientServiceData);
+            m_engine = KioskEngine.Engine.Start(m_dataPath);
+            var cache = ServiceLocator.Instance.GetService<IDataStoreService>();
+            foreach (int id in new[] { 101, 102 })
+            {
+                cache.Set("cache", "BarcodePosition", "1@" + id, "{barcode=\"B" + id + "\", status=\"IN\"}");
+                cache.Set("cache", "ProductCatalog", id.ToString(), "{is_available=true, in_stock=true}");
+                cache.Set("cache", "ProductToBarcode", id.ToString(), "{[\"B" + id + "\"]=true}");
+            }
+            m_services = new System.Collections.Generic.Dictionary<Type, object>(Services());
+            KernelService.Instance.ExecuteChunk("kernel.setup_the_rental_application()");
+        }
+
+        /// <summary>The locator's registrations; the engine's own are put back when done, for the other engine tests.</summary>
+        private static System.Collections.Generic.Dictionary<Type, object> Services() =>
+            (System.Collections.Generic.Dictionary<Type, object>)typeof(ServiceLocator)
+                .GetField("_services", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ServiceLocator.Instance);
+
+        public void Dispose()
+        {
+            m_engine.ShutDown();
+            ServiceLocator.Instance.GetService<IQueueService>().StopQueueWorker();
+            m_clientService.Dispose();
+            var services = Services();
+            lock (services)
+            {
+                services.Clear();
+                foreach (var service in m_services)
+                    services.Add(service.Key, service.Value);
+            }
+            Process.Start("rm", $"-rf \"{m_dataPath}\" \"{m_clientServiceData}\"").WaitForExit();
+        }
+
+        [Fact]
+        public void SetupRegistersTheRentalApplicationAndAReservationFillsItsCartFromLua()
+        {
+            Assert.IsType<BraritoRentalService>(ServiceLocator.Instance.GetService<IBraritoRental>());
+
+            string cart = (string)KernelService.Instance.ExecuteChunk(@"
+                kernel.close_open_session_and_start_new_rental_session('test')
+                kernel.set_validated_reservations({ 'R-1' })
+                local cart = kernel.create_rental_shopping_cart(kernel.sessionstartnew2('1001'))
+                kernel.populate_shopping_cart_with_reservation_items(cart, 'R-1')
+                return cart")[0];
+
+            var items = ServiceLocator.Instance.GetService<IRentalShoppingCartService>().GetRentalShoppingCart(new Guid(cart)).TitleItems;
+            Assert.Equal(new[] { "B101", "B102" }, items.Select(item => item.Barcode).OrderBy(b => b));
+        }
+
+        [Fact]
+        public void MaintenanceModeSetFromLuaIsReadBackThroughTheApplicationState()
+        {
+            var state = ServiceLocator.Instance.GetService<IApplicationState>();
+
+            KernelService.Instance.ExecuteChunk("kernel.add_maintenance_mode_reason('Hal2', '0001HAL')");
+            Assert.True(state.IsInMaintenanceMode);
+
+            KernelService.Instance.ExecuteChunk("kernel.clear_hal_maintenance_mode()");
+            Assert.False(state.IsInMaintenanceMode);
+        }
+    }
+}
