@@ -31,4 +31,18 @@ namespace Brarito.KioskEngine.ComponentModel
         bool GetAllConfigurationData(string key, string category, string setting, out List<ConfigurationData> list);
         bool GetAllConfigurationData(string key, string setting, out List<ConfigurationData> list);
     }
+
+    public static class ConfigurationServiceExtensions
+    {
+        /// <summary>
+        /// The setting's value into value, which is left as it was when the setting is missing.
+        /// </summary>
+        public static bool TryGetValue<T>(this IConfigurationService service, string key, string category, string setting, ref T value)
+        {
+            if (!service.TryGetValue(key, category, setting, out T found))
+                return false;
+            value = found;
+            return true;
+        }
+    }
 }

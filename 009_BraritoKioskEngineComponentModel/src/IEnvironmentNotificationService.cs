@@ -2,7 +2,7 @@ using System.Collections.Generic;
 
 namespace Brarito.KioskEngine.ComponentModel
 {
-    public delegate void NavigateUrlCallback(string url);
+    public delegate void NavigateUrlCallback(string browseType, string url);
 
     /// <summary>
     /// Called when a setting changes: store is "machine" or "user", action e.g. "set".
@@ -12,7 +12,8 @@ namespace Brarito.KioskEngine.ComponentModel
     public enum TouchScreenState
     {
         IS_ON,
-        IS_OFF
+        IS_OFF,
+        Unknown
     }
 
     public interface IEnvironmentNotificationService

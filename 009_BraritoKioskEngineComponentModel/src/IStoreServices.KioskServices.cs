@@ -26,6 +26,16 @@ namespace Brarito.Core
         void SetRunInitialSync(bool flag);
 
         /// <summary>
+        /// The states, a state's banners and a banner's stores that have kiosks waiting to be installed (the
+        /// control panel's kiosk configuration), handed to the callback.
+        /// </summary>
+        void GetPendingStates(Brarito.KioskEngine.ComponentModel.KioskServices.RemoteServiceCallback completeCallback);
+
+        void GetPendingBanners(int stateId, Brarito.KioskEngine.ComponentModel.KioskServices.RemoteServiceCallback completeCallback);
+
+        void GetPendingStores(int bannerId, int stateId, Brarito.KioskEngine.ComponentModel.KioskServices.RemoteServiceCallback completeCallback);
+
+        /// <summary>
         /// The store's market and remote-management server, handed to the callback.
         /// </summary>
         void GetOpsMarket(string storeNumber, Brarito.KioskEngine.ComponentModel.KioskServices.RemoteServiceCallback completeCallback);

@@ -22,7 +22,7 @@ namespace Brarito.Rental.Model.Health
         /// </summary>
         void SendAlert(string storeNumber, string alertType, string subType, string message, DateTime dateTime, RemoteServiceCallback callback = null, Action action = null, bool skipQueue = false);
 
-        void SendAuditEvent(string storeNumber, string eventType, DateTime logDate, string userName, string message, string source, RemoteServiceCallback callback);
+        void SendAuditEvent(string storeNumber, string eventType, DateTime logDate, string userName, string message, string source, RemoteServiceCallback callback = null);
 
         void SendKioskEvents(long kioskId, List<KioskEvent> events);
     }
