@@ -4,6 +4,7 @@ using System.IO;
 using System.Linq;
 using Brarito.Core;
 using Brarito.KioskEngine.ComponentModel;
+using Brarito.KioskEngine.ComponentModel.KioskServices;
 using Brarito.KioskEngine.Kernel;
 using Brarito.Rental.Model;
 using Brarito.Rental.Model.ShoppingCart;
@@ -17,55 +18,66 @@ namespace Brarito.Tests.RentalApplication
     /// running, on a profile, cache and reservation of two discs written into the engine's data folder.
     /// </summary>
     [Collection("Kiosk engine")]
-    public class RentalApplicationTests : IDisposable
+    public class RentalApplicationTests : IClassFixture<RentalApplicationTests.RentalApplication>
     {
-        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "rental-application-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly string m_clientServiceData = Path.Combine(Path.GetTempPath(), "rental-application-kcs-" + Guid.NewGuid().ToString("N"));
-        private readonly IDisposable m_clientService;
-        private readonly KioskEngine.Engine m_engine;
-        private readonly System.Collections.Generic.Dictionary<Type, object> m_services;
+        private readonly RentalApplication m_application;
 
-        public RentalApplicationTests()
+        public RentalApplicationTests(RentalApplication application)
         {
-            Directory.CreateDirectory(Path.Combine(m_dataPath, "Reservations"));
-            File.WriteAllText(Path.Combine(m_dataPath, "Profile.staged"), @"{ ""Stores"": { ""0"": { ""StoreId"": 1001 } },
-  ""Titles"": { ""101"": { ""ProductId"": 101, ""ProductTypeId"": 1, ""LongName"": ""First"", ""SortName"": ""first"", ""Genres"": [] },
-              ""102"": { ""ProductId"": 102, ""ProductTypeId"": 6, ""LongName"": ""Second"", ""SortName"": ""second"", ""Genres"": [] } } }");
-            File.WriteAllText(Path.Combine(m_dataPath, "Reservations", "R-1.dat"), @"{ ""$type"": ""Brarito.Rental.Model.Reservation.DataFile.ReservationDataFile_V002, Brarito.Rental.Model"",
-  ""ReferenceNumber"": ""R-1"", ""ReservationDetails"": { ""$type"": ""Brarito.Rental.Model.Reservation.ReservationDetails, Brarito.Rental.Model"", ""ReservedTitles"": [
-    { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 101, ""Action"": ""Rent"", ""Barcode"": ""B101"" },
-    { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 102, ""Action"": ""Rent"", ""Barcode"": ""B102"" } ] } }");
-            m_clientService = PreferenceManager.PreferenceManagerTests.StartClientService(m_clientServiceData);
-            m_engine = KioskEngine.Engine.Start(m_dataPath);
-            var cache = ServiceLocator.Instance.GetService<IDataStoreService>();
-            foreach (int id in new[] { 101, 102 })
-            {
-                cache.Set("cache", "BarcodePosition", "1@" + id, "{barcode=\"B" + id + "\", status=\"IN\"}");
-                cache.Set("cache", "ProductCatalog", id.ToString(), "{is_available=true, in_stock=true}");
-                cache.Set("cache", "ProductToBarcode", id.ToString(), "{[\"B" + id + "\"]=true}");
-            }
-            m_services = new System.Collections.Generic.Dictionary<Type, object>(Services());
-            KernelService.Instance.ExecuteChunk("kernel.setup_the_rental_application()");
+            m_application = application;
         }
 
-        /// <summary>The locator's registrations; the engine's own are put back when done, for the other engine tests.</summary>
-        private static System.Collections.Generic.Dictionary<Type, object> Services() =>
-            (System.Collections.Generic.Dictionary<Type, object>)typeof(ServiceLocator)
-                .GetField("_services", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ServiceLocator.Instance);
-
-        public void Dispose()
+        /// <summary>The engine with the rental application set up, once for these tests.</summary>
+        public sealed class RentalApplication : IDisposable
         {
-            m_engine.ShutDown();
-            ServiceLocator.Instance.GetService<IQueueService>().StopQueueWorker();
-            m_clientService.Dispose();
-            var services = Services();
-            lock (services)
+            private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "rental-application-tests-" + Guid.NewGuid().ToString("N"));
+            internal readonly string m_clientServiceData = Path.Combine(Path.GetTempPath(), "rental-application-kcs-" + Guid.NewGuid().ToString("N"));
+            private readonly IDisposable m_clientService;
+            private readonly KioskEngine.Engine m_engine;
+            private readonly System.Collections.Generic.Dictionary<Type, object> m_services;
+
+            public RentalApplication()
             {
-                services.Clear();
-                foreach (var service in m_services)
-                    services.Add(service.Key, service.Value);
+                Directory.CreateDirectory(Path.Combine(m_dataPath, "Reservations"));
+                File.WriteAllText(Path.Combine(m_dataPath, "Profile.staged"), @"{ ""Stores"": { ""0"": { ""StoreId"": 1001 } },
+      ""Titles"": { ""101"": { ""ProductId"": 101, ""ProductTypeId"": 1, ""LongName"": ""First"", ""SortName"": ""first"", ""Genres"": [] },
+                  ""102"": { ""ProductId"": 102, ""ProductTypeId"": 6, ""LongName"": ""Second"", ""SortName"": ""second"", ""Genres"": [] } } }");
+                File.WriteAllText(Path.Combine(m_dataPath, "Reservations", "R-1.dat"), @"{ ""$type"": ""Brarito.Rental.Model.Reservation.DataFile.ReservationDataFile_V002, Brarito.Rental.Model"",
+      ""ReferenceNumber"": ""R-1"", ""ReservationDetails"": { ""$type"": ""Brarito.Rental.Model.Reservation.ReservationDetails, Brarito.Rental.Model"", ""ReservedTitles"": [
+        { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 101, ""Action"": ""Rent"", ""Barcode"": ""B101"" },
+        { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 102, ""Action"": ""Rent"", ""Barcode"": ""B102"" } ] } }");
+                m_clientService = PreferenceManager.PreferenceManagerTests.StartClientService(m_clientServiceData);
+                m_engine = KioskEngine.Engine.Start(m_dataPath);
+                var cache = ServiceLocator.Instance.GetService<IDataStoreService>();
+                foreach (int id in new[] { 101, 102 })
+                {
+                    cache.Set("cache", "BarcodePosition", "1@" + id, "{barcode=\"B" + id + "\", status=\"IN\"}");
+                    cache.Set("cache", "ProductCatalog", id.ToString(), "{is_available=true, in_stock=true}");
+                    cache.Set("cache", "ProductToBarcode", id.ToString(), "{[\"B" + id + "\"]=true}");
+                }
+                m_services = new System.Collections.Generic.Dictionary<Type, object>(Services());
+                KernelService.Instance.ExecuteChunk("kernel.setup_the_rental_application()");
             }
-            Process.Start("rm", $"-rf \"{m_dataPath}\" \"{m_clientServiceData}\"").WaitForExit();
+
+            /// <summary>The locator's registrations; the engine's own are put back when done, for the other engine tests.</summary>
+            private static System.Collections.Generic.Dictionary<Type, object> Services() =>
+                (System.Collections.Generic.Dictionary<Type, object>)typeof(ServiceLocator)
+                    .GetField("_services", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(ServiceLocator.Instance);
+
+            public void Dispose()
+            {
+                m_engine.ShutDown();
+                ServiceLocator.Instance.GetService<IQueueService>().StopQueueWorker();
+                m_clientService.Dispose();
+                var services = Services();
+                lock (services)
+                {
+                    services.Clear();
+                    foreach (var service in m_services)
+                        services.Add(service.Key, service.Value);
+                }
+                Process.Start("rm", $"-rf \"{m_dataPath}\" \"{m_clientServiceData}\"").WaitForExit();
+            }
         }
 
         [Fact]
@@ -94,6 +106,55 @@ namespace Brarito.Tests.RentalApplication
 
             KernelService.Instance.ExecuteChunk("kernel.clear_hal_maintenance_mode()");
             Assert.False(state.IsInMaintenanceMode);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task ControlPanelLoginAcceptsAStaffMemberAndRefusesAnyOther()
+        {
+            // 013's test data: the staff member "staff" is valid, any other user is missing.
+            using (var client = new System.Net.Http.HttpClient { BaseAddress = new Uri("http://localhost:9001/api/testdata/") })
+            {
+                const string write = "writepropertyvalue?category=ProxyServiceAuthentication&propertyName=Authentication.";
+                (await client.PostAsync(write + "LiveCall&propertyValue=False", null)).EnsureSuccessStatusCode();
+                (await client.PostAsync(write + "UserAuthenticationResponses&propertyValue=" + Uri.EscapeDataString("[{\"UserName\":\"staff\",\"AuthenticationResponse\":\"Valid\"}]"), null)).EnsureSuccessStatusCode();
+            }
+            ServiceLocator.Instance.GetService<IMachineSettingsStore>().SetValue("Store", "ID", "1001");
+
+            KernelService.Instance.ExecuteChunk("kernel.showlogin()");
+            var viewService = ServiceLocator.Instance.GetService<IViewService>();
+            Assert.Equal("control_panel_login_view", viewService.Peek());
+            var login = (Brarito.Rental.UI.Views.LoginInfo)viewService.PeekViewFrame().Parameter;
+
+            Assert.True(Authenticate(login, "staff").Success);
+            var refused = Authenticate(login, "visitor");
+            Assert.False(refused.Success);
+            Assert.Equal("MissingUser", refused.Properties["response"]);
+        }
+
+        private static IRemoteServiceResult Authenticate(Brarito.Rental.UI.Views.LoginInfo login, string user)
+        {
+            IRemoteServiceResult result = null;
+            login.AuthenticateAction(new Brarito.Rental.UI.Models.UserData { Id = user, Password = "secret", AuthenticationResultCallback = r => result = r });
+            var callbacks = (KioskEngine.Environment.CallbackService)ServiceLocator.Instance.GetService<ICallbackService>();
+            Assert.True(callbacks.WaitForCallback(TimeSpan.FromSeconds(20)));
+            callbacks.RunPending();
+            return result;
+        }
+
+        [Fact]
+        public void FieldMaintenanceListsThePlanogramsOfTheClientServiceWithTheirFileType()
+        {
+            // 013 names a planogram file <name>_<start month and day>.<type>
+            string folder = Path.Combine(m_application.m_clientServiceData, "Planograms");
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "Aisle_" + DateTime.Now.AddDays(-1).ToString("MMMd", System.Globalization.CultureInfo.InvariantCulture) + ".xps"), "");
+            var planograms = ServiceLocator.Instance.GetService<Brarito.Rental.Model.KioskClientService.IKioskClientService>().Planogram;
+
+            var listed = Assert.Single(planograms.GetActivePlanograms());
+            Assert.Equal("Aisle", listed.Name);
+            Assert.Equal(Brarito.Rental.Model.Planogram.FileType.Xps_V1, listed.FileType);
+            planograms.SaveSelectedPlanogram(listed);
+            Assert.Equal("Aisle", planograms.GetSelectedPlanogram()?.Name);
         }
     }
 }
