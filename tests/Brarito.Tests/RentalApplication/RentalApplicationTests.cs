@@ -129,6 +129,8 @@ namespace Brarito.Tests.RentalApplication
             var refused = Authenticate(login, "visitor");
             Assert.False(refused.Success);
             Assert.Equal("MissingUser", refused.Properties["response"]);
+            login.ContinueAction();
+            Assert.Equal("control_panel_view", viewService.Peek());
         }
 
         private static IRemoteServiceResult Authenticate(Brarito.Rental.UI.Views.LoginInfo login, string user)
