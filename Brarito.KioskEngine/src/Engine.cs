@@ -141,6 +141,7 @@ namespace Brarito.KioskEngine
             locator.AddService(typeof(IDebugService), new DebugService());
             locator.AddService(typeof(IPreferenceService), new PreferenceService());
             locator.AddService(typeof(IViewService), new ViewService(engine.m_callbacks));
+            locator.AddService(typeof(IThemeService), new ThemeService());
             locator.AddService(typeof(IIdleTimerService), new IdleTimerService(engine.m_callbacks));
             locator.AddService(typeof(IKernelHelperService), new KernelHelperService());
             // The rental application: its setup (kernel.setup_the_rental_application) registers its services.

@@ -1,9 +1,13 @@
 // Stand-in for the WPF types that the rental services name (WPF is not on Mono): the button type the theme's
-// animation setting is kept on, and the element, user control and margin types in the view controllers'
+// animation setting is kept on, and the element, control, user control and margin types in the view controllers'
 // signatures load; nothing is drawn.
 namespace System.Windows.Controls
 {
     public class Button : DependencyObject
+    {
+    }
+
+    public class Control : FrameworkElement
     {
     }
 

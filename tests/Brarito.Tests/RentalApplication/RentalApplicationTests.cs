@@ -84,6 +84,7 @@ namespace Brarito.Tests.RentalApplication
         public void SetupRegistersTheRentalApplicationAndAReservationFillsItsCartFromLua()
         {
             Assert.IsType<BraritoRentalService>(ServiceLocator.Instance.GetService<IBraritoRental>());
+            Assert.Equal("Brarito Classic", ServiceLocator.Instance.GetService<IThemeService>().CurrentTheme?.Name);
 
             string cart = (string)KernelService.Instance.ExecuteChunk(@"
                 kernel.close_open_session_and_start_new_rental_session('test')
