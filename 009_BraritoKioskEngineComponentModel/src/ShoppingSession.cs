@@ -43,6 +43,18 @@ namespace Brarito.KioskEngine.ComponentModel
         /// </summary>
         string GetPropertyBagEntry(string name);
         void SetPropertyBagEntry(string name, string value);
+
+        /// <summary>
+        /// The named values as the merchant services' messages carry them.
+        /// </summary>
+        System.Collections.Generic.IDictionary<string, string> PropertyBag { get; }
+
+        /// <summary>
+        /// Whether the customer pays with credits, and whether the card is on the block list (the merchant
+        /// services' messages).
+        /// </summary>
+        bool UseCredits { get; set; }
+        bool Blocklisted { get; set; }
     }
 
     public enum ShoppingSessionStatus

@@ -52,6 +52,7 @@ namespace Brarito.KioskServices.KernelExtension
                 ? (IPersonalizationServices)PersonalizationServicesProxy.Instance
                 : PersonalizationServicesProxySimulator.Instance);
             locator.AddService(typeof(IServiceProxy), new ServiceProxy());
+            locator.AddService(typeof(IMerchantServices), MerchantServicesProxy.Instance);
 
             IQueueService queueService = locator.GetService<IQueueService>();
             queueService?.RegisterMessageProcessorService(new DefaultMessageProcessorService());
@@ -61,6 +62,7 @@ namespace Brarito.KioskServices.KernelExtension
             if (preferenceService != null)
             {
                 preferenceService.AddPreferencePage("KioskServices_General", "Remote Services\\Store Services", "Kiosk Services/General", PreferencePageTarget.AllDevices, new GeneralPreferencePage());
+                preferenceService.AddPreferencePage("KioskServices_GiftCardAuth", "Remote Services\\Merchant Services", "Kiosk Services/Gift Card Authorization", PreferencePageTarget.AllDevices, new GiftCardAuthPreferencePage());
                 preferenceService.AddPreferencePage("KioskServices_Inventory", "Remote Services\\Inventory Services", "Kiosk Services/Inventory Services", PreferencePageTarget.AllDevices, new InventoryServicesPreferencePage());
                 preferenceService.AddPreferencePage("KioskServices_MarketingOptin", "Remote Services\\Marketing Optin Services", "Kiosk Services/Marketing Opt-in", PreferencePageTarget.AllDevices, new MarketingOptinPreferencesPage());
                 preferenceService.AddPreferencePage("KioskServices_Personalization", "Remote Services\\Personalization Services", "Kiosk Services/Personalization", PreferencePageTarget.AllDevices, new PersonalizationGeneralPreferencePage());

@@ -72,6 +72,9 @@ namespace Brarito.KioskEngine.Environment
             public bool SkipAuthRule { get; private set; }
             public bool PlayPassPromptAccepted { get; set; }
             public int PlayPassPointsEarned { get; set; }
+            public IDictionary<string, string> PropertyBag => m_propertyBag;
+            public bool UseCredits { get; set; }
+            public bool Blocklisted { get; set; }
             public string Email { get; private set; }
             public string PostalCode { get; private set; }
             public ShoppingCartType Type { get; private set; }

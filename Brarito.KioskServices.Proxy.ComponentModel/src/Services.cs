@@ -16,3 +16,7 @@ namespace Brarito.KioskServices.Proxy.ComponentModel
     {
     }
 }
+
+// The merchant services proxy (031) imports this namespace but uses none of its types; a type in it makes the
+// namespace exist.
+namespace Brarito.KioskServices.Proxy.ComponentModel.Loyalty { internal static class NamespaceMarker { } }

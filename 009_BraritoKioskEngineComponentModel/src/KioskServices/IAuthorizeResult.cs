@@ -20,25 +20,26 @@ namespace Brarito.KioskEngine.ComponentModel.KioskServices
         /// <summary>
         /// The customer's marketing confirmation status, as its name.
         /// </summary>
-        string ConfirmationStatus { get; }
-        string StoreNumber { get; }
-        bool IsOnline { get; }
-        bool StandAlone { get; }
-        string ServerName { get; }
-        string ReferenceNumber { get; }
+        string ConfirmationStatus { get; set; }
+        string StoreNumber { get; set; }
+        bool IsOnline { get; set; }
+        bool StandAlone { get; set; }
+        string ServerName { get; set; }
+        string ReferenceNumber { get; set; }
         string Email { get; set; }
         string FirstName { get; set; }
         string LastName { get; set; }
         bool HasProfile { get; set; }
-        bool IsRBI { get; }
-        string AccountNumber { get; }
-        string CustomerProfileNumber { get; }
-        bool GiftCardExists { get; }
-        decimal GiftCardBalance { get; }
-        int GiftCardMaxDiscs { get; }
-        int GiftCardMaxGames { get; }
-        bool KioskTransactionSuccess { get; }
-        bool SubscriptionTransactionSuccess { get; }
+        bool IsRBI { get; set; }
+        string AccountNumber { get; set; }
+        string CustomerProfileNumber { get; set; }
+        bool GiftCardExists { get; set; }
+        GiftCardStatus GiftCardStatus { get; set; }
+        decimal GiftCardBalance { get; set; }
+        int GiftCardMaxDiscs { get; set; }
+        int GiftCardMaxGames { get; set; }
+        bool KioskTransactionSuccess { get; set; }
+        bool SubscriptionTransactionSuccess { get; set; }
     }
 
     /// <summary>
@@ -68,10 +69,12 @@ namespace Brarito.KioskEngine.ComponentModel.KioskServices
     {
         Guid SessionId { get; }
         bool IsOnline { get; set; }
-        bool PromptRequired { get; }
-        int AuthDays { get; }
-        int AuthRuleId { get; }
-        decimal AuthAmount { get; }
-        bool SkipAuthRule { get; }
+        bool PromptRequired { get; set; }
+        int AuthDays { get; set; }
+        int AuthRuleId { get; set; }
+        decimal AuthAmount { get; set; }
+        bool SkipAuthRule { get; set; }
+        bool StandAlone { get; set; }
+        string ServerName { get; set; }
     }
 }

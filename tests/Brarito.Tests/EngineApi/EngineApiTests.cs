@@ -32,14 +32,24 @@ namespace Brarito.Tests.EngineApi
             m_baseUrl = "http://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port;
             listener.Stop();
             Directory.CreateDirectory(m_dataPath);
+            // Pool threads that earlier tests in this process left waiting are not the API's: the pool grows past
+            // them at once, so that only what the API itself holds can keep work waiting.
+            System.Threading.ThreadPool.GetMaxThreads(out int maxWorkers, out int maxPorts);
+            System.Threading.ThreadPool.GetAvailableThreads(out int freeWorkers, out int freePorts);
+            System.Threading.ThreadPool.GetMinThreads(out m_minWorkers, out m_minPorts);
+            System.Threading.ThreadPool.SetMinThreads(Math.Max(m_minWorkers, maxWorkers - freeWorkers + Environment.ProcessorCount), m_minPorts);
             m_engine = KioskEngine.Engine.Start(m_dataPath, m_baseUrl);
         }
+
+        private readonly int m_minWorkers;
+        private readonly int m_minPorts;
 
         public void Dispose()
         {
             m_engine.ShutDown();
             ServiceLocator.Instance.GetService<IQueueService>().StopQueueWorker();
             Directory.Delete(m_dataPath, true);
+            System.Threading.ThreadPool.SetMinThreads(m_minWorkers, m_minPorts);
         }
 
         [Fact]

@@ -159,5 +159,26 @@ namespace Brarito.Tests.RentalApplication
             planograms.SaveSelectedPlanogram(listed);
             Assert.Equal("Aisle", planograms.GetSelectedPlanogram()?.Name);
         }
+
+        [Fact]
+        public void MerchantServicesReconcileQueuesTheCartWithItsStore()
+        {
+            string session = (string)KernelService.Instance.ExecuteChunk(@"
+                local session = kernel.sessionstartnew2('1001')
+                kernel.create_rental_shopping_cart(session)
+                return session")[0];
+            IRemoteServiceResult result = null;
+
+            Brarito.KioskServices.Proxy.MerchantServicesProxy.Instance.Reconcile(session, "cp-1", r => result = r);
+            var callbacks = (KioskEngine.Environment.CallbackService)ServiceLocator.Instance.GetService<ICallbackService>();
+            Assert.True(callbacks.WaitForCallback(TimeSpan.FromSeconds(20)));
+            callbacks.RunPending();
+
+            Assert.True(result.Success);
+            string reconcile = null;
+            ServiceLocator.Instance.GetService<IQueueService>().ForEach(message => reconcile = System.Text.Encoding.UTF8.GetString(message.Data), "Reconcile");
+            Assert.Contains("\"store_number\":1001", reconcile);
+            Assert.Contains("\"customer_profile_number\":\"cp-1\"", reconcile);
+        }
     }
 }

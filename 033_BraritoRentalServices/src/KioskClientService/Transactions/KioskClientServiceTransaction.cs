@@ -996,7 +996,7 @@ namespace Brarito.Rental.Services.KioskClientService.Transactions
 			result.Properties["last_name"] = trackData == null & defaultToNA ? "NA" : trackData?.LastName;
 		}
 
-        private CreditCard GetCreditCardData(IShoppingSession session, bool includeTrack2)
+        public static CreditCard GetCreditCardData(IShoppingSession session, bool includeTrack2)
         {
             Brarito.Rental.Model.Session.ISession currentSession = ServiceLocator.Instance.GetService<IRentalSessionService>()?.GetCurrentSession();
             var trackData = currentSession?.TrackData;
@@ -1050,7 +1050,7 @@ namespace Brarito.Rental.Services.KioskClientService.Transactions
             }
         }
 
-		private static string CalcUtcOffset(DateTime now)
+		public static string CalcUtcOffset(DateTime now)
 	    {
             TimeSpan offset = TimeZone.CurrentTimeZone.GetUtcOffset(now);
             return offset.TotalHours.ToString(@"00") + @":" + offset.Minutes.ToString(@"00");
