@@ -31,6 +31,7 @@ namespace Brarito.Tests.RentalApplication
         public sealed class RentalApplication : IDisposable
         {
             private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "rental-application-tests-" + Guid.NewGuid().ToString("N"));
+            internal readonly string m_apiUrl;
             internal readonly string m_clientServiceData = Path.Combine(Path.GetTempPath(), "rental-application-kcs-" + Guid.NewGuid().ToString("N"));
             private readonly IDisposable m_clientService;
             private readonly KioskEngine.Engine m_engine;
@@ -47,7 +48,11 @@ namespace Brarito.Tests.RentalApplication
         { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 101, ""Action"": ""Rent"", ""Barcode"": ""B101"" },
         { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 102, ""Action"": ""Rent"", ""Barcode"": ""B102"" } ] } }");
                 m_clientService = PreferenceManager.PreferenceManagerTests.StartClientService(m_clientServiceData);
-                m_engine = KioskEngine.Engine.Start(m_dataPath);
+                var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
+                listener.Start();
+                m_apiUrl = "http://localhost:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
+                listener.Stop();
+                m_engine = KioskEngine.Engine.Start(m_dataPath, m_apiUrl);
                 var cache = ServiceLocator.Instance.GetService<IDataStoreService>();
                 foreach (int id in new[] { 101, 102 })
                 {
@@ -139,8 +144,11 @@ namespace Brarito.Tests.RentalApplication
             IRemoteServiceResult result = null;
             login.AuthenticateAction(new Brarito.Rental.UI.Models.UserData { Id = user, Password = "secret", AuthenticationResultCallback = r => result = r });
             var callbacks = (KioskEngine.Environment.CallbackService)ServiceLocator.Instance.GetService<ICallbackService>();
-            Assert.True(callbacks.WaitForCallback(TimeSpan.FromSeconds(20)));
-            callbacks.RunPending();
+            while (result == null)
+            {
+                Assert.True(callbacks.WaitForCallback(TimeSpan.FromSeconds(20)));
+                callbacks.RunPending();
+            }
             return result;
         }
 
@@ -171,14 +179,30 @@ namespace Brarito.Tests.RentalApplication
 
             Brarito.KioskServices.Proxy.MerchantServicesProxy.Instance.Reconcile(session, "cp-1", r => result = r);
             var callbacks = (KioskEngine.Environment.CallbackService)ServiceLocator.Instance.GetService<ICallbackService>();
-            Assert.True(callbacks.WaitForCallback(TimeSpan.FromSeconds(20)));
-            callbacks.RunPending();
+            while (result == null)
+            {
+                Assert.True(callbacks.WaitForCallback(TimeSpan.FromSeconds(20)));
+                callbacks.RunPending();
+            }
 
             Assert.True(result.Success);
             string reconcile = null;
             ServiceLocator.Instance.GetService<IQueueService>().ForEach(message => reconcile = System.Text.Encoding.UTF8.GetString(message.Data), "Reconcile");
             Assert.Contains("\"store_number\":1001", reconcile);
             Assert.Contains("\"customer_profile_number\":\"cp-1\"", reconcile);
+        }
+
+        [Fact]
+        public void EngineApiListsTheKiosksReservationsThroughTheRentalReservationService()
+        {
+            var request = new System.Net.Http.HttpClient().GetAsync(m_application.m_apiUrl + "/api/reservation/getreservations");
+            var callbacks = (KioskEngine.Environment.CallbackService)ServiceLocator.Instance.GetService<ICallbackService>();
+            // the service reads the reservations on the engine's script thread: its callbacks
+            while (!request.Wait(50))
+                callbacks.RunPending();
+
+            Assert.Equal(System.Net.HttpStatusCode.OK, request.Result.StatusCode);
+            Assert.Contains("R-1", request.Result.Content.ReadAsStringAsync().Result);
         }
     }
 }
