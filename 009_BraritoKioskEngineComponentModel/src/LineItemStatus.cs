@@ -2,9 +2,10 @@ namespace Brarito.KioskEngine.ComponentModel
 {
     public enum LineItemStatus
     {
+        // A new cart item is pending: it counts in the cart's totals (SubTotalGroup) until checkout changes it.
+        Pending,
         Unknown,
         UnknownStatus,
-        Pending,
         PendingValidate,
         Processing,
         ReadyToVend,

@@ -40,11 +40,16 @@ namespace Brarito.Tests.RentalApplication
             public RentalApplication()
             {
                 Directory.CreateDirectory(Path.Combine(m_dataPath, "Reservations"));
-                File.WriteAllText(Path.Combine(m_dataPath, "Profile.staged"), @"{ ""Stores"": { ""0"": { ""StoreId"": 1001 } },
+                File.WriteAllText(Path.Combine(m_dataPath, "Profile.staged"), @"{ ""Stores"": { ""0"": { ""StoreId"": 1001, ""State"": ""IL"", ""RentalTaxRate"": 8 } },
+      ""ProductTypes"": { ""1"": { ""ProductTypeId"": 1, ""ProductTypeName"": ""DVD"", ""ProductFamilyId"": 1 }, ""6"": { ""ProductTypeId"": 6, ""ProductTypeName"": ""Blu-ray"", ""ProductFamilyId"": 1 } },
       ""Titles"": { ""101"": { ""ProductId"": 101, ""ProductTypeId"": 1, ""LongName"": ""First"", ""SortName"": ""first"", ""Genres"": [] },
                   ""102"": { ""ProductId"": 102, ""ProductTypeId"": 6, ""LongName"": ""Second"", ""SortName"": ""second"", ""Genres"": [] } } }");
                 File.WriteAllText(Path.Combine(m_dataPath, "Reservations", "R-1.dat"), @"{ ""$type"": ""Brarito.Rental.Model.Reservation.DataFile.ReservationDataFile_V002, Brarito.Rental.Model"",
-      ""ReferenceNumber"": ""R-1"", ""ReservationDetails"": { ""$type"": ""Brarito.Rental.Model.Reservation.ReservationDetails, Brarito.Rental.Model"", ""ReservedTitles"": [
+      ""ReferenceNumber"": ""R-1"", ""ReservationDetails"": { ""$type"": ""Brarito.Rental.Model.Reservation.ReservationDetails, Brarito.Rental.Model"",
+      ""PricingSet"": { ""$type"": ""Brarito.Rental.Model.Pricing.PricingSet, Brarito.Rental.Model"", ""PriceRecords"": [
+        { ""$type"": ""Brarito.Rental.Model.Pricing.PricingRecord, Brarito.Rental.Model"", ""TitleFamily"": ""Movie"", ""TitleType"": ""DVD"", ""InitialDays"": 1, ""InitialNight"": 1.99, ""ExtraNight"": 1.99 },
+        { ""$type"": ""Brarito.Rental.Model.Pricing.PricingRecord, Brarito.Rental.Model"", ""TitleFamily"": ""Movie"", ""TitleType"": ""BluRay"", ""InitialDays"": 1, ""InitialNight"": 2.99, ""ExtraNight"": 2.99 } ] },
+      ""ReservedTitles"": [
         { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 101, ""Action"": ""Rent"", ""Barcode"": ""B101"" },
         { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 102, ""Action"": ""Rent"", ""Barcode"": ""B102"" } ] } }");
                 m_clientService = PreferenceManager.PreferenceManagerTests.StartClientService(m_clientServiceData);
@@ -57,7 +62,7 @@ namespace Brarito.Tests.RentalApplication
                 foreach (int id in new[] { 101, 102 })
                 {
                     cache.Set("cache", "BarcodePosition", "1@" + id, "{barcode=\"B" + id + "\", status=\"IN\"}");
-                    cache.Set("cache", "ProductCatalog", id.ToString(), "{is_available=true, in_stock=true}");
+                    cache.Set("cache", "ProductCatalog", id.ToString(), "{is_available=true, in_stock=true, product_family_name=\"Movie\"}");
                     cache.Set("cache", "ProductToBarcode", id.ToString(), "{[\"B" + id + "\"]=true}");
                 }
                 m_services = new System.Collections.Generic.Dictionary<Type, object>(Services());
@@ -203,6 +208,38 @@ namespace Brarito.Tests.RentalApplication
 
             Assert.Equal(System.Net.HttpStatusCode.OK, request.Result.StatusCode);
             Assert.Contains("R-1", request.Result.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public void CartTotalsFollowThePricesAndTaxAndRefuseATitleTwice()
+        {
+            string session = (string)KernelService.Instance.ExecuteChunk(@"
+                kernel.close_open_session_and_start_new_rental_session('cart')
+                local session = kernel.sessionstartnew2('1001')
+                kernel.create_rental_shopping_cart(session)
+                return session")[0];
+            var carts = ServiceLocator.Instance.GetService<IRentalShoppingCartService>();
+            var cart = carts.GetRentalShoppingCart(new Guid(session));
+            IRentalShoppingCartTitleItem Rent(long productId)
+            {
+                ServiceLocator.Instance.GetService<Brarito.Rental.Model.DataService.IDataService>().GetProduct(productId, false, out var product);
+                var item = carts.CreateRentalShoppingCartItemFromTitleProduct((Brarito.Rental.Model.KioskProduct.ITitleProduct)product);
+                item.Action = RentalShoppingCartItemAction.Rent;
+                item.Quantity = 1;
+                return item;
+            }
+
+            Assert.True(cart.AddTitleItem(Rent(101), new Brarito.Rental.Model.Pricing.PricingRecord { InitialNight = 1.99m }));
+            Assert.True(cart.AddTitleItem(Rent(102), new Brarito.Rental.Model.Pricing.PricingRecord { InitialNight = 2.99m }));
+            // taxed at the store's rental rate (8 %)
+            Assert.Equal(4.98m, cart.Totals.SubTotal);
+            Assert.Equal(4.98m * 0.08m, cart.Totals.TaxAmount);
+            Assert.Equal(4.98m * 1.08m, cart.Totals.GrandTotal);
+
+            Assert.False(cart.AddTitleItem(Rent(102), new Brarito.Rental.Model.Pricing.PricingRecord { InitialNight = 2.99m }));
+            cart.RemoveItem(cart.TitleItems.Single(item => item.ProductId == 101), true);
+            Assert.Equal(2.99m, cart.Totals.SubTotal);
+            Assert.Equal(2.99m * 0.08m, cart.Totals.TaxAmount);
         }
     }
 }
