@@ -37,6 +37,8 @@ namespace Brarito.Rental.Services
       IConfigurationService configurationService = locator.GetService<IConfigurationService>();
 
       _ = ApplicationState.Instance;
+      // The HTTP calls of the client service's pricing, promotion and loyalty clients.
+      locator.AddService(typeof(App.IHttpService), new App.HttpService(LogHelper.Instance, new System.Net.Http.HttpClient()));
       locator.AddService(typeof(IConfiguration), Configuration.Configuration.Instance);
       locator.AddService(typeof(IKioskClientService), KioskClientService.KioskClientService.Instance);
       var storeManager = new StoreManagerService(Country.US, configurationService);

@@ -117,8 +117,22 @@ namespace Brarito.Tests.PreferenceManager
         /// </summary>
         internal static IDisposable StartClientService(string dataPath)
         {
-            string dll = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../013_KioskClientServiceAPI/bin/Debug/net10.0/KioskClientService.API.dll"));
-            var start = new ProcessStartInfo("dotnet", $"\"{dll}\" --AppSettings:DataFilePath=\"{dataPath}\" --KioskConfigurationSettings:TestData:TestDataEnabled=true")
+            return Start("013_KioskClientServiceAPI/bin/Debug/net10.0/KioskClientService.API.dll",
+                $"--AppSettings:DataFilePath=\"{dataPath}\" --KioskConfigurationSettings:TestData:TestDataEnabled=true", 9001);
+        }
+
+        /// <summary>
+        /// The back-end stand-in (stubs/KioskBackEnd) on its own port (9010); stopped when disposed.
+        /// </summary>
+        internal static IDisposable StartBackEnd()
+        {
+            return Start("stubs/KioskBackEnd/bin/Debug/net10.0/KioskBackEnd.dll", "", 9010);
+        }
+
+        private static IDisposable Start(string program, string arguments, int port)
+        {
+            string dll = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../" + program));
+            var start = new ProcessStartInfo("dotnet", $"\"{dll}\" {arguments}")
             {
                 UseShellExecute = false,
                 WorkingDirectory = Path.GetDirectoryName(dll),
@@ -131,7 +145,7 @@ namespace Brarito.Tests.PreferenceManager
             {
                 try
                 {
-                    using (new TcpClient("localhost", 9001))
+                    using (new TcpClient("localhost", port))
                         return service;
                 }
                 catch (SocketException)
@@ -140,7 +154,7 @@ namespace Brarito.Tests.PreferenceManager
                 }
             }
             service.Dispose();
-            throw new TimeoutException("The kiosk client service did not start: " + service.Output);
+            throw new TimeoutException(program + " did not start: " + service.Output);
         }
 
         private sealed class ClientService : IDisposable

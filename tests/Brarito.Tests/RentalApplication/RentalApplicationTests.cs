@@ -34,6 +34,7 @@ namespace Brarito.Tests.RentalApplication
             internal readonly string m_apiUrl;
             internal readonly string m_clientServiceData = Path.Combine(Path.GetTempPath(), "rental-application-kcs-" + Guid.NewGuid().ToString("N"));
             private readonly IDisposable m_clientService;
+            private readonly IDisposable m_backEnd;
             private readonly KioskEngine.Engine m_engine;
             private readonly System.Collections.Generic.Dictionary<Type, object> m_services;
 
@@ -53,6 +54,7 @@ namespace Brarito.Tests.RentalApplication
         { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 101, ""Action"": ""Rent"", ""Barcode"": ""B101"" },
         { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 102, ""Action"": ""Rent"", ""Barcode"": ""B102"" } ] } }");
                 m_clientService = PreferenceManager.PreferenceManagerTests.StartClientService(m_clientServiceData);
+                m_backEnd = PreferenceManager.PreferenceManagerTests.StartBackEnd();
                 var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
                 listener.Start();
                 m_apiUrl = "http://localhost:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
@@ -79,6 +81,7 @@ namespace Brarito.Tests.RentalApplication
                 m_engine.ShutDown();
                 ServiceLocator.Instance.GetService<IQueueService>().StopQueueWorker();
                 m_clientService.Dispose();
+                m_backEnd.Dispose();
                 var services = Services();
                 lock (services)
                 {
@@ -210,6 +213,16 @@ namespace Brarito.Tests.RentalApplication
             Assert.Contains("R-1", request.Result.Content.ReadAsStringAsync().Result);
         }
 
+        /// <summary>A line renting the title, as the cart service makes it from the title's product.</summary>
+        private static IRentalShoppingCartTitleItem Rent(long productId)
+        {
+            ServiceLocator.Instance.GetService<Brarito.Rental.Model.DataService.IDataService>().GetProduct(productId, false, out var product);
+            var item = ServiceLocator.Instance.GetService<IRentalShoppingCartService>().CreateRentalShoppingCartItemFromTitleProduct((Brarito.Rental.Model.KioskProduct.ITitleProduct)product);
+            item.Action = RentalShoppingCartItemAction.Rent;
+            item.Quantity = 1;
+            return item;
+        }
+
         [Fact]
         public void CartTotalsFollowThePricesAndTaxAndRefuseATitleTwice()
         {
@@ -218,16 +231,7 @@ namespace Brarito.Tests.RentalApplication
                 local session = kernel.sessionstartnew2('1001')
                 kernel.create_rental_shopping_cart(session)
                 return session")[0];
-            var carts = ServiceLocator.Instance.GetService<IRentalShoppingCartService>();
-            var cart = carts.GetRentalShoppingCart(new Guid(session));
-            IRentalShoppingCartTitleItem Rent(long productId)
-            {
-                ServiceLocator.Instance.GetService<Brarito.Rental.Model.DataService.IDataService>().GetProduct(productId, false, out var product);
-                var item = carts.CreateRentalShoppingCartItemFromTitleProduct((Brarito.Rental.Model.KioskProduct.ITitleProduct)product);
-                item.Action = RentalShoppingCartItemAction.Rent;
-                item.Quantity = 1;
-                return item;
-            }
+            var cart = ServiceLocator.Instance.GetService<IRentalShoppingCartService>().GetRentalShoppingCart(new Guid(session));
 
             Assert.True(cart.AddTitleItem(Rent(101), new Brarito.Rental.Model.Pricing.PricingRecord { InitialNight = 1.99m }));
             Assert.True(cart.AddTitleItem(Rent(102), new Brarito.Rental.Model.Pricing.PricingRecord { InitialNight = 2.99m }));
@@ -240,6 +244,69 @@ namespace Brarito.Tests.RentalApplication
             cart.RemoveItem(cart.TitleItems.Single(item => item.ProductId == 101), true);
             Assert.Equal(2.99m, cart.Totals.SubTotal);
             Assert.Equal(2.99m * 0.08m, cart.Totals.TaxAmount);
+        }
+
+        [Fact]
+        public void RentalSessionIsReplacedAndShoppingSessionsEndCommittedOrAbandoned()
+        {
+            object Session(string context) => KernelService.Instance.ExecuteChunk(
+                "kernel.close_open_session_and_start_new_rental_session('" + context + "') return kernel.get_session_value('KioskSessionId')")[0];
+            Assert.NotEqual(Session("first"), Session("second"));
+
+            var sessions = ServiceLocator.Instance.GetService<IShoppingSessionService>();
+            string paid = (string)KernelService.Instance.ExecuteChunk("return kernel.sessionstartnew2('1001')")[0];
+            string left = (string)KernelService.Instance.ExecuteChunk("return kernel.sessionstartnew2('1001')")[0];
+            OrchestrationService.ShoppingCartCommit(paid, "paid", true);
+            OrchestrationService.ShoppingCartEndSession(left);
+            Assert.Equal(ShoppingSessionStatus.Complete, sessions.GetSession(paid).Status);
+            Assert.Equal(ShoppingSessionStatus.Abandoned, sessions.GetSession(left).Status);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task PickupValidatesTheReservationThroughTheClientServiceAndKeepsItsNumber()
+        {
+            // the transaction back end's answer to the validation (stubs/KioskBackEnd keeps it)
+            using (var client = new System.Net.Http.HttpClient())
+                (await client.PutAsync("http://localhost:9010/_data/transaction/api/reservation/validatepickup", new System.Net.Http.StringContent(
+                    "{\"Success\":true,\"ReferenceNumbers\":[2001],\"CustomerProfileNumber\":\"cp-7\"}", System.Text.Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+            string session = (string)KernelService.Instance.ExecuteChunk("return kernel.sessionstartnew2('1001')")[0];
+
+            var result = await ServiceLocator.Instance.GetService<Brarito.Rental.Model.KioskClientService.IKioskClientService>().Transaction
+                .ValidatePickupAsync(session, new System.Collections.Generic.List<long> { 2001 });
+
+            Assert.True(result.Success);
+            Assert.Equal("cp-7", result.CustomerProfileNumber);
+            Assert.Equal(2001, ServiceLocator.Instance.GetService<IShoppingSessionService>().GetSession(session).ShoppingCart.ReferenceNumber);
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task LoyaltyPointsOfTheCartAreEstimatedByTheClientService()
+        {
+            string session = (string)KernelService.Instance.ExecuteChunk(@"
+                kernel.close_open_session_and_start_new_rental_session('loyalty')
+                local session = kernel.sessionstartnew2('1001')
+                kernel.create_rental_shopping_cart(session)
+                return session")[0];
+            var cart = ServiceLocator.Instance.GetService<IRentalShoppingCartService>().GetRentalShoppingCart(new Guid(session));
+            cart.AddTitleItem(Rent(101), new Brarito.Rental.Model.Pricing.PricingRecord { InitialNight = 1.99m });
+            cart.AddTitleItem(Rent(102), new Brarito.Rental.Model.Pricing.PricingRecord { InitialNight = 2.99m });
+
+            // the kiosk's number, where the installer leaves it
+            Microsoft.Win32.Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Brarito\REDS\Kiosk Engine\Store", "ID", "1001");
+
+            System.Collections.Generic.IDictionary<string, object> estimate;
+            try
+            {
+                estimate = await ServiceLocator.Instance.GetService<Brarito.Rental.Model.KioskClientService.IKioskClientService>().Loyalty
+                    .EstimateAccrual(ShoppingCartMessageHelper.CreateCartMessage("12345", "accrual"));
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Brarito\REDS\Kiosk Engine\Store", true)?.DeleteValue("ID", false);
+            }
+
+            Assert.Equal(new[] { "101:1", "102:2" }, ((System.Collections.IEnumerable)estimate["Items"]).Cast<System.Collections.Generic.Dictionary<string, object>>()
+                .Select(item => item["ProductId"] + ":" + item["Points"]).OrderBy(item => item));
         }
     }
 }
