@@ -241,6 +241,22 @@ namespace Brarito.Tests.RentalApplication
             Assert.Equal(4.98m * 1.08m, cart.Totals.GrandTotal);
 
             Assert.False(cart.AddTitleItem(Rent(102), new Brarito.Rental.Model.Pricing.PricingRecord { InitialNight = 2.99m }));
+
+            // a promo code of 2.50 off goes to the dearest title first; the discounted total is taxed
+            Brarito.Rental.Services.PromotionService.Instance.SetPromotion(new Brarito.Rental.Services.Promotion.Promotion
+                { Intent = Brarito.Rental.Model.PromotionIntentCode.DollarOff, ActionCode = Brarito.Rental.Model.PromotionActionCode.AddToCart, OriginalPrice = 2.50m });
+            try
+            {
+                Assert.True(cart.ValidateAndUpdatePromoCode().IsCartValid);
+                Assert.Equal(new[] { "102:2.50" }, cart.Promotion.PromotionItems.Where(item => item.PromotionAmount > 0).Select(item => item.RentalShoppingCartItem.ProductId + ":" + item.PromotionAmount.ToString("0.00")));
+                Assert.Equal(2.50m, cart.Totals.DiscountAmountUsed);
+                Assert.Equal(2.48m, cart.Totals.SubTotal);
+                Assert.Equal(2.48m * 0.08m, cart.Totals.TaxAmount);
+            }
+            finally
+            {
+                cart.ClearPromoCode();
+            }
             cart.RemoveItem(cart.TitleItems.Single(item => item.ProductId == 101), true);
             Assert.Equal(2.99m, cart.Totals.SubTotal);
             Assert.Equal(2.99m * 0.08m, cart.Totals.TaxAmount);
