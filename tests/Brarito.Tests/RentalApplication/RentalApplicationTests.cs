@@ -41,6 +41,10 @@ namespace Brarito.Tests.RentalApplication
             public RentalApplication()
             {
                 Directory.CreateDirectory(Path.Combine(m_dataPath, "Reservations"));
+                // the configuration the update manager delivers: members may sign in
+                Directory.CreateDirectory(Path.Combine(m_dataPath, "Configuration"));
+                File.WriteAllText(Path.Combine(m_dataPath, "Configuration", "system.json"),
+                    "[{\"CategoryName\":\"Personalization\",\"SettingName\":\"EarlyIDEnabled\",\"SettingDataType\":\"System.Boolean\",\"Value\":\"True\",\"EffectiveTime\":\"2020-01-01T00:00:00\"}]");
                 File.WriteAllText(Path.Combine(m_dataPath, "Profile.staged"), @"{ ""Stores"": { ""0"": { ""StoreId"": 1001, ""State"": ""IL"", ""RentalTaxRate"": 8 } },
       ""ProductTypes"": { ""1"": { ""ProductTypeId"": 1, ""ProductTypeName"": ""DVD"", ""ProductFamilyId"": 1 }, ""6"": { ""ProductTypeId"": 6, ""ProductTypeName"": ""Blu-ray"", ""ProductFamilyId"": 1 } },
       ""Titles"": { ""101"": { ""ProductId"": 101, ""ProductTypeId"": 1, ""LongName"": ""First"", ""SortName"": ""first"", ""Genres"": [] },
@@ -323,6 +327,41 @@ namespace Brarito.Tests.RentalApplication
 
             Assert.Equal(new[] { "101:1", "102:2" }, ((System.Collections.IEnumerable)estimate["Items"]).Cast<System.Collections.Generic.Dictionary<string, object>>()
                 .Select(item => item["ProductId"] + ":" + item["Points"]).OrderBy(item => item));
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task MemberLoginReadsPointsTierAndThePerksPromptFromTheClientService()
+        {
+            // the customer profile back end's answer to the login (stubs/KioskBackEnd keeps it)
+            using (var client = new System.Net.Http.HttpClient())
+                (await client.PutAsync("http://localhost:9010/_data/proxy/api/customerprofile/login", new System.Net.Http.StringContent(
+                    "{\"Success\":true,\"Response\":{\"Customer\":{\"CPN\":\"12345\",\"FirstName\":\"Pat\",\"PromptForPerks\":true}," +
+                    "\"Loyalty\":{\"IsEnrolled\":true,\"LoyaltySystemOnline\":true,\"PointBalance\":120,\"CurrentTier\":\"Standard\"}}}", System.Text.Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+            Microsoft.Win32.Registry.SetValue(@"HKEY_LOCAL_MACHINE\SOFTWARE\Brarito\REDS\Kiosk Engine\Store", "ID", "1001");
+            KernelService.Instance.ExecuteChunk("kernel.close_open_session_and_start_new_rental_session('member') kernel.setculture(kernel.rental_get_default_culture())");
+            Brarito.Rental.Model.Personalization.ILoginResult login = null;
+            try
+            {
+                ServiceLocator.Instance.GetService<Brarito.Rental.Model.KioskClientService.IKioskClientService>().CustomerProfile
+                    .LoginWithCustomerProfileNumber("12345", result => login = result);
+                // the answer is handled on the engine's script thread: its callbacks
+                var callbacks = (KioskEngine.Environment.CallbackService)ServiceLocator.Instance.GetService<ICallbackService>();
+                var watch = Stopwatch.StartNew();
+                while (login == null && watch.Elapsed < TimeSpan.FromSeconds(20))
+                {
+                    callbacks.WaitForCallback(TimeSpan.FromMilliseconds(100));
+                    callbacks.RunPending();
+                }
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.LocalMachine.OpenSubKey(@"SOFTWARE\Brarito\REDS\Kiosk Engine\Store", true)?.DeleteValue("ID", false);
+            }
+
+            Assert.Equal("Pat", login.PersonalizationSession.FirstName);
+            Assert.True(login.PersonalizationSession.PromptForPerks);
+            Assert.Equal(120, login.PersonalizationSession.LoyaltySession.PointsBalance);
+            Assert.Equal(Brarito.Rental.Model.Personalization.LoyaltyTiers.Standard, login.PersonalizationSession.LoyaltySession.LoyaltyTier);
         }
     }
 }
