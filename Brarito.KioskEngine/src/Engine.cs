@@ -4,9 +4,6 @@ using System.Drawing;
 using System.IO;
 using System.Reflection;
 using System.Runtime.ExceptionServices;
-using System.Web.Http;
-using System.Web.Http.Dispatcher;
-using System.Web.Http.SelfHost;
 using System.Windows.Forms;
 using Brarito.Core;
 using Brarito.FraudServices.Proxy;
@@ -32,7 +29,6 @@ namespace Brarito.KioskEngine
         private readonly SchedulerService m_scheduler;
         private readonly KernelExtensionService m_extensions = new KernelExtensionService();
         private volatile bool m_shutDown;
-        private HttpSelfHostServer m_api;
 
         private Engine(string dataPath)
         {
@@ -89,19 +85,18 @@ namespace Brarito.KioskEngine
         }
 
         /// <summary>
-        /// Ends the run loop and stops the engine API.
+        /// Ends the run loop.
         /// </summary>
         public void ShutDown()
         {
             m_shutDown = true;
-            m_api?.CloseAsync().Wait();
         }
 
         /// <summary>
         /// Registers the engine services, starts the kernel and loads the kernel extensions (PreLoad, Load,
-        /// Reset, Activate) and the kernels' Lua functions; with apiBaseUrl, serves the engine API (028) there.
+        /// Reset, Activate) and the kernels' Lua functions; with serveApi, starts the engine API (028).
         /// </summary>
-        public static Engine Start(string dataPath, string apiBaseUrl = null)
+        public static Engine Start(string dataPath, bool serveApi = false)
         {
             var engine = new Engine(dataPath) { AppStarting = true };
             var macros = new MacroService();
@@ -164,14 +159,14 @@ namespace Brarito.KioskEngine
             KernelService.Instance.RegisterFunctions(KernelFunctionRegistryService.Instance.GetKernelFunctions());
             errors.AddRange(engine.m_extensions.Activate());
             errors.ToLogHelper();
-            if (apiBaseUrl != null)
+            if (serveApi)
             {
-                // Under Mono each receive the self-host keeps outstanding holds a pool thread (its default is 100 per
-                // processor), which leaves timers, callbacks and HAL calls waiting for new pool threads: one at a time.
-                var api = new HttpSelfHostConfiguration(apiBaseUrl) { MaxConcurrentRequests = 1 };
-                api.Services.Replace(typeof(IAssembliesResolver), new ApiAssemblies());
-                api.MapHttpAttributeRoutes();
-                engine.m_api = OpenApi(api);
+                // The engine API (028) on the configuration's KioskEngineApiServiceBaseUrl: its settings are read
+                // here, before the rental application's setup registers the same instance.
+                locator.AddService(typeof(Brarito.Rental.Model.IConfiguration), Brarito.Rental.Services.Configuration.Configuration.Instance);
+                var api = new API.APIService();
+                locator.AddService(typeof(IApiService), api);
+                api.Initialize();
             }
             engine.AppStarting = false;
             return engine;
@@ -221,7 +216,8 @@ namespace Brarito.KioskEngine
                     {
                         failure = ex;
                     }
-                    if (!exitCalled && (failure != null || m_shutDown || !(m_callbacks.HasPending || m_timers.HasRunningTimers || m_scheduler.HasPendingJobs)))
+                    // Timers and jobs queue their callback before they stop: they are asked first, so that none is missed.
+                    if (!exitCalled && (failure != null || m_shutDown || !(m_timers.HasRunningTimers || m_scheduler.HasPendingJobs || m_callbacks.HasPending)))
                     {
                         pump.Stop();
                         form.Close();
@@ -232,46 +228,6 @@ namespace Brarito.KioskEngine
             }
             if (failure != null)
                 ExceptionDispatchInfo.Capture(failure).Throw();
-        }
-
-        /// <summary>
-        /// Opens the engine API's server. Mono's channel listener can hand the self-host a null result for its first
-        /// accept when that accept completes at once (a race in its BeginAcceptChannel); the server is opened again.
-        /// </summary>
-        private static HttpSelfHostServer OpenApi(HttpSelfHostConfiguration configuration)
-        {
-            for (int attempt = 1; ; attempt++)
-            {
-                var server = new HttpSelfHostServer(configuration);
-                try
-                {
-                    server.OpenAsync().Wait();
-                    return server;
-                }
-                catch (AggregateException e) when (attempt < 5 && e.InnerException is NullReferenceException)
-                {
-                    LogHelper.Instance.Log("The engine API did not open; opening it again.", e);
-                    try
-                    {
-                        server.CloseAsync().Wait(5000);
-                    }
-                    catch (AggregateException)
-                    {
-                    }
-                    server.Dispose();
-                }
-            }
-        }
-
-        /// <summary>
-        /// The controllers are looked for in the engine API's assembly only.
-        /// </summary>
-        private sealed class ApiAssemblies : IAssembliesResolver
-        {
-            public ICollection<Assembly> GetAssemblies()
-            {
-                return new[] { typeof(API.Controllers.Configuration.ConfigurationController).Assembly };
-            }
         }
 
         private static string Describe(LuaException e)

@@ -21,7 +21,7 @@ namespace Brarito.KioskEngine
                 Console.Error.WriteLine("Usage: Brarito.KioskEngine.exe <script.lua> | --preferences");
                 return 2;
             }
-            Engine engine = Engine.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"), "http://localhost:9002");
+            Engine engine = Engine.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"), true);
             if (args[0] == "--preferences")
             {
                 Application.Run(new PreferenceWindow((PreferenceService)ServiceLocator.Instance.GetService<IPreferenceService>()));

@@ -1,140 +1,152 @@
 using System;
+using System.Collections.Generic;
+using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Net;
-using System.Net.Sockets;
+using System.Net.Http;
+using System.Threading;
+using System.Threading.Tasks;
 using Brarito.Core;
-using Brarito.KioskEngine.ComponentModel;
+using Brarito.KioskEngine.API.Controllers.EngineApplication;
+using Brarito.KioskEngine.API.Controllers.KioskHealth;
+using Brarito.KioskEngine.API.Controllers.ProfileData;
+using Brarito.KioskEngine.PreferenceManager.KioskEngineApiClient;
+using Brarito.Rental.Services.App;
 using Xunit;
 
 namespace Brarito.Tests.EngineApi
 {
-    /// <summary>The engine tests share the service locator and the pool threads: they run alone.</summary>
+    /// <summary>The engine tests share the service locator and the engine API's port: they run alone.</summary>
     [CollectionDefinition("Kiosk engine", DisableParallelization = true)]
     public class KioskEngineCollection
     {
     }
 
     /// <summary>
-    /// The engine API (028) as the engine start serves it, on a free loopback port. No rental services are in the
-    /// engine here, so each controller answers with its own failure path.
+    /// The engine API (028) as the engine program serves it through APIService, on the configuration's base URL
+    /// (http://localhost:9002), with the rental application set up by its script and the kiosk client service (013)
+    /// and the back-end stand-in running.
     /// </summary>
     [Collection("Kiosk engine")]
-    public class EngineApiTests : IDisposable
+    public class EngineApiTests : IClassFixture<EngineApiTests.EngineProgram>, IDisposable
     {
-        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "engine-api-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly string m_baseUrl;
-        private readonly KioskEngine.Engine m_engine;
+        private const string BaseUrl = "http://localhost:9002";
 
         public EngineApiTests()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            m_baseUrl = "http://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Directory.CreateDirectory(m_dataPath);
-            // Pool threads that earlier tests in this process left waiting are not the API's: the pool grows past
-            // them at once, so that only what the API itself holds can keep work waiting.
-            System.Threading.ThreadPool.GetMaxThreads(out int maxWorkers, out int maxPorts);
-            System.Threading.ThreadPool.GetAvailableThreads(out int freeWorkers, out int freePorts);
-            System.Threading.ThreadPool.GetMinThreads(out m_minWorkers, out m_minPorts);
-            System.Threading.ThreadPool.SetMinThreads(Math.Max(m_minWorkers, maxWorkers - freeWorkers + Environment.ProcessorCount), m_minPorts);
-            m_engine = KioskEngine.Engine.Start(m_dataPath, m_baseUrl);
+            ServiceLocator.Instance.AddService(typeof(IHttpService), new HttpService(LogHelper.Instance, new HttpClient()));
         }
-
-        private readonly int m_minWorkers;
-        private readonly int m_minPorts;
 
         public void Dispose()
         {
-            m_engine.ShutDown();
-            ServiceLocator.Instance.GetService<IQueueService>().StopQueueWorker();
-            Directory.Delete(m_dataPath, true);
-            System.Threading.ThreadPool.SetMinThreads(m_minWorkers, m_minPorts);
+            ServiceLocator.Instance.RemoveService(typeof(IHttpService));
+        }
+
+        /// <summary>The engine program with its script's settings and reservation, once for these tests.</summary>
+        public sealed class EngineProgram : IDisposable
+        {
+            private readonly string m_clientServiceData = Path.Combine(Path.GetTempPath(), "engine-api-kcs-" + Guid.NewGuid().ToString("N"));
+            private readonly string m_script = Path.Combine(Path.GetTempPath(), "engine-api-" + Guid.NewGuid().ToString("N") + ".lua");
+            private readonly IDisposable m_clientService;
+            private readonly IDisposable m_backEnd;
+            private readonly IDisposable m_engine;
+
+            public EngineProgram()
+            {
+                File.WriteAllText(m_script, @"
+local reservations = kernel.combinepaths(kernel.combinepaths(kernel.expandmacros('${RunningPath}'), 'Data'), 'Reservations')
+if not kernel.doesdirectoryexist(reservations) then os.execute('mkdir -p ""' .. reservations .. '""') end
+kernel.writealltext(kernel.combinepaths(reservations, 'R-9.dat'), [[{ ""$type"": ""Brarito.Rental.Model.Reservation.DataFile.ReservationDataFile_V002, Brarito.Rental.Model"",
+  ""ReferenceNumber"": ""R-9"", ""ReservationDetails"": { ""$type"": ""Brarito.Rental.Model.Reservation.ReservationDetails, Brarito.Rental.Model"", ""ReferenceNumber"": ""R-9"",
+    ""HistoryTitleIds"": [ 42 ] } }]])
+kernel.setmachinevalue('Remote Services\\Store Services', 'UpdateManagerServiceURL', 'rcp://localhost:7014')
+kernel.setmachinevalue('Store', 'ID', '1234')
+kernel.setmachinevalue('Store', 'RunInitialSync', true)
+kernel.setup_the_rental_application()
+print('ready')
+kernel.timercreate('alive', 1000, 1000, function() end)");
+                m_clientService = PreferenceManager.PreferenceManagerTests.StartClientService(m_clientServiceData);
+                m_backEnd = PreferenceManager.PreferenceManagerTests.StartBackEnd();
+                m_engine = PreferenceManager.PreferenceManagerTests.StartEngine(m_script);
+            }
+
+            public void Dispose()
+            {
+                m_engine.Dispose();
+                m_backEnd.Dispose();
+                m_clientService.Dispose();
+                File.Delete(m_script);
+                Process.Start("rm", $"-rf \"{m_clientServiceData}\"").WaitForExit();
+            }
         }
 
         [Fact]
-        public void PoolThreadsStayFreeWhileTheApiIsUp()
+        public async Task EngineCoreRoutesGiveThePreferenceValuesMachineSettingsAndVersions()
         {
-            Send("GET", "/api/kioskhealth/getpingserviceinfo");
-            var watch = System.Diagnostics.Stopwatch.StartNew();
-            for (int i = 0; i < 5; i++)
-                Send("GET", "/api/kioskhealth/getpingserviceinfo");
-            var started = new System.Threading.ManualResetEvent(false);
-            System.Threading.ThreadPool.QueueUserWorkItem(_ => started.Set());
-            Assert.True(started.WaitOne(500));
-            Assert.InRange(watch.ElapsedMilliseconds, 0, 2500);
-        }
-
-        [Fact]
-        public void EngineProcessIdAndShutdownFailWithoutApplicationService()
-        {
-            Assert.Equal((HttpStatusCode.InternalServerError, "null"), Send("GET", "/api/engine/processid"));
-            Assert.Equal((HttpStatusCode.InternalServerError, "{\"ProcessId\":null,\"Error\":\"Unable to find FileSetsService.\"}"), Send("POST", "/api/engine/shutdown"));
-        }
-
-        [Fact]
-        public void KioskHealthReportsMissingPingServiceInBodyOnly()
-        {
-            var ping = Send("POST", "/api/kioskhealth/ping");
-            Assert.Equal(HttpStatusCode.OK, ping.Item1);
-            Assert.Contains("\"Message\":\"PingService is null.\"", ping.Item2);
-            Assert.Contains("\"StatusCode\":500", ping.Item2);
-            Assert.Equal((HttpStatusCode.OK, "{\"PingInterval\":0,\"Enabled\":false}"), Send("GET", "/api/kioskhealth/getpingserviceinfo"));
-        }
-
-        [Fact]
-        public void ProfileDataWithoutDataServiceAnswers500WithError()
-        {
-            var answer = Send("GET", "/api/profiledata/kioskproductids");
-            Assert.Equal(HttpStatusCode.InternalServerError, answer.Item1);
-            Assert.Contains("\"Errors\":[{\"Code\":\"InternalServerError\",\"Message\":\"Unable to get kiosk product ids.\"}]", answer.Item2);
-        }
-
-        [Fact]
-        public void EngineCoreReadsAPreferencePageValueAndTheVersions()
-        {
-            ServiceLocator.Instance.GetService<IMachineSettingsStore>().SetValue("Remote Services\\Store Services", "UpdateManagerServiceURL", "rcp://localhost:7014");
-
             var value = Send("GET", "/api/enginecore/getpreferencevalue?pageName=UpdateServices_General&settingName=UpdateManagerServiceURL");
             var versions = Send("GET", "/api/enginecore/getkioskengineversions");
 
             Assert.Equal(HttpStatusCode.OK, value.Item1);
             Assert.Contains("rcp://localhost:7014", value.Item2);
             Assert.Contains("{\"Name\":\"Brarito.KioskEngine\",\"Version\":\"1.0.0.0\"}", versions.Item2);
+            // the preference manager's store page reads them through its engine-core client
+            Assert.Equal("1234", await KioskEngineApiEngineCoreClient.GetMachineSettingValue<string>("Store", "ID", null));
+            Assert.True(await KioskEngineApiEngineCoreClient.GetMachineSettingValue("Store", "RunInitialSync", false));
+            Assert.Null(await KioskEngineApiEngineCoreClient.GetMachineSettingValue<string>("Store", "InitialSyncType", null));
         }
 
         [Fact]
-        public void HealthAlertRouteSendsATestAlertThroughTheHealthService()
+        public void HealthAlertRouteSendsATestAlertThroughTheHealthServiceToTheKioskDataService()
         {
-            var calls = new System.Collections.Generic.List<string>();
-            ServiceLocator.Instance.AddService(typeof(IStoreServices), Stub<IStoreServices>.Of((name, args) => name == "get_StoreNumberString" ? "1001" : null));
-            ServiceLocator.Instance.AddService(typeof(Brarito.Rental.Model.Health.IHealthServices), Stub<Brarito.Rental.Model.Health.IHealthServices>.Of((name, args) =>
-            {
-                lock (calls)
-                    calls.Add(name + " " + string.Join(",", args));
-                return null;
-            }));
-            try
-            {
-                Assert.Equal(HttpStatusCode.OK, Send("POST", "/api/health/alert").Item1);
-                Assert.StartsWith("SendAlert 1001,QLM,TestSubAlertType,", Assert.Single(calls));
-            }
-            finally
-            {
-                ServiceLocator.Instance.RemoveService(typeof(IStoreServices));
-                ServiceLocator.Instance.RemoveService(typeof(Brarito.Rental.Model.Health.IHealthServices));
-            }
+            Assert.Equal(HttpStatusCode.OK, Send("POST", "/api/health/alert").Item1);
+
+            string alert = Sent("kioskdata/api/kioskdata/kioskalert", "TestSubAlertType");
+            Assert.Contains("\"KioskId\":1234", alert);
+            Assert.Contains("\"AlertMessage\":\"Test Kiosk Alert generated thru the F4 menu\"", alert);
         }
 
         [Fact]
-        public void UnknownRouteIsNotFound()
+        public async Task ReservationClientListsTheKiosksReservationsThroughTheRentalReservationService()
         {
+            var listed = await KioskEngineApiReservationClient.GetReservations();
+
+            Assert.True(listed.IsSuccessStatusCode);
+            var only = Assert.Single(listed.Response.Content);
+            Assert.Equal("R-9", only.ReferenceNumber);
+            Assert.Equal(new List<int> { 42 }, only.ReservationDetails.HistoryTitleIds);
+        }
+
+        [Fact]
+        public void EngineRoutesAnswerTheProcessIdAndThePingSettingsAndNotFoundElsewhere()
+        {
+            var processId = Send("GET", "/api/engine/processid");
+            Assert.Equal(HttpStatusCode.OK, processId.Item1);
+            Assert.Contains("Brarito.KioskEngine.exe", File.ReadAllText($"/proc/{processId.Item2}/cmdline"));
+            Assert.Equal((HttpStatusCode.OK, "{\"PingInterval\":60000,\"Enabled\":true}"), Send("GET", "/api/kioskhealth/getpingserviceinfo"));
             Assert.Equal(HttpStatusCode.NotFound, Send("GET", "/api/enginecore/nothing").Item1);
         }
 
-        private (HttpStatusCode, string) Send(string method, string path)
+        /// <summary>The first body the back-end stand-in was sent on the path that holds the text, waited for.</summary>
+        internal static string Sent(string path, string text)
         {
-            var request = (HttpWebRequest)WebRequest.Create(m_baseUrl + path);
+            using (var client = new HttpClient())
+            {
+                var watch = Stopwatch.StartNew();
+                while (true)
+                {
+                    string sent = client.GetStringAsync("http://localhost:9010/_sent/" + path).Result;
+                    string found = Newtonsoft.Json.Linq.JArray.Parse(sent).Select(item => item.ToString(Newtonsoft.Json.Formatting.None)).FirstOrDefault(item => item.Contains(text));
+                    if (found != null || watch.Elapsed > TimeSpan.FromSeconds(20))
+                        return found ?? sent;
+                    Thread.Sleep(200);
+                }
+            }
+        }
+
+        private static (HttpStatusCode, string) Send(string method, string path)
+        {
+            var request = (HttpWebRequest)WebRequest.Create(BaseUrl + path);
             request.Method = method;
             if (method == "POST")
             {
@@ -155,6 +167,52 @@ namespace Brarito.Tests.EngineApi
             using (response)
             using (var reader = new StreamReader(response.GetResponseStream()))
                 return (response.StatusCode, reader.ReadToEnd());
+        }
+    }
+
+    /// <summary>
+    /// The engine API's controllers called as the API calls them, in an engine where no rental services are
+    /// registered: each answers with its own failure.
+    /// </summary>
+    [Collection("Kiosk engine")]
+    public class EngineApiControllerTests
+    {
+        [Fact]
+        public void EngineProcessIdAndShutdownFailWithoutApplicationService()
+        {
+            var controller = new EngineApplicationController { Request = new HttpRequestMessage(), Configuration = new System.Web.Http.HttpConfiguration() };
+
+            var processId = controller.GetProcessId();
+            var shutdown = controller.PerformShutdown();
+
+            Assert.Equal(HttpStatusCode.InternalServerError, processId.StatusCode);
+            Assert.Equal("null", processId.Content.ReadAsStringAsync().Result);
+            Assert.Equal(HttpStatusCode.InternalServerError, shutdown.StatusCode);
+            Assert.Equal("{\"ProcessId\":null,\"Error\":\"Unable to find FileSetsService.\"}", shutdown.Content.ReadAsStringAsync().Result);
+        }
+
+        [Fact]
+        public async Task KioskHealthReportsMissingPingServiceInBodyOnly()
+        {
+            var controller = new KioskHealthController();
+
+            var ping = await controller.SendPing();
+            var info = await controller.GetPingServiceInfo();
+
+            Assert.Equal(500, ping.StatusCode);
+            Assert.Equal("PingService is null.", Assert.Single(ping.Errors).Message);
+            Assert.Equal((0, false), (info.PingInterval, info.Enabled));
+        }
+
+        [Fact]
+        public async Task ProfileDataWithoutDataServiceAnswers500WithError()
+        {
+            var controller = new ProfileDataController { Request = new HttpRequestMessage(), Configuration = new System.Web.Http.HttpConfiguration() };
+
+            var answer = await controller.GetKioskProductIds();
+
+            Assert.Equal(HttpStatusCode.InternalServerError, answer.StatusCode);
+            Assert.Contains("\"Errors\":[{\"Code\":\"InternalServerError\",\"Message\":\"Unable to get kiosk product ids.\"}]", await answer.Content.ReadAsStringAsync());
         }
     }
 }

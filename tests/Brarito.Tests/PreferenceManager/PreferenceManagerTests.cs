@@ -10,82 +10,26 @@ using System.Threading.Tasks;
 using Brarito.Core;
 using Brarito.KioskEngine.ComponentModel;
 using Brarito.KioskEngine.PreferenceManager.KioskClientServiceClient.TestData;
-using Brarito.KioskEngine.PreferenceManager.KioskEngineApiClient;
-using Brarito.Rental.Model;
-using Brarito.Rental.Model.Reservation;
 using Brarito.Rental.Services.App;
 using Xunit;
 
 namespace Brarito.Tests.PreferenceManager
 {
     /// <summary>
-    /// The preference manager's (029) clients against the engine API as the engine start serves it and against the
-    /// kiosk client service (013) started on its port.
+    /// The preference manager's (029) clients against the kiosk client service (013) started on its port; its engine
+    /// API clients are tested in EngineApiTests against the engine program.
     /// </summary>
     [Collection("Kiosk engine")]
     public class PreferenceManagerTests : IDisposable
     {
-        private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "preference-manager-tests-" + Guid.NewGuid().ToString("N"));
-        private readonly KioskEngine.Engine m_engine;
-
         public PreferenceManagerTests()
         {
-            var listener = new TcpListener(IPAddress.Loopback, 0);
-            listener.Start();
-            KioskEngineApiBaseClient.KioskEngineApiBaseUrl = "http://localhost:" + ((IPEndPoint)listener.LocalEndpoint).Port;
-            listener.Stop();
-            Directory.CreateDirectory(m_dataPath);
-            // The extensions' WinForms pages install WinForms' synchronization context, which nothing pumps here;
-            // the test's awaits go on in the one they had.
-            var context = SynchronizationContext.Current;
-            m_engine = KioskEngine.Engine.Start(m_dataPath, KioskEngineApiBaseClient.KioskEngineApiBaseUrl);
-            SynchronizationContext.SetSynchronizationContext(context);
-            // Each request closes its connection, so that the engine API's server closes at once when the engine stops.
-            var client = new HttpClient();
-            client.DefaultRequestHeaders.ConnectionClose = true;
-            ServiceLocator.Instance.AddService(typeof(IHttpService), new HttpService(LogHelper.Instance, client));
+            ServiceLocator.Instance.AddService(typeof(IHttpService), new HttpService(LogHelper.Instance, new HttpClient()));
         }
 
         public void Dispose()
         {
             ServiceLocator.Instance.RemoveService(typeof(IHttpService));
-            m_engine.ShutDown();
-            ServiceLocator.Instance.GetService<IQueueService>().StopQueueWorker();
-            Directory.Delete(m_dataPath, true);
-        }
-
-        [Fact]
-        public async Task StorePageValuesComeFromTheEngineCoreRoute()
-        {
-            var settings = ServiceLocator.Instance.GetService<IMachineSettingsStore>();
-            settings.SetValue("Store", "ID", "1234");
-            settings.SetValue("Store", "RunInitialSync", true);
-
-            Assert.Equal("1234", await KioskEngineApiEngineCoreClient.GetMachineSettingValue<string>("Store", "ID", null));
-            Assert.True(await KioskEngineApiEngineCoreClient.GetMachineSettingValue("Store", "RunInitialSync", false));
-            Assert.Null(await KioskEngineApiEngineCoreClient.GetMachineSettingValue<string>("Store", "InitialSyncType", null));
-        }
-
-        [Fact]
-        public async Task ReservationClientListsWhatTheReservationServiceReturns()
-        {
-            var reservation = new Reservation { ReferenceNumber = "778", ReservationDetails = new ReservationDetails { ReferenceNumber = "778" } };
-            reservation.ReservationDetails.HistoryTitleIds.Add(42);
-            var answer = new GetReservationsResponse { Content = new List<IReservation> { reservation } };
-            ServiceLocator.Instance.AddService(typeof(IReservationService), Stub<IReservationService>.Of((name, args) => name == "GetReservations" ? Task.FromResult(answer) : null));
-            try
-            {
-                var listed = await KioskEngineApiReservationClient.GetReservations();
-
-                Assert.True(listed.IsSuccessStatusCode);
-                var only = Assert.Single(listed.Response.Content);
-                Assert.Equal("778", only.ReferenceNumber);
-                Assert.Equal(new List<int> { 42 }, only.ReservationDetails.HistoryTitleIds);
-            }
-            finally
-            {
-                ServiceLocator.Instance.RemoveService(typeof(IReservationService));
-            }
         }
 
         [Fact]
@@ -129,10 +73,23 @@ namespace Brarito.Tests.PreferenceManager
             return Start("stubs/KioskBackEnd/bin/Debug/net10.0/KioskBackEnd.dll", "", 9010);
         }
 
+        /// <summary>
+        /// The engine program (its start, Brarito.KioskEngine.exe beside the tests) running the script, with the engine
+        /// API on its port (9002) once the script printed "ready"; stopped when disposed.
+        /// </summary>
+        internal static IDisposable StartEngine(string script)
+        {
+            return Start("mono", Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Brarito.KioskEngine.exe"), $"\"{script}\"", 9002, "ready");
+        }
+
         private static IDisposable Start(string program, string arguments, int port)
         {
-            string dll = Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../" + program));
-            var start = new ProcessStartInfo("dotnet", $"\"{dll}\" {arguments}")
+            return Start("dotnet", Path.GetFullPath(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "../../../../../" + program)), arguments, port, null);
+        }
+
+        private static IDisposable Start(string command, string dll, string arguments, int port, string ready)
+        {
+            var start = new ProcessStartInfo(command, $"\"{dll}\" {arguments}")
             {
                 UseShellExecute = false,
                 WorkingDirectory = Path.GetDirectoryName(dll),
@@ -141,12 +98,15 @@ namespace Brarito.Tests.PreferenceManager
             };
             var service = new ClientService(Process.Start(start));
             var watch = Stopwatch.StartNew();
-            while (watch.Elapsed < TimeSpan.FromSeconds(30))
+            while (watch.Elapsed < TimeSpan.FromSeconds(60))
             {
                 try
                 {
                     using (new TcpClient("localhost", port))
-                        return service;
+                        lock (service.Output)
+                            if (ready == null || service.Output.ToString().Contains(ready))
+                            return service;
+                    Thread.Sleep(200);
                 }
                 catch (SocketException)
                 {
@@ -154,7 +114,7 @@ namespace Brarito.Tests.PreferenceManager
                 }
             }
             service.Dispose();
-            throw new TimeoutException(program + " did not start: " + service.Output);
+            throw new TimeoutException(dll + " did not start: " + service.Output);
         }
 
         private sealed class ClientService : IDisposable
@@ -166,8 +126,8 @@ namespace Brarito.Tests.PreferenceManager
             public ClientService(Process process)
             {
                 m_process = process;
-                process.OutputDataReceived += (sender, e) => Output.AppendLine(e.Data);
-                process.ErrorDataReceived += (sender, e) => Output.AppendLine(e.Data);
+                process.OutputDataReceived += (sender, e) => { lock (Output) Output.AppendLine(e.Data); };
+                process.ErrorDataReceived += (sender, e) => { lock (Output) Output.AppendLine(e.Data); };
                 process.BeginOutputReadLine();
                 process.BeginErrorReadLine();
             }

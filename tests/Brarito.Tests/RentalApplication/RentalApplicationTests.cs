@@ -31,7 +31,6 @@ namespace Brarito.Tests.RentalApplication
         public sealed class RentalApplication : IDisposable
         {
             private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "rental-application-tests-" + Guid.NewGuid().ToString("N"));
-            internal readonly string m_apiUrl;
             internal readonly string m_clientServiceData = Path.Combine(Path.GetTempPath(), "rental-application-kcs-" + Guid.NewGuid().ToString("N"));
             private readonly IDisposable m_clientService;
             private readonly IDisposable m_backEnd;
@@ -59,11 +58,7 @@ namespace Brarito.Tests.RentalApplication
         { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 102, ""Action"": ""Rent"", ""Barcode"": ""B102"" } ] } }");
                 m_clientService = PreferenceManager.PreferenceManagerTests.StartClientService(m_clientServiceData);
                 m_backEnd = PreferenceManager.PreferenceManagerTests.StartBackEnd();
-                var listener = new System.Net.Sockets.TcpListener(System.Net.IPAddress.Loopback, 0);
-                listener.Start();
-                m_apiUrl = "http://localhost:" + ((System.Net.IPEndPoint)listener.LocalEndpoint).Port;
-                listener.Stop();
-                m_engine = KioskEngine.Engine.Start(m_dataPath, m_apiUrl);
+                m_engine = KioskEngine.Engine.Start(m_dataPath);
                 var cache = ServiceLocator.Instance.GetService<IDataStoreService>();
                 foreach (int id in new[] { 101, 102 })
                 {
@@ -205,16 +200,12 @@ namespace Brarito.Tests.RentalApplication
         }
 
         [Fact]
-        public void EngineApiListsTheKiosksReservationsThroughTheRentalReservationService()
+        public void HardwareAlertFromLuaReachesTheKioskDataServiceThroughTheRegisteredHealthService()
         {
-            var request = new System.Net.Http.HttpClient().GetAsync(m_application.m_apiUrl + "/api/reservation/getreservations");
-            var callbacks = (KioskEngine.Environment.CallbackService)ServiceLocator.Instance.GetService<ICallbackService>();
-            // the service reads the reservations on the engine's script thread: its callbacks
-            while (!request.Wait(50))
-                callbacks.RunPending();
+            KernelService.Instance.ExecuteChunk("kernel.hardware_alert_manager_send_alert('HardwareError', 'Vend', 'The disc did not leave the kiosk', nil, nil, 'VendFailed')");
 
-            Assert.Equal(System.Net.HttpStatusCode.OK, request.Result.StatusCode);
-            Assert.Contains("R-1", request.Result.Content.ReadAsStringAsync().Result);
+            string alert = EngineApi.EngineApiTests.Sent("kioskdata/api/kioskdata/kioskalert", "VendFailed");
+            Assert.Contains("\"AlertMessage\":\"<h2>Vend</h2><p>The disc did not leave the kiosk</p>\"", alert);
         }
 
         /// <summary>A line renting the title, as the cart service makes it from the title's product.</summary>

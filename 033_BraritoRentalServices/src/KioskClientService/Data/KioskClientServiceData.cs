@@ -149,11 +149,11 @@
                 {
                     MessageId = messageId,
                     KioskId = kioskId,
-                    AlertTime = dateTime.ToUniversalTime(),
-                    AlertTimeString = dateTime.ToString(),
+                    CreatedOn = dateTime.ToUniversalTime(),
+                    CreatedOnLocal = dateTime.ToString(),
                     AlertType = alertType,
                     SubAlertType = subAlertType,
-                    Message = message
+                    AlertMessage = message
                 };
 
                 LogHelper.Instance.Log($"KioskClientServiceData.KioskAlert - sending request: {ToPrettyJson(request)}");
