@@ -34,6 +34,7 @@ namespace Brarito.KioskEngine.Environment
         {
             try
             {
+                Directory.CreateDirectory(m_path);
                 File.WriteAllText(FileName(key), JsonConvert.SerializeObject(value, typeof(object), Settings));
                 return true;
             }

@@ -61,6 +61,11 @@ namespace Brarito.KioskEngine.Environment
 
         public string SwitchStatusMessage { get; set; }
 
+        /// <summary>
+        /// Raised after a bundle is made active.
+        /// </summary>
+        public event Action<IResourceBundle> Activated;
+
         public bool HasActiveBundle()
         {
             return ActiveBundle != null;
@@ -196,6 +201,7 @@ namespace Brarito.KioskEngine.Environment
             }
             ServiceLocator.Instance.GetService<IViewService>()?.ClearCache(true);
             LogHelper.Instance.Log("Bundle {0} {1} activated.", bundle.Name, bundle.Version);
+            Activated?.Invoke(bundle);
         }
 
         private IEnumerable<Bundle> Installed()

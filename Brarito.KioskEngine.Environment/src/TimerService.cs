@@ -119,6 +119,7 @@ namespace Brarito.KioskEngine.Environment
             private readonly Timer m_timer;
             private int? m_dueTime;
             private int? m_period;
+            private bool m_disposed;
 
             public EngineTimer(string name, int? dueTime, int? period, TimerCallback callback, CallbackService callbacks)
             {
@@ -168,8 +169,12 @@ namespace Brarito.KioskEngine.Environment
                 }
             }
 
+            /// <summary>
+            /// Stops the timer for good: a call it queued before and that has not run yet does not run.
+            /// </summary>
             public void Dispose()
             {
+                m_disposed = true;
                 Stop();
                 m_timer.Dispose();
             }
@@ -186,7 +191,11 @@ namespace Brarito.KioskEngine.Environment
                 {
                     if (!IsRunning)
                         return;
-                    m_callbacks.EnqueueCallback(new ActionCallback("Timer " + m_name, () => m_callback(state)));
+                    m_callbacks.EnqueueCallback(new ActionCallback("Timer " + m_name, () =>
+                    {
+                        if (!m_disposed)
+                            m_callback(state);
+                    }));
                     if (m_period == null)
                         IsRunning = false;
                 }

@@ -29,6 +29,7 @@ namespace Brarito.KioskEngine
         private readonly SchedulerService m_scheduler;
         private readonly KernelExtensionService m_extensions = new KernelExtensionService();
         private volatile bool m_shutDown;
+        private volatile bool m_startApplication;
 
         private Engine(string dataPath)
         {
@@ -99,6 +100,7 @@ namespace Brarito.KioskEngine
         public static Engine Start(string dataPath, bool serveApi = false)
         {
             var engine = new Engine(dataPath) { AppStarting = true };
+            Directory.CreateDirectory(dataPath);
             var macros = new MacroService();
             macros["RunningPath"] = engine.RunningPath;
             macros["EngineVersion"] = typeof(Engine).Assembly.GetName().Version.ToString();
@@ -119,6 +121,8 @@ namespace Brarito.KioskEngine
             var userSettings = new UserSettingsStore(dataPath);
             locator.AddService(typeof(IMachineSettingsStore), machineSettings);
             locator.AddService(typeof(IUserSettingsStore), userSettings);
+            // The kiosk's state (maintenance mode, stand-alone...) that the kernel extensions' processors read.
+            locator.AddService(typeof(Brarito.Rental.Model.IApplicationState), Brarito.Rental.Services.ApplicationState.Instance);
             locator.AddService(typeof(IEnvironmentNotificationService), new EnvironmentNotificationService(engine.m_callbacks, machineSettings, userSettings));
             locator.AddService(typeof(IDataCacheService), new DataCacheService(dataPath));
             locator.AddService(typeof(IBitmapCacheService), new BitmapCacheService());
@@ -143,6 +147,7 @@ namespace Brarito.KioskEngine
             locator.AddService(typeof(Brarito.Rental.Model.IBraritoRental), new Brarito.Rental.Services.BraritoRentalService());
             locator.AddService(typeof(IShoppingSessionService), new ShoppingSessionService());
             ResourceBundleService.Instance.BundlesPath = Path.Combine(dataPath, "Bundles");
+            ResourceBundleService.Instance.Activated += bundle => engine.m_startApplication = true;
             locator.AddService(typeof(IResourceBundleService), ResourceBundleService.Instance);
 
             // The fraud (002) and kiosk-data (027) proxies take their queue messages once created and active.
@@ -173,34 +178,62 @@ namespace Brarito.KioskEngine
         }
 
         /// <summary>
-        /// Runs the script file, then the callbacks and timers on this thread until the script shuts the engine
-        /// down or nothing is left to run. Returns 0, or 1 after a script error, which is written to error with
+        /// Runs the script file, or with none the default bundle's application, then the callbacks and timers on this
+        /// thread until the script shuts the engine down or nothing is left to run; a bundle activated meanwhile
+        /// becomes the running application. Returns 0, or 1 after a script error, which is written to error with
         /// its chunk, line and message.
         /// </summary>
         public int Run(string scriptFile, TextWriter error)
         {
-            try
+            // The engine's form is open while the scripts run (the kernel's mouse functions read the first open form).
+            using (var form = new Form { ShowInTaskbar = false, FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.Manual, Location = new Point(-10, -10), Size = new Size(1, 1) })
             {
-                KernelService.Instance.ExecuteFunction("dofile", scriptFile);
-                RunLoop();
-                return 0;
-            }
-            catch (LuaException e)
-            {
-                error.WriteLine(Describe(e));
-                return 1;
+                form.Show();
+                try
+                {
+                    if (scriptFile != null)
+                        KernelService.Instance.ExecuteFunction("dofile", scriptFile);
+                    else
+                        ResourceBundleService.Instance.ActivateDefaultBundle();
+                    RunLoop(form);
+                    return 0;
+                }
+                catch (LuaException e)
+                {
+                    error.WriteLine(Describe(e));
+                    return 1;
+                }
             }
         }
 
         /// <summary>
-        /// A message loop around a hidden form, so that Application.Exit (kernel.applyunsafeshutdown) ends it:
-        /// Exit closes the form, and no callback runs after that.
+        /// Makes the active bundle the running application: the kernel's Lua runtime anew, with the kernels'
+        /// functions and without the timers and callbacks of the application before, then the bundle's startup
+        /// script (its resource "startup").
         /// </summary>
-        private void RunLoop()
+        private void StartApplication()
         {
+            m_startApplication = false;
+            m_timers.Reset();
+            m_callbacks.Flush();
+            KernelService.Instance.Reset();
+            KernelService.Instance.RegisterFunctions(KernelFunctionRegistryService.Instance.GetKernelFunctions());
+            if (KernelService.Instance.LoadStartupScript("startup"))
+                KernelService.Instance.ExecuteApplication();
+            else
+                LogHelper.Instance.Log("The bundle {0} has no startup script.", ResourceBundleService.Instance.CurrentBundleName);
+        }
+
+        /// <summary>
+        /// A message loop around the engine's hidden form, so that Application.Exit (kernel.applyunsafeshutdown) ends
+        /// it: Exit closes the form, and no callback runs after that.
+        /// </summary>
+        private void RunLoop(Form form)
+        {
+            if (form.IsDisposed)
+                return;
             Exception failure = null;
             bool exitCalled = false;
-            using (var form = new Form { ShowInTaskbar = false, FormBorderStyle = FormBorderStyle.None, StartPosition = FormStartPosition.Manual, Location = new Point(-10, -10), Size = new Size(1, 1) })
             using (var pump = new Timer { Interval = 1 })
             {
                 form.FormClosing += (o, e) => exitCalled |= e.CloseReason == CloseReason.ApplicationExitCall;
@@ -208,6 +241,8 @@ namespace Brarito.KioskEngine
                 {
                     try
                     {
+                        if (!exitCalled && m_startApplication)
+                            StartApplication();
                         while (!exitCalled && m_callbacks.RunNext())
                         {
                         }
@@ -217,7 +252,7 @@ namespace Brarito.KioskEngine
                         failure = ex;
                     }
                     // Timers and jobs queue their callback before they stop: they are asked first, so that none is missed.
-                    if (!exitCalled && (failure != null || m_shutDown || !(m_timers.HasRunningTimers || m_scheduler.HasPendingJobs || m_callbacks.HasPending)))
+                    if (!exitCalled && (failure != null || m_shutDown || !(m_startApplication || m_timers.HasRunningTimers || m_scheduler.HasPendingJobs || m_callbacks.HasPending)))
                     {
                         pump.Stop();
                         form.Close();

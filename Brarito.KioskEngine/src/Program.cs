@@ -10,25 +10,26 @@ namespace Brarito.KioskEngine
     internal static class Program
     {
         /// <summary>
-        /// Runs the Lua script file given on the command line (the exit code is 1 after a script error), or with
-        /// --preferences shows the preference pages of the engine's extensions.
+        /// Runs the Lua script file given on the command line, or with none the default bundle's application (the
+        /// exit code is 1 after a script error), or with --preferences shows the preference pages of the engine's
+        /// extensions.
         /// </summary>
         [STAThread]
         private static int Main(string[] args)
         {
-            if (args.Length != 1)
+            if (args.Length > 1)
             {
-                Console.Error.WriteLine("Usage: Brarito.KioskEngine.exe <script.lua> | --preferences");
+                Console.Error.WriteLine("Usage: Brarito.KioskEngine.exe [<script.lua> | --preferences]");
                 return 2;
             }
             Engine engine = Engine.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"), true);
-            if (args[0] == "--preferences")
+            if (args.Length == 1 && args[0] == "--preferences")
             {
                 Application.Run(new PreferenceWindow((PreferenceService)ServiceLocator.Instance.GetService<IPreferenceService>()));
                 engine.ShutDown();
                 return 0;
             }
-            return engine.Run(args[0], Console.Error);
+            return engine.Run(args.Length == 1 ? args[0] : null, Console.Error);
         }
     }
 }

@@ -1,26 +1,143 @@
 // Stand-ins for the engine's renderer, style sheets, font cache, input, tweens, screen saver, sound and text to
 // speech: the screen, the touch input and the audio of a kiosk are devices this engine does not drive. They keep what scripts hand them
 // and report that nothing is drawn, played or spoken.
+using System;
 using System.Collections.Generic;
+using System.Drawing;
+using FrameworkElement = System.Windows.FrameworkElement;
 using Brarito.Core;
 using Brarito.KioskEngine.ComponentModel;
 
 namespace Brarito.KioskEngine.Environment
 {
     /// <summary>
-    /// Stand-in renderer: no scene is drawn, so there is none to hand out.
+    /// Stand-in renderer: nothing is drawn; it holds the "Default" scene, which is the active one.
     /// </summary>
     public class RenderingService : IRenderingService
     {
+        private readonly Scene m_default = new Scene();
+
         public IScene ActiveScene
         {
-            get { return null; }
+            get { return m_default; }
         }
 
         public IScene GetScene(string name)
         {
-            return null;
+            return name == "Default" ? m_default : null;
         }
+    }
+
+    /// <summary>
+    /// Stand-in scene: the actors in their order, and the WPF control shown for each view frame; nothing is drawn.
+    /// </summary>
+    public class Scene : IScene
+    {
+        private readonly List<IActor> m_actors = new List<IActor>();
+        private readonly Dictionary<Guid, FrameworkElement> m_viewControls = new Dictionary<Guid, FrameworkElement>();
+
+        public SceneRenderType SceneRenderType
+        {
+            get { return SceneRenderType.WPF; }
+        }
+
+        public IActor CreateActor() { return new Actor(); }
+        public IActor GetActor(string name) { lock (m_actors) return m_actors.Find(a => a.Name == name); }
+        public IEnumerable<IActor> GetActorByTag(string tag) { lock (m_actors) return m_actors.FindAll(a => a.Tag?.ToString() == tag); }
+        public IActor GetActorByNameAndTag(string name, string tag) { lock (m_actors) return m_actors.Find(a => a.Name == name && a.Tag?.ToString() == tag); }
+        public IActor GetActorByTabOrder(int tabOrder) { lock (m_actors) return m_actors.Find(a => a.TabOrder == tabOrder); }
+        public void AddFirst(IActor actor) { lock (m_actors) m_actors.Insert(0, actor); }
+        public void AddLast(IActor actor) { lock (m_actors) m_actors.Add(actor); }
+
+        public IActor Remove(string name)
+        {
+            lock (m_actors)
+            {
+                IActor actor = m_actors.Find(a => a.Name == name);
+                m_actors.Remove(actor);
+                return actor;
+            }
+        }
+
+        public void Clear() { lock (m_actors) m_actors.Clear(); }
+        public void SuspendDrawing() { }
+        public void ResumeDrawing() { }
+        public void PrcoessWPFHit() { }
+        public void MakeDirty(System.Drawing.Rectangle area) { }
+
+        public FrameworkElement GetWPFGridChild(Guid? viewFrameId)
+        {
+            FrameworkElement control;
+            lock (m_viewControls)
+                return viewFrameId.HasValue && m_viewControls.TryGetValue(viewFrameId.Value, out control) ? control : null;
+        }
+
+        /// <summary>
+        /// Shows the control for the view frame; null takes the frame's control out.
+        /// </summary>
+        public void SetWPFGridChild(Guid viewFrameId, FrameworkElement control)
+        {
+            lock (m_viewControls)
+            {
+                if (control == null)
+                    m_viewControls.Remove(viewFrameId);
+                else
+                    m_viewControls[viewFrameId] = control;
+            }
+        }
+    }
+
+    /// <summary>
+    /// Stand-in actor: it keeps what it is given; a hit runs its handlers.
+    /// </summary>
+    public class Actor : IActor
+    {
+        public event EventHandler Hit;
+
+        public string Name { get; set; }
+        public object Tag { get; set; }
+        public FrameworkElement WPFFrameworkElement { get { return null; } }
+        public int X { get; set; }
+        public int Y { get; set; }
+        public int Width { get; set; }
+        public int Height { get; set; }
+        public string RelativeToActorName { get; set; }
+        public string Text { get; set; }
+        public string Html { get; set; }
+        public Font Font { get; set; }
+        public IStyleSheetStyle Style { get; set; }
+        public string StyleName { get; set; }
+        public Image Image { get; set; }
+        public int FrameNumber { get; set; }
+        public Color BackgroundColor { get; set; }
+        public Color ForegroundColor { get; set; }
+        public Color? BorderColor { get; set; }
+        public Color? GradientTargetColor { get; set; }
+        public float? GradientAngle { get; set; }
+        public float Opacity { get; set; } = 1;
+        public float StrokeWeight { get; set; }
+        public Size? CornerSize { get; set; }
+        public bool Visible { get; set; } = true;
+        public bool Enabled { get; set; } = true;
+        public int TabOrder { get; set; }
+        public float[] TabStops { get; set; }
+        public Rectangle? TextRegion { get; set; }
+        public Point? TextTranslationPoint { get; set; }
+        public float TextRotationAngle { get; set; }
+        public StringAlignment HorizontalAlignment { get; set; }
+        public StringAlignment VerticalAlignment { get; set; }
+        public Rectangle? HotSpot { get; set; }
+        public HitTestFlags HitFlags { get; set; }
+        public RenderOptionFlags OptionFlags { get; set; }
+        public string ErrorText { get; set; }
+
+        public void RaiseHit() { Hit?.Invoke(this, EventArgs.Empty); }
+        public void ClearHit() { Hit = null; }
+        public void MarkDirty() { }
+        public void CenterHorizontally() { }
+        public void CenterVertically() { }
+        public MeasureTextResult MeasureText() { return new MeasureTextResult(); }
+        public void Dispose() { }
     }
 
     /// <summary>

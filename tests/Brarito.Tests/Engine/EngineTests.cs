@@ -45,18 +45,55 @@ namespace Brarito.Tests.Engine
         }
 
         [Fact]
-        public void BundleActivatedFromLuaServesItsResourcesAndNamesTheProduct()
+        public void BundleActivatedFromLuaBecomesTheRunningApplicationServingItsResources()
         {
             string bundle = Path.Combine(m_dataPath, "Bundles", "Test Application", "1.2.0");
             Directory.CreateDirectory(Path.Combine(bundle, "scripts"));
             File.WriteAllText(Path.Combine(bundle, "titles.xml"), "<table><row><column name='title'>Up</column><column name='count' type='System.Int32'>3</column></row></table>");
             File.WriteAllText(Path.Combine(bundle, "scripts", "greet.lua"), "return 'hello ' .. kernel.gettable('titles')[1].title");
+            File.WriteAllText(Path.Combine(bundle, "startup.lua"), "count = kernel.gettable('titles')[1].count\ngreeting = kernel.executescript('greet')\n" +
+                "product = kernel.expandmacros('${ProductName} ${ProductVersion}')");
 
-            Assert.Equal(0, Run("kernel.activatebundle('Test Application', '*')\n" +
-                "count = kernel.gettable('titles')[1].count\ngreeting = kernel.executescript('greet')\nproduct = kernel.expandmacros('${ProductName} ${ProductVersion}')"));
+            Assert.Equal(0, Run("before = 1\nkernel.activatebundle('Test Application', '*')"));
+            Assert.Null(Global("before"));
             Assert.Equal(3L, Convert.ToInt64(Global("count")));
             Assert.Equal("hello Up", Global("greeting"));
             Assert.Equal("Test Application 1.2.0", Global("product"));
+        }
+
+        [Fact]
+        public void EngineWithoutScriptRunsTheDefaultBundlesStartupScript()
+        {
+            foreach (string name in new[] { "Other Application", "Main Application" })
+            {
+                Directory.CreateDirectory(Path.Combine(m_dataPath, "Bundles", name, "1.0.0"));
+                File.WriteAllText(Path.Combine(m_dataPath, "Bundles", name, "1.0.0", "startup.lua"), "started = kernel.expandmacros('${ProductName}')");
+            }
+            ServiceLocator.Instance.GetService<IMachineSettingsStore>().SetValue("Kiosk Engine", "DefaultBundle", "Other Application");
+
+            Assert.Equal(0, m_engine.Run(null, m_errors));
+            Assert.Equal("Other Application", Global("started"));
+        }
+
+        [Fact]
+        public void EngineMakesItsDataFolderBeforeTheScriptWritesThere()
+        {
+            string fresh = Path.Combine(m_dataPath, "fresh");
+            var engine = KioskEngine.Engine.Start(fresh);
+            string file = Path.Combine(m_dataPath, "write.lua");
+            File.WriteAllText(file, "kernel.writealltext(kernel.combinepaths('" + fresh + "', 'Profile.staged'), '{}')");
+
+            Assert.Equal(0, engine.Run(file, m_errors));
+            Assert.True(File.Exists(Path.Combine(fresh, "Profile.staged")), m_errors.ToString());
+        }
+
+        [Fact]
+        public void ActorCreatedByTheScriptIsFoundByItsTagInTheDefaultScene()
+        {
+            Assert.Equal(0, Run("kernel.createactor('banner', false, 0, 0, 10, 10, 'x', nil, nil, nil, nil, nil, nil, nil, nil, nil, nil)\n" +
+                "kernel.setactortag('banner', 'promo')\nfound = kernel.getactorsbytag('promo')[1]\nnone = #kernel.getactorsbytag('other')"));
+            Assert.Equal("banner", Global("found"));
+            Assert.Equal(0L, Convert.ToInt64(Global("none")));
         }
 
         [Fact]
@@ -169,6 +206,15 @@ namespace Brarito.Tests.Engine
         {
             Assert.Equal(0, Run("kernel.timercreate('once', 20, nil, function() fired = (fired or 0) + 1 end)"));
             Assert.Equal(1L, Convert.ToInt64(Global("fired")));
+        }
+
+        [Fact]
+        public void RemovedRepeatingTimerDoesNotFireTheTicksItQueued()
+        {
+            Assert.Equal(0, Run("kernel.timercreate('tick', 5, 5, function() ticks = (ticks or 0) + 1 end)\n" +
+                "local spins = 0\nwhile spins < 3e7 do spins = spins + 1 end\n" +
+                "kernel.timerremove('tick')\nkernel.timerwait(200)"));
+            Assert.Null(Global("ticks"));
         }
 
         [Fact]

@@ -94,6 +94,21 @@ namespace Brarito.Tests.KioskServices
         }
 
         [Fact]
+        public void QueuedSoftSyncIsSentWithTheApplicationStateOfTheEngineStart()
+        {
+            KioskServicesProxy.Instance.Protocol = KioskServicesProtocol.Rest;
+            KioskServicesProxy.Instance.Url = m_url;
+            HealthServicesProxy.Instance.UpdateOnlineStatus(false);
+            Task<string> request = Answer("{\"Success\":true}");
+            IQueueService queue = ServiceLocator.Instance.GetService<IQueueService>();
+            queue.Enqueue(200, "SoftSync", new { MessageType = "SoftSync", KioskId = 1234 });
+            queue.StartQueueWorker();
+            Assert.True(request.Wait(20000));
+            StringAssert(request.Result, "\"MessageType\":\"SoftSync\"");
+            Assert.True(SpinWait.SpinUntil(() => Count(queue) == 0, 10000));
+        }
+
+        [Fact]
         public void QueuedMessageWaitsWhileTheServerIsBusy()
         {
             Online();

@@ -23,7 +23,9 @@ namespace Brarito.KioskEngine.API
         {
             var kioskEngineApiServiceBaseUrl = ServiceLocator.Instance?.GetService<IConfiguration>()?.KioskEngineApiServiceBaseUrl;
             LogHelper.Instance.Log($"Starting APIService: {kioskEngineApiServiceBaseUrl}");
-            var config = new HttpSelfHostConfiguration(kioskEngineApiServiceBaseUrl);
+            // One request at a time: under Mono each receive kept outstanding holds a pool thread (the default keeps
+            // 100 per processor), which leaves the engine's timers and calls waiting for pool threads.
+            var config = new HttpSelfHostConfiguration(kioskEngineApiServiceBaseUrl) { MaxConcurrentRequests = 1 };
             config.MapHttpAttributeRoutes();
             
             // Below uses https://www.nuget.org/packages/Swashbuckle/ to expose the /swagger/ UI
