@@ -30,11 +30,11 @@ namespace Brarito.Tests.RentalApplication
         /// <summary>The engine with the rental application set up, once for these tests.</summary>
         public sealed class RentalApplication : IDisposable
         {
-            private readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "rental-application-tests-" + Guid.NewGuid().ToString("N"));
+            internal readonly string m_dataPath = Path.Combine(Path.GetTempPath(), "rental-application-tests-" + Guid.NewGuid().ToString("N"));
             internal readonly string m_clientServiceData = Path.Combine(Path.GetTempPath(), "rental-application-kcs-" + Guid.NewGuid().ToString("N"));
             private readonly IDisposable m_clientService;
             private readonly IDisposable m_backEnd;
-            private readonly KioskEngine.Engine m_engine;
+            internal readonly KioskEngine.Engine m_engine;
             private readonly System.Collections.Generic.Dictionary<Type, object> m_services;
 
             public RentalApplication()
