@@ -37,7 +37,8 @@ namespace Brarito.HAL.DirectShow.Frame.Plugin
         {
             string file = Path.Combine(m_workingPath ?? Path.GetTempPath(), "snap-" + DateTime.Now.Ticks + ".jpg");
             m_plugin.Snap(file);
-            return File.Exists(file) ? file : null;
+            // The Legacy service saves the frame under a time-stamped name of its own.
+            return File.Exists(file) ? file : (m_plugin as LegacyService)?.SavedFile;
         }
 
         public bool Stop()
@@ -100,6 +101,11 @@ namespace Brarito.HAL.DirectShow.Frame.Plugin
         private int GrabTime;
         private string SnapFile;
         private VCDevice3 Device;
+
+        /// <summary>
+        /// The file the last Snap saved its frame in, or null when it saved none.
+        /// </summary>
+        internal string SavedFile { get; private set; }
         private int m_waitingState = Constants.NotRunning;
         private readonly AutoResetEvent ImageReceived = new AutoResetEvent(false);
 
@@ -150,6 +156,7 @@ namespace Brarito.HAL.DirectShow.Frame.Plugin
         {
             if (!IsRunning)
                 return;
+            SavedFile = null;
             // Arms the callback: GetFrame saves only while the state is Running, so frames
             // arriving outside a Snap are dropped.
             Interlocked.Exchange(ref m_waitingState, Constants.Running);
@@ -245,6 +252,7 @@ namespace Brarito.HAL.DirectShow.Frame.Plugin
             });
             SnapFile = Path.Combine(ImagePath, filename);
             frame.Save(SnapFile);
+            SavedFile = SnapFile;
             ImageReceived.Set();
         }
 

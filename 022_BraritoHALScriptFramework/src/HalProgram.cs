@@ -120,16 +120,16 @@ namespace Brarito.HAL.Script.Framework
         }
 
         /// <summary>
-        /// Deck and slot pairs pushed in order, followed by the number of pairs.
+        /// Deck and slot pairs pushed in order (slot and deck pairs when slotFirst), followed by the number of pairs.
         /// </summary>
-        internal static List<DeckData> PopLocations()
+        internal static List<DeckData> PopLocations(bool slotFirst = false)
         {
             int count = PopInt();
             var slots = new List<DeckData>();
             for (int i = 0; i < count; i++)
             {
-                int slot = PopInt();
-                slots.Insert(0, Slot(PopInt(), slot));
+                int second = PopInt(), first = PopInt();
+                slots.Insert(0, slotFirst ? Slot(second, first) : Slot(first, second));
             }
             return slots.Where(s => s != null).ToList();
         }
@@ -415,7 +415,8 @@ namespace Brarito.HAL.Script.Framework
     {
         protected override void ExecuteInner()
         {
-            foreach (DeckData slot in PopLocations())
+            // 024's kernel.hardwaresynclocations and 026's sync of unknowns push each location slot first
+            foreach (DeckData slot in PopLocations(true))
                 Sync(slot, true, "InventoryState");
         }
     }

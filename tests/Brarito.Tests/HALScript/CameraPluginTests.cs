@@ -8,7 +8,7 @@ namespace Brarito.Tests.HALScript
     public class CameraPluginTests
     {
         [Fact]
-        public void DirectShowPluginStartsOnTheFirstDeviceAndSnapSavesAFrame()
+        public void DirectShowLegacyPluginStartsOnTheFirstDeviceAndSnapGivesTheFrameItSaved()
         {
             string dir = Path.Combine(Path.GetTempPath(), "hal-snap-" + Path.GetRandomFileName());
             Directory.CreateDirectory(dir);
@@ -17,11 +17,11 @@ namespace Brarito.Tests.HALScript
             plugin.InitWithProperties(new Dictionary<string, object> { { "WorkingPath", dir }, { "WakeupPause", 0 }, { "SnapTimeout", "2000" } });
 
             Assert.True(plugin.Start());
-            plugin.Snap("ignored.jpg");
+            string snapped = ((Brarito.HAL.Core.ICameraPlugin)plugin).Snap();
             Assert.True(plugin.Stop());
 
             string[] files = Directory.GetFiles(dir);
-            Assert.Single(files);
+            Assert.Equal(files, new[] { snapped });
             Assert.Matches(@"m\d+d\d+y\d+_h\d+m\d+s\d+t\d+\.jpg$", files[0]);
             Assert.False(plugin.Stop());
         }

@@ -172,6 +172,17 @@ namespace Brarito.Tests.HardwareServices
         }
 
         [Fact]
+        public void SyncOfTwoLocationsFromLuaReachesTheHalAtTheirDeckAndSlot()
+        {
+            var scheduled = (LuaTable)KernelService.Instance.ExecuteChunk("return kernel.hardwaresynclocations(nil, nil, 'sync', {}, { { deck = 1, slot = 4 }, { deck = 2, slot = 6 } })")[0];
+            Assert.Equal(true, scheduled["success"]);
+            Brarito.HAL.Client.HardwareJob job;
+            Client.GetJob((string)scheduled["job_id"], out job);
+            var synced = Run(s => job).Where(r => r.Code == "InventoryState").Select(r => (r.Deck, r.Slot));
+            Assert.Equal(new[] { (1, 4), (2, 6) }, synced);
+        }
+
+        [Fact]
         public void ConfigSetIsReadBackByConfigGet()
         {
             var service = new IPCServiceClient(IPCProtocol.Parse("rcp://localhost:7001"), 5000);

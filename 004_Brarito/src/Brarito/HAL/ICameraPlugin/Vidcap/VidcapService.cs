@@ -114,8 +114,8 @@ namespace Brarito.HAL.ICameraPlugin.Vidcap
                 this.ImagesDirectory = props["WorkingPath"] as string;
             if (!props.ContainsKey("VideocapActiveXSpinTime"))
                 return;
-            // A direct cast, so a value that isn't a boxed int throws InvalidCastException.
-            this.m_spinTime = (int)props["VideocapActiveXSpinTime"];
+            // The HAL hands hal.xml's attributes over as strings.
+            this.m_spinTime = Convert.ToInt32(props["VideocapActiveXSpinTime"]);
         }
 
         private string ImagesDirectory { get; set; }
