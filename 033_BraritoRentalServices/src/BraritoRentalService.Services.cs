@@ -62,7 +62,13 @@ namespace Brarito.Rental.Services
       locator.AddService(typeof(Pricing.IKioskClientServicePricing), new Pricing.KioskClientServicePricing());
       locator.AddService(typeof(IPricingService), new Pricing.PricingService(kernel, storeManager));
       locator.AddService(typeof(IAnalyticsService), new Analytics.AnalyticsService(LogHelper.Instance, configurationService, engine));
-      locator.AddService(typeof(IKioskEventService), new KioskEvents.KioskEventService(storeManager));
+      var kioskEvents = new KioskEvents.KioskEventService(storeManager);
+      locator.AddService(typeof(IKioskEventService), kioskEvents);
+      // The kiosk's health items, started with it: the hardware correction (Arcus) events of the HAL.
+      var kioskHealth = new KioskHealth.KioskHealthService(kioskEvents);
+      locator.AddService(typeof(IArcusHealth), kioskHealth.AddHealthItem(new KioskHealth.ArcusHealth(kioskEvents)));
+      kioskHealth.Start();
+      locator.AddService(typeof(Model.Ads.IAdService), new Ads.AdService(new Ads.VistarAdService()));
       locator.AddService(typeof(IHealthServices), Health.HealthService.Instance);
       locator.AddService(typeof(IPromotionService), PromotionService.Instance);
       locator.AddService(typeof(IPersonalizationService), new Personalization.PersonalizationService());

@@ -1,7 +1,8 @@
 // Stands in for the back-ends that 013 (KioskClientService.API) calls: the cloud proxy API under
 // /proxy, inventory API /inventory, transaction API /transaction, kiosk-data service /kioskdata,
-// product reels /reels, update client service /updateclient and ad server /adserver; customer offers and
-// return promo checks are computed from the customers and rentals it keeps.
+// product reels /reels, update client service /updateclient and ad server /adserver, and the kiosk services'
+// message endpoint /kioskservices that the engine's proxies post to; customer offers, return promo checks,
+// broker registrations, setting changes and promotion codes are answered from what it keeps.
 // It keeps what it is given: PUT /_data/{path} stores the document that GET {path} answers (a
 // document stored for {path}?{query} answers that query only; a stored document also answers
 // a POST to {path}); every POST body is kept and listed by
@@ -25,6 +26,8 @@ namespace KioskBackEnd
     {
         private static readonly ConcurrentDictionary<string, (byte[] Body, string ContentType)> Data = new ConcurrentDictionary<string, (byte[], string)>(StringComparer.OrdinalIgnoreCase);
         private static readonly ConcurrentDictionary<string, List<JsonNode>> Sent = new ConcurrentDictionary<string, List<JsonNode>>(StringComparer.OrdinalIgnoreCase);
+        private static readonly ConcurrentDictionary<long, DateTime> RegisteredKiosks = new ConcurrentDictionary<long, DateTime>();
+        private static DateTime s_settingChangesAskedOn = DateTime.MinValue;
 
         public static void Main(string[] args)
         {
@@ -56,6 +59,9 @@ namespace KioskBackEnd
             app.MapPost("/proxy/api/product/bytitleids", (HttpRequest request, JsonNode body) => ProductsByTitleIds(request, body));
             app.MapPost("/proxy/api/inventory/kiosktitlescount", (HttpRequest request, JsonNode body) => KioskTitlesCount(request, body));
             app.MapPost("/updateclient/api/dataupdate/changes", (HttpRequest request, JsonNode body) => DataUpdateChanges(request, body));
+            app.MapGet("/updateclient/api/configuration/settingvalues/changes", () => SettingChanges());
+            app.MapPost("/updateclient/api/Broker/{action:regex(^(Register|UnRegister|Ping)$)}", (string action, HttpRequest request, JsonNode body) => Broker(action, request, body));
+            app.MapPost("/kioskservices/{**rest}", async (HttpRequest request) => KioskServicesMessage(request, (await request.ReadFormAsync())["payload"]));
             app.MapPost("/reels/products/reels/bulkmorelikethis", (HttpRequest request, JsonNode body) => MoreLikeThis(request, body));
             app.MapPost("/transaction/api/customeroffers", (HttpRequest request, JsonNode body) => CustomerOffers(request, body));
             app.MapGet("/transaction/api/transaction/return/{barcode}/promocheck", (string barcode) => ReturnPromoCheck(barcode));
@@ -132,6 +138,63 @@ namespace KioskBackEnd
                 }
             }
             return Results.Json(answer);
+        }
+
+        /// <summary>
+        /// The settings stored under updateclient/api/configuration/settingvalues (a list, each with its ModifiedOn)
+        /// that changed since the last time the changes were asked for, as SettingValues.
+        /// </summary>
+        private static IResult SettingChanges()
+        {
+            DateTime askedOn = s_settingChangesAskedOn;
+            s_settingChangesAskedOn = DateTime.UtcNow;
+            var settings = (Stored("updateclient/api/configuration/settingvalues") as JsonArray) ?? new JsonArray();
+            var changed = settings.Where(s => (Get(s, "ModifiedOn") as JsonNode)?.GetValue<DateTime>().ToUniversalTime() > askedOn);
+            return Results.Json(new JsonObject { ["SettingValues"] = new JsonArray(changed.Select(s => s.DeepClone()).ToArray()) });
+        }
+
+        /// <summary>
+        /// The broker service's registrations by kiosk id: Register keeps the kiosk, UnRegister takes it away (not
+        /// found when it was not registered); a Ping is kept and answered.
+        /// </summary>
+        private static IResult Broker(string action, HttpRequest request, JsonNode body)
+        {
+            Keep(request, body);
+            long kioskId = (Get(body, "KioskId") as JsonNode)?.GetValue<long>() ?? 0;
+            if (action == "Register")
+                RegisteredKiosks[kioskId] = DateTime.UtcNow;
+            else if (action == "UnRegister" && !RegisteredKiosks.TryRemove(kioskId, out _))
+                return Results.NotFound();
+            return Results.Ok();
+        }
+
+        /// <summary>
+        /// A message of the kiosk services (a form's payload: URL-encoded JSON), kept under kioskservices/{MessageType}
+        /// and answered URL-encoded: the document stored for its type, successful; a DiscountCodeValidation is
+        /// successful with the document stored under kioskservices/promotion/codes/{Code}, else refused as InvalidCode.
+        /// </summary>
+        private static IResult KioskServicesMessage(HttpRequest request, string payload)
+        {
+            JsonNode message = JsonNode.Parse(payload);
+            string type = (Get(message, "MessageType") as JsonNode)?.ToString();
+            var list = Sent.GetOrAdd("kioskservices/" + type, _ => new List<JsonNode>());
+            lock (list)
+            {
+                list.Add(message.DeepClone());
+            }
+            JsonObject answer;
+            if (type == "DiscountCodeValidation")
+            {
+                var code = Stored("kioskservices/promotion/codes/" + Get(message, "Code"));
+                answer = code as JsonObject ?? new JsonObject { ["Errors"] = new JsonArray(new JsonObject { ["Code"] = "InvalidCode" }) };
+                answer["Success"] = code != null;
+            }
+            else
+            {
+                answer = Stored("kioskservices/" + type) as JsonObject ?? new JsonObject();
+                answer["Success"] = true;
+            }
+            return Results.Text(System.Net.WebUtility.UrlEncode(answer.ToJsonString()), "text/plain");
         }
 
         /// <summary>

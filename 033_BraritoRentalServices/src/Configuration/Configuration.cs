@@ -377,6 +377,11 @@ namespace Brarito.Rental.Services.Configuration
             ParseTimeRange(timeRange, out _loyaltySignupAfterSwipeStartTime, out _loyaltySignupAfterSwipeEndTime, "SignUpAfterSwipeStartEndTime");
 
             KeepHalImagesForNumberOfDays = ConfigGetValue<int>(configService, "system", "Fraud", "KeepHalImagesForNumberOfDays", 30);
+            FraudServicesUrl = ConfigGetValue<string>(configService, "system", "Fraud", "FraudServicesUrl", null);
+            FraudServicesKey = ConfigGetValue<string>(configService, "system", "Fraud", "FraudServicesKey", null);
+            AwsFraudServicesUrl = ConfigGetValue<string>(configService, "system", "Fraud", "AwsFraudServicesUrl", null);
+            AwsFraudServicesKey = ConfigGetValue<string>(configService, "system", "Fraud", "AwsFraudServicesKey", null);
+            AwsUploadDiscImageEnabled = ConfigGetValue<bool>(configService, "system", "Fraud", "AwsUploadDiscImageEnabled", false);
             // Reads through KioskSession, so this must follow the session load above.
             _priceFiltersOnBrowseABTestVersion = GetABTestValue(KioskSession.MarketingGeneral.PriceFiltersOnBrowse);
             _oosTitleDetailsABTestVersion = GetABTestValue(KioskSession.ABTesting.OutOfStockTitleDetails);
@@ -538,7 +543,7 @@ namespace Brarito.Rental.Services.Configuration
             }
         }
 
-        // Set by the preference pages that route calls to the services.
+        // The fraud services (002) and their routing switches.
         public string FraudServicesUrl { get; set; }
         public string FraudServicesKey { get; set; }
         public string AwsFraudServicesUrl { get; set; }

@@ -32,6 +32,8 @@ namespace Brarito.Tests.EngineApi
     public class EngineApiTests : IClassFixture<EngineApiTests.EngineProgram>, IDisposable
     {
         private const string BaseUrl = "http://localhost:9002";
+        // The kiosk's id, which 033's store manager reads from the machine's registry.
+        private const string StoreKey = @"SOFTWARE\Brarito\REDS\Kiosk Engine\Store";
 
         public EngineApiTests()
         {
@@ -60,10 +62,15 @@ if not kernel.doesdirectoryexist(reservations) then os.execute('mkdir -p ""' .. 
 kernel.writealltext(kernel.combinepaths(reservations, 'R-9.dat'), [[{ ""$type"": ""Brarito.Rental.Model.Reservation.DataFile.ReservationDataFile_V002, Brarito.Rental.Model"",
   ""ReferenceNumber"": ""R-9"", ""ReservationDetails"": { ""$type"": ""Brarito.Rental.Model.Reservation.ReservationDetails, Brarito.Rental.Model"", ""ReferenceNumber"": ""R-9"",
     ""HistoryTitleIds"": [ 42 ] } }]])
+kernel.writealltext(kernel.combinepaths(reservations, 'R-10.dat'), [[{ ""$type"": ""Brarito.Rental.Model.Reservation.DataFile.ReservationDataFile_V002, Brarito.Rental.Model"",
+  ""ReferenceNumber"": ""R-10"", ""ReservationDetails"": { ""$type"": ""Brarito.Rental.Model.Reservation.ReservationDetails, Brarito.Rental.Model"", ""ReferenceNumber"": ""R-10"" } }]])
 kernel.setmachinevalue('Remote Services\\Store Services', 'UpdateManagerServiceURL', 'rcp://localhost:7014')
 kernel.setmachinevalue('Store', 'ID', '1234')
 kernel.setmachinevalue('Store', 'RunInitialSync', true)
+kernel.setregistryvalue('" + StoreKey.Replace("\\", "\\\\") + @"', 'ID', '1234')
 kernel.setup_the_rental_application()
+kernel.close_open_session_and_start_new_rental_session('test')
+kernel.create_rental_shopping_cart(kernel.sessionstartnew2('1234'))
 print('ready')
 kernel.timercreate('alive', 1000, 1000, function() end)");
                 m_clientService = PreferenceManager.PreferenceManagerTests.StartClientService(m_clientServiceData);
@@ -76,6 +83,7 @@ kernel.timercreate('alive', 1000, 1000, function() end)");
                 m_engine.Dispose();
                 m_backEnd.Dispose();
                 m_clientService.Dispose();
+                Microsoft.Win32.Registry.LocalMachine.OpenSubKey(StoreKey, true)?.DeleteValue("ID", false);
                 File.Delete(m_script);
                 Process.Start("rm", $"-rf \"{m_clientServiceData}\"").WaitForExit();
             }
@@ -112,7 +120,7 @@ kernel.timercreate('alive', 1000, 1000, function() end)");
             var listed = await KioskEngineApiReservationClient.GetReservations();
 
             Assert.True(listed.IsSuccessStatusCode);
-            var only = Assert.Single(listed.Response.Content);
+            var only = Assert.Single(listed.Response.Content, reservation => reservation.ReferenceNumber == "R-9");
             Assert.Equal("R-9", only.ReferenceNumber);
             Assert.Equal(new List<int> { 42 }, only.ReservationDetails.HistoryTitleIds);
         }
@@ -125,6 +133,31 @@ kernel.timercreate('alive', 1000, 1000, function() end)");
             Assert.Contains("Brarito.KioskEngine.exe", File.ReadAllText($"/proc/{processId.Item2}/cmdline"));
             Assert.Equal((HttpStatusCode.OK, "{\"PingInterval\":60000,\"Enabled\":true}"), Send("GET", "/api/kioskhealth/getpingserviceinfo"));
             Assert.Equal(HttpStatusCode.NotFound, Send("GET", "/api/enginecore/nothing").Item1);
+        }
+
+        [Fact]
+        public void BrokerRegistrationAndSettingChangesAreAnsweredThroughTheUpdateClientStandIn()
+        {
+            Assert.Equal(HttpStatusCode.OK, Send("POST", "/api/reservation/registerwithbrokerservice").Item1);
+            Assert.Equal(HttpStatusCode.Conflict, Send("POST", "/api/reservation/registerwithbrokerservice").Item1);
+            Assert.Equal(HttpStatusCode.OK, Send("POST", "/api/reservation/unregisterfrombrokerservice").Item1);
+            Assert.Contains("\"KioskId\":1234", Sent("updateclient/api/Broker/UnRegister", "1234"));
+            Assert.Equal(HttpStatusCode.OK, Send("GET", "/api/configuration/settingvalues/changes").Item1);
+        }
+
+        [Fact]
+        public void CancelledReservationIsAnsweredAndGone()
+        {
+            Assert.Equal(HttpStatusCode.OK, Send("POST", "/api/reservation/cancelreservation?referenceNumber=R-10").Item1);
+            Assert.Equal(HttpStatusCode.NotFound, Send("POST", "/api/reservation/cancelreservation?referenceNumber=R-10").Item1);
+        }
+
+        [Fact]
+        public void LoyaltyTestItemsOfTheCurrentCartAndTheHealthPingAreAnswered()
+        {
+            Assert.Equal((HttpStatusCode.OK, "[]"), (Send("GET", "/api/shoppingcart/loyaltytestshoppingcartitems").Item1,
+                Newtonsoft.Json.Linq.JObject.Parse(Send("GET", "/api/shoppingcart/loyaltytestshoppingcartitems").Item2)["Content"].ToString(Newtonsoft.Json.Formatting.None)));
+            Assert.Equal(HttpStatusCode.OK, Send("POST", "/api/health/ping").Item1);
         }
 
         /// <summary>The first body the back-end stand-in was sent on the path that holds the text, waited for.</summary>

@@ -94,18 +94,22 @@ namespace Brarito.Tests.KioskServices
         }
 
         [Fact]
-        public void QueuedSoftSyncIsSentWithTheApplicationStateOfTheEngineStart()
+        public void QueuedSoftSyncReachesTheKioskServicesStandInThroughTheShippedSettingsWithoutTheRentalSetup()
         {
-            KioskServicesProxy.Instance.Protocol = KioskServicesProtocol.Rest;
-            KioskServicesProxy.Instance.Url = m_url;
+            string shipped = Path.Combine(m_dataPath, "shipped");
+            Directory.CreateDirectory(shipped);
+            File.Copy(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data", "MachineSettings.json"), Path.Combine(shipped, "MachineSettings.json"));
+            KioskEngine.Engine.Start(shipped);
             HealthServicesProxy.Instance.UpdateOnlineStatus(false);
-            Task<string> request = Answer("{\"Success\":true}");
-            IQueueService queue = ServiceLocator.Instance.GetService<IQueueService>();
-            queue.Enqueue(200, "SoftSync", new { MessageType = "SoftSync", KioskId = 1234 });
-            queue.StartQueueWorker();
-            Assert.True(request.Wait(20000));
-            StringAssert(request.Result, "\"MessageType\":\"SoftSync\"");
-            Assert.True(SpinWait.SpinUntil(() => Count(queue) == 0, 10000));
+            using (PreferenceManager.PreferenceManagerTests.StartBackEnd())
+            {
+                IQueueService queue = ServiceLocator.Instance.GetService<IQueueService>();
+                queue.Enqueue(200, "SoftSync", new { MessageType = "SoftSync", KioskId = 4321 });
+                queue.StartQueueWorker();
+                Assert.Contains("\"KioskId\":4321", EngineApi.EngineApiTests.Sent("kioskservices/SoftSync", "4321"));
+                Assert.True(SpinWait.SpinUntil(() => Count(queue) == 0, 10000));
+                queue.StopQueueWorker();
+            }
         }
 
         [Fact]

@@ -110,6 +110,14 @@ namespace Brarito.Tests.RentalApplication
         }
 
         [Fact]
+        public void ArcusResetAndATalronorAdAreAskedForFromLuaThroughTheRegisteredServices()
+        {
+            var answers = KernelService.Instance.ExecuteChunk("kernel.notify_arcus_reset('HardwareCorrectionStart')\nreturn kernel.is_talronor_ad_available()");
+            // the client service's configuration shows no kiosk-closing ad, and no ad is enabled
+            Assert.Equal(false, answers[0]);
+        }
+
+        [Fact]
         public void MaintenanceModeSetFromLuaIsReadBackThroughTheApplicationState()
         {
             var state = ServiceLocator.Instance.GetService<IApplicationState>();
