@@ -11,6 +11,7 @@ namespace Brarito.FMA.Views
             public const string SelectPlanogramView = "select_planogram_view";
             public const string ShowPlanogramView = "show_planogram_view";
             public const string FmaPopupMessageView = "fma_popup_message_view";
+            public const string MainMenuView = "main_menu_view";
         }
 
         public class ControlNames
@@ -18,6 +19,7 @@ namespace Brarito.FMA.Views
             public const string SelectPlanogramView = "SelectPlanogramView";
             public const string ShowPlanogramView = "ShowPlanogramView";
             public const string FmaPopupMessageView = "FmaPopupMessageView";
+            public const string MainMenuView = "MainMenuView";
         }
 
         public class ThemeNames

@@ -55,6 +55,15 @@ namespace Brarito.KioskEngine.Environment
             }
         }
 
+        /// <summary>
+        /// The control type the current theme has under that control name, or null.
+        /// </summary>
+        public Type GetControlType(string controlName)
+        {
+            Type type = null;
+            return controlName != null && (CurrentTheme as Theme)?.Controls.TryGetValue(controlName, out type) == true ? type : null;
+        }
+
         private sealed class Theme : ITheme
         {
             public Theme(string name)

@@ -4,15 +4,17 @@ using System.Collections.Generic;
 using System.Drawing;
 using System.Linq;
 using System.Threading.Tasks;
+using Brarito.Core;
 using Brarito.KioskEngine.ComponentModel;
 
 namespace Brarito.KioskEngine.Environment
 {
     /// <summary>
-    /// The engine's stack of views (the top one is shown). A view's definition is the class marked
-    /// [ViewDefinition] with its name in the loaded assemblies: its OnEnter runs when the view is shown, its
-    /// OnLeave when the view is left, and a definition that clears takes the views beneath it away. Drawing the
-    /// view is the renderer's work.
+    /// The engine's stack of views (the top one is shown). A view's definition is the [ViewDefinition] class in the
+    /// loaded assemblies that gives the view's name: its OnEnter runs when the view is shown, its OnLeave when the
+    /// view is left, and a definition that clears takes the views beneath it away. The control the current theme has
+    /// under the definition's ControlName is made when the view is first shown and put in the renderer's Default
+    /// scene for the view's frame until the frame leaves the stack; drawing it is the renderer's work.
     /// </summary>
     public class ViewService : IViewService
     {
@@ -56,7 +58,10 @@ namespace Brarito.KioskEngine.Environment
             lock (m_stack)
             {
                 if (clear || (definition?.Clear ?? false))
+                {
+                    m_stack.ForEach(TakeControlOut);
                     m_stack.Clear();
+                }
                 m_stack.Add(new ViewFrameInstance(viewName, parameter));
             }
         }
@@ -139,7 +144,33 @@ namespace Brarito.KioskEngine.Environment
             ViewStateChanged?.Invoke(this, new ViewStateChangedArgs { Type = ViewStateChangedType.VisibleChanged, FromView = from, ToView = m_lastShownView });
             m_criticalErrorShowing = false;
             m_analyticsProperties.Clear();
+            PutControlIn(top);
             Run(Definition(top.ViewFrame.ViewName)?.OnEnter, top);
+        }
+
+        /// <summary>
+        /// Makes the current theme's control of the view and puts it in the Default scene for the frame, once. Under
+        /// Mono, which has no WPF, a WPF control can't be made: that is logged, and the frame runs on without it.
+        /// </summary>
+        private void PutControlIn(IViewFrameInstance frame)
+        {
+            var scene = ServiceLocator.Instance.GetService<IRenderingService>()?.GetScene("Default") as Scene;
+            Type control = (ServiceLocator.Instance.GetService<IThemeService>() as ThemeService)?.GetControlType(Definition(frame.ViewFrame.ViewName)?.ControlName);
+            if (scene == null || control == null || scene.GetWPFGridChild(frame.Id) != null)
+                return;
+            try
+            {
+                scene.SetWPFGridChild(frame.Id, (System.Windows.FrameworkElement)Activator.CreateInstance(control));
+            }
+            catch (Exception e) when (e is System.Reflection.TargetInvocationException || e is TypeLoadException || e is MissingMemberException || e is System.IO.FileNotFoundException)
+            {
+                LogHelper.Instance.Log("View " + frame.ViewFrame.ViewName + " needs WPF, which this runtime lacks: " + (e.InnerException ?? e).Message);
+            }
+        }
+
+        private static void TakeControlOut(IViewFrameInstance frame)
+        {
+            (ServiceLocator.Instance.GetService<IRenderingService>()?.GetScene("Default") as Scene)?.SetWPFGridChild(frame.Id, null);
         }
 
         /// <summary>
@@ -154,7 +185,7 @@ namespace Brarito.KioskEngine.Environment
             }
             catch (Exception e) when (e is TypeLoadException || e is MissingMemberException || e is System.IO.FileNotFoundException)
             {
-                Brarito.Core.LogHelper.Instance.Log("View " + frame.ViewFrame.ViewName + " needs WPF, which this runtime lacks: " + e.Message);
+                LogHelper.Instance.Log("View " + frame.ViewFrame.ViewName + " needs WPF, which this runtime lacks: " + e.Message);
             }
         }
 
@@ -244,7 +275,10 @@ namespace Brarito.KioskEngine.Environment
             {
                 ViewFrameInstance top = m_stack.LastOrDefault();
                 if (top != null)
+                {
                     m_stack.RemoveAt(m_stack.Count - 1);
+                    TakeControlOut(top);
+                }
                 if (top != null && top == m_shown)
                     m_shown = null;
                 return top;
@@ -262,8 +296,12 @@ namespace Brarito.KioskEngine.Environment
                     {
                         foreach (ViewDefinitionAttribute view in type.GetCustomAttributes(typeof(ViewDefinitionAttribute), false))
                         {
+                            // keyed by the name the definition gives itself (two popups share another's attribute)
                             if (typeof(IViewDefinition).IsAssignableFrom(type) && !type.IsAbstract && type.GetConstructor(Type.EmptyTypes) != null)
-                                definitions[view.ViewName] = (IViewDefinition)Activator.CreateInstance(type);
+                            {
+                                var definition = (IViewDefinition)Activator.CreateInstance(type);
+                                definitions[definition.ViewName ?? view.ViewName] = definition;
+                            }
                         }
                     }
                     m_definitions = definitions;

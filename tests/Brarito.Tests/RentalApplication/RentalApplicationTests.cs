@@ -117,6 +117,36 @@ namespace Brarito.Tests.RentalApplication
             Assert.Equal(false, answers[0]);
         }
 
+        /// <summary>The view definitions of the rental application, control panel and field maintenance.</summary>
+        private static System.Collections.Generic.List<KioskEngine.Environment.IViewDefinition> Definitions() =>
+            AppDomain.CurrentDomain.GetAssemblies().Where(a => a.GetName().Name.StartsWith("Brarito.")).SelectMany(a =>
+            {
+                // under Mono, types naming WPF types that its stand-ins lack don't load
+                try { return a.GetTypes(); } catch (System.Reflection.ReflectionTypeLoadException e) { return e.Types.Where(t => t != null).ToArray(); }
+            })
+                .Where(t => t.GetCustomAttributes(typeof(KioskEngine.Environment.ViewDefinitionAttribute), false).Any())
+                .Select(t => (KioskEngine.Environment.IViewDefinition)Activator.CreateInstance(t)).ToList();
+
+        [Fact]
+        public void EveryViewDefinitionIsFoundByTheNameItGivesItself()
+        {
+            var views = ServiceLocator.Instance.GetService<IViewService>();
+            var definition = typeof(KioskEngine.Environment.ViewService).GetMethod("Definition", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance);
+            var definitions = Definitions();
+
+            Assert.Contains(definitions, d => d.ViewName == "rental_popup_view");
+            Assert.Contains(definitions, d => d.ViewName == "purchase_popup_view");
+            Assert.All(definitions, d => Assert.IsType(d.GetType(), definition.Invoke(views, new object[] { d.ViewName })));
+        }
+
+        [Fact]
+        public void EveryViewDefinitionsControlIsAControlOfTheTheme()
+        {
+            var theme = (KioskEngine.Environment.ThemeService)ServiceLocator.Instance.GetService<IThemeService>();
+
+            Assert.All(Definitions(), d => Assert.True(theme.GetControlType(d.ControlName) != null, d.ViewName + ": " + d.ControlName));
+        }
+
         [Fact]
         public void MaintenanceModeSetFromLuaIsReadBackThroughTheApplicationState()
         {
