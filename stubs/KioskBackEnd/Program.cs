@@ -61,6 +61,8 @@ namespace KioskBackEnd
             app.MapPost("/updateclient/api/dataupdate/changes", (HttpRequest request, JsonNode body) => DataUpdateChanges(request, body));
             app.MapGet("/updateclient/api/configuration/settingvalues/changes", () => SettingChanges());
             app.MapPost("/updateclient/api/Broker/{action:regex(^(Register|UnRegister|Ping)$)}", (string action, HttpRequest request, JsonNode body) => Broker(action, request, body));
+            app.MapPost("/fraud/{**path}", (HttpRequest request, JsonNode body) => Delivered(request, body));
+            app.MapPost("/kioskdata/api/KioskData/AddKioskSessionJson", (HttpRequest request, JsonNode body) => Delivered(request, body));
             app.MapPost("/kioskservices/{**rest}", async (HttpRequest request) => KioskServicesMessage(request, (await request.ReadFormAsync())["payload"]));
             app.MapPost("/reels/products/reels/bulkmorelikethis", (HttpRequest request, JsonNode body) => MoreLikeThis(request, body));
             app.MapPost("/transaction/api/customeroffers", (HttpRequest request, JsonNode body) => CustomerOffers(request, body));
@@ -166,6 +168,16 @@ namespace KioskBackEnd
             else if (action == "UnRegister" && !RegisteredKiosks.TryRemove(kioskId, out _))
                 return Results.NotFound();
             return Results.Ok();
+        }
+
+        /// <summary>
+        /// A message the engine's fraud (002) and kiosk data (027) proxies deliver: kept, and answered as they read
+        /// a delivery.
+        /// </summary>
+        private static IResult Delivered(HttpRequest request, JsonNode body)
+        {
+            Keep(request, body);
+            return Results.Json(new JsonObject { ["success"] = true });
         }
 
         /// <summary>
