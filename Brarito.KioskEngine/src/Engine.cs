@@ -150,9 +150,6 @@ namespace Brarito.KioskEngine
             ResourceBundleService.Instance.Activated += bundle => engine.m_startApplication = true;
             locator.AddService(typeof(IResourceBundleService), ResourceBundleService.Instance);
 
-            // The fraud (002) and kiosk-data (027) proxies take their queue messages once created and active.
-            locator.AddService(typeof(IUploadDiscImageService), UploadDiscImageService.Instance);
-            UploadDiscImageService.Instance.IsActive = true;
             locator.AddService(typeof(IKioskSessionJsonAnalyticsService), KioskSessionJsonAnalyticsService.Instance);
 
             var errors = KernelService.Instance.Initialize();
@@ -173,6 +170,12 @@ namespace Brarito.KioskEngine
                 locator.AddService(typeof(IApiService), api);
                 api.Initialize();
             }
+            // The fraud (002) and kiosk-data (027) proxies take their queue messages once created and active; the fraud
+            // services read the configuration's AWS switch when made active.
+            locator.AddService(typeof(IUploadDiscImageService), UploadDiscImageService.Instance);
+            UploadDiscImageService.Instance.IsActive = true;
+            locator.AddService(typeof(IBarcodeTrackingService), BarcodeTrackingService.Instance);
+            BarcodeTrackingService.Instance.IsActive = true;
             engine.AppStarting = false;
             return engine;
         }

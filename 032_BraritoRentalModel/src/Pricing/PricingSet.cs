@@ -6,7 +6,7 @@ namespace Brarito.Rental.Model.Pricing
 	public class PricingSet : IPricingSet
 	{
 		public string PriceSetId { get; set; }
-		public List<IPricingRecord> PriceRecords { get; set; }
+		public List<IPricingRecord> PriceRecords { get; set; } = new List<IPricingRecord>();
 
 		public bool IsEqual(IPricingSet other)
 		{

@@ -42,11 +42,12 @@ namespace Brarito.Rental.Model.Reservation
     {
         None,
         Success,
-        Complete,
-        Invalid,
+        // the names the reservation functions set are those the reservation service answers by
+        Complete = Success,
+        Error,
+        Invalid = Error,
         TitleNotAvailable,
-        Failed,
-        Failure,
-        Error
+        Failed = TitleNotAvailable,
+        Failure
     }
 }

@@ -59,10 +59,10 @@ namespace Brarito.Tests.PreferenceManager
         /// 013 as built beside this repository, on its own port (9001), with test data on and its data in dataPath;
         /// stopped when disposed.
         /// </summary>
-        internal static IDisposable StartClientService(string dataPath)
+        internal static IDisposable StartClientService(string dataPath, string settings = "")
         {
             return Start("013_KioskClientServiceAPI/bin/Debug/net10.0/KioskClientService.API.dll",
-                $"--AppSettings:DataFilePath=\"{dataPath}\" --KioskConfigurationSettings:TestData:TestDataEnabled=true", 9001);
+                $"--AppSettings:DataFilePath=\"{dataPath}\" --KioskConfigurationSettings:TestData:TestDataEnabled=true {settings}", 9001);
         }
 
         /// <summary>

@@ -43,7 +43,8 @@ namespace Brarito.Tests.RentalApplication
                 // the configuration the update manager delivers: members may sign in
                 Directory.CreateDirectory(Path.Combine(m_dataPath, "Configuration"));
                 File.WriteAllText(Path.Combine(m_dataPath, "Configuration", "system.json"),
-                    "[{\"CategoryName\":\"Personalization\",\"SettingName\":\"EarlyIDEnabled\",\"SettingDataType\":\"System.Boolean\",\"Value\":\"True\",\"EffectiveTime\":\"2020-01-01T00:00:00\"}]");
+                    "[{\"CategoryName\":\"Personalization\",\"SettingName\":\"EarlyIDEnabled\",\"SettingDataType\":\"System.Boolean\",\"Value\":\"True\",\"EffectiveTime\":\"2020-01-01T00:00:00\"}," +
+                    "{\"CategoryName\":\"Fraud\",\"SettingName\":\"FraudServicesUrl\",\"SettingDataType\":\"System.String\",\"Value\":\"http://localhost:9010/fraud\",\"EffectiveTime\":\"2020-01-01T00:00:00\"}]");
                 File.WriteAllText(Path.Combine(m_dataPath, "Profile.staged"), @"{ ""Stores"": { ""0"": { ""StoreId"": 1001, ""State"": ""IL"", ""RentalTaxRate"": 8 } },
       ""ProductTypes"": { ""1"": { ""ProductTypeId"": 1, ""ProductTypeName"": ""DVD"", ""ProductFamilyId"": 1 }, ""6"": { ""ProductTypeId"": 6, ""ProductTypeName"": ""Blu-ray"", ""ProductFamilyId"": 1 } },
       ""Titles"": { ""101"": { ""ProductId"": 101, ""ProductTypeId"": 1, ""LongName"": ""First"", ""SortName"": ""first"", ""Genres"": [] },
@@ -56,7 +57,7 @@ namespace Brarito.Tests.RentalApplication
       ""ReservedTitles"": [
         { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 101, ""Action"": ""Rent"", ""Barcode"": ""B101"" },
         { ""$type"": ""Brarito.Rental.Model.Reservation.ReservedTitle, Brarito.Rental.Model"", ""TitleId"": 102, ""Action"": ""Rent"", ""Barcode"": ""B102"" } ] } }");
-                m_clientService = PreferenceManager.PreferenceManagerTests.StartClientService(m_clientServiceData);
+                m_clientService = PreferenceManager.PreferenceManagerTests.StartClientService(m_clientServiceData, "--KioskConfigurationSettings:MarketingAd:EnableVistarAds=true");
                 m_backEnd = PreferenceManager.PreferenceManagerTests.StartBackEnd();
                 m_engine = KioskEngine.Engine.Start(m_dataPath);
                 var cache = ServiceLocator.Instance.GetService<IDataStoreService>();
@@ -66,6 +67,10 @@ namespace Brarito.Tests.RentalApplication
                     cache.Set("cache", "ProductCatalog", id.ToString(), "{is_available=true, in_stock=true, product_family_name=\"Movie\"}");
                     cache.Set("cache", "ProductToBarcode", id.ToString(), "{[\"B" + id + "\"]=true}");
                 }
+                // two more discs of the first title, known in the kiosk and held by no reservation (a cart may take one)
+                cache.Set("cache", "BarcodePosition", "2@101", "{barcode=\"B201\", status=\"Known\"}");
+                cache.Set("cache", "BarcodePosition", "3@101", "{barcode=\"B301\", status=\"Known\"}");
+                cache.Set("cache", "ProductToBarcode", "101", "{[\"B101\"]=true, [\"B201\"]=true, [\"B301\"]=true}");
                 m_services = new System.Collections.Generic.Dictionary<Type, object>(Services());
                 KernelService.Instance.ExecuteChunk("kernel.setup_the_rental_application()");
             }
@@ -113,7 +118,7 @@ namespace Brarito.Tests.RentalApplication
         public void ArcusResetAndATalronorAdAreAskedForFromLuaThroughTheRegisteredServices()
         {
             var answers = KernelService.Instance.ExecuteChunk("kernel.notify_arcus_reset('HardwareCorrectionStart')\nreturn kernel.is_talronor_ad_available()");
-            // the client service's configuration shows no kiosk-closing ad, and no ad is enabled
+            // the client service's configuration shows no kiosk-closing ad, and its ad server has none
             Assert.Equal(false, answers[0]);
         }
 
@@ -391,6 +396,111 @@ namespace Brarito.Tests.RentalApplication
             Assert.True(login.PersonalizationSession.PromptForPerks);
             Assert.Equal(120, login.PersonalizationSession.LoyaltySession.PointsBalance);
             Assert.Equal(Brarito.Rental.Model.Personalization.LoyaltyTiers.Standard, login.PersonalizationSession.LoyaltySession.LoyaltyTier);
+        }
+            /// <summary>Waits for a task that the engine's callbacks (its UI task scheduler) run.</summary>
+        private static T Pumped<T>(System.Threading.Tasks.Task<T> task)
+        {
+            var callbacks = (KioskEngine.Environment.CallbackService)ServiceLocator.Instance.GetService<ICallbackService>();
+            var watch = Stopwatch.StartNew();
+            while (!task.Wait(50) && watch.Elapsed < TimeSpan.FromSeconds(20))
+                callbacks.RunPending();
+            return task.Result;
+        }
+
+        [Fact]
+        public void ReservationRequestOfTheEngineApiReservesTheTitlesDisc()
+        {
+            var request = new Brarito.Rental.Model.Reservation.ReservationRequest
+            {
+                CardID = "card-1", ReferenceNumber = 3001, ReserveDate = DateTime.Now,
+                Titles = new System.Collections.Generic.List<Brarito.Rental.Model.Reservation.ReservationRequestTitle>
+                    { new Brarito.Rental.Model.Reservation.ReservationRequestTitle { ItemID = 1, TitleID = 101, ReservationType = Brarito.Rental.Model.Reservation.ReservationTitleType.Rental } }
+            };
+
+            var answer = Pumped(ServiceLocator.Instance.GetService<Brarito.Rental.Model.Reservation.IReservationService>().CreateReservation(request));
+
+            Assert.Equal(System.Net.HttpStatusCode.OK, answer.StatusCode);
+            Assert.True(answer.Success);
+            Assert.StartsWith("B", Assert.Single(answer.Content.Items).Barcode);
+        }
+
+        [Fact]
+        public void CameraStatsOfAHardwareJobReachTheFraudServiceThroughTheQueue()
+        {
+            var result = Answering<Brarito.HardwareServices.Proxy.ComponentModel.IHardwareResult>.Create((name, args) =>
+                name == "get_Code" ? "CameraStatsJson" : name == "get_ItemID" ? "B777" : name == "get_Timestamp" ? "2026-12-01T10:00:00" :
+                name == "get_MessageData" ? new System.Collections.Generic.Dictionary<string, object> { { "BarcodesRead", 2 }, { "ReadAttempts", 3 } } : null);
+            var hardware = ServiceLocator.Instance.GetService<Brarito.HardwareServices.Proxy.ComponentModel.IHardwareService>();
+            ServiceLocator.Instance.AddService(typeof(Brarito.HardwareServices.Proxy.ComponentModel.IHardwareService), Answering<Brarito.HardwareServices.Proxy.ComponentModel.IHardwareService>.Create((name, args) =>
+            {
+                if (name == "GetProgramResults")
+                    args[1] = new System.Collections.ObjectModel.ReadOnlyCollection<Brarito.HardwareServices.Proxy.ComponentModel.IHardwareResult>(new[] { result });
+                return null;
+            }));
+            var tracking = ServiceLocator.Instance.GetService<Brarito.FraudServices.Proxy.ComponentModel.IBarcodeTrackingService>();
+            // the engine tests share one process: the service's processor goes to this engine's queue
+            tracking.IsActive = false;
+            tracking.IsActive = true;
+            try
+            {
+                KernelService.Instance.ExecuteChunk("kernel.process_hardware_results('job-1', 'return')");
+                // what its timer does every TimerInterval
+                tracking.AddCachedBarcodeTrackingInfosToMessageQueue(null);
+                ServiceLocator.Instance.GetService<IQueueService>().StartQueueWorker();
+
+                string sent = EngineApi.EngineApiTests.Sent("fraud/api/Fraud/addbarcodetracking", "B777");
+                Assert.Contains("\"KioskId\":1001", sent);
+                Assert.Contains("\"BarcodesRead\":2", sent);
+                Assert.Contains("\"SourceName\":\"return\"", sent);
+            }
+            finally
+            {
+                ServiceLocator.Instance.GetService<IQueueService>().StopQueueWorker();
+                ServiceLocator.Instance.AddService(typeof(Brarito.HardwareServices.Proxy.ComponentModel.IHardwareService), hardware);
+            }
+        }
+
+        [Fact]
+        public async System.Threading.Tasks.Task StartViewsAdIsAskedOfTheClientServicesAdsAndComesBack()
+        {
+            // the ad server's ad for the start view (013's Welcome location) and its picture (stubs/KioskBackEnd keeps them)
+            using (var client = new System.Net.Http.HttpClient())
+            {
+                (await client.PutAsync("http://localhost:9010/_data/files/start.png", new System.Net.Http.StringContent("not shown"))).EnsureSuccessStatusCode();
+                (await client.PutAsync("http://localhost:9010/_data/adserver/api/ads/Welcome", new System.Net.Http.StringContent(
+                    "{\"Data\":{\"Id\":\"ad-1\",\"AssetId\":\"asset-1\",\"AssetUrl\":\"http://localhost:9010/files/start.png\",\"Location\":\"Welcome\"}}", System.Text.Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+            }
+            var ads = ServiceLocator.Instance.GetService<Brarito.Rental.Model.Ads.IAdService>();
+
+            Brarito.Rental.Model.Ads.IAd ad = null;
+            var watch = Stopwatch.StartNew();
+            // the first ask has the client service fetch the ad's picture
+            while ((ad = ads.GetScreenAd(Brarito.Rental.Model.Ads.AdLocation.Start)) == null && watch.Elapsed < TimeSpan.FromSeconds(20))
+                await System.Threading.Tasks.Task.Delay(200);
+
+            Assert.Equal("ad-1", Assert.IsAssignableFrom<Brarito.Rental.Model.Ads.IVistarAd>(ad).AdvertisementId);
+        }
+    }
+
+    /// <summary>An interface whose members answer through a function of their name and arguments (out arguments set in them).</summary>
+    internal sealed class Answering<T> : System.Runtime.Remoting.Proxies.RealProxy
+    {
+        private readonly Func<string, object[], object> m_answer;
+
+        private Answering(Func<string, object[], object> answer) : base(typeof(T))
+        {
+            m_answer = answer;
+        }
+
+        public static T Create(Func<string, object[], object> answer) => (T)new Answering<T>(answer).GetTransparentProxy();
+
+        public override System.Runtime.Remoting.Messaging.IMessage Invoke(System.Runtime.Remoting.Messaging.IMessage message)
+        {
+            var call = (System.Runtime.Remoting.Messaging.IMethodCallMessage)message;
+            object[] args = call.Args;
+            var type = ((System.Reflection.MethodInfo)call.MethodBase).ReturnType;
+            object answer = m_answer(call.MethodName, args) ?? (type.IsValueType && type != typeof(void) ? Activator.CreateInstance(type) : null);
+            return new System.Runtime.Remoting.Messaging.ReturnMessage(answer, args, args.Length, call.LogicalCallContext, call);
         }
     }
 }

@@ -50,6 +50,14 @@ namespace KioskClientService.API.Services.Configuration
     [Category(Name = "MarketingAd")]
     public class MarketingAdConfiguration : BaseCategorySetting
     {
+        /// <summary>Whether the kiosk asks for ads (033's VistarAdService).</summary>
+        public bool EnableVistarAds { get; set; }
+
+        /// <summary>Milliseconds the start view keeps its ad before the screen saver's last image resets it.</summary>
+        public int StartViewAdTimeout { get; set; } = 30000;
+
+        /// <summary>Milliseconds the kiosk waits for an ad.</summary>
+        public int VistarGetAdTimeout { get; set; } = 2000;
     }
 
     [Category(Name = "MarketingReturn")]

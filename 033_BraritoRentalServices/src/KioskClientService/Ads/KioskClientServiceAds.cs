@@ -27,7 +27,7 @@ namespace Brarito.Rental.Services.KioskClientService.Ads
             // restart.
             int timeoutSetting = Brarito.Rental.Services.Configuration.Configuration.Instance.Current.MarketingAd.VistarGetAdTimeout;
 
-            WebResult<GetAdResponse> execute = ExecuteWebRequest<GetAdResponse>(new Uri($"{KioskClientServiceBaseUrl}/{_apiPath}?location={adLocation}"), null, "GET", timeoutSetting);
+            WebResult<GetAdResponse> execute = ExecuteWebRequest<GetAdResponse>(new Uri($"{KioskClientServiceBaseUrl}/{_apiPath}?location={adLocation:D}"), null, "GET", timeoutSetting);
 
             LogResponse<GetAdResponse>($"KioskClientServiceAds.GetAd for ad location: {adLocation}", execute);
             // This dereferences execute without a null check, unlike the return below.
@@ -43,7 +43,7 @@ namespace Brarito.Rental.Services.KioskClientService.Ads
 
         public async Task<IGetAdResponse> GetAdAsync(AdLocation adLocation)
         {
-            WebResult<GetAdResponse> webResult = await ExecuteAsyncWebRequest<GetAdResponse>(new Uri($"{KioskClientServiceBaseUrl}/{_apiPath}?location={adLocation}"), null, "GET", Brarito.Rental.Services.Configuration.Configuration.Instance.Current.MarketingAd.VistarGetAdTimeout).ConfigureAwait(false);
+            WebResult<GetAdResponse> webResult = await ExecuteAsyncWebRequest<GetAdResponse>(new Uri($"{KioskClientServiceBaseUrl}/{_apiPath}?location={adLocation:D}"), null, "GET", Brarito.Rental.Services.Configuration.Configuration.Instance.Current.MarketingAd.VistarGetAdTimeout).ConfigureAwait(false);
 
             // Unlike GetAd, no timeout event is posted here.
             LogResponse<GetAdResponse>($"KioskClientServiceAds.GetAd for ad locataion: {adLocation}", webResult);
