@@ -1,4 +1,5 @@
 using System;
+using System.Threading;
 using VistaDB.Provider;
 
 namespace Brarito.HAL.DataStorage
@@ -31,11 +32,18 @@ namespace Brarito.HAL.DataStorage
                     Connection = null;
                 }                
             }
+            // Ends the use that Connect began.
+            Monitor.Exit(m_lock);
         }
 
+        /// <summary>
+        /// Begins a use of the shared connection, which its Dispose ends: the threads of the service (its commands
+        /// and its jobs) use the connection one at a time.
+        /// </summary>
         public VistaDBConnectionManager Connect(string connectionString)
         {
-            lock (m_lock)
+            Monitor.Enter(m_lock);
+            try
             {
                 // Opens only when no connection is held, so repeated calls share the first one.
                 if (null == Connection)
@@ -45,6 +53,11 @@ namespace Brarito.HAL.DataStorage
                 }
 
                 return this;
+            }
+            catch
+            {
+                Monitor.Exit(m_lock);
+                throw;
             }
         }
 

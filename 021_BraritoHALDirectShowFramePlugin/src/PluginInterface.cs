@@ -154,9 +154,9 @@ namespace Brarito.HAL.DirectShow.Frame.Plugin
 
         public void Snap(string fileName)
         {
+            SavedFile = null;
             if (!IsRunning)
                 return;
-            SavedFile = null;
             // Arms the callback: GetFrame saves only while the state is Running, so frames
             // arriving outside a Snap are dropped.
             Interlocked.Exchange(ref m_waitingState, Constants.Running);

@@ -33,7 +33,8 @@ namespace Brarito.HAL.Script.Framework
         {
             var result = new ReadDiscResult { Matrix = "UNKNOWN" };
             Stopwatch watch = Stopwatch.StartNew();
-            string image = CameraHelper.Camera.Snap();
+            // A camera that did not start captures nothing.
+            string image = CameraHelper.Camera.IsRunning ? CameraHelper.Camera.Snap() : null;
             if (image == null || !File.Exists(image))
             {
                 CounterManager.Instance.Increment(Constants.CounterNames.CameraCaptureFailureCounter);

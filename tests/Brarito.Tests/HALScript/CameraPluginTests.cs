@@ -24,6 +24,8 @@ namespace Brarito.Tests.HALScript
             Assert.Equal(files, new[] { snapped });
             Assert.Matches(@"m\d+d\d+y\d+_h\d+m\d+s\d+t\d+\.jpg$", files[0]);
             Assert.False(plugin.Stop());
+            // stopped, a snap gives no frame, not the last one
+            Assert.Null(((Brarito.HAL.Core.ICameraPlugin)plugin).Snap());
         }
 
         [Fact]

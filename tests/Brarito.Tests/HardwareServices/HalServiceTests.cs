@@ -183,6 +183,29 @@ namespace Brarito.Tests.HardwareServices
         }
 
         [Fact]
+        public void ControllerConfigAskedWhileSoftSyncJobsRunIsAnsweredAndTheJobsComplete()
+        {
+            // what every engine start asks, from another client, while soft-sync jobs read and write the inventory
+            var answers = new System.Collections.Concurrent.ConcurrentBag<CommandResult>();
+            bool syncing = true;
+            var asker = new Thread(() =>
+            {
+                var service = new IPCServiceClient(IPCProtocol.Parse("rcp://localhost:7001"), 20000);
+                while (Volatile.Read(ref syncing))
+                    answers.Add(service.ExecuteCommand("config get controller"));
+            });
+            asker.Start();
+            Brarito.HAL.Client.HardwareJob job;
+            var synced = Enumerable.Range(0, 3).SelectMany(i => Run(s => { Client.SoftSync(s, out job); return job; })).ToList();
+            Volatile.Write(ref syncing, false);
+            asker.Join();
+
+            Assert.Contains(synced, r => r.Code == "SoftSync");
+            Assert.NotEmpty(answers);
+            Assert.All(answers, answer => Assert.Empty(answer.Errors));
+        }
+
+        [Fact]
         public void ConfigSetIsReadBackByConfigGet()
         {
             var service = new IPCServiceClient(IPCProtocol.Parse("rcp://localhost:7001"), 5000);
