@@ -90,7 +90,13 @@ namespace Brarito.KioskEngine.Environment
         public void ActivateDefaultBundle()
         {
             string name = ServiceLocator.Instance.GetService<IMachineSettingsStore>()?.GetValue("Kiosk Engine", "DefaultBundle", (string)null);
-            Bundle bundle = Installed().Where(b => name == null || b.Name == name).OrderBy(b => b.Name).ThenByDescending(b => b.Version).FirstOrDefault();
+            List<Bundle> installed = Installed().OrderBy(b => b.Name).ThenByDescending(b => b.Version).ToList();
+            Bundle bundle = installed.FirstOrDefault(b => name == null || b.Name == name);
+            if (bundle == null && installed.Count > 0)
+            {
+                LogHelper.Instance.Log("The default bundle {0} is not installed; starting the first installed.", name);
+                bundle = installed[0];
+            }
             if (bundle != null)
                 Activate(bundle);
         }

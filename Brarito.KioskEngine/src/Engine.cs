@@ -30,6 +30,7 @@ namespace Brarito.KioskEngine
         private readonly KernelExtensionService m_extensions = new KernelExtensionService();
         private volatile bool m_shutDown;
         private volatile bool m_startApplication;
+        private volatile bool m_applicationRunning;
 
         private Engine(string dataPath)
         {
@@ -182,8 +183,8 @@ namespace Brarito.KioskEngine
 
         /// <summary>
         /// Runs the script file, or with none the default bundle's application, then the callbacks and timers on this
-        /// thread until the script shuts the engine down or nothing is left to run; a bundle activated meanwhile
-        /// becomes the running application. Returns 0, or 1 after a script error, which is written to error with
+        /// thread until the engine is shut down or, while no bundle is the running application, nothing is left to
+        /// run; a bundle activated meanwhile becomes the running application. Returns 0, or 1 after a script error, which is written to error with
         /// its chunk, line and message.
         /// </summary>
         public int Run(string scriptFile, TextWriter error)
@@ -217,6 +218,7 @@ namespace Brarito.KioskEngine
         private void StartApplication()
         {
             m_startApplication = false;
+            m_applicationRunning = true;
             m_timers.Reset();
             m_callbacks.Flush();
             KernelService.Instance.Reset();
@@ -255,7 +257,8 @@ namespace Brarito.KioskEngine
                         failure = ex;
                     }
                     // Timers and jobs queue their callback before they stop: they are asked first, so that none is missed.
-                    if (!exitCalled && (failure != null || m_shutDown || !(m_startApplication || m_timers.HasRunningTimers || m_scheduler.HasPendingJobs || m_callbacks.HasPending)))
+                    // A bundle made the running application stays up until it is shut down.
+                    if (!exitCalled && (failure != null || m_shutDown || !(m_applicationRunning || m_startApplication || m_timers.HasRunningTimers || m_scheduler.HasPendingJobs || m_callbacks.HasPending)))
                     {
                         pump.Stop();
                         form.Close();

@@ -25,7 +25,9 @@ namespace Brarito.KioskEngine
             Engine engine = Engine.Start(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "Data"), true);
             if (args.Length == 1 && args[0] == "--preferences")
             {
-                Application.Run(new PreferenceWindow((PreferenceService)ServiceLocator.Instance.GetService<IPreferenceService>()));
+                // A dialog: OK saves the opened pages and closes it, Cancel closes it without saving.
+                using (var window = new PreferenceWindow((PreferenceService)ServiceLocator.Instance.GetService<IPreferenceService>()))
+                    window.ShowDialog();
                 engine.ShutDown();
                 return 0;
             }

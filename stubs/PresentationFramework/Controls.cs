@@ -1,5 +1,6 @@
 // Stand-in for the WPF types that the rental services name (WPF is not on Mono): the button type the theme's
-// animation setting is kept on, and the element, control, user control and margin types in the view controllers'
+// animation setting is kept on, and the element (with the model its controller sets, DataContext), control, user
+// control (in WPF's order: a content control, a control, an element) and margin types in the view controllers'
 // signatures load, and the styles, panels, text and list controls in the views' and view models' fields, so that
 // their classes load (the engine API's controller lookup looks at each class); nothing is drawn.
 namespace System.Windows.Controls
@@ -76,7 +77,11 @@ namespace System.Windows.Controls
     {
     }
 
-    public class UserControl
+    public class ContentControl : Control
+    {
+    }
+
+    public class UserControl : ContentControl
     {
     }
 }
@@ -92,6 +97,7 @@ namespace System.Windows
 
     public class FrameworkElement
     {
+        public object DataContext { get; set; }
     }
 
     public struct CornerRadius

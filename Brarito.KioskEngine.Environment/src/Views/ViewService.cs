@@ -175,7 +175,8 @@ namespace Brarito.KioskEngine.Environment
 
         /// <summary>
         /// Runs a view's enter or leave work. Under Mono, which has no WPF, the controller of a WPF view can't be
-        /// compiled: that view is logged as not drawn here, and the stack stays as it is.
+        /// compiled, or finds no control where its XAML control could not be made: that view is logged as not drawn
+        /// here, and the stack stays as it is.
         /// </summary>
         private static void Run(Action<IViewFrameInstance> handler, IViewFrameInstance frame)
         {
@@ -183,7 +184,8 @@ namespace Brarito.KioskEngine.Environment
             {
                 handler?.Invoke(frame);
             }
-            catch (Exception e) when (e is TypeLoadException || e is MissingMemberException || e is System.IO.FileNotFoundException)
+            catch (Exception e) when (e is TypeLoadException || e is MissingMemberException || e is System.IO.FileNotFoundException
+                || e is NullReferenceException && (ServiceLocator.Instance.GetService<IRenderingService>()?.GetScene("Default") as Scene)?.GetWPFGridChild(frame.Id) == null)
             {
                 LogHelper.Instance.Log("View " + frame.ViewFrame.ViewName + " needs WPF, which this runtime lacks: " + e.Message);
             }

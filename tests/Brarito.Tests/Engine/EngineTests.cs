@@ -52,7 +52,7 @@ namespace Brarito.Tests.Engine
             File.WriteAllText(Path.Combine(bundle, "titles.xml"), "<table><row><column name='title'>Up</column><column name='count' type='System.Int32'>3</column></row></table>");
             File.WriteAllText(Path.Combine(bundle, "scripts", "greet.lua"), "return 'hello ' .. kernel.gettable('titles')[1].title");
             File.WriteAllText(Path.Combine(bundle, "startup.lua"), "count = kernel.gettable('titles')[1].count\ngreeting = kernel.executescript('greet')\n" +
-                "product = kernel.expandmacros('${ProductName} ${ProductVersion}')");
+                "product = kernel.expandmacros('${ProductName} ${ProductVersion}')\nkernel.applyunsafeshutdown()");
 
             Assert.Equal(0, Run("before = 1\nkernel.activatebundle('Test Application', '*')"));
             Assert.Null(Global("before"));
@@ -67,12 +67,32 @@ namespace Brarito.Tests.Engine
             foreach (string name in new[] { "Other Application", "Main Application" })
             {
                 Directory.CreateDirectory(Path.Combine(m_dataPath, "Bundles", name, "1.0.0"));
-                File.WriteAllText(Path.Combine(m_dataPath, "Bundles", name, "1.0.0", "startup.lua"), "started = kernel.expandmacros('${ProductName}')");
+                File.WriteAllText(Path.Combine(m_dataPath, "Bundles", name, "1.0.0", "startup.lua"), "started = kernel.expandmacros('${ProductName}')\nkernel.applyunsafeshutdown()");
             }
-            ServiceLocator.Instance.GetService<IMachineSettingsStore>().SetValue("Kiosk Engine", "DefaultBundle", "Other Application");
+            var settings = ServiceLocator.Instance.GetService<IMachineSettingsStore>();
+            settings.SetValue("Kiosk Engine", "DefaultBundle", "Other Application");
 
             Assert.Equal(0, m_engine.Run(null, m_errors));
             Assert.Equal("Other Application", Global("started"));
+
+            // a default bundle that is not installed: the first installed
+            settings.SetValue("Kiosk Engine", "DefaultBundle", "Other Aplication");
+            Assert.Equal(0, m_engine.Run(null, m_errors));
+            Assert.Equal("Main Application", Global("started"));
+        }
+
+        [Fact]
+        public void BundleMadeTheRunningApplicationStaysUpUntilTheEngineIsShutDown()
+        {
+            Directory.CreateDirectory(Path.Combine(m_dataPath, "Bundles", "Idle Application", "1.0.0"));
+            File.WriteAllText(Path.Combine(m_dataPath, "Bundles", "Idle Application", "1.0.0", "startup.lua"), "started = true");
+            // what the engine API's and the IPC's shutdown do, a second after the start
+            var watch = System.Diagnostics.Stopwatch.StartNew();
+            using (new Timer(o => m_engine.ShutDown(), null, 1000, Timeout.Infinite))
+                Assert.Equal(0, m_engine.Run(null, m_errors));
+
+            Assert.Equal(true, Global("started"));
+            Assert.True(watch.ElapsedMilliseconds >= 1000, watch.ElapsedMilliseconds + " ms");
         }
 
         [Fact]

@@ -160,6 +160,16 @@ kernel.timercreate('alive', 1000, 1000, function() end)");
             Assert.Equal(HttpStatusCode.OK, Send("POST", "/api/health/ping").Item1);
         }
 
+        [Fact]
+        public async Task PostWithoutABodyOrContentTypeIsAnsweredAndTheApiGoesOnAnswering()
+        {
+            // 029's clients post the value in the query string, with no body
+            var saved = await KioskEngineApiEngineCoreClient.SetMachineSettingValue("Store", "Region", "North");
+
+            Assert.True(saved.IsSuccessStatusCode);
+            Assert.Equal("North", await KioskEngineApiEngineCoreClient.GetMachineSettingValue<string>("Store", "Region", null));
+        }
+
         /// <summary>The first body the back-end stand-in was sent on the path that holds the text, waited for.</summary>
         internal static string Sent(string path, string text)
         {
@@ -181,13 +191,9 @@ kernel.timercreate('alive', 1000, 1000, function() end)");
         {
             var request = (HttpWebRequest)WebRequest.Create(BaseUrl + path);
             request.Method = method;
+            // an empty body (without it, Mono's HttpWebRequest leaves the length out and the listener asks for it)
             if (method == "POST")
-            {
-                // Mono's self-host leaves a POST without a content type unanswered.
-                request.ContentType = "application/json";
                 request.ContentLength = 0;
-                request.GetRequestStream().Close();
-            }
             HttpWebResponse response;
             try
             {

@@ -39,7 +39,7 @@ namespace Brarito.Tests.RentalApplication
         }
 
         [Fact]
-        public void FieldMaintenanceBundleShowsThePlanogramsOfTheClientService()
+        public void FieldMaintenanceBundleStartsAtItsMenuWhichShowsThePlanogramsOfTheClientService()
         {
             string folder = Path.Combine(m_application.m_clientServiceData, "Planograms");
             Directory.CreateDirectory(folder);
@@ -48,9 +48,36 @@ namespace Brarito.Tests.RentalApplication
             ServiceLocator.Instance.GetService<IResourceBundleService>().Activate("Field Maintenance Application", "*");
             RunOnce();
 
-            Assert.Equal("select_planogram_view", ServiceLocator.Instance.GetService<IViewService>().Peek());
+            var views = ServiceLocator.Instance.GetService<IViewService>();
+            Assert.Equal("main_menu_view", views.Peek());
+            // the menu's Planograms choice (its control is WPF, not made under Mono)
+            Brarito.Rental.Services.OrchestrationService.ViewShow("select_planogram_view");
+            Assert.Equal("select_planogram_view", views.Peek());
             var planograms = ServiceLocator.Instance.GetService<Brarito.Rental.Model.KioskClientService.IKioskClientService>().Planogram;
             Assert.Contains("Endcap", planograms.GetActivePlanograms().Select(p => p.Name));
+        }
+
+        [Fact]
+        public void RentalBundleStartsTheMessageQueuesWorker()
+        {
+            var queue = ServiceLocator.Instance.GetService<IQueueService>();
+            queue.StopQueueWorker();
+
+            ServiceLocator.Instance.GetService<IResourceBundleService>().Activate("Rental Application", "*");
+            try
+            {
+                RunOnce();
+
+                Assert.True(queue.IsWorkerStarted());
+            }
+            finally
+            {
+                // the stand-in card reader is never valid: the running rental application went into maintenance mode,
+                // which another application leaves
+                ServiceLocator.Instance.GetService<IResourceBundleService>().Activate("Field Maintenance Application", "*");
+                RunOnce();
+                ServiceLocator.Instance.GetService<Brarito.Rental.Model.IApplicationState>().RemoveMaintenanceModeReason(Brarito.Rental.Model.MaintenanceModeSource.CardReader);
+            }
         }
 
         /// <summary>

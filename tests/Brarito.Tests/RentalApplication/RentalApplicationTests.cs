@@ -153,6 +153,17 @@ namespace Brarito.Tests.RentalApplication
         }
 
         [Fact]
+        public void ViewsWhoseControlsAreMadeInCodeAreShownAndTheControllersReadTheirControlsModels()
+        {
+            KernelService.Instance.ExecuteChunk("kernel.show_full_help_view()");
+            Assert.Equal("help_document_view", ServiceLocator.Instance.GetService<IViewService>().Peek());
+
+            // the start view's and vend view's controllers read their control's model (its DataContext)
+            var answers = KernelService.Instance.ExecuteChunk("kernel.reload_carousel(true) kernel.vend_view_show_animation('Disc') return kernel.is_product_in_carousel(101)");
+            Assert.Equal(false, answers[0]);
+        }
+
+        [Fact]
         public void MaintenanceModeSetFromLuaIsReadBackThroughTheApplicationState()
         {
             var state = ServiceLocator.Instance.GetService<IApplicationState>();

@@ -1,3 +1,6 @@
--- The field maintenance application's startup script: the planograms to choose from.
-kernel.pushview('select_planogram_view')
+-- The field maintenance application's startup script: the screens' themed controls and the services they use
+-- registered (the rental application's setup, which loads its views), then its menu, whose Planograms choice shows
+-- the planograms.
+kernel.setup_the_rental_application()
+kernel.pushview('main_menu_view')
 kernel.showview()

@@ -23,9 +23,7 @@ namespace Brarito.KioskEngine.API
         {
             var kioskEngineApiServiceBaseUrl = ServiceLocator.Instance?.GetService<IConfiguration>()?.KioskEngineApiServiceBaseUrl;
             LogHelper.Instance.Log($"Starting APIService: {kioskEngineApiServiceBaseUrl}");
-            // One request at a time: under Mono each receive kept outstanding holds a pool thread (the default keeps
-            // 100 per processor), which leaves the engine's timers and calls waiting for pool threads.
-            var config = new HttpSelfHostConfiguration(kioskEngineApiServiceBaseUrl) { MaxConcurrentRequests = 1 };
+            var config = new HttpSelfHostConfiguration(kioskEngineApiServiceBaseUrl);
             config.MapHttpAttributeRoutes();
             
             // Below uses https://www.nuget.org/packages/Swashbuckle/ to expose the /swagger/ UI
