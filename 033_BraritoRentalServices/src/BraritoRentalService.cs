@@ -134,6 +134,8 @@ namespace Brarito.Rental.Services
       }
 
       ServiceLocator.Instance.GetService<IKioskClientService>()?.Session?.End();
+      // A shutdown flagged while the session was active is carried out now that it has ended.
+      ServiceLocator.Instance.GetService<IKernelService>()?.ExecuteFunction("kernel.applysafeshutdown");
 
       // Once the current session has been closed out so that remaining items can be added to the purchase history and current receipt history
       // we can start a new session.

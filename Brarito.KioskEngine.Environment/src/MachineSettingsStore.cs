@@ -1,13 +1,47 @@
+using System;
+using System.Globalization;
 using System.IO;
 using Brarito.KioskEngine.ComponentModel;
+using Microsoft.Win32;
+using Newtonsoft.Json.Linq;
 
 namespace Brarito.KioskEngine.Environment
 {
+    /// <summary>
+    /// The machine settings, in MachineSettings.json; the store's (the "Store" section: kiosk id, market, banner...)
+    /// are kept in the registry key where the rental application's store manager reads them.
+    /// </summary>
     public class MachineSettingsStore : SettingsStore, IMachineSettingsStore
     {
+        private const string StoreKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\Brarito\REDS\Kiosk Engine\Store";
+
         public MachineSettingsStore(string dataPath)
             : base(Path.Combine(dataPath, "MachineSettings.json"))
         {
+        }
+
+        private static bool IsStore(string path) => string.Equals(path, "Store", StringComparison.OrdinalIgnoreCase);
+
+        public override T GetValue<T>(string path, string key, T defaultValue)
+        {
+            if (!IsStore(path))
+                return base.GetValue(path, key, defaultValue);
+            object value = Registry.GetValue(StoreKey, key, null);
+            return value == null ? defaultValue : JToken.FromObject(value).ToObject<T>();
+        }
+
+        public override void SetValue<T>(string path, string key, T value)
+        {
+            if (IsStore(path))
+                Registry.SetValue(StoreKey, key, Convert.ToString(value, CultureInfo.InvariantCulture));
+            base.SetValue(path, key, value);
+        }
+
+        public override void RemoveValue(string path, string key)
+        {
+            if (IsStore(path))
+                Registry.LocalMachine.OpenSubKey(StoreKey.Substring(StoreKey.IndexOf('\\') + 1), true)?.DeleteValue(key, false);
+            base.RemoveValue(path, key);
         }
     }
 }

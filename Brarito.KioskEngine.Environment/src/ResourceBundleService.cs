@@ -85,10 +85,12 @@ namespace Brarito.KioskEngine.Environment
 
         /// <summary>
         /// Activates the latest version of the bundle named by the machine setting Kiosk Engine\DefaultBundle, else
-        /// of the first bundle installed.
+        /// of the first bundle installed. A shutdown flagged while the application before could not be left is carried
+        /// out now (kernel.applysafeshutdown).
         /// </summary>
         public void ActivateDefaultBundle()
         {
+            ServiceLocator.Instance.GetService<IKernelService>()?.ExecuteFunction("kernel.applysafeshutdown");
             string name = ServiceLocator.Instance.GetService<IMachineSettingsStore>()?.GetValue("Kiosk Engine", "DefaultBundle", (string)null);
             List<Bundle> installed = Installed().OrderBy(b => b.Name).ThenByDescending(b => b.Version).ToList();
             Bundle bundle = installed.FirstOrDefault(b => name == null || b.Name == name);

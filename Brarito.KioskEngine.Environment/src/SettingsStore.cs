@@ -37,7 +37,7 @@ namespace Brarito.KioskEngine.Environment
             return GetValue(path, key, default(T));
         }
 
-        public T GetValue<T>(string path, string key, T defaultValue)
+        public virtual T GetValue<T>(string path, string key, T defaultValue)
         {
             lock (m_sections)
             {
@@ -47,7 +47,7 @@ namespace Brarito.KioskEngine.Environment
             }
         }
 
-        public void SetValue<T>(string path, string key, T value)
+        public virtual void SetValue<T>(string path, string key, T value)
         {
             lock (m_sections)
             {
@@ -76,7 +76,7 @@ namespace Brarito.KioskEngine.Environment
             }
         }
 
-        public void RemoveValue(string path, string key)
+        public virtual void RemoveValue(string path, string key)
         {
             lock (m_sections)
             {

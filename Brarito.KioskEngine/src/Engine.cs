@@ -252,6 +252,11 @@ namespace Brarito.KioskEngine
                         {
                         }
                     }
+                    catch (Exception ex) when (ex.GetBaseException() is MissingMemberException || ex.GetBaseException() is TypeLoadException)
+                    {
+                        // A callback (a view's timer or button action) reaching a WPF member or type that Mono lacks.
+                        LogHelper.Instance.Log("A callback needs WPF, which this runtime lacks: " + ex.GetBaseException().Message);
+                    }
                     catch (Exception ex)
                     {
                         failure = ex;

@@ -2,11 +2,12 @@ namespace Brarito.Rental.Model.Session
 {
 	public enum HelpDocuments
 	{
+		// A new session's help starts on its first member.
+		FAQs,
 		BraritoCardTerms,
 		BraritoPlus,
 		CAPrivacyNotice,
 		DoNotSell,
-		FAQs,
 		MobileFAQs,
 		Perks,
 		Privacy,

@@ -12,7 +12,7 @@ namespace Brarito.KioskEngine.Environment
     /// <summary>
     /// The engine's stack of views (the top one is shown). A view's definition is the [ViewDefinition] class in the
     /// loaded assemblies that gives the view's name: its OnEnter runs when the view is shown, its OnLeave when the
-    /// view is left, and a definition that clears takes the views beneath it away. The control the current theme has
+    /// view is left; a push that clears (a critical error view's) takes the views beneath it away. The control the current theme has
     /// under the definition's ControlName is made when the view is first shown and put in the renderer's Default
     /// scene for the view's frame until the frame leaves the stack; drawing it is the renderer's work.
     /// </summary>
@@ -54,10 +54,9 @@ namespace Brarito.KioskEngine.Environment
 
         public void Push(string viewName, object parameter, bool clear)
         {
-            IViewDefinition definition = Definition(viewName);
             lock (m_stack)
             {
-                if (clear || (definition?.Clear ?? false))
+                if (clear)
                 {
                     m_stack.ForEach(TakeControlOut);
                     m_stack.Clear();

@@ -32,7 +32,7 @@ namespace Brarito.Tests.EngineApi
     public class EngineApiTests : IClassFixture<EngineApiTests.EngineProgram>, IDisposable
     {
         private const string BaseUrl = "http://localhost:9002";
-        // The kiosk's id, which 033's store manager reads from the machine's registry.
+        // The kiosk's id, which the machine settings keep where 033's store manager reads it (the machine's registry).
         private const string StoreKey = @"SOFTWARE\Brarito\REDS\Kiosk Engine\Store";
 
         public EngineApiTests()
@@ -67,7 +67,6 @@ kernel.writealltext(kernel.combinepaths(reservations, 'R-10.dat'), [[{ ""$type""
 kernel.setmachinevalue('Remote Services\\Store Services', 'UpdateManagerServiceURL', 'rcp://localhost:7014')
 kernel.setmachinevalue('Store', 'ID', '1234')
 kernel.setmachinevalue('Store', 'RunInitialSync', true)
-kernel.setregistryvalue('" + StoreKey.Replace("\\", "\\\\") + @"', 'ID', '1234')
 kernel.setup_the_rental_application()
 kernel.close_open_session_and_start_new_rental_session('test')
 kernel.create_rental_shopping_cart(kernel.sessionstartnew2('1234'))
@@ -83,7 +82,7 @@ kernel.timercreate('alive', 1000, 1000, function() end)");
                 m_engine.Dispose();
                 m_backEnd.Dispose();
                 m_clientService.Dispose();
-                Microsoft.Win32.Registry.LocalMachine.OpenSubKey(StoreKey, true)?.DeleteValue("ID", false);
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(StoreKey, false);
                 File.Delete(m_script);
                 Process.Start("rm", $"-rf \"{m_clientServiceData}\"").WaitForExit();
             }

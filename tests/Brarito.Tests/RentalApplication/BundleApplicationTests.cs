@@ -55,6 +55,49 @@ namespace Brarito.Tests.RentalApplication
             Assert.Equal("select_planogram_view", views.Peek());
             var planograms = ServiceLocator.Instance.GetService<Brarito.Rental.Model.KioskClientService.IKioskClientService>().Planogram;
             Assert.Contains("Endcap", planograms.GetActivePlanograms().Select(p => p.Name));
+            // a choice (or Close) goes back to the menu
+            Brarito.Rental.Services.OrchestrationService.ViewGoBackSafe("select_planogram_view");
+            Assert.Equal("main_menu_view", views.Peek());
+        }
+
+        [Fact]
+        public void ViewsCallbackNeedingWpfIsLoggedAndTheApplicationRunsOn()
+        {
+            RunOnce();
+            Brarito.KioskEngine.Kernel.KernelService.Instance.ExecuteChunk("kernel.show_reservation_details_view(function() end)");
+            var frame = ServiceLocator.Instance.GetService<IViewService>().PeekViewFrame();
+            var details = ((Brarito.KioskEngine.Environment.Scene)ServiceLocator.Instance.GetService<IRenderingService>().GetScene("Default")).GetWPFGridChild(frame.Id);
+
+            // its OK button, whose action reads the model through WPF's dispatcher (Mono lacks it), pressed while the engine runs
+            RunOnce(((Brarito.Rental.UI.Models.ReservationDetailsViewModel)details.DataContext).ProcessOkayButtonClick);
+        }
+
+        [Fact]
+        public void ShutdownRefusedMeanwhileIsCarriedOutWhenTheControlPanelHandsBackAndWhenTheSessionEnds()
+        {
+            var views = ServiceLocator.Instance.GetService<IViewService>();
+            new Brarito.UpdateServices.KernelExtension.EngineCommand().LoadControlPanel(null);
+            RunOnce();
+            new Brarito.UpdateServices.KernelExtension.EngineCommand().ShutDown(null);
+            Assert.True(ShutsDown(((Brarito.Rental.UI.Views.LoginInfo)views.PeekViewFrame().Parameter).CancelAction));
+
+            RunOnce();
+            // a rental session on help, then help's Back to the start view, which ends it
+            Brarito.KioskEngine.Kernel.KernelService.Instance.ExecuteChunk("kernel.close_open_session_and_start_new_rental_session('shutdown') kernel.show_full_help_view()");
+            new Brarito.UpdateServices.KernelExtension.EngineCommand().ShutDown(null);
+            Assert.True(ShutsDown(((Brarito.Rental.Services.Controllers.HelpViewControllerParameters)views.PeekViewFrame().Parameter).GoBackAction));
+        }
+
+        /// <summary>Whether the action, run by the engine, shuts it down (Application.Exit closes the engine's form).</summary>
+        private bool ShutsDown(Action action)
+        {
+            bool exited = false;
+            RunOnce(() =>
+            {
+                action();
+                exited = System.Windows.Forms.Application.OpenForms.Count == 0;
+            });
+            return exited;
         }
 
         [Fact]
@@ -63,12 +106,41 @@ namespace Brarito.Tests.RentalApplication
             var queue = ServiceLocator.Instance.GetService<IQueueService>();
             queue.StopQueueWorker();
 
+            InRentalBundle(() => Assert.True(queue.IsWorkerStarted()));
+        }
+
+        [Fact]
+        public void ReservedDiscIsNotReservedAgainUntilItsReservationIsCancelled()
+        {
+            var reservations = ServiceLocator.Instance.GetService<Brarito.Rental.Model.Reservation.IReservationService>();
+            Brarito.Rental.Model.CreateReservationResponse Reserve(long number) => RentalApplicationTests.Pumped(reservations.CreateReservation(new Brarito.Rental.Model.Reservation.ReservationRequest
+            {
+                CardID = "card-2", ReferenceNumber = number, ReserveDate = DateTime.Now,
+                Titles = new System.Collections.Generic.List<Brarito.Rental.Model.Reservation.ReservationRequestTitle>
+                    { new Brarito.Rental.Model.Reservation.ReservationRequestTitle { ItemID = 1, TitleID = 102, ReservationType = Brarito.Rental.Model.Reservation.ReservationTitleType.Rental } }
+            }));
+
+            InRentalBundle(() =>
+            {
+                // the second title's one disc that no reservation holds
+                Assert.Equal("B402", Assert.Single(Reserve(4001).Content.Items).Barcode);
+                Assert.Equal(System.Net.HttpStatusCode.NotFound, Reserve(4002).StatusCode);
+                Assert.True(RentalApplicationTests.Pumped(reservations.CancelReservation("4001")).Success);
+                Assert.Equal("B402", Assert.Single(Reserve(4003).Content.Items).Barcode);
+                RentalApplicationTests.Pumped(reservations.CancelReservation("4003"));
+            });
+        }
+
+        /// <summary>
+        /// The rental bundle made the running application while the action runs.
+        /// </summary>
+        private void InRentalBundle(Action action)
+        {
             ServiceLocator.Instance.GetService<IResourceBundleService>().Activate("Rental Application", "*");
             try
             {
                 RunOnce();
-
-                Assert.True(queue.IsWorkerStarted());
+                action();
             }
             finally
             {
@@ -81,12 +153,15 @@ namespace Brarito.Tests.RentalApplication
         }
 
         /// <summary>
-        /// One pass of the engine's run loop: the application of the bundle made active starts, then the run ends.
+        /// One pass of the engine's run loop: the application of the bundle made active starts, then the callback (a
+        /// button's action, say) runs, then the run ends.
         /// </summary>
-        private void RunOnce()
+        private void RunOnce(Action callback = null)
         {
             string script = Path.Combine(m_application.m_dataPath, "once.lua");
             File.WriteAllText(script, "");
+            if (callback != null)
+                m_application.m_engine.ThreadSafeHostUpdate(() => callback());
             m_application.m_engine.ShutDown();
             Assert.Equal(0, m_application.m_engine.Run(script, Console.Error));
         }

@@ -71,6 +71,9 @@ namespace Brarito.Tests.RentalApplication
                 cache.Set("cache", "BarcodePosition", "2@101", "{barcode=\"B201\", status=\"Known\"}");
                 cache.Set("cache", "BarcodePosition", "3@101", "{barcode=\"B301\", status=\"Known\"}");
                 cache.Set("cache", "ProductToBarcode", "101", "{[\"B101\"]=true, [\"B201\"]=true, [\"B301\"]=true}");
+                // one such disc of the second title
+                cache.Set("cache", "BarcodePosition", "4@102", "{barcode=\"B402\", status=\"Known\"}");
+                cache.Set("cache", "ProductToBarcode", "102", "{[\"B102\"]=true, [\"B402\"]=true}");
                 m_services = new System.Collections.Generic.Dictionary<Type, object>(Services());
                 KernelService.Instance.ExecuteChunk("kernel.setup_the_rental_application()");
             }
@@ -93,6 +96,8 @@ namespace Brarito.Tests.RentalApplication
                     foreach (var service in m_services)
                         services.Add(service.Key, service.Value);
                 }
+                // the store's machine settings, which the registry keeps
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"SOFTWARE\Brarito\REDS\Kiosk Engine\Store", false);
                 Process.Start("rm", $"-rf \"{m_dataPath}\" \"{m_clientServiceData}\"").WaitForExit();
             }
         }
@@ -161,6 +166,29 @@ namespace Brarito.Tests.RentalApplication
             // the start view's and vend view's controllers read their control's model (its DataContext)
             var answers = KernelService.Instance.ExecuteChunk("kernel.reload_carousel(true) kernel.vend_view_show_animation('Disc') return kernel.is_product_in_carousel(101)");
             Assert.Equal(false, answers[0]);
+        }
+
+        [Fact]
+        public void HelpOpenedFromTheStartViewGoesBackToItAndNewSessionsLeaveTheStackAsDeep()
+        {
+            var views = ServiceLocator.Instance.GetService<IViewService>();
+            KernelService.Instance.ExecuteChunk("kernel.close_open_session_and_start_new_rental_session('help') kernel.show_full_help_view()");
+
+            ((Brarito.Rental.Services.Controllers.HelpViewControllerParameters)views.PeekViewFrame().Parameter).GoBackAction();
+            Assert.Equal("start_view", views.Peek());
+            int depth = views.ViewStackCount;
+            KernelService.Instance.ExecuteChunk("kernel.close_open_session_and_start_new_rental_session('again') kernel.close_open_session_and_start_new_rental_session('and again')");
+            Assert.Equal(depth, views.ViewStackCount);
+        }
+
+        [Fact]
+        public void NewSessionsHelpOpensOnTheFAQs()
+        {
+            var views = ServiceLocator.Instance.GetService<IViewService>();
+            KernelService.Instance.ExecuteChunk("kernel.close_open_session_and_start_new_rental_session('faq') kernel.show_full_help_view()");
+
+            var help = ((KioskEngine.Environment.Scene)ServiceLocator.Instance.GetService<IRenderingService>().GetScene("Default")).GetWPFGridChild(views.PeekViewFrame().Id);
+            Assert.Equal(Brarito.Rental.Model.Session.HelpDocuments.FAQs, ((Brarito.Rental.UI.Models.HelpViewModel)help.DataContext).CurrentHelpDocument);
         }
 
         [Fact]
@@ -409,7 +437,7 @@ namespace Brarito.Tests.RentalApplication
             Assert.Equal(Brarito.Rental.Model.Personalization.LoyaltyTiers.Standard, login.PersonalizationSession.LoyaltySession.LoyaltyTier);
         }
             /// <summary>Waits for a task that the engine's callbacks (its UI task scheduler) run.</summary>
-        private static T Pumped<T>(System.Threading.Tasks.Task<T> task)
+        internal static T Pumped<T>(System.Threading.Tasks.Task<T> task)
         {
             var callbacks = (KioskEngine.Environment.CallbackService)ServiceLocator.Instance.GetService<ICallbackService>();
             var watch = Stopwatch.StartNew();
