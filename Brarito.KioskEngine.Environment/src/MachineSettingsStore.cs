@@ -13,7 +13,8 @@ namespace Brarito.KioskEngine.Environment
     /// </summary>
     public class MachineSettingsStore : SettingsStore, IMachineSettingsStore
     {
-        private const string StoreKey = @"HKEY_LOCAL_MACHINE\SOFTWARE\Brarito\REDS\Kiosk Engine\Store";
+        private const string StoreSubKey = @"SOFTWARE\Brarito\REDS\Kiosk Engine\Store";
+        private const string StoreKey = @"HKEY_LOCAL_MACHINE\" + StoreSubKey;
 
         public MachineSettingsStore(string dataPath)
             : base(Path.Combine(dataPath, "MachineSettings.json"))
@@ -40,7 +41,10 @@ namespace Brarito.KioskEngine.Environment
         public override void RemoveValue(string path, string key)
         {
             if (IsStore(path))
-                Registry.LocalMachine.OpenSubKey(StoreKey.Substring(StoreKey.IndexOf('\\') + 1), true)?.DeleteValue(key, false);
+            {
+                using (RegistryKey store = Registry.LocalMachine.OpenSubKey(StoreSubKey, true))
+                    store?.DeleteValue(key, false);
+            }
             base.RemoveValue(path, key);
         }
     }
