@@ -9,7 +9,7 @@ namespace Brarito.FMA.Controllers
     public class MainMenuViewController : BaseViewController
     {
         /// <summary>
-        /// The planograms are shown by the select view; closing leaves field maintenance for the default bundle.
+        /// The planograms are shown by the show planogram view (on the selected one, else its chooser); closing leaves field maintenance for the default bundle.
         /// </summary>
         public static void ConfigureView()
         {
@@ -18,7 +18,7 @@ namespace Brarito.FMA.Controllers
                 return;
             userControl.DataContext = new MainMenuViewModel
             {
-                SelectPlanogramCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), () => OrchestrationService.ViewShow(Views.Constants.ViewNames.SelectPlanogramView)),
+                SelectPlanogramCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), () => OrchestrationService.ViewShow(Views.Constants.ViewNames.ShowPlanogramView)),
                 CloseCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), () => ServiceLocator.Instance.GetService<IResourceBundleService>()?.ActivateDefaultBundle())
             };
         }

@@ -4,7 +4,8 @@ using Brarito.KioskEngine.ComponentModel;
 namespace Brarito.KioskEngine.Environment
 {
     /// <summary>
-    /// Settable view definition; a definition that does not set Clear clears the views beneath it.
+    /// Settable view definition. The view stack keeps the views beneath a view whatever its Clear; only a clearing
+    /// push (a critical error view's) empties it.
     /// </summary>
     public abstract class BaseViewDefinition : IViewDefinition
     {

@@ -39,25 +39,54 @@ namespace Brarito.Tests.RentalApplication
         }
 
         [Fact]
-        public void FieldMaintenanceBundleStartsAtItsMenuWhichShowsThePlanogramsOfTheClientService()
+        public void FieldMaintenanceMenuShowsTheSelectedPlanogramOfTheClientServiceOrItsChooser()
         {
             string folder = Path.Combine(m_application.m_clientServiceData, "Planograms");
             Directory.CreateDirectory(folder);
-            File.WriteAllText(Path.Combine(folder, "Endcap_" + DateTime.Now.AddDays(-1).ToString("MMMd", System.Globalization.CultureInfo.InvariantCulture) + ".xps"), "");
+            DateTime start = DateTime.Today.AddDays(-1);
+            File.WriteAllText(Path.Combine(folder, "Endcap_" + start.ToString("MMMd", System.Globalization.CultureInfo.InvariantCulture) + ".xps"), "");
 
             ServiceLocator.Instance.GetService<IResourceBundleService>().Activate("Field Maintenance Application", "*");
             RunOnce();
 
             var views = ServiceLocator.Instance.GetService<IViewService>();
             Assert.Equal("main_menu_view", views.Peek());
-            // the menu's Planograms choice (its control is WPF, not made under Mono)
-            Brarito.Rental.Services.OrchestrationService.ViewShow("select_planogram_view");
+            // the menu's Planograms with none selected: the planogram view opens its chooser
+            ((Brarito.FMA.Models.MainMenuViewModel)Model("main_menu_view")).SelectPlanogramCommand.Execute(null);
+            Assert.Equal(new[] { "select_planogram_view", "show_planogram_view" }, new[] { views.Peek(), views.Peek(1) });
+            var chooser = (Brarito.FMA.Models.SelectPlanogramViewModel)Model("select_planogram_view");
+            Model("show_planogram_view");
+            // a choice goes back to the planogram view, on the planogram chosen
+            chooser.SelectCommand.Execute(chooser.Planograms.Single(p => p.Name == "Endcap"));
+            Assert.Equal("show_planogram_view", views.Peek());
+            // (its model is the controller's own type)
+            object shown = Model("show_planogram_view");
+            object Member(string name) => shown.GetType().GetProperty(name).GetValue(shown);
+            Assert.Equal(new object[] { "Endcap", start, Brarito.Rental.Model.Planogram.FileType.Xps_V1 }, new[] { "Name", "StartDate", "FileType" }.Select(Member));
+            // its Select opens the chooser; its Close unwinds to the menu
+            ((Brarito.Rental.UI.DynamicRoutedCommand)Member("SelectCommand")).Execute(null);
             Assert.Equal("select_planogram_view", views.Peek());
-            var planograms = ServiceLocator.Instance.GetService<Brarito.Rental.Model.KioskClientService.IKioskClientService>().Planogram;
-            Assert.Contains("Endcap", planograms.GetActivePlanograms().Select(p => p.Name));
-            // a choice (or Close) goes back to the menu
             Brarito.Rental.Services.OrchestrationService.ViewGoBackSafe("select_planogram_view");
+            ((Brarito.Rental.UI.DynamicRoutedCommand)Member("CloseCommand")).Execute(null);
             Assert.Equal("main_menu_view", views.Peek());
+        }
+
+        /// <summary>
+        /// The model that a view's controller sets on its control, on a stand-in for the WPF control (not made under
+        /// Mono) given to the view's frame, entered again when it is on top.
+        /// </summary>
+        private static object Model(string viewName)
+        {
+            var views = ServiceLocator.Instance.GetService<IViewService>();
+            var frame = views.PeekViewFrameByName(viewName, out int depth);
+            var scene = (Brarito.KioskEngine.Environment.Scene)ServiceLocator.Instance.GetService<IRenderingService>().GetScene("Default");
+            if (scene.GetWPFGridChild(frame.Id) == null)
+            {
+                scene.SetWPFGridChild(frame.Id, new System.Windows.Controls.UserControl());
+                if (depth == 0)
+                    views.EnterTopOfStock();
+            }
+            return scene.GetWPFGridChild(frame.Id).DataContext;
         }
 
         [Fact]

@@ -373,6 +373,24 @@ namespace Brarito.Tests.RentalApplication
         }
 
         [Fact]
+        public async System.Threading.Tasks.Task PromoCodeIsJudgedByTheBackEndThroughTheClientService()
+        {
+            // a code the promotion back end holds (stubs/KioskBackEnd keeps it)
+            using (var client = new System.Net.Http.HttpClient())
+                (await client.PutAsync("http://localhost:9010/_data/proxy/api/promotion/codes/SAVE3", new System.Net.Http.StringContent(
+                    "{\"Amount\":3.0}", System.Text.Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+            var promotion = ServiceLocator.Instance.GetService<Brarito.Rental.Model.KioskClientService.IKioskClientService>().Promotion;
+
+            var valid = await promotion.ValidatePromotionCode(Guid.NewGuid(), "SAVE3", 1001);
+            var unknown = await promotion.ValidatePromotionCode(Guid.NewGuid(), "NOPE3", 1001);
+
+            Assert.True((bool)valid["Success"]);
+            Assert.Equal(3.0m, valid["Amount"]);
+            Assert.False((bool)unknown["Success"]);
+            Assert.Equal("CodeNotValid", ((System.Collections.Generic.Dictionary<string, object>)((System.Collections.ArrayList)unknown["Errors"])[0])["Code"]);
+        }
+
+        [Fact]
         public async System.Threading.Tasks.Task LoyaltyPointsOfTheCartAreEstimatedByTheClientService()
         {
             string session = (string)KernelService.Instance.ExecuteChunk(@"

@@ -16,11 +16,11 @@ namespace Brarito.Rental.Services.KioskClientService.Promotion
 
 		public async Task<IDictionary<string, object>> ValidatePromotionCode(System.Guid guid, string code, long kioskId)
 		{
-			// The anonymous type's member names become the JSON field names guid, code and
+			// The anonymous type's member names become the JSON field names MessageId, code and
 			// kioskId.
 			var validatePromotionCodePayload = new
 			{
-				guid,
+				MessageId = guid,
 				code,
 				kioskId
 			};
