@@ -69,9 +69,16 @@ namespace Brarito.FMA.Controllers
             OrchestrationService.ViewGoBackSafe(Views.Constants.ViewNames.SelectPlanogramView);
         }
 
+        /// <summary>
+        /// Goes back to the planogram shown; with none selected, that view would open this one again, so it
+        /// unwinds to the menu instead.
+        /// </summary>
         private static void CloseButtonClickedAction()
         {
-            OrchestrationService.ViewGoBackSafe(Views.Constants.ViewNames.SelectPlanogramView);
+            if (Brarito.Core.ServiceLocator.Instance.GetService<Rental.Model.KioskClientService.IKioskClientService>()?.Planogram?.GetSelectedPlanogram() == null)
+                OrchestrationService.UnwindToSafe(Views.Constants.ViewNames.MainMenuView, true, Views.Constants.ViewNames.SelectPlanogramView);
+            else
+                OrchestrationService.ViewGoBackSafe(Views.Constants.ViewNames.SelectPlanogramView);
         }
 
         private static SelectPlanogramViewModel GetViewModel()

@@ -27,9 +27,8 @@ namespace Brarito.FMA.Controllers
             // The null-conditional covers a missing service, but GetSelectedPlanogram is still
             // reached with a null receiver in that case.
             Rental.Model.Planogram.Planogram planogram = (ServiceLocator.Instance.GetService<IKioskClientService>()?.Planogram).GetSelectedPlanogram();
-            // A view model is built only once per view instance, so a changed layout selection is
-            // not picked up while an existing view model stays attached.
-            if (_viewModel == null && planogram != null)
+            // A view model is built on each entry, so a planogram chosen since the last one is shown.
+            if (planogram != null)
             {
                 _viewModel = new ShowPlanogramViewModel();
                 _viewModel.CloseCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), CloseButtonClickedAction);

@@ -1,6 +1,7 @@
 using System.IO;
 using System.Windows;
 using System.Windows.Documents;
+using Brarito.Controls;
 using Brarito.FMA.Models;
 using Brarito.KioskEngine.ComponentModel;
 using Brarito.Rental.Model.Planogram;
@@ -30,6 +31,25 @@ namespace Brarito.FMA.Views
             {
                 var content = new TextRange(TextViewer.Document.ContentStart, TextViewer.Document.ContentEnd);
                 content.Load(new MemoryStream(model.rtfDocument), DataFormats.Rtf);
+            }
+        }
+
+        /// <summary>
+        /// The model's DocumentScaling (in the viewer's Tag) applied to the document viewer.
+        /// </summary>
+        private void XpsViewer_TargetUpdated(object sender, System.Windows.Data.DataTransferEventArgs e)
+        {
+            switch (XpsViewer.Tag)
+            {
+                case DocumentScaling.FitWidth:
+                    XpsViewer.FitToWidth();
+                    break;
+                case DocumentScaling.FitHeight:
+                    XpsViewer.FitToHeight();
+                    break;
+                default:
+                    XpsViewer.Zoom = 100;
+                    break;
             }
         }
     }

@@ -44,29 +44,36 @@ namespace Brarito.Tests.RentalApplication
             string folder = Path.Combine(m_application.m_clientServiceData, "Planograms");
             Directory.CreateDirectory(folder);
             DateTime start = DateTime.Today.AddDays(-1);
-            File.WriteAllText(Path.Combine(folder, "Endcap_" + start.ToString("MMMd", System.Globalization.CultureInfo.InvariantCulture) + ".xps"), "");
+            foreach (string name in new[] { "Endcap", "Aisle" })
+                File.WriteAllText(Path.Combine(folder, name + "_" + start.ToString("MMMd", System.Globalization.CultureInfo.InvariantCulture) + ".xps"), "");
 
             ServiceLocator.Instance.GetService<IResourceBundleService>().Activate("Field Maintenance Application", "*");
             RunOnce();
 
             var views = ServiceLocator.Instance.GetService<IViewService>();
             Assert.Equal("main_menu_view", views.Peek());
-            // the menu's Planograms with none selected: the planogram view opens its chooser
-            ((Brarito.FMA.Models.MainMenuViewModel)Model("main_menu_view")).SelectPlanogramCommand.Execute(null);
+            var menu = (Brarito.FMA.Models.MainMenuViewModel)Model("main_menu_view");
+            // the menu's Planograms with none selected: the planogram view opens its chooser, whose Close, with none
+            // chosen, goes back to the menu
+            menu.SelectPlanogramCommand.Execute(null);
             Assert.Equal(new[] { "select_planogram_view", "show_planogram_view" }, new[] { views.Peek(), views.Peek(1) });
+            ((Brarito.FMA.Models.SelectPlanogramViewModel)Model("select_planogram_view")).CloseCommand.Execute(null);
+            Assert.Equal("main_menu_view", views.Peek());
+            menu.SelectPlanogramCommand.Execute(null);
             var chooser = (Brarito.FMA.Models.SelectPlanogramViewModel)Model("select_planogram_view");
             Model("show_planogram_view");
             // a choice goes back to the planogram view, on the planogram chosen
             chooser.SelectCommand.Execute(chooser.Planograms.Single(p => p.Name == "Endcap"));
             Assert.Equal("show_planogram_view", views.Peek());
             // (its model is the controller's own type)
-            object shown = Model("show_planogram_view");
-            object Member(string name) => shown.GetType().GetProperty(name).GetValue(shown);
+            object Member(string name) { object shown = Model("show_planogram_view"); return shown.GetType().GetProperty(name).GetValue(shown); }
             Assert.Equal(new object[] { "Endcap", start, Brarito.Rental.Model.Planogram.FileType.Xps_V1 }, new[] { "Name", "StartDate", "FileType" }.Select(Member));
-            // its Select opens the chooser; its Close unwinds to the menu
+            // its Select opens the chooser, where a second choice is shown in turn; its Close unwinds to the menu
             ((Brarito.Rental.UI.DynamicRoutedCommand)Member("SelectCommand")).Execute(null);
             Assert.Equal("select_planogram_view", views.Peek());
-            Brarito.Rental.Services.OrchestrationService.ViewGoBackSafe("select_planogram_view");
+            chooser = (Brarito.FMA.Models.SelectPlanogramViewModel)Model("select_planogram_view");
+            chooser.SelectCommand.Execute(chooser.Planograms.Single(p => p.Name == "Aisle"));
+            Assert.Equal(new object[] { "show_planogram_view", "Aisle" }, new[] { views.Peek(), Member("Name") });
             ((Brarito.Rental.UI.DynamicRoutedCommand)Member("CloseCommand")).Execute(null);
             Assert.Equal("main_menu_view", views.Peek());
         }
