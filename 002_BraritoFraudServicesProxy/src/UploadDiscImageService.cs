@@ -138,11 +138,12 @@ namespace Brarito.FraudServices.Proxy
                 catch (Exception e)
                 {
                     LogHelper.Instance.Log($"An unhandled exception was raised in UploadDiscImageService.AddDiscImageToMessageQueue.", e);
+                    result.Success = false;
                 }
                 finally
                 {
-                    // The callback is always enqueued, even after an exception. If errors is null,
-                    // result keeps its default Success value.
+                    // The callback is always enqueued, even after an exception. If errors is null
+                    // and no exception was raised, result keeps its default Success value.
                     ICallbackService callbackService = ServiceLocator.Instance.GetService<ICallbackService>();
 
                     if (errors != null)
@@ -178,8 +179,8 @@ namespace Brarito.FraudServices.Proxy
                 IQueueService queueProcessor = ServiceLocator.Instance.GetService<IQueueService>();
                 IMacroService macroService = ServiceLocator.Instance.GetService<IMacroService>();
                 IConfiguration configuration = ServiceLocator.Instance.GetService<IConfiguration>();
-                // Throws if configuration is missing. The outer catch then returns a null
-                // ErrorList, and the callback result stays at its default.
+                // Throws if configuration is missing. The exception is passed on to the caller,
+                // and the callback result reports failure.
                 byte priority = (byte)configuration.UploadDiscImageMessagePriority;
 
                 bool awsMessageProcessorEnabled = configuration.AwsUploadDiscImageEnabled;
@@ -222,6 +223,7 @@ namespace Brarito.FraudServices.Proxy
             catch (Exception e)
             {
                 LogHelper.Instance.Log($"An unhandled exception was raised in UploadDiscImageService.AddDiscImageToMessageQueue.", e);
+                throw;
             }
 
             return errors;
