@@ -805,17 +805,13 @@ namespace Brarito.KioskEngine.Kernel
 
 			// Build a table.
 			var table = new LuaTable(KernelService.Instance.LuaRuntime);
-			// The measured table is built before the global is cleared, so the result is returned
-			// even though the runtime slot is reset.
+			// The measured values are copied into the table, which is returned to the script.
 			var result = actor.MeasureText();
 
 			table["width"] = result.Size.Width;
 			table["height"] = result.Size.Height;
 			table["characters_fitted"] = result.CharactersFitted;
 			table["lines_filled"] = result.LinesFilled;
-
-			// Free.
-			KernelService.Instance.LuaRuntime[actorName] = null;
 
 			return table;
 		}
@@ -905,19 +901,24 @@ namespace Brarito.KioskEngine.Kernel
 				return;
 			}
 
-			// Drawing is suspended so the scene is not redrawn once per removed actor; if a cast
-			// or removal throws, ResumeDrawing is never reached and the scene stays suspended.
+			// Drawing is suspended so the scene is not redrawn once per removed actor; it is
+			// resumed even if a cast or removal throws.
 			scene.SuspendDrawing();
 
-			foreach (var i in actorNames.Keys)
+			try
 			{
-				// Remove and dispose if found.
-				using (scene.Remove((string)actorNames[i]))
+				foreach (var i in actorNames.Keys)
 				{
+					// Remove and dispose if found.
+					using (scene.Remove((string)actorNames[i]))
+					{
+					}
 				}
 			}
-
-			scene.ResumeDrawing();
+			finally
+			{
+				scene.ResumeDrawing();
+			}
 			// The table is disposed only on the normal path; the early return for a null scene
 			// leaves it undisposed.
 			actorNames.Dispose();
@@ -1338,8 +1339,13 @@ namespace Brarito.KioskEngine.Kernel
 				return "0, 0, 0, 0";
 			}
 
-			// TextRegion is nullable, so reading Value on an actor that was never given a text
-			// region throws instead of returning the zero string.
+			// TextRegion is nullable, so an actor that was never given a text region returns the
+			// zero string.
+			if (!actor.TextRegion.HasValue)
+			{
+				return "0, 0, 0, 0";
+			}
+
 			var value = actor.TextRegion.Value;
 			return $"{value.X}, {value.Y}, {value.Width}, {value.Height}";
 		}
