@@ -146,10 +146,11 @@ namespace Brarito.KioskEngine.Kernel
         [KernelFunction(Name = "kernel.stringdatecompare")]
         internal static int StringDateCompare(string left, string right)
         {
-            // Parsing uses the current culture. Compact forms such as "20130101" are not among the
-            // formats DateTime.Parse accepts by default.
+            // Compact forms such as "20130101" are read first with the invariant culture; other
+            // forms fall back to parsing with the current culture.
             DateTime l, r;
-            if (DateTime.TryParse(left, out l) && DateTime.TryParse(right, out r))
+            if ((ParseDateString(left, out l) || DateTime.TryParse(left, out l)) &&
+                (ParseDateString(right, out r) || DateTime.TryParse(right, out r)))
             {
                 return l.CompareTo(r);
             }
