@@ -47,6 +47,7 @@ namespace Brarito.KioskEngine.Kernel
         private readonly IDictionary<string, LuaFunction> m_compiledScripts = new Dictionary<string, LuaFunction>();
         private DateTime m_lastGarbageCollection;
         private string m_startupScriptResourceName;
+        private readonly HashSet<string> m_loadingDependencies = new HashSet<string>();
         private KernelService() { }
 
         public event WaitingForDebuggerAction WaitingForDebuggerAction = null;
@@ -628,17 +629,25 @@ namespace Brarito.KioskEngine.Kernel
                 // Check to see if this resource has dependencies, and execute them if so.
                 if (resource.Dependencies.Count > 0)
                 {
+                    if (!m_loadingDependencies.Add(resource.Name))
+                        continue;
                     LogHelper.Instance.Log(".....Dependent resources: {1}", resource.Name, resource.Dependencies.Join(","));
                     // Dependencies are loaded depth first, so a resource's own dependencies run
-                    // before it. A dependency cycle would recurse without end, because nothing is
-                    // cached until after this call.
-                    if (LoadDependentScripts(resource.Dependencies, bundleService) == false)
-                        return false;    // Abort the script load if any of the dependent scripts fail to load.
+                    // before it. A resource already being resolved further up is skipped here.
+                    try
+                    {
+                        if (LoadDependentScripts(resource.Dependencies, bundleService) == false)
+                            return false;    // Abort the script load if any of the dependent scripts fail to load.
+                    }
+                    finally
+                    {
+                        m_loadingDependencies.Remove(resource.Name);
+                    }
                 }
 
-                // This cast assumes the content is a string. Byte content, which ExecuteScript
-                // accepts, would throw here.
-                string content = (string)resource.GetAspect("content").GetContent();
+                // Byte content is decoded as ASCII, the same as in ExecuteScript.
+                object code = resource.GetAspect("content").GetContent();
+                string content = code is byte[] ? Encoding.ASCII.GetString((byte[])code) : (string)code;
 
                 if (string.IsNullOrEmpty(content))
                 {
