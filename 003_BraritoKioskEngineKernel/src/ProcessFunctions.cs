@@ -121,8 +121,8 @@ namespace Brarito.KioskEngine.Kernel
         {
             try
             {
-                // The id from LaunchProcess is not passed on; this always returns -1.
-                LaunchProcess(processName, args, true);
+                // The id from LaunchProcess is passed on; -1 when the launch fails.
+                return LaunchProcess(processName, args, true);
             }
             catch (Exception ex)
             {
@@ -273,12 +273,12 @@ namespace Brarito.KioskEngine.Kernel
         private static List<string> GetAllAdministrators()
         {
             var results = new List<string>();
-            DirectoryEntry d = new DirectoryEntry("WinNT://" + Environment.MachineName);
-            // Queries the local administrators group through the WinNT provider; only members
-            // whose schema class is User are kept, so nested groups are skipped.
-            DirectoryEntry localAdmin = d.Children.Find("administrators", "group");
             try
             {
+                DirectoryEntry d = new DirectoryEntry("WinNT://" + Environment.MachineName);
+                // Queries the local administrators group through the WinNT provider; only members
+                // whose schema class is User are kept, so nested groups are skipped.
+                DirectoryEntry localAdmin = d.Children.Find("administrators", "group");
                 foreach (var admin in (IEnumerable)localAdmin.Invoke("members", null))
                 {
                     DirectoryEntry d2 = new DirectoryEntry(admin);
