@@ -133,7 +133,7 @@ namespace Brarito.KioskEngine.Kernel
                 var objArray = predicate.Call(CreateMessageTable(m));
                 // The first return value is cast to bool, so a script returning a number or string
                 // throws here.
-                return objArray != null && objArray.Count > 0 && (bool) objArray[0];
+                return objArray != null && objArray.Count > 0 && objArray[0] != null && (bool) objArray[0];
             })));
         }
 
