@@ -38,20 +38,20 @@ namespace Brarito.KioskEngine.Kernel
     {
       // Passing -1 for both sizes asks Windows to page out as much of this process's working set
       // as it can.
-      return SetProcessWorkingSetSize( Process.GetCurrentProcess().Handle, -1, -1 );
+      return SetProcessWorkingSetSize( Process.GetCurrentProcess().Handle, new IntPtr( -1 ), new IntPtr( -1 ) );
     }
 
     [KernelFunction( Name = "kernel.setworkingsetsize" )]
     internal static bool SetWorkingSetSize( int minimumSizeInBytes, int maximumSizeInBytes )
     {
       // The sizes are ints, so any size above int.MaxValue bytes (about 2 GB) cannot be passed.
-      return SetProcessWorkingSetSize( Process.GetCurrentProcess().Handle, minimumSizeInBytes, maximumSizeInBytes );
+      return SetProcessWorkingSetSize( Process.GetCurrentProcess().Handle, new IntPtr( minimumSizeInBytes ), new IntPtr( maximumSizeInBytes ) );
     }
 
     [DllImport( "kernel32.dll", EntryPoint = "SetProcessWorkingSetSize" )]
     private static extern bool SetProcessWorkingSetSize(
       IntPtr hProcess,
-      int dwMinimumWorkingSetSize,
-      int dwMaximumWorkingSetSize );
+      IntPtr dwMinimumWorkingSetSize,
+      IntPtr dwMaximumWorkingSetSize );
   }
 }
