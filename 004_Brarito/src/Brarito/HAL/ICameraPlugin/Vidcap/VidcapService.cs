@@ -103,9 +103,12 @@ namespace Brarito.HAL.ICameraPlugin.Vidcap
         public void TurnOff()
         {
             // Runs whatever IsRunning says, and its result is ignored before the form is disposed.
+            if (this.m_vidcapForm == null)
+                return;
             this.StopInner();
             this.m_vidcapForm.Dispose();
             this.m_vidcapForm = (Vidcapform)null;
+            this.IsRunning = false;
         }
 
         public void InitWithProperties(IDictionary<string, object> props)
