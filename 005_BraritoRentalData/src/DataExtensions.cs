@@ -108,8 +108,8 @@ namespace Brarito.Rental.Data
       // An 8-character value like "20240131" takes the date-only format and gives midnight; any
       // other length must match the 14-digit date-time form or ParseExact throws.
       if (input.Length == DataExtensions.LuaDateFormat.Length)
-        return new DateTime?(DateTime.ParseExact(input, DataExtensions.LuaDateFormat, (IFormatProvider) CultureInfo.CurrentCulture));
-      return new DateTime?(DateTime.ParseExact(input, DataExtensions.LuaDateTimeFormat, (IFormatProvider) CultureInfo.CurrentCulture));
+        return new DateTime?(DateTime.ParseExact(input, DataExtensions.LuaDateFormat, (IFormatProvider) CultureInfo.InvariantCulture));
+      return new DateTime?(DateTime.ParseExact(input, DataExtensions.LuaDateTimeFormat, (IFormatProvider) CultureInfo.InvariantCulture));
     }
 
     internal static bool? ToBoolean(this Dictionary<string, object> data, string key, bool? defaultValue)
