@@ -820,7 +820,7 @@ namespace Brarito.Rental.Data
             RemoveOldThinAndRebalanceFromPlc();
 
             // get list of barcodes in the PLC that do not need rebalance or thin
-            var currentBarcodes = _plcModel.Barcodes.Values.Where(b => b.Code != InventoryStatusCode.Return && b.Code != InventoryStatusCode.Rebalance && b.Code != InventoryStatusCode.Thin && b.Code != InventoryStatusCode.Good).Select(b => b.Barcode).ToList();
+            var currentBarcodes = _plcModel?.Barcodes.Values.Where(b => b.Code != InventoryStatusCode.Return && b.Code != InventoryStatusCode.Rebalance && b.Code != InventoryStatusCode.Thin && b.Code != InventoryStatusCode.Good).Select(b => b.Barcode).ToList() ?? new List<string>();
 
             // get list of thins 
             var thinOrders = merchandizingOrders.Where(o => o.MerchandizingOrderType == MerchandizingOrderType.Thin).ToList();
@@ -956,7 +956,7 @@ namespace Brarito.Rental.Data
         /// </summary>
         private void MergeMerchOrdersWithRapidStatus()
         {
-            if (Configuration.Instance.UseMerchOrdersForThinning)
+            if (Configuration.Instance.UseMerchOrdersForThinning && _plcModel != null)
             {
                 RemoveOldThinAndRebalanceFromPlc();
 
@@ -989,6 +989,8 @@ namespace Brarito.Rental.Data
         {
             // The barcodes are collected into a list first, because removing entries while
             // enumerating the dictionary's values would throw.
+            if (_plcModel == null)
+                return;
             var thinAndRebalace = _plcModel.Barcodes.Values.Where(b => b.Code == InventoryStatusCode.Thin || b.Code == InventoryStatusCode.Rebalance || b.Code == InventoryStatusCode.Return).Select(b => b.Barcode).ToList();
             foreach (string barcode in thinAndRebalace)
             {
