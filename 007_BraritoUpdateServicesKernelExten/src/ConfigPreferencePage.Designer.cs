@@ -148,6 +148,13 @@ namespace Brarito.UpdateServices.KernelExtension
             RefreshSettings();
         }
 
+        private void m_categoriesListBox_ItemCheck(object sender, System.Windows.Forms.ItemCheckEventArgs e)
+        {
+            // The new check state is applied after this event, so refresh once it is in place
+            if(m_categoriesListBox.IsHandleCreated)
+                m_categoriesListBox.BeginInvoke(new Action(RefreshSettings));
+        }
+
         private void m_checkboxActiveOnly_CheckedChanged(object sender, EventArgs e)
         {
             RefreshSettings();
@@ -254,6 +261,7 @@ namespace Brarito.UpdateServices.KernelExtension
             this.m_categoriesListBox.Size = new System.Drawing.Size(295, 109);
             this.m_categoriesListBox.TabIndex = 6;
             this.m_categoriesListBox.SelectedValueChanged += new System.EventHandler(this.m_categoriesListBox_SelectedValueChanged);
+            this.m_categoriesListBox.ItemCheck += new System.Windows.Forms.ItemCheckEventHandler(this.m_categoriesListBox_ItemCheck);
             // 
             // m_configValuesListView
             // 
