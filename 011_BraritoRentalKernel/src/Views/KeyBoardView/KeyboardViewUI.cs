@@ -208,10 +208,22 @@ namespace Brarito.Rental.Kernel.Views.KeyBoardView
         {
             string macro = this._macroService["KeyBoard:Text"];
             string message = this._validate?.Invoke(macro) ?? string.Empty;
-            // MailAddress throws FormatException on malformed or empty input, so this call can
-            // throw rather than show the error; the validator's message is shown only when the
-            // parsed address differs from the raw text.
-            if (new MailAddress(macro).Address != macro)
+            // Input that MailAddress cannot parse counts as a mismatch; the validator's message is
+            // shown only when the parsed address differs from the raw text.
+            bool matches;
+            try
+            {
+                matches = new MailAddress(macro).Address == macro;
+            }
+            catch (FormatException)
+            {
+                matches = false;
+            }
+            catch (ArgumentException)
+            {
+                matches = false;
+            }
+            if (!matches)
                 this.DisplayErrorMessage(message);
         }
 
