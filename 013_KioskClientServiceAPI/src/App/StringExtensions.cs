@@ -29,7 +29,7 @@ namespace KioskClientService.API.App
                 return "null";
             }
 
-            return string.Empty.PadRight(source.Length - visibleChars, 'X') + source.Substring(source.Length - visibleChars);
+            return string.Empty.PadRight(Math.Max(0, source.Length - visibleChars), 'X') + source.Substring(Math.Max(0, source.Length - visibleChars));
         }
 
         public static string EncryptToBase64(this string source)
