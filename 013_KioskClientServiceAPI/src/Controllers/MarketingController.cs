@@ -46,7 +46,7 @@ namespace KioskClientService.API.Controllers
             // flag on the payload deciding it.
             apiResponse.CheckAndReplay(payload.MessageId, ControllerContext.HttpContext.Request, _httpQueueService);
             KioskOptInResponse response;
-            if (apiResponse.IsSuccessStatusCode)
+            if (apiResponse.IsSuccessStatusCode && apiResponse.Response != null)
             {
                 response = apiResponse.Response;
             }
