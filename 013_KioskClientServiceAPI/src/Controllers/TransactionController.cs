@@ -167,8 +167,9 @@ namespace KioskClientService.API.Controllers
         public async Task<ActionResult<ConvertedGetCustomerOffersResponse>> GetCustomerOffers(GetCustomerOffersRequest request)
         {
             var response = await _transactionService.GetCustomerOffers(request);
-            // ConvertExpirationDates runs on Response with no null check, unlike the other
-            // endpoints.
+            // ConvertExpirationDates runs on Response only when the back end body was parsed.
+            if (response.Response == null)
+                return new ObjectResult(null) { StatusCode = (int)response.StatusCode };
             return response.Response.ConvertExpirationDates().ToObjectResult((int)response.StatusCode);
         }
 
