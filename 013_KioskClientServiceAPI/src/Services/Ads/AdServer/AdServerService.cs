@@ -158,7 +158,7 @@ namespace KioskClientService.API.Services.Ads.AdServer
 
         private void PreLoadAds()
         {
-            if (!_kioskConfigiuration.KioskClientAds.AdsActive && _inSession)
+            if (!_kioskConfigiuration.KioskClientAds.AdsActive || !_inSession)
             {
                 return;
             }
