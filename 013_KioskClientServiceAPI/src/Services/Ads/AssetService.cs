@@ -105,7 +105,17 @@ namespace KioskClientService.API.Services.Ads
 
         public async Task<bool> ManageAssets(List<BaseAsset> list)
         {
-            list.ForEach(async a => await DownloadAsset(a));
+            foreach (var a in list)
+            {
+                try
+                {
+                    await DownloadAsset(a);
+                }
+                catch (Exception e)
+                {
+                    _logger?.LogErrorWithSource("Unable to download asset " + a.AssetId + " : " + e.Message);
+                }
+            }
             PurgeOldAssets(list);
             return true;
         }
