@@ -29,9 +29,9 @@ namespace KioskClientService.API.Services.Analytics
         public async Task Enqueue(AnalyticsType type, Func<Task> taskGenerator)
         {
             var semaphore = _semaphores.GetOrAdd(type, _ => new SemaphoreSlim(1, 1));
-            // The wait result is ignored, so after 20 seconds the work runs anyway and the release
-            // can raise the count above one.
-            await semaphore.WaitAsync(20000);
+            // Waits until earlier work of the same type has finished, so the release
+            // never raises the count above one.
+            await semaphore.WaitAsync();
             try
             {
                 await taskGenerator();
