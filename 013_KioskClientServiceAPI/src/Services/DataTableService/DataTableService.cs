@@ -300,12 +300,11 @@ namespace KioskClientService.API.Services.DataTableService
                         try
                         {
                             dataTableResponse.DataTable = JsonConvert.DeserializeObject<DataTable<T>>(fileContents);
-                            // A null result is logged but still marked as a success. The following
-                            // log line then throws on the null table, and the outer catch reports
-                            // the read as failed.
+                            // A null result is logged and the read is reported as failed.
                             if (dataTableResponse.DataTable == null)
                             {
                                 _logger.LogErrorWithSource("Deserialized DataTable is null for file " + GetDataTableFullPath(dataTableRequest), nameof(ReadDataTable));
+                                return;
                             }
                             dataTableResponse.Success = true;
                             _logger.LogInfoWithSource($"Read {dataTableResponse.DataTable.Data.Count} records from table {dataTableRequest.TableName}", nameof(ReadDataTable));
