@@ -71,9 +71,9 @@ namespace KioskClientService.API.Services.Dual
                                 _cache.Set(nKey, source[nKey]);
                             }
 
-                            // Ids that were already present get added again, so _keys can hold
+                            // Only ids not already tracked are added, so _keys holds no
                             // duplicates after repeated refreshes.
-                            _keys.AddRange(newKeys);
+                            _keys.AddRange(newKeys.Where(k => !_keys.Contains(k)).ToList());
 
                             _logger.LogInfoWithSource("dual cache updated");
                         }
@@ -108,6 +108,10 @@ namespace KioskClientService.API.Services.Dual
                             if (actual.ContainsKey(e))
                             {
                                 _cache.Set(e, actual[e]);
+                                if (!_keys.Contains(e))
+                                {
+                                    _keys.Add(e);
+                                }
                             }
                             else
                             {
