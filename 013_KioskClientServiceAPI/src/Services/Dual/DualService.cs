@@ -104,9 +104,10 @@ namespace KioskClientService.API.Services.Dual
             }
             catch (Exception ex)
             {
-                // Exceptions are logged only. The response keeps whatever status was set before
-                // the throw.
+                // Exceptions are logged and reported as an internal server error.
                 _logger.LogErrorWithSource(ex, $"Unhandled exception in Refresh");
+                response.StatusCode = HttpStatusCode.InternalServerError;
+                response.Error = $"Unhandled exception in Refresh: {ex.Message}";
             }
 
             return response;
