@@ -15,7 +15,7 @@ namespace KioskClientService.API.Services.Dual
         /// </summary>
         [Required]
         [NotEmptyEnumerable]
-        public ICollection<long> TitleIds = new List<long>();
+        public ICollection<long> TitleIds { get; set; } = new List<long>();
 
         public object Scrub()
         {
