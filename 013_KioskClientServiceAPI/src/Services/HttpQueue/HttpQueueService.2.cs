@@ -48,7 +48,7 @@ namespace KioskClientService.API.Services.HttpQueue
                 Method = source.Method,
                 Scheme = source.Scheme,
                 Host = source.Host.Host,
-                Port = source.Host.Port.GetValueOrDefault(),
+                Port = source.Host.Port.GetValueOrDefault(-1),
                 Path = source.Path,
                 QueryString = source.QueryString.Value,
             };
