@@ -34,18 +34,18 @@ namespace KioskClientService.API.Services.Inventory
             GetMerchandizingOrdersResponse result = new GetMerchandizingOrdersResponse();
 
             var response = await _inventoryClient.GetMerchandizingOrders(DateTime.UtcNow, null);
-            // CopyTo runs before the null check below, so a null response fails here rather than
-            // in the else branch.
-            response.CopyTo(result);
+            // CopyTo runs before the null check below and is skipped for a null response, which
+            // then goes to the else branch.
+            response?.CopyTo(result);
             if (response != null && response.IsSuccessStatusCode)
             {
                 result.MerchandizingOrders = response.Response;
             }
             else
             {
-                // Reached on a non-success status; response.Exception may be null when the server
-                // answered with an error code.
-                _logger.LogErrorWithSource(response.Exception, $"GetMerchandizingOrders was unsuccessful.");
+                // Reached on a null response or a non-success status; response.Exception may be null
+                // when the server answered with an error code.
+                _logger.LogErrorWithSource(response?.Exception, $"GetMerchandizingOrders was unsuccessful.");
                 LogResponseErrors(response);
             }
 
@@ -57,7 +57,7 @@ namespace KioskClientService.API.Services.Inventory
         /// </summary>
         private void LogResponseErrors<T>(APIResponse<T> response)
         {
-            if (response.Errors != null && response.Errors.Count> 0)
+            if (response?.Errors != null && response.Errors.Count> 0)
             {
                 foreach (Error e in response.Errors)
                 {
@@ -75,7 +75,7 @@ namespace KioskClientService.API.Services.Inventory
             UpdateMerchandizingStatusResponse result = new UpdateMerchandizingStatusResponse();
 
             var response = await _inventoryClient.UpdateMerchandizingStatuses(updates);
-            response.CopyTo(result);
+            response?.CopyTo(result);
             if (response != null && response.Response != null)
             {
                 result.FailedBarcodes = response.Response.Data;
@@ -86,7 +86,7 @@ namespace KioskClientService.API.Services.Inventory
             // body came back.
             if (response == null || !response.IsSuccessStatusCode)
             {
-                _logger.LogErrorWithSource(response.Exception, $"UpdateMerchandizingStatus was unsuccessful.");
+                _logger.LogErrorWithSource(response?.Exception, $"UpdateMerchandizingStatus was unsuccessful.");
                 LogResponseErrors(response);
             }
 
