@@ -62,9 +62,9 @@ namespace KioskClientService.API.Services.Planograms
 
             // next split the start date/extension
             string[] dateParts = fileParts[1].Split('.');
-            if (dateParts.Length > 2)
+            if (dateParts.Length != 2)
             {
-                logger.LogErrorWithSource("Too many periods for planogram: " + filename);
+                logger.LogErrorWithSource("Invalid number of periods for planogram: " + filename);
                 return null;
             }
 
