@@ -202,9 +202,9 @@ namespace KioskClientService.API.Services.Planograms
             else
             {
                 List<PlanogramInfo> syncList = syncResult.Response.Planograms;
-                // Max throws on an empty list, so an empty successful response ends up as an
-                // exception from this method.
-                DateTime newLastUpdate = syncList.Max(p => p.LastUpdateUtc);
+                // An empty successful response keeps the previous change date, or the minimum date
+                // if there was none.
+                DateTime newLastUpdate = syncList.Select(p => p.LastUpdateUtc).DefaultIfEmpty(lastResult?.LatestChange ?? DateTime.MinValue).Max();
 
                 syncInfo = new SyncPlanogramInfo { ForceDownload = forceDownload, LatestChange = newLastUpdate, Planograms = syncList };
             }
