@@ -129,11 +129,11 @@ namespace KioskClientService.API.Services.Pricing
                     rp.DefaultInitialNight = rp.InitialNight;
                     rp.DefaultExtraNight = rp.ExtraNight;
                 }
-                else
+                else if (RentalPriceDefault != null)
                 {
                     // Not a price test, so the comparison base is the default price; IsDeal then
-                    // compares against it. This dereferences RentalPriceDefault, so default
-                    // pricing must have produced a price before this point.
+                    // compares against it. Without a default price, the price's own defaults are
+                    // kept.
                     rp.DefaultInitialNight = RentalPriceDefault.InitialNight;
                     rp.DefaultExtraNight = RentalPriceDefault.ExtraNight;
                 }
@@ -157,13 +157,13 @@ namespace KioskClientService.API.Services.Pricing
 
                 // Runs after RentalPrice is set above; RentalPrice may be the default price, which
                 // can be null when no default was found.
-                if (RentalPrice.IsPriceTest)
+                if (RentalPrice != null && RentalPrice.IsPriceTest)
                 {
                     // override the default with the overriding price test for multi night prices
                     rp.DefaultInitialNight = RentalPrice.InitialNight;
                     rp.DefaultExtraNight = RentalPrice.ExtraNight;
                 }
-                else
+                else if (RentalPriceDefault != null)
                 {
                     rp.DefaultInitialNight = RentalPriceDefault.InitialNight;
                     rp.DefaultExtraNight = RentalPriceDefault.ExtraNight;
