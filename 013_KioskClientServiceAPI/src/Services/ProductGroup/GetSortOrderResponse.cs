@@ -21,6 +21,10 @@ namespace KioskClientService.API.Services.ProductGroup
 
         public void CopyFrom(GetProductGroupSortOrder pgo)
         {
+            if (this.ProductGroupSortOrder == null)
+            {
+                this.ProductGroupSortOrder = new ProductGroupSortOrder();
+            }
             this.ProductGroupSortOrder.SortOrderType = pgo.ProductGroupSortOrderType;
             this.ProductGroupSortOrder.SortOrders.Clear();
             int position = 1;
