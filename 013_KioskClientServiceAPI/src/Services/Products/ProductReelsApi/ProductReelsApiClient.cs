@@ -64,7 +64,7 @@ namespace KioskClientService.API.Services.Products.ProductReelsApi
 
                 try
                 {
-                    bulkMoreLikeThisResponse = JsonConvert.DeserializeObject<List<BulkMoreLikeThisResponse>>(responseJson);
+                    bulkMoreLikeThisResponse = JsonConvert.DeserializeObject<List<BulkMoreLikeThisResponse>>(responseJson) ?? new List<BulkMoreLikeThisResponse>();
                 }
                 catch (JsonReaderException jsonReaderException)
                 {
