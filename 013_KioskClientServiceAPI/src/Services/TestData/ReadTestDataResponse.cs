@@ -44,10 +44,10 @@ namespace KioskClientService.API.Services.TestData
             }
 
             // Enums need to be handled with a parse
-            if (typeof(T).IsEnum)
+            if (objectType.IsEnum)
             {
                 // Enum.Parse is case-sensitive and throws on an unknown name or a null value.
-                return (T)Enum.Parse(typeof(T), PropertyValue);
+                return (T)Enum.Parse(objectType, PropertyValue);
             }
 
             try
