@@ -165,16 +165,23 @@ namespace KioskClientService.API.Services.Transaction.API
             string _returnEndpoint = $"api/transaction/return/{barcode}/promocheck";
             
             // This sets the timeout on the shared HTTP service rather than on this request alone.
-            // A nonzero promo-check timeout therefore stays in force for later calls made through
-            // the same service.
+            // The previous timeout is put back once this call completes.
+            var previousTimeout = _httpService.Timeout;
             if(_kioskConfiguration.KioskClientDefault.ReturnPromoCheckTimeout != 0)
             {
                 _httpService.Timeout = _kioskConfiguration.KioskClientDefault.ReturnPromoCheckTimeout;
             }
 
-            var response = await _httpService.SendRequest<ReturnPromoCheckApiResponse>(_kioskConfiguration.KioskClientDefault.TransactionApiUrl,
-                _returnEndpoint, null, System.Net.Http.HttpMethod.Get, _requestHeaders, true);
-            return response;
+            try
+            {
+                var response = await _httpService.SendRequest<ReturnPromoCheckApiResponse>(_kioskConfiguration.KioskClientDefault.TransactionApiUrl,
+                    _returnEndpoint, null, System.Net.Http.HttpMethod.Get, _requestHeaders, true);
+                return response;
+            }
+            finally
+            {
+                _httpService.Timeout = previousTimeout;
+            }
         }
     }
 }
