@@ -737,7 +737,7 @@ namespace KioskClientService.API.Services.Transaction
                 cachedResponse = await CallReturnPromoCheck(barcode);
                 if (cachedResponse == null || cachedResponse.StatusCode != HttpStatusCode.OK)
                 {
-                    result.StatusCode = cachedResponse.StatusCode;
+                    result.StatusCode = cachedResponse?.StatusCode ?? HttpStatusCode.InternalServerError;
                     result.Promotion = null;
                     return result;
                 }
