@@ -38,13 +38,12 @@ namespace KioskClientService.API.Services.Utilities
                 {
                     if (!string.IsNullOrEmpty(valueToEncode))
                     {
-                        var qrGenerator = new QRCodeGenerator();
+                        using (var qrGenerator = new QRCodeGenerator())
                         // ECC level Q still reads with about a quarter of the code damaged.
-                        var qrCodeData = qrGenerator?.CreateQrCode(valueToEncode, QRCodeGenerator.ECCLevel.Q);
-                        var qrCode = new QRCode(qrCodeData);
+                        using (var qrCodeData = qrGenerator?.CreateQrCode(valueToEncode, QRCodeGenerator.ECCLevel.Q))
+                        using (var qrCode = new QRCode(qrCodeData))
                         // 20 pixels per module.
-                        var qrBitmap = qrCode?.GetGraphic(20);
-
+                        using (var qrBitmap = qrCode?.GetGraphic(20))
                         if (qrBitmap != null)
                         {
                             using (var ms = new MemoryStream())
