@@ -206,9 +206,8 @@ namespace KioskClientService.API.Services.WelcomeScreen
 
                 var syncAssets = syncResult.Response.WelcomeScreenAssets;
 
-                // Max throws when the list is empty; the catch then reports a 500 and the cache is
-                // not written.
-                var latestChange = syncAssets.Max(p => p.LastUpdateUtc);
+                // An empty list keeps the previous change date, so the cache is still written.
+                var latestChange = syncAssets.Any() ? syncAssets.Max(p => p.LastUpdateUtc) : cache?.LatestChange ?? DateTime.MinValue;
 
                 // The new cache has SyncComplete false, which makes the next file sync compare the
                 // folder again.
