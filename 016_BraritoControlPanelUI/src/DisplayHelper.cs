@@ -160,9 +160,13 @@ namespace Brarito.ControlPanel.UI
         {
             try
             {
-                // The mode is written to the registry as well as applied; the returned status code
-                // is ignored, so failures other than exceptions are silent.
-                ChangeDisplaySettings(ref devMode, ChangeDisplaySettingsFlags.CDS_UPDATEREGISTRY | ChangeDisplaySettingsFlags.CDS_VIDEOPARAMETERS);
+                // The mode is written to the registry as well as applied; a non-zero status code is
+                // raised so that it is logged below.
+                int result = ChangeDisplaySettings(ref devMode, ChangeDisplaySettingsFlags.CDS_UPDATEREGISTRY);
+                if (result != 0)
+                {
+                    throw new InvalidOperationException("ChangeDisplaySettings returned " + result);
+                }
             }
             catch (Exception e)
             {
