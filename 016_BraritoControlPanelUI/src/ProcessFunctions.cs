@@ -935,6 +935,7 @@ namespace Brarito.ControlPanel.UI
          if( storeService == null )
          {
             LogHelper.Instance.Log( "Unexpected error, unable to get StoreServices!" );
+            return;
          }
 
          RemoteServiceCallback remoteServiceCallback = GetPendingStateResult;
@@ -962,6 +963,7 @@ namespace Brarito.ControlPanel.UI
          if( storeService == null )
          {
             LogHelper.Instance.Log( "No Pending Banners were returned, unable to get StoreServices!" );
+            return;
          }
 
          storeService.GetPendingBanners( stateId, resultCallback );
@@ -973,6 +975,7 @@ namespace Brarito.ControlPanel.UI
          if( storeService == null )
          {
             LogHelper.Instance.Log( "No Stores were returned, unable to get StoreServices!" );
+            return;
          }
 
          storeService.GetPendingStores( bannerId, stateId, resultCallback );
@@ -1108,11 +1111,11 @@ namespace Brarito.ControlPanel.UI
       {
          var admins = new List<string>();
 
-         var machine = new System.DirectoryServices.DirectoryEntry( "WinNT://" + Environment.MachineName );
-         var directoryEntry = machine.Children.Find( "administrators", "group" );
-
          try
          {
+            var machine = new System.DirectoryServices.DirectoryEntry( "WinNT://" + Environment.MachineName );
+            var directoryEntry = machine.Children.Find( "administrators", "group" );
+
             // If enumeration throws partway through, the names collected so far are still
             // returned.
             foreach( var item in (System.Collections.IEnumerable)directoryEntry.Invoke( "members", null ) )
