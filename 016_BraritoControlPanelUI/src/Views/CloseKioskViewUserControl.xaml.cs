@@ -83,6 +83,7 @@ namespace Brarito.ControlPanel.UI.Views
 				// The first tick, after about 1 s, switches to the spinner view. The second tick,
 				// about 1 s later, stops the timer and runs the sync on the UI thread. This lets
 				// the spinner view render before the work starts.
+				this.button_yes.Click -= YesButtonClickHandle2;
 				int tickcounter = 0;
 				var timer = new System.Windows.Threading.DispatcherTimer();
 				timer.Interval = TimeSpan.FromSeconds(1);
@@ -121,8 +122,8 @@ namespace Brarito.ControlPanel.UI.Views
 		}
 
 		/// <summary>
-		/// The outcome arrives through ProcessUpdateAfterSoftSync. Errors returned here are only
-		/// logged and the view is left unchanged.
+		/// The outcome arrives through ProcessUpdateAfterSoftSync. Errors returned here are logged
+		/// and the view shows the error state.
 		/// </summary>
 		private void UpdateInventory()
 		{
@@ -132,11 +133,18 @@ namespace Brarito.ControlPanel.UI.Views
 
 				ErrorList list = null;
 
+				if (Brarito.Core.ServiceLocator.Instance.GetService<IHardwareService>() == null)
+				{
+					ShowUpdateError();
+					return;
+				}
+
 				list = HardwareSoftSync(null, handler);
 
 				if ((list != null) && (list.Count() > 0))
 				{
 					ProcessFunctions.LogErrorsFromList(list);
+					ShowUpdateError();
 					return;
 				}
 			}
@@ -210,7 +218,26 @@ namespace Brarito.ControlPanel.UI.Views
 			catch (Exception ex)
 			{
 				LogHelper.Instance.Log("Unexpected exception in SnapshotImmidiate, Close Kiosk Processing. ", ex.Message);
+				ShowUpdateError();
 			}
+		}
+
+		private void ShowUpdateError()
+		{
+			this.confirm_textbox.Text = "";
+			this.header_textbox.Text = "Error";
+			this.message_text.Visibility = Visibility.Visible;
+			this.message_text.Text = "An error occurred while trying to update the inventory.\n\nWould you like to try again ?";
+			this.button_no.Visibility = Visibility.Visible;
+			this.button_yes.Visibility = Visibility.Visible;
+			this.button_yes.IsEnabled = true;
+			this.button_yes.Content = "Yes";
+			this.button_yes.Foreground = System.Windows.Media.Brushes.White;
+			this.Spinner.IsAnimated = false;
+			this.Spinner.Visibility = Visibility.Hidden;
+			this.button_yes.Click -= YesButtonClickHandle2;
+			this.button_yes.Click -= YesButtonClickHandle1;
+			this.button_yes.Click += YesButtonClickHandle1;
 		}
 
 		/// <summary>
@@ -262,7 +289,7 @@ namespace Brarito.ControlPanel.UI.Views
 
 				ProcessFunctions.InnerSendAuditEvent(ProcessFunctions.kioskId.ToString(), "CP_CloseKiosk", lastUpdatedBy, "CP Bundle", "Marked " + ProcessFunctions.kioskItemsCount.ToString() + " barcode(s) as removed.");
 
-				// Handle2 has stayed attached until this point.
+				// Handle2 was detached when the sync started.
 				this.button_yes.Click -= YesButtonClickHandle2;
 
 				this.button_yes.Click += YesButtonClickHandle3;
