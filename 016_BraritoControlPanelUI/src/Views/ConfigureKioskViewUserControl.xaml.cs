@@ -184,6 +184,10 @@ namespace Brarito.ControlPanel.UI.Views
                 LogHelper.Instance.Log("Unexpected exception in Configure Kiosk, Fisnish Button Processing. ", e.Message);
 
             }
+            finally
+            {
+                next_button.IsEnabled = true;
+            }
         }
 
         public void GetStoresResult(IRemoteServiceResult result)
@@ -399,6 +403,7 @@ namespace Brarito.ControlPanel.UI.Views
         {
             // Removes the store step's handler so that only Finish stays attached to Continue.
             next_button.Click -= nextButtonClick3;
+            next_button.IsEnabled = false;
             string eventType = string.Empty;
             Spinner.Visibility = Visibility.Visible;
             Spinner.IsAnimated = true;
@@ -442,6 +447,7 @@ namespace Brarito.ControlPanel.UI.Views
             {
                 Spinner.Visibility = Visibility.Hidden;
                 LogHelper.Instance.Log("Unexpected exception in Configure Kiosk, Fisnish Button Processing. ", ex.Message);
+                next_button.IsEnabled = true;
                 MessageBox.Show("Unexpected exception in Configure Kiosk, Finish Button Click. Please review the log file", "Configure Kiosk", MessageBoxButton.OK, MessageBoxImage.Hand);
             }
         }
