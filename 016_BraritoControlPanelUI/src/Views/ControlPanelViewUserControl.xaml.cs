@@ -690,13 +690,13 @@ namespace Brarito.ControlPanel.UI.Views
                 return;
             }
 
-            if (true == _maintenancemodestate)
+            if (false == _maintenancemodestate)
             {
                 ErrorList errorList = hardwareService.SuspendAllJobsForMaintenance();
                 if (errorList.Count > 0)
                 {
                     LogErrorsFromList(errorList);
-                    var mb = System.Windows.MessageBox.Show("Error turning off maintenance mode, Suspending jobs, Please check the log file.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
+                    var mb = System.Windows.MessageBox.Show("Error turning on maintenance mode, Suspending jobs, Please check the log file.", "Error", MessageBoxButton.OK, MessageBoxImage.Error);
                 }
             }
             else
