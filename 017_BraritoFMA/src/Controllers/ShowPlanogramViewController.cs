@@ -11,8 +11,8 @@ namespace Brarito.FMA.Controllers
     public class ShowPlanogramViewController : BaseViewController
     {
         /// <summary>
-        /// The selected planogram is read before the view model is checked; it is used only when a
-        /// new view model is built.
+        /// The selected planogram is read before the view model is checked; it is applied to the
+        /// view model on every call when one is selected.
         /// </summary>
         public static void ConfigureView( )
         {
@@ -23,8 +23,7 @@ namespace Brarito.FMA.Controllers
 
             var userControl = GetViewUserControl();
             var viewModel = GetViewModel();
-            // The view model is built once and reused, so a plan selected later is not shown until
-            // the control gets a new DataContext.
+            // The view model is built once and reused; the selected plan is applied to it below.
             if (viewModel == null)
             {
                 viewModel = new ShowPlanogramViewModel();
@@ -47,13 +46,19 @@ namespace Brarito.FMA.Controllers
                     viewModel.DocumentScaling = Brarito.Controls.DocumentScaling.Default;
                 });
                 
-                // p must be non-null here, and planogramSvc below too; no null check guards them.
+            }
+
+            // planogramSvc is non-null whenever p is non-null.
+            if (p != null)
+            {
                 viewModel.Name = p.Name;
                 viewModel.StartDate = p.StartDate;
                 viewModel.FileType = p.GetFileType();
                 viewModel.DocumentScaling = Brarito.Controls.DocumentScaling.Default;
                 // Only XPS and TEXT load content; any other file type leaves both document
-                // properties unset.
+                // properties cleared.
+                viewModel.XpsDocumentSource = null;
+                viewModel.rtfDocument = null;
                 if (viewModel.FileType == FileType.XPS)
                 {
                     viewModel.XpsDocumentSource = planogramSvc.GetXpsDocumentSource();
