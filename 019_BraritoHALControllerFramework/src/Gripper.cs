@@ -655,11 +655,12 @@ namespace Brarito.HAL.Controller.Framework
                 }
             }
             string[] array = PickerBoard.Instance.ReadInputs();
-            // When the retract sensor is tripped, only the error log and counter are skipped. The
-            // returned response still has TimedOut set.
+            // When the retract sensor is tripped, the error log and counter are skipped. The
+            // timeout is cleared, since the sensor proves the arm is retracted.
             if (array.Length > 0 && array[1] == "1")
             {
                 LogHelper.Instance.Log("GripperRetract status returned timeout; however, picker sensors read shows the sensor tripped.", LogEntryType.Info);
+                coreResponse.TimedOut = false;
                 return coreResponse;
             }
             LogHelper.Instance.Log($"SetGripperArm( RETRACT ) timed out after {2} retries.", LogEntryType.Error);
