@@ -168,6 +168,7 @@ namespace Brarito.HAL.Controller.Framework
 			}
 
 			// Check the counts are correct.
+			var imported = false;
 			try
 			{
 				// Without validation the method returns here, yet the finally block still drops
@@ -175,6 +176,7 @@ namespace Brarito.HAL.Controller.Framework
 				if (!validate)
 				{
 					writer.WriteLine("Import successful.");
+					imported = true;
 					return true;
 				}
 
@@ -200,13 +202,17 @@ namespace Brarito.HAL.Controller.Framework
 			  }
 
 				writer.WriteLine(" import complete.");
-				return failedImportCount == 0;
+				imported = failedImportCount == 0;
+				return imported;
 			}
 			finally
 			{
-				// The legacy table is dropped even when validation fails, so a failed import
-				// cannot be retried from it.
-				inventory.Store.DropTable(legacyTableName);
+				// The legacy table is dropped only after a successful import, so a failed import
+				// can be retried from it.
+				if (imported)
+				{
+					inventory.Store.DropTable(legacyTableName);
+				}
 			}
 		}
 
