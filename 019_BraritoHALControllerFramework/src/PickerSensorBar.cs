@@ -135,17 +135,16 @@ namespace Brarito.HAL.Controller.Framework
             return true;
           }
 
-          // Break the loop, this is what we are looking to happen.
+          // End the wait, this is what we are looking to happen.
           if (result.Sensors[lowindex] == state)
           {
             r = false;
-            break;
+            return r;
           }
           // Keep going until timeout
         } while (eot.ElapsedMilliseconds <= timeout);
 
-        // Runs after a break too, so this method returns true even when the sensor reached the
-        // state; only the read-error path returns early.
+        // Only reached on timeout; reaching the state and a read error both return early.
         r = true;
       }
 
@@ -203,16 +202,16 @@ namespace Brarito.HAL.Controller.Framework
             }
           }
 
-          // Break the loop, this is what we are looking to happen.
+          // End the wait, this is what we are looking to happen.
           if (active == 0)
           {
             r = false;
-            break;
+            return r;
           }
           // Keep going until timeout
         } while (et.ElapsedMilliseconds <= timeout);
 
-        // Runs after a break as well, so the result is true on every path through the loop.
+        // Only reached on timeout; clearing and a read error both return early.
         r = true;
       }
 
