@@ -219,16 +219,16 @@ namespace Brarito.HAL.Controller.Framework
         {
             int extendTimeSeconds = ControllerConfiguration.Instance.QlmExtendTime;
             // The timed extend passes QlmExtendTime as seconds, while the waitable command below
-            // passes the same value as its timeout.
+            // passes the same value, converted to milliseconds, as its timeout.
             if (ControllerConfiguration.Instance.QlmTimedExtend)
             {
                 Gripper.Instance.TimedExtend((extendTimeSeconds));
                 return true;
             }
 
-            CoreResponse response = CoreController.ExecuteSingleWaitableCommand(CommandType.GripperExtend, ControllerConfiguration.Instance.QlmExtendTime);
+            CoreResponse response = CoreController.ExecuteSingleWaitableCommand(CommandType.GripperExtend, extendTimeSeconds * 1000);
 
-            return true;
+            return !response.TimedOut;
         }
 
         #region Helpers
