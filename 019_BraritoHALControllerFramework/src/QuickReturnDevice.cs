@@ -58,9 +58,9 @@ namespace Brarito.HAL.Controller.Framework
             commError = false;
             CoreResponse response = CoreController.ExecuteCoreCommand(new CoreCommand(CommandType.ReadQRButton, this.Port));
             LogHelper.Instance.Log(string.Format("QR status returned {0}", response != null ? response.OpCodeResponse : "COMMUNICATION ERROR"), LogEntryType.Debug);
-            // Only the CommunicationError flag on the response decides whether the device
-            // answered.
-            if (response.CommunicationError)
+            // A missing response or the CommunicationError flag on the response means the device
+            // did not answer.
+            if (response == null || response.CommunicationError)
             {
                 LogHelper.Instance.Log("CheckAttButton: there was a timeout or communication error with the device.", LogEntryType.Error);
                 commError = true;
@@ -273,7 +273,7 @@ namespace Brarito.HAL.Controller.Framework
             }
             // Success requires the trimmed reply to end with "OK". Any other text counts as a
             // failed command even when the link worked.
-            if (response.CommunicationError)
+            if (response == null || response.CommunicationError)
             {
                 LogHelper.Instance.Log("QuickReturn: communication problem.", LogEntryType.Info);
                 return false;
@@ -661,7 +661,7 @@ namespace Brarito.HAL.Controller.Framework
             foreach (string entry in entries)
             {
                 string[] parts = entry.Split(new char[] { ',' });
-                if (parts[0].StartsWith("led", StringComparison.CurrentCultureIgnoreCase) && parts[1].StartsWith("mode", StringComparison.CurrentCultureIgnoreCase))
+                if (parts.Length > 1 && parts[0].StartsWith("led", StringComparison.CurrentCultureIgnoreCase) && parts[1].StartsWith("mode", StringComparison.CurrentCultureIgnoreCase) && parts[0].Contains("=") && parts[1].Contains("="))
                 {
                     string ledName = parts[0].Split(new char[] { '=' })[1];
                     // An unknown LED name falls back to Background. An unknown mode becomes
