@@ -55,7 +55,7 @@ namespace Brarito.HAL.Controller.Framework
         public T GetValue<T>(string name)
         {
             // No default is saved here, and when the option is missing the default of T is
-            // inserted anyway.
+            // inserted anyway unless it is null.
             return GetValueInner<T>(name, default(T), false, false);
         }
 
@@ -83,8 +83,9 @@ namespace Brarito.HAL.Controller.Framework
             if (null == data)
             {
                 // A missing option is stored with the default's text, so later reads return that
-                // stored value.
-                InsertOption(name, defVal.ToString());
+                // stored value. A null default is not stored.
+                if (defVal != null)
+                    InsertOption(name, defVal.ToString());
                 return defVal;
             }
 
