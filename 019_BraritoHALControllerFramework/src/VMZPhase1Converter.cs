@@ -61,6 +61,8 @@ namespace Brarito.HAL.Controller.Framework
         // Flags are stored as a 64-bit value to match the long underlying type of MerchFlags.
         var flags = (MerchFlags) r.ReadInt64( 2 );
         var d = DecksManager.Instance.GetDeck( deck );
+        if ( d == null )
+          return;
         d.ExcludeSlot( slot, false );
         d.UpdateMerchFlag( flags, slot );
       }, query );
