@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Data;
+using System.Globalization;
 using Brarito.HAL.Core;
 using VistaDB;
 using VistaDB.Provider;
@@ -149,13 +150,12 @@ namespace Brarito.HAL.DataStorage
                     cmd.CommandText = query;
                     cmd.Connection = mgr.Connection;
                     // The cast assumes the query returns a single integer, such as a COUNT;
-                    // exactly one match returns true, while two or more matching rows return
-                    // false.
+                    // one or more matching rows return true.
                     objCount = (int)cmd.ExecuteScalar();
                 }
             }
 
-            return (objCount == 1);
+            return (objCount >= 1);
         }
 
         public int GetTableRowCount(string query)
@@ -272,7 +272,7 @@ namespace Brarito.HAL.DataStorage
             if (!time.HasValue)
                 return "NULL";
             else
-                return string.Format("'{0}'", (DateTime)time);
+                return string.Format(CultureInfo.InvariantCulture, "'{0}'", (DateTime)time);
         }
 
         /// <summary>
