@@ -44,9 +44,9 @@ namespace Brarito.HAL.Script.Framework
 
     void PushResults(System.TimeSpan ts, int readCodes, string id)
     {
-      // Only the Seconds and Milliseconds components are used and milliseconds are not
-      // zero-padded: 1.05 s prints as "1.50 s", and a minute or more is dropped.
-      var tsVal = string.Format("{0}.{1} s", ts.Seconds, ts.Milliseconds);
+      // Total whole seconds and zero-padded milliseconds are used: 1.05 s prints as "1.050 s",
+      // and a minute or more is counted in the seconds.
+      var tsVal = string.Format("{0}.{1:D3} s", (long)ts.TotalSeconds, ts.Milliseconds);
       ResultHelper.Instance.CreateInfoResult("ReadTime", tsVal);
       ResultHelper.Instance.CreateInfoResult("NumBarcodes", readCodes.ToString());
 
