@@ -30,6 +30,9 @@ namespace Brarito.HardwareServices.KernelExtension
             m_routerResetEnabled.Checked = ((TestHardwareService) service).IsRouterResetEnabled;
             m_routerResetSuccessful.Checked = ((TestHardwareService) service).RouterResetSuccessful;
             m_touchScreenResetSuccessful.Checked = ((TestHardwareService) service).TouchScreenResetSuccessful;
+            m_arcusResetSuccessful.Checked = ((TestHardwareService) service).ArcusResetSuccessful;
+            m_arcusResetOnVend.Checked = ((TestHardwareService) service).ArcusResetOnVend;
+            m_ArcusResetOnReturn.Checked = ((TestHardwareService) service).ArcusResetOnReturn;
 
             // The grid binds to the list the service holds now; if the service later replaces that
             // list, the grid shows it only after LoadValues runs again.
