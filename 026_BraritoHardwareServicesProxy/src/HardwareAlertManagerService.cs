@@ -63,7 +63,7 @@ namespace Brarito.HardwareServices.Proxy
 				// Line items come from the out list, while the returned list only decides whether
 				// the block is written.
 				var jobErrors = hardwareService.GetJobErrors(jobId, out error);
-				if (jobErrors.Count > 0)
+				if (jobErrors != null && jobErrors.Count > 0)
 				{
 					// Generate alert.
 					resultBuilder.Append("<p>The job ended in an Errored state; errors follow:</p>");
@@ -244,7 +244,8 @@ namespace Brarito.HardwareServices.Proxy
 				ReadOnlyCollection<IHardwareResult> jobResults;
 				hardwareService.GetProgramResults(jobId, out jobResults);
 
-				foreach (var res in jobResults) resultBuilder.Append(FormatJobResult(res));
+				if (jobResults != null)
+					foreach (var res in jobResults) resultBuilder.Append(FormatJobResult(res));
 			}
 
 			return resultBuilder.ToString();
