@@ -55,12 +55,15 @@ namespace Brarito.HardwareServices.Proxy
             // The server is queried only when a runnable return job is tracked locally, which
             // avoids a round trip in the common idle case. Jobs the server no longer reports are
             // pruned before the check.
-            if (this.RunableReturnJobs.Any())
+            bool anyRunable;
+            lock (this) { anyRunable = this.RunableReturnJobs.Any(); }
+            if (anyRunable)
             {
                 // Drop local jobs that no longer exist on the machine.
                 this.CleanActiveJobs();
             }
-            List<HAL.Client.HardwareJob> jobs = this.RunableReturnJobs.ToList();
+            List<HAL.Client.HardwareJob> jobs;
+            lock (this) { jobs = this.RunableReturnJobs.ToList(); }
             // The carousel only counts as idle when no runnable return job is tracked and no
             // immediate command is in flight; m_working is raised by ExecuteImmediate for the
             // duration of its background work.
@@ -127,7 +130,7 @@ namespace Brarito.HardwareServices.Proxy
 
         public void RemoveJobFromActiveJobList(string jobId)
         {
-            // The lock on this also covers Clear in Reset. Add in ConfigureJob does not take it.
+            // The lock on this also covers Clear in Reset and Add in ConfigureJob.
             lock (this)
             {
                 HAL.Client.HardwareJob deadJob = this.m_activeJobs.FirstOrDefault(x => x.ID == jobId);
@@ -1526,9 +1529,9 @@ namespace Brarito.HardwareServices.Proxy
         internal string ConfigureJob(HAL.Client.HardwareJob job, HardwareEventHandler eventHandler, HardwareStatusChangeHandler statusChangeHandler, ErrorList errors)
         {
             // The job is tracked before its handlers are attached, so a terminal status raised
-            // during Connect or Resume can still find and remove it. This Add runs without the
+            // during Connect or Resume can still find and remove it. This Add takes the same
             // lock that guards removal and Clear.
-            this.m_activeJobs.Add(job);
+            lock (this) { this.m_activeJobs.Add(job); }
 
             job.EventRaised += (HAL.Client.HardwareJob j, DateTime timeStamp, string message) =>
             {
