@@ -33,15 +33,15 @@ namespace Brarito.KioskDataServices.Proxy
             clientData = message.Data;
 
             var deserializer = JavaScriptConverterRegistry.Instance.GetSerializer();
-            // The body is decoded as ASCII, so any non-ASCII characters in the queued payload do
-            // not survive the round trip.
-            var source = deserializer.Deserialize<S>(Encoding.ASCII.GetString(message.Data));
+            // The body is decoded as UTF-8, so non-ASCII characters in the queued payload
+            // survive the round trip.
+            var source = deserializer.Deserialize<S>(Encoding.UTF8.GetString(message.Data));
             var destination = new D();
 
             CopyFields(destination, source);
 
             // Dates go out in ISO 8601 form because of serializerSettings.
-            message.Data = Encoding.ASCII.GetBytes(JsonConvert.SerializeObject(destination, serializerSettings));
+            message.Data = Encoding.UTF8.GetBytes(JsonConvert.SerializeObject(destination, serializerSettings));
         }
 
         private static void OnAfterMessageProcessed(IMessage message, object clientData)
