@@ -38,9 +38,10 @@ namespace Brarito.KioskEngine.API.Controllers.Configuration
                 var updateClientService = ServiceLocator.Instance.GetService<IUpdateClientService>();
                 if (updateClientService != null)
                 {
-                    // The returned object replaces the local response and may be null, which the
-                    // null check on the next step allows for.
-                    response = await updateClientService.Configuration.GetConfigurationChanges();
+                    // The returned object replaces the local response and may be null, in which
+                    // case an error response takes its place.
+                    response = await updateClientService.Configuration.GetConfigurationChanges()
+                        ?? new GetConfigurationChangesResponse { StatusCode = HttpStatusCode.InternalServerError };
                 }
                 else
                 {
