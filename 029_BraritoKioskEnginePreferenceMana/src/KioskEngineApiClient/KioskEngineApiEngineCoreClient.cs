@@ -68,9 +68,9 @@ namespace Brarito.KioskEngine.PreferenceManager.KioskEngineApiClient
     public static async System.Threading.Tasks.Task<APIResponse<MachineSettingValueResponse>> SetMachineSettingValue(string settingPath, string settingName, string value)
     {
       var httpService = ServiceLocator.Instance.GetService<IHttpService>();
-      // The new value travels in the query string of a POST with no body, unescaped, so values
-      // containing reserved URL characters arrive altered.
-      var message = httpService.GenerateRequest(KioskEngineApiBaseUrl, $"{_apiPath}/machinesettingvalue?settingPath={settingPath}&settingName={settingName}&value={value}", null, System.Net.Http.HttpMethod.Post, null);
+      // The new value travels in the query string of a POST with no body, escaped so that
+      // values containing reserved URL characters arrive intact.
+      var message = httpService.GenerateRequest(KioskEngineApiBaseUrl, $"{_apiPath}/machinesettingvalue?settingPath={settingPath}&settingName={settingName}&value={Uri.EscapeDataString(value ?? string.Empty)}", null, System.Net.Http.HttpMethod.Post, null);
       return await httpService.SendRequestAsync<MachineSettingValueResponse>(message);
     }
 
@@ -104,9 +104,9 @@ namespace Brarito.KioskEngine.PreferenceManager.KioskEngineApiClient
     public static async System.Threading.Tasks.Task<APIResponse<ApplicationStateValueResponse>> SetApplicationStateValue(string settingName, string value)
     {
       var httpService = ServiceLocator.Instance.GetService<IHttpService>();
-      // As with machine settings, name and value are sent unescaped in the query string of a
-      // bodiless POST.
-      var message = httpService.GenerateRequest(KioskEngineApiBaseUrl, $"{_apiPath}/applicationstatevalue?settingName={settingName}&value={value}", null, System.Net.Http.HttpMethod.Post, null);
+      // As with machine settings, the name is sent unescaped and the value escaped in the query
+      // string of a bodiless POST.
+      var message = httpService.GenerateRequest(KioskEngineApiBaseUrl, $"{_apiPath}/applicationstatevalue?settingName={settingName}&value={Uri.EscapeDataString(value ?? string.Empty)}", null, System.Net.Http.HttpMethod.Post, null);
       return await httpService.SendRequestAsync<ApplicationStateValueResponse>(message);
     }
 
