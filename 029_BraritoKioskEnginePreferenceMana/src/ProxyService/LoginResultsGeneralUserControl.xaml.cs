@@ -793,6 +793,12 @@ namespace Brarito.KioskEngine.PreferenceManager.ProxyService
         /// </summary>
         private bool PopulateComboBoxes()
         {
+            // The lists are filled once; a later load reuses them.
+            if (_responseItems.Count > 0)
+            {
+                return true;
+            }
+
             KioskLoginResponseErrors[] kioskLoginResponseErrors = (KioskLoginResponseErrors[])Enum.GetValues(typeof(KioskLoginResponseErrors));
 
             foreach (KioskLoginResponseErrors value in kioskLoginResponseErrors)
