@@ -2,6 +2,7 @@ namespace Brarito.KioskEngine.PreferenceManager.ProxyService
 {
     using System;
     using System.Collections.Generic;
+    using System.Globalization;
     using System.Threading;
     using System.Threading.Tasks;
     using System.Windows.Controls;
@@ -216,7 +217,7 @@ namespace Brarito.KioskEngine.PreferenceManager.ProxyService
                 // "03/05/2024".
                 if (DateTime.TryParse(_model.BraritoPlusSubscriptionEndDate, out endDate))
                 {
-                    endDateAsStr = endDate.ToString("MM/dd/yyyy");
+                    endDateAsStr = endDate.ToString("MM/dd/yyyy", CultureInfo.InvariantCulture);
                 }
                 await _testDataUtility.WriteKCSTestDataProperty("Login.BraritoPlusSubscriptionEndDate", endDateAsStr);
                 // Written as bool.ToString(), i.e. "True" or "False".
