@@ -177,6 +177,11 @@ namespace Brarito.KioskEngine.PreferenceManager.ProxyService
 
         private bool PopulateComboBoxes()
         {
+            if (_accrualErrorItems.Count > 0 || _redemptionErrorItems.Count > 0)
+            {
+                return true;
+            }
+
             foreach (var value in Enum.GetValues(typeof(EstimateAccrualErrors)))
             {
                 var enumType = typeof(EstimateAccrualErrors);
