@@ -159,6 +159,9 @@ namespace Brarito.KioskEngine.PreferenceManager.ProxyService
         #region Form/Settings
         private bool PopulateComboBoxes()
         {
+            _updateAccountErrorItems.Clear();
+            UpdateAccountErrorComboBox.Items.Clear();
+
             foreach (UpdateAccountResponseErrors error in Enum.GetValues(typeof(UpdateAccountResponseErrors)))
             {
                 var enumType = typeof(UpdateAccountResponseErrors);
