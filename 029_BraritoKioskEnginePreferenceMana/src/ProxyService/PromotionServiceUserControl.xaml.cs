@@ -107,16 +107,22 @@ namespace Brarito.KioskEngine.PreferenceManager.ProxyService
         private bool PopulateComboBoxes()
         {
 
-            // Items are added and never cleared, so each call adds every enum value to the combo
-            // box once more.
-            foreach (PromotionIntentCode promotionIntentCode in Enum.GetValues(typeof(PromotionIntentCode)))
+            // Items are added only while a combo box is still empty, so each enum value appears
+            // once however many times this is called.
+            if (PromotionIntentCodeComboBox.Items.Count == 0)
             {
-                PromotionIntentCodeComboBox.Items.Add(promotionIntentCode);
+                foreach (PromotionIntentCode promotionIntentCode in Enum.GetValues(typeof(PromotionIntentCode)))
+                {
+                    PromotionIntentCodeComboBox.Items.Add(promotionIntentCode);
+                }
             }
 
-            foreach (PromotionValidationResponse promotionValidationResponse in Enum.GetValues(typeof(PromotionValidationResponse)))
+            if (PromotionValidationResponseComboBox.Items.Count == 0)
             {
-                PromotionValidationResponseComboBox.Items.Add(promotionValidationResponse);
+                foreach (PromotionValidationResponse promotionValidationResponse in Enum.GetValues(typeof(PromotionValidationResponse)))
+                {
+                    PromotionValidationResponseComboBox.Items.Add(promotionValidationResponse);
+                }
             }
 
             // This always returns true, so the read below always runs.
