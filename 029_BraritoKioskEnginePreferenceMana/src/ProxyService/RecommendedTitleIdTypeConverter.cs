@@ -20,6 +20,11 @@ namespace Brarito.KioskEngine.PreferenceManager.ProxyService
 
         public object ConvertBack(object value, Type targetType, object parameter, CultureInfo culture)
         {
+            if (false.Equals(value))
+            {
+                return Binding.DoNothing;
+            }
+
             return Enum.Parse(targetType, (string)parameter);
         }
     }
