@@ -214,9 +214,8 @@ namespace Brarito.KioskEngine.PreferenceManager.TransactionService
                     () =>
                     {
                         // When the property cannot be read the page shows communication failure as
-                        // on, while a stored null or false reads as off; saving then writes True
-                        // unless the tester clears it.
-                        _model.SimulateCommunicationFailure = true;
+                        // off, as a stored null or false also reads.
+                        _model.SimulateCommunicationFailure = false;
                     }));
 
             _testDataReadPropertyItems.Add(
