@@ -308,6 +308,11 @@ namespace Brarito.KioskEngine.PreferenceManager.UpdateClientService
 
         private async void AddTitleButton_Click(object sender, RoutedEventArgs e)
         {
+            if (this._reservationRequest == null)
+            {
+                return;
+            }
+
             var restResponse = await KioskEngineApiClient.KioskEngineApiReservationClient.GetReservableTitles();
 
             var displayableReservableTitles = new List<DisplayReservableTitle>();
