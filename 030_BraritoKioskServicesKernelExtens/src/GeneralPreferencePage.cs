@@ -77,6 +77,7 @@ namespace Brarito.KioskServices.KernelExtension
 			m_standAloneModeCheckBox.Checked = m_storeServices.IsStandAlone;
 			m_kioskServicesTimeoutTextBox.Text = KioskServicesProxy.Instance.Timeout.ToString();
 			m_runInitialSyncCheckBox.Checked = m_storeServices.RunInitialSync;
+			m_syncTypeComboBox.Enabled = m_runInitialSyncCheckBox.Checked;
 			m_restfulCallCheckBox.Checked = (KioskServicesProxy.Instance.Protocol == KioskServicesProtocol.RESTful);
 			// FindStringExact gives -1 when the stored type is not in the list. The page then
 			// shows the first item, but that fallback is not stored, since the handlers are still
