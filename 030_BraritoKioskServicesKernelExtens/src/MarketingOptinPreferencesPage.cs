@@ -150,7 +150,7 @@ namespace Brarito.KioskServices.KernelExtension
                 {
                     // The whole result is shown as JSON so every field can be checked.
                     int num = (int)MessageBox.Show(emailConfirmResult.ToJson(), "Result", MessageBoxButtons.OK);
-                    this.emailConfSend.Enabled = true;
+                    this.BeginInvoke((Action)(() => this.emailConfSend.Enabled = true));
                 }));
             }));
         }
