@@ -86,8 +86,9 @@ namespace Brarito.KioskServices.KernelExtension
         private void OnLiveCallChanged(object sender, EventArgs e)
         {
             PersonalizationServicesProxySimulator instance = PersonalizationServicesProxySimulator.Instance;
-            if (instance != null)
-                instance.LiveCall = cb_LiveCall.Checked;
+            if (instance == null)
+                return;
+            instance.LiveCall = cb_LiveCall.Checked;
 
             // The registration is replaced on every toggle, so IPersonalizationServices resolves
             // to the live proxy while the box is checked and to the simulator otherwise.
