@@ -60,6 +60,9 @@ namespace Brarito.KioskServices.KernelExtension
             
             PersonalizationServicesProxySimulator proxySim = PersonalizationServicesProxySimulator.Instance;
             
+            if (proxySim == null)
+                return;
+
             // Profile number, email and phone come from the simulator; only the PIN and the two
             // opt-ins come from this page.
             updateService.UpdateAccount(proxySim.CustomerProfileNumber.Trim(), proxySim.LoginEmail.Trim(), proxySim.MobilePhoneNumber.Trim(), securePin, this.cbPunchCardOptIn.Checked, this.cbTextClubOptIn.Checked, updateCallback, false, AccountSourceType.Service);        
