@@ -404,10 +404,12 @@ namespace Brarito.KioskServices.Proxy
                 UserName = userName
               });
               HealthServicesProxy.Instance.UpdateOnlineStatus(dictionary);
-              remoteServiceResult.Properties["response"] = AuthenticationResponse.Success.ToString();
               remoteServiceResult.Properties["is_online"] = !dictionary.ContainsKey("ExceptionRaised");
               remoteServiceResult.Success = dictionary.ContainsKey("Success") && 
                 (bool)dictionary["Success"];
+              remoteServiceResult.Properties["response"] = remoteServiceResult.Success
+                ? AuthenticationResponse.Success.ToString()
+                : AuthenticationResponse.Error.ToString();
               if (dictionary.ContainsKey("ServerName"))
               {
                 remoteServiceResult.Properties["server_name"] = dictionary["ServerName"];
