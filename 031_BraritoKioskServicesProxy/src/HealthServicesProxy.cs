@@ -547,6 +547,10 @@ namespace Brarito.KioskServices.Proxy
                     // calls.
                     Ping(setting.GetValue<string>("Store", "ID"));
                 }
+                catch (Exception ex)
+                {
+                    LogHelper.Instance.Log("An unhandled exception was raised in the HealthServicesProxy ping timer.", ex);
+                }
                 finally
                 {
                     // Period is re-read on each tick, so a changed setting takes effect after the
