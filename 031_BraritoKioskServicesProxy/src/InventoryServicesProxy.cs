@@ -161,6 +161,10 @@ namespace Brarito.KioskServices.Proxy
                 catch (Exception ex)
                 {
                     LogHelper.Instance.Log("An unhandled exception was raised in InventoryServicesProxy.KioskServicesReturn.", ex);
+                    errors2 = new ErrorList
+                    {
+                        Error.NewError("Q999", ex.Message, ex)
+                    };
                 }
                 finally
                 {
