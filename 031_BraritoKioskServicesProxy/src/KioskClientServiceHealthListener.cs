@@ -69,9 +69,9 @@ namespace Brarito.KioskServices.Proxy
       {
         ThreadPool.QueueUserWorkItem(async o =>
         {
-          // This stays null in test mode and when an exception is thrown, so in both cases the
-          // callback below reports Success = true.
+          // This stays null in test mode, so the callback below reports Success = true.
           ErrorList errors = null;
+          bool failed = false;
           try
           {
             WorkingIncrement();
@@ -109,6 +109,7 @@ namespace Brarito.KioskServices.Proxy
           catch (Exception e)
           {
             LogHelper.Instance.Log("An unhandled exception was raised in KioskClientServicesHealthListener.SendAlert.", e);
+            failed = true;
           }
           finally
           {
@@ -137,6 +138,10 @@ namespace Brarito.KioskServices.Proxy
                     // Success is cleared only when ContainsError finds an error among the copied
                     // entries. A list holding only non-error entries keeps Success = true.
                     result.Success = !result.Errors.ContainsError();
+                  }
+                  if (failed)
+                  {
+                    result.Success = false;
                   }
                   callbackService.EnqueueCallback(new RemoteServiceCallbackEntry
                   {
@@ -170,6 +175,7 @@ namespace Brarito.KioskServices.Proxy
           WorkingIncrement();
           // This is null unless the service answered with Success = false.
           ErrorList errors = null;
+          bool failed = false;
           try
           {
             if (Caller.LiveCall)
@@ -204,6 +210,7 @@ namespace Brarito.KioskServices.Proxy
           catch (Exception e)
           {
             LogHelper.Instance.Log("An unhandled exception was raised in KioskClientServiceHealthListener.SendAuditEvent.", e);
+            failed = true;
           }
           finally
           {
@@ -221,6 +228,10 @@ namespace Brarito.KioskServices.Proxy
                     // entry with AddError.
                     result.Errors.AddRange(errors);
                     result.Success = !result.Errors.ContainsError();
+                  }
+                  if (failed)
+                  {
+                    result.Success = false;
                   }
                   callbackService.EnqueueCallback(new RemoteServiceCallbackEntry
                   {
@@ -296,6 +307,7 @@ namespace Brarito.KioskServices.Proxy
         ThreadPool.QueueUserWorkItem(async o =>
         {
           ErrorList errors = null;
+          bool failed = false;
           try
           {
             WorkingIncrement();
@@ -334,6 +346,7 @@ namespace Brarito.KioskServices.Proxy
           catch (Exception exception)
           {
             LogHelper.Instance.Log("An unhandled exception was raised in KioskServicesHealthListener.SendKioskFunctionCheck!", exception);
+            failed = true;
           }
           finally
           {
@@ -352,6 +365,10 @@ namespace Brarito.KioskServices.Proxy
                     result.Success = !result.Errors.ContainsError();
                   }
 
+                  if (failed)
+                  {
+                    result.Success = false;
+                  }
                   callbackService.EnqueueCallback(new RemoteServiceCallbackEntry
                   {
                     Callback = callback,
