@@ -236,6 +236,7 @@ namespace Brarito.KioskServices.Proxy
                     o =>
                     {
                         ErrorList errorList = null;
+                        var sendFailed = false;
                         try
                         {
                             // The WorkingIncrement here is matched by the WorkingDecrement in the
@@ -262,7 +263,7 @@ namespace Brarito.KioskServices.Proxy
 
                                 // With skipQueue, the alert is sent at once and any error ends up
                                 // in the catch. errorList stays null in that case, so the callback
-                                // always reports success.
+                                // reports success unless the send throws.
                                 if (skipQueue)
                                 {
                                     KioskServicesProxy.Instance.ExecuteMessage(remoteMessagePayload);
@@ -285,6 +286,7 @@ namespace Brarito.KioskServices.Proxy
                         catch (Exception exception)
                         {
                             LogHelper.Instance.Log("An unhandled exception was raised in KioskServicesHealthListener.SendAlert.", exception);
+                            sendFailed = true;
                         }
                         finally
                         {
@@ -297,10 +299,10 @@ namespace Brarito.KioskServices.Proxy
                                 var dotNetCallbackTarget = ServiceLocator.Instance.GetService<ICallbackService>();
                                 if (callback != null && dotNetCallbackTarget != null)
                                 {
-                                    // Success starts as true and turns false only when the queue
-                                    // returns an ErrorList that contains an error. An exception
-                                    // caught above still leaves Success true.
-                                    var remoteServiceResult = new RemoteServiceResult { Success = true };
+                                    // Success starts as false when an exception was caught above,
+                                    // otherwise true, and turns false when the queue returns an
+                                    // ErrorList that contains an error.
+                                    var remoteServiceResult = new RemoteServiceResult { Success = !sendFailed };
                                     if (errorList != null)
                                     {
                                         remoteServiceResult.Errors.AddRange(errorList);
