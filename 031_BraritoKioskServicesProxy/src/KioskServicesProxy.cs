@@ -137,7 +137,7 @@ namespace Brarito.KioskServices.Proxy
                     if (!string.IsNullOrEmpty(responseString))
                     {
                         // Fire off communication activity event.
-                        CommunicationActivity?.BeginInvoke(true, EventArgs.Empty, null, null);
+                        foreach (EventHandler handler in CommunicationActivity?.GetInvocationList() ?? new Delegate[0]) handler.BeginInvoke(true, EventArgs.Empty, null, null);
                         return responseString.ToDictionary();
                     }
 
@@ -162,7 +162,7 @@ namespace Brarito.KioskServices.Proxy
                         // Communcation activity with KioskServices failed. We never received
                         // a response from the server at all - this is the state we need to capture.
                         // This covers timeout, name resolution failure, etc.
-                        CommunicationActivity?.BeginInvoke(false, EventArgs.Empty, null, null);
+                        foreach (EventHandler handler in CommunicationActivity?.GetInvocationList() ?? new Delegate[0]) handler.BeginInvoke(false, EventArgs.Empty, null, null);
                     }
 
                     return returnDict;
