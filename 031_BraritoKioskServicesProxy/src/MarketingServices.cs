@@ -80,6 +80,9 @@ namespace Brarito.KioskServices.Proxy
 				catch (Exception ex)
 				{
 					LogHelper.Instance.Log("An unhandled exception was raised in PromotionServices.KioskOptIn.", ex);
+					errors = new ErrorList() {
+						Error.NewError("Exception", "Opt-in call failed", ex.Message),
+					};
 				}
 				finally
 				{
