@@ -190,6 +190,7 @@ namespace Brarito.KioskServices.Proxy
             ThreadPool.QueueUserWorkItem(async delegate
             {
                 ErrorList errorList = null;
+                bool handOffFailed = false;
                 try
                 {
                     Interlocked.Increment(ref m_working);
@@ -230,9 +231,10 @@ namespace Brarito.KioskServices.Proxy
                 }
                 catch (System.Exception e)
                 {
-                    // After an exception errorList stays null, so the callback still reports
-                    // Success = true.
+                    // After an exception errorList stays null and the callback reports
+                    // Success = false.
                     LogHelper.Instance.Log("An unhandled exception was raised in PersonalizationServicesProxy.QueueAccountUpdate.", e);
+                    handOffFailed = true;
                 }
                 finally
                 {
@@ -245,7 +247,7 @@ namespace Brarito.KioskServices.Proxy
                         {
                             RemoteServiceResult remoteServiceResult = new RemoteServiceResult
                             {
-                                Success = true
+                                Success = !handOffFailed
                             };
                             if (errorList != null)
                             {
