@@ -258,9 +258,8 @@ namespace Brarito.Rental.Services.Analytics
         }
 
         /// <summary>
-        /// A null session falls back to CurrentSession. The properties are written through
-        /// AddSessionProperty, which always targets CurrentSession, not the session that was passed
-        /// in.
+        /// A null session falls back to CurrentSession. The properties are written to the resolved
+        /// session, which is the one returned.
         /// </summary>
         public IAnalyticsSession AddAuthTransactionInfo(IAnalyticsSession session, string customerProfileNumber, string accountNumber, string transactionId)
         {
@@ -271,11 +270,11 @@ namespace Brarito.Rental.Services.Analytics
                 // Blank or whitespace values are skipped, so earlier values are not overwritten
                 // with empty text.
                 if (!string.IsNullOrWhiteSpace(customerProfileNumber))
-                    this.AddSessionProperty("CustomerProfileNumber", (object)customerProfileNumber);
+                    session.AddProperty("CustomerProfileNumber", (object)customerProfileNumber);
                 if (!string.IsNullOrWhiteSpace(accountNumber))
-                    this.AddSessionProperty("AccountNumber", (object)accountNumber);
+                    session.AddProperty("AccountNumber", (object)accountNumber);
                 if (!string.IsNullOrWhiteSpace(transactionId))
-                    this.AddSessionProperty("TransactionId", (object)transactionId);
+                    session.AddProperty("TransactionId", (object)transactionId);
             }
             return session;
         }
