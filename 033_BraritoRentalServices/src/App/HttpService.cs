@@ -59,7 +59,7 @@ namespace Brarito.Rental.Services.App
 		{
 			using (var genRequest = GenerateRequest(baseUrl, endpoint, requestObject, method, headers, isForm))
 			{
-				return await SendRequestAsync<T>(genRequest, timeout, callerMethod, callerLocation, requestObject, logRequest, logResponse);
+				return await SendRequestAsync<T>(genRequest, timeout, callerMethod, callerLocation, originalRequestObject ?? requestObject, logRequest, logResponse);
 			}
 		}
 
