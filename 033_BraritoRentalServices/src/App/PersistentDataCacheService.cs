@@ -96,6 +96,8 @@ namespace Brarito.Rental.Services.App
                     File.Delete(filePath);
                 }
 
+                _cache.Remove(fileName);
+
                 return true;
             }
             catch (Exception e)
