@@ -79,6 +79,9 @@ namespace Brarito.Rental.Services
             {
                 WebRequest webRequest = WebRequest.Create(uri);
                 webRequest.Method = method;
+                // Set before the body is written, so it limits GetRequestStream as well as
+                // GetResponse.
+                webRequest.Timeout = timeout;
                 if (requestPayload == null)
                 {
                     // A body-less request is sent with Content-Length 0.
@@ -94,9 +97,6 @@ namespace Brarito.Rental.Services
                     requestStream.Close();
                 }
 
-                // This is set after the body has already been written, so it limits GetResponse
-                // but not GetRequestStream.
-                webRequest.Timeout = timeout;
                 using (WebResponse response = webRequest.GetResponse())
                 {
                     using (StreamReader streamReader = new StreamReader(response.GetResponseStream()))
@@ -164,9 +164,11 @@ namespace Brarito.Rental.Services
                 Task<WebResponse> webRequestTask = request.GetResponseAsync();
                 using (CancellationTokenSource timeoutCancellationTokenSource = new CancellationTokenSource())
                 {
-                    // If the delay wins, the request is left running and its result is discarded.
+                    // If the delay wins, the request is aborted and any late response is disposed.
                     if (await Task.WhenAny(webRequestTask, Task.Delay(timeout, timeoutCancellationTokenSource.Token)).ConfigureAwait(continueOnCapturedContext: false) != webRequestTask)
                     {
+                        request.Abort();
+                        _ = webRequestTask.ContinueWith(t => t.Result.Dispose(), TaskContinuationOptions.OnlyOnRanToCompletion);
                         LogHelper.Instance.Log($"Error in ExecuteGetWebRequest. Uri: {uri}  Request timed out with timeout of {timeout}");
                         result.StatusCode = HttpStatusCode.InternalServerError;
                     }
