@@ -116,14 +116,13 @@ namespace Brarito.Rental.Services
                                     Action<Action, Action> showMessagePopupView = MessagePopupViewController.ShowMessagePopupViewCardNotRecognized;
                                     // Technical fallback takes priority over the specific error
                                     // checks below. A null trackData defaults to false here, and
-                                    // then HasErrors on the next branch is called on null and
-                                    // throws, which the catch below logs.
+                                    // then keeps the generic "card not recognized" popup.
                                     if (trackData?.NextCardReadIsInTechnicalFallback ?? false)
                                     {
                                         cardRead.Action = "technical_fallback";
                                         showMessagePopupView = MessagePopupViewController.ShowMessagePopupViewCardNotRecognizedTechnicalFallback;
                                     }
-                                    else if (trackData.HasErrors())
+                                    else if (trackData != null && trackData.HasErrors())
                                     {
                                         // Only the first matching error sets the popup. Data that
                                         // is invalid with no recognised error keeps the generic
