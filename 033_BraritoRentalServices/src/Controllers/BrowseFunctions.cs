@@ -539,10 +539,9 @@ namespace Brarito.Rental.Services.Controllers
             ServiceLocator.Instance.GetService<IViewService>()?.GoBackSafe("Message view Timed out.");
           }), (Action) (() =>
           {
-            // This sets the 4K flag, not _multiDiscWarningShown, which was set before the popup
-            // opened. After accepting here, the 4K popup will not show for this add or for later
-            // adds in the session, because BrowseState is not reset by AddProductToCart.
-            BrowseFunctions.BrowseState._4kWarningShown = true;
+            // This sets _multiDiscWarningShown, which was already set before the popup opened, so
+            // the re-entry below passes this check and the 4K check still runs as usual.
+            BrowseFunctions._multiDiscWarningShown = true;
             BrowseFunctions.AnalyticsService?.AddButtonPressEvent("BrowseFunctionsOkay", (string) null);
             ServiceLocator.Instance.GetService<IViewService>()?.GoBackSafe("multi_disc_message_view:continue", BrowseFunctions.BrowseState.ProductAddedFromCarousel ? true : false);
             BrowseFunctions.AddProductToCartIfUserApprovesWarnings(addProductToCartParameters);
