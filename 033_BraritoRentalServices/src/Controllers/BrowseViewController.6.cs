@@ -275,9 +275,9 @@ namespace Brarito.Rental.Services.Controllers
               displayProductModel.BannerVisibility = displayProductModel.Banner == null ? Visibility.Collapsed : Visibility.Visible;
               if (flag && displayProductModel.Banner != null)
                 displayProductModel.BannerText = Resources.ResourceManager.GetString(displayProductModel.Banner.TextResourceName);
-              else if (product1 is MDVProduct)
+              else if (product1 is MDVProduct && displayProductModel.Banner != null)
                 displayProductModel.BannerText = string.Format("{1} {0}", Resources.ResourceManager.GetString(displayProductModel.Banner.TextResourceName), (object) ((MDVProduct) product1).TitleProducts.Count);
-              else if (cartSubscriptionItem != null)
+              else if (cartSubscriptionItem != null && displayProductModel.Banner != null)
                 displayProductModel.BannerText = Resources.ResourceManager.GetString(displayProductModel.Banner.TextResourceName);
               else
                 displayProductModel.BannerText = (string) null;
