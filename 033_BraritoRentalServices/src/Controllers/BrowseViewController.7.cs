@@ -81,9 +81,9 @@ namespace Brarito.Rental.Services.Controllers
 
         private static string GetAlphaGroupCharacter(ITitleProduct browseItem)
         {
-            // An empty SortName would throw on [0]. A null product or a null SortName falls into
+            // A null product or a null or empty SortName falls into
             // the "#" group, as does any first character outside A-Z, such as a digit.
-            var alpha = browseItem != null && browseItem.SortName != null ? browseItem.SortName.ToUpper()[0] : ' ';
+            var alpha = browseItem != null && !string.IsNullOrEmpty(browseItem.SortName) ? browseItem.SortName.ToUpper()[0] : ' ';
             var group = "#";
             if (alpha >= 'A' && alpha <= 'Z')
                 group = alpha.ToString();
