@@ -654,7 +654,7 @@ namespace Brarito.Rental.Services.Controllers
                     {
                         speechPart.Events.Add(new MapKeyPressToAction()
                         {
-                            KeyCode = "2",
+                            KeyCode = keyCodeNumber.ToString(),
                             Action = () =>
                             {
                                 browseViewModel?.BrowseFilterBarModel.ProcessOnPriceRangeFilterButtonClicked();
@@ -663,7 +663,7 @@ namespace Brarito.Rental.Services.Controllers
                             }
                         });
 
-                        speechPart.Texts.Add(new TextPart() { Text = $"To filter by price range press 2." });
+                        speechPart.Texts.Add(new TextPart() { Text = $"To filter by price range press {keyCodeNumber}." });
 
                         keyCodeNumber++;
                     }
