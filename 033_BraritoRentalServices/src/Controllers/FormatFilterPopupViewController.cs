@@ -48,6 +48,7 @@ namespace Brarito.Rental.Services.Controllers
 
 				//Width
 				int buttonCount = 0;
+				viewModel.ButtonData.Clear();
 
 				Style buttonStyle = WPFFunctions.GetStyle(view, "button_light_large_primary_style");
 
@@ -154,10 +155,9 @@ private static bool IsDigitalCodeButtonEnabled
 		}
 		private static void ProcessButtonClick(TitleType filterType, string analysisText)
 		{
-			// In ADA mode a cancel press (TitleType.Unknown) falls through to the else branch, so
-			// it is logged as "Unknown" and resets browsing to an Unknown title type and sort
-			// instead of leaving browse state untouched.
-			if (!IsADAMode && filterType == TitleType.Unknown)
+			// A cancel press (TitleType.Unknown) is logged as "Cancel" and leaves browse state
+			// untouched.
+			if (filterType == TitleType.Unknown)
 			{
 				AnalyticsService?.AddButtonPressEvent("FormatFilterPopupFilter", "Cancel");
 			}
