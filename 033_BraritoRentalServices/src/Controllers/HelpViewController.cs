@@ -23,6 +23,8 @@ namespace Brarito.Rental.Services.Controllers
   public class HelpViewController : BaseViewController
   {
     private const string LoyaltyTimeoutTimerName = "loyalty_help_view_timer";
+    private static Action lastGoBackAction;
+    private static Action lastBraritoLogoAction;
 
     /// <summary>
     /// Opens help at whatever document the session already holds; it does not reset the page. The
@@ -258,7 +260,7 @@ namespace Brarito.Rental.Services.Controllers
 
     /// <summary>
     /// Runs each time the view is shown. It reuses the existing view model when there is one, so
-    /// the += subscriptions below add another handler on every call.
+    /// most += subscriptions below add another handler on every call.
     /// </summary>
     public static void ConfigureHelpView(HelpViewControllerParameters parameters)
     {
@@ -301,8 +303,12 @@ namespace Brarito.Rental.Services.Controllers
         dataContext.ShowContactText = dataContext.CurrentHelpDocument == HelpDocuments.FAQs || dataContext.CurrentHelpDocument == HelpDocuments.MobileFAQs;
         AnalyticsService?.AddButtonPressEvent("HelpSelectDocument", info.AnalyticsButtonName);
       });
+      dataContext.OnGoBack -= lastGoBackAction;
       dataContext.OnGoBack += parameters.GoBackAction;
+      lastGoBackAction = parameters.GoBackAction;
+      dataContext.OnBraritoLogoCommand -= lastBraritoLogoAction;
       dataContext.OnBraritoLogoCommand += parameters.ClickBraritoLogoAction;
+      lastBraritoLogoAction = parameters.ClickBraritoLogoAction;
       dataContext.OnHelpPaddleButtonPressed += (HelpViewModel.HelpPaddleButtonPressed) (source =>
       {
         // Any source other than "Left" counts as a forward page change. The context looks like
