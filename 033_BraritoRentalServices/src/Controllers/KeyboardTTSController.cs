@@ -610,7 +610,7 @@ namespace Brarito.Rental.Services.Controllers
                                 speechPart.Texts.Add(new TextPart { Text = "For the at sign character, press the PLUS key." });
                                 speechPart.Texts.Add(new TextPart { Text = "For the dot character, press PLUS twice." });
                                 speechPart.Texts.Add(new TextPart { Text = "For the underscore character, press the PLUS twice, then 0." });
-                                speechPart.Texts.Add(new TextPart { Text = "Pressing clear, clears the {{keyboardLogic.TitleText}} field entirely." });
+                                speechPart.Texts.Add(new TextPart { Text = string.Format("Pressing clear, clears the {0} field entirely.", keyboardLogic.Model.TitleText) });
                             }
 
                             speechPart.Texts.Add(new TextPart { Text = "For the hyphen character, press PLUS twice, then MINUS." });
