@@ -190,8 +190,9 @@ namespace Brarito.Rental.Services.Controllers
                 speechPart.Texts.Add(new TextPart { Text = $"Your cart has {pointsCartCount} title{(pointsCartCount != 1 ? "s" : "")}." });
 
                 var count = 0;
-                // This loop throws when DisplayProductModels is null, even though the count above
-                // treats null as zero.
+                // The loop is skipped when DisplayProductModels is null, matching the count above,
+                // which treats null as zero.
+                if (displayProductModels != null)
                 foreach (var displayModel in displayProductModels)
                 {
                     // Spoken item numbers start at 1, while the index passed to UpdatePointsInfo
