@@ -49,6 +49,16 @@ namespace Brarito.Rental.Services.Controllers
                 {
                     PointsModel = pointsInfo.PointsModel;
                     PointsLogic = pointsInfo.PointsLogic;
+                    PointsModel.EntryShoppingProductIds.Clear();
+                    var entryItems = RentalShoppingCartService?.CurrentRentalShoppingCart?.TitleItems;
+                    if (entryItems != null)
+                    {
+                        foreach (var entryItem in entryItems)
+                        {
+                            if (entryItem.LoyaltyPointsRecord != null && entryItem.LoyaltyPointsRecord.ToBeRedeemed)
+                                PointsModel.EntryShoppingProductIds.Add(entryItem.ProductId);
+                        }
+                    }
                 }
                 else
                 {
@@ -281,8 +291,7 @@ namespace Brarito.Rental.Services.Controllers
             }
         }
         /// <summary>
-        /// Only the selected items are marked; unselected ones keep the flag cleared when the view
-        /// was built.
+        /// Selected items are marked; every other item with a record is unmarked.
         /// </summary>
         private static void ProcessContinueAction()
         {
@@ -291,11 +300,10 @@ namespace Brarito.Rental.Services.Controllers
             var cartItems = RentalShoppingCartService?.CurrentRentalShoppingCart.TitleItems;
             if ((cartItems != null) && (pointsModel != null))
             {
-                foreach (var selectedProductId in pointsModel.SelectedProductIds)
+                foreach (var rentalShoppingCartItem in cartItems)
                 {
-                    var rentalShoppingCartItem = cartItems.FirstOrDefault(x => x.ProductId == selectedProductId);
-                    if ((rentalShoppingCartItem != null) && (rentalShoppingCartItem.LoyaltyPointsRecord != null))
-                        rentalShoppingCartItem.LoyaltyPointsRecord.ToBeRedeemed = true;
+                    if (rentalShoppingCartItem.LoyaltyPointsRecord != null)
+                        rentalShoppingCartItem.LoyaltyPointsRecord.ToBeRedeemed = pointsModel.SelectedProductIds.Contains(rentalShoppingCartItem.ProductId);
                 }
             }
 
