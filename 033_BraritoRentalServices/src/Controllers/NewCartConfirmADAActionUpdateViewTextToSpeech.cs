@@ -120,9 +120,9 @@ namespace Brarito.Rental.Services.Controllers
                     foreach (DisplayCheckoutProductModel displayProductModel in viewModel.DisplayProductModels)
                     {
                         checkoutProductModelIndex += 1;
-                        // An item with a null OfferActionModel falls into the else branch, which
-                        // then reads its TextLine1.
-                        if (displayProductModel.OfferActionModel != null &&
+                        // An item with a null OfferActionModel has no key bound, so it is read as
+                        // not qualifying.
+                        if (displayProductModel.OfferActionModel == null ||
                             displayProductModel.OfferActionModel.ButtonVisibility != System.Windows.Visibility.Visible)
                         {
                             // this item should not be looked at or acted upon.
