@@ -67,6 +67,7 @@ namespace Brarito.Rental.Services.Controllers {
                     var buttonIndex = 1;
                     // Keys are numbered from 1 in button order; with buttons A, B, C the keys are
                     // "1", "2", "3". Keys only reach single digits up to nine buttons.
+                    if (viewModel.ButtonData != null)
                     foreach(var button in viewModel.ButtonData)
                     {
                         speechPart.Events.Add(
