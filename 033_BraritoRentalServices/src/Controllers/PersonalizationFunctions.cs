@@ -150,8 +150,8 @@ namespace Brarito.Rental.Services.Controllers
       Action<LoginType, ILoginResult> afterLoginAction)
     {
       // The order of these branches matters. Success and AccountCreationIncomplete are handled
-      // first, and only then LoyaltyIsDown. The later branches read loginResult without a null
-      // check, so a null result would fail there.
+      // first, and only then LoyaltyIsDown. A null result falls through to the error branch at
+      // the end.
       if (null != loginResult && (loginResult.Success || KioskLoginResponseErrors.AccountCreationIncomplete == loginResult.KioskLoginResponseError))
       {
         OrchestrationService.ViewGoBackSafe("Login process finished - pop keyboard / phone view");
@@ -174,7 +174,7 @@ namespace Brarito.Rental.Services.Controllers
           afterLoginAction?.Invoke(loginType, loginResult);
         }
       }
-      else if (loginResult.KioskLoginResponseError == KioskLoginResponseErrors.LoyaltyIsDown)
+      else if (null != loginResult && loginResult.KioskLoginResponseError == KioskLoginResponseErrors.LoyaltyIsDown)
       {
         // When loyalty is down the login still counts, so the returned session is stored here
         // before the notice. ProcessLoginResult stores it only for success or
@@ -200,7 +200,7 @@ namespace Brarito.Rental.Services.Controllers
             var phoneAndPinInfo = viewFrameInstance.Parameter as PhoneAndPinInfo;
             if (null != phoneAndPinInfo?.PhoneAndPinViewModel)
             {
-              phoneAndPinInfo.PhoneAndPinViewModel.ErrorMessageText = loginResult.ErrorMessage;
+              phoneAndPinInfo.PhoneAndPinViewModel.ErrorMessageText = loginResult?.ErrorMessage;
               phoneAndPinInfo.PhoneAndPinViewModel.SetDefaultDisplays();
             }
           }
@@ -209,7 +209,7 @@ namespace Brarito.Rental.Services.Controllers
             LogHelper.Instance.Log($"returning to keyboard view to display error");
             if (viewFrameInstance.Parameter is KeyboardInfo keyboardInfo)
             {
-              keyboardInfo.ErrorMessage = loginResult.ErrorMessage;
+              keyboardInfo.ErrorMessage = loginResult?.ErrorMessage;
               // The text and code are cleared so the user has to enter the credentials again after
               // an error.
               keyboardInfo.KeyboardText = string.Empty;
