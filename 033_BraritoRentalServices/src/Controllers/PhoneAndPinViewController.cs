@@ -394,8 +394,8 @@ namespace Brarito.Rental.Services.Controllers
 
 		/// <summary>
 		/// Clears errors and masks the PINs before changing focus. For all three display types it
-		/// re-runs the confirm check. In sign-in mode the confirm field is not shown, so a
-		/// differing confirm value can still set the confirm error message.
+		/// re-runs the confirm check in sign-up mode. In sign-in mode the confirm field is not
+		/// shown, so the confirm check is skipped.
 		/// </summary>
 		private static void PhoneAndPinViewModel_OnDisplayClicked(PhoneAndPinViewModel.DisplayType displayType)
 		{
@@ -407,15 +407,15 @@ namespace Brarito.Rental.Services.Controllers
 				phoneAndPinViewModel.MobilePhoneErrorMessageText = string.Empty;
 				phoneAndPinViewModel.ObfuscatePins();
 				phoneAndPinViewModel.DisplayTypeFocus = displayType;
-				if (displayType == PhoneAndPinViewModel.DisplayType.Phone)
+				if (phoneAndPinViewModel.PhoneAndPinInfo.IsSignUp && displayType == PhoneAndPinViewModel.DisplayType.Phone)
 				{
 					UpdatePinConfirmView(phoneAndPinViewModel);
 				}
-				else if (displayType == PhoneAndPinViewModel.DisplayType.Pin)
+				else if (phoneAndPinViewModel.PhoneAndPinInfo.IsSignUp && displayType == PhoneAndPinViewModel.DisplayType.Pin)
 				{
 					UpdatePinConfirmView(phoneAndPinViewModel);
 				}
-				else if (displayType == PhoneAndPinViewModel.DisplayType.PinConfirm)
+				else if (phoneAndPinViewModel.PhoneAndPinInfo.IsSignUp && displayType == PhoneAndPinViewModel.DisplayType.PinConfirm)
 				{
 					UpdatePinConfirmView(phoneAndPinViewModel);
 				}
