@@ -73,8 +73,8 @@ namespace Brarito.Rental.Services.Controllers
             {
                 var viewModel = GetViewModelFromView();
                 // A null view model means the view is being shown fresh. A non-null one means the
-                // view is being returned to, so the existing bindings, commands and handlers are
-                // kept instead of being rebuilt.
+                // view is being returned to, so the existing bindings and commands are kept
+                // instead of being rebuilt, and the event handlers are attached again.
                 if (viewModel == null)
                 {
                     viewModel = new PromoOfferBrowseViewModel();
@@ -118,6 +118,23 @@ namespace Brarito.Rental.Services.Controllers
                     ConfigureTTS(viewModel);
 
                     viewController.DataContext = viewModel;
+                }
+                else
+                {
+                    var cartService = ServiceLocator.Instance.GetService<IRentalShoppingCartService>();
+                    cartService.CurrentRentalShoppingCart.OnChange -= CurrentRentalShoppingCart_OnChange;
+                    cartService.CurrentRentalShoppingCart.OnChange += CurrentRentalShoppingCart_OnChange;
+
+                    var browseModel = viewModel.BrowseProductControlModel;
+                    if (browseModel != null)
+                    {
+                        browseModel.OnAddBrowseItemModel -= BrowseProductControl_OnAddBrowseItemModel;
+                        browseModel.OnAddBrowseItemModel += BrowseProductControl_OnAddBrowseItemModel;
+                        browseModel.OnBrowseItemModelSelected -= BrowseProductControl_OnAddBrowseItemModel;
+                        browseModel.OnBrowseItemModelSelected += BrowseProductControl_OnAddBrowseItemModel;
+                        browseModel.OnPageChanged -= BrowseProductControl_OnPageChanged;
+                        browseModel.OnPageChanged += BrowseProductControl_OnPageChanged;
+                    }
                 }
 
                 // The page number is written back so that a return to this view opens on the same
