@@ -104,6 +104,7 @@ namespace Brarito.Rental.Services.Controllers
                 // giving it 999.
                 var selectedProductList =
                     titleRollupProduct.KioskProducts.OrderBy(p => p.TitleType == TitleType.DigitalCode ? 999 : (int) p.TitleType).ToList();
+                viewModel.ButtonData.Clear();
                 foreach (var kioskProduct in selectedProductList)
                 {
                     AddFormatButtonData(viewModel, kioskProduct, pricingService, isPurchase, parameter.DiscountedPriceCalc,
@@ -397,9 +398,11 @@ namespace Brarito.Rental.Services.Controllers
             AnalyticsService?.AddButtonPressEvent("PurchaseFormatSelectionPopupDigitalCodeInformation");
             if (titleRollupProduct != null)
             {
-                // Can be null when the rollup holds no digital code format, and its price is read
-                // below.
+                // Can be null when the rollup holds no digital code format, and then nothing is
+                // shown.
                 var product = titleRollupProduct.KioskProducts.FirstOrDefault(x => x.TitleType == TitleType.DigitalCode);
+                if (product == null)
+                    return;
 
                 OrchestrationService.ViewGoBackSafe(nameof(RentalFormatSelectionPopupViewController) + " Digital code Info button");
                 
