@@ -139,6 +139,7 @@ namespace Brarito.Rental.Services.Controllers
                          }
                          // unconditionally close the prompt
                          OrchestrationService.ViewGoBackSafe("recommendation on pickup prompt - keep browsing");
+                         OrchestrationService.StartIdleTimer(Constants.RecommendationOnPickupIdleTimerName);
                      });
                  }
              });
@@ -153,12 +154,19 @@ namespace Brarito.Rental.Services.Controllers
         {
             // When the reservation is authorized at pickup, every walk-up title the customer added
             // is dropped before authorizing, so only reserved titles are charged and vended.
+            var recommendationOnPickupViewModel = GetRecommendationOnPickupViewModelFromView();
             if (_reservationValues.AuthorizeAtPickup)
             {
                 // Remove the added titles if we are only authorizing at pickup
-                foreach (IRentalShoppingCartTitleItem eachItem in RentalShoppingCart.TitleItems.Where(i => i.SourceType == ItemSourceType.WalkUp))
+                foreach (IRentalShoppingCartTitleItem eachItem in RentalShoppingCart.TitleItems.Where(i => i.SourceType == ItemSourceType.WalkUp).ToList())
                 {
                     RentalShoppingCart.RemoveItem(eachItem, false);
+                }
+
+                // Put any MDV titles back in the shopping cart
+                if (recommendationOnPickupViewModel != null)
+                {
+                    AddSecondaryMdvDiscsBackToShoppingCart(RentalShoppingCart, recommendationOnPickupViewModel);
                 }
 
                 // Authorize the reservation at pickup
@@ -166,6 +174,12 @@ namespace Brarito.Rental.Services.Controllers
             }
             else
             {
+                // Put any MDV titles back in the shopping cart
+                if (recommendationOnPickupViewModel != null)
+                {
+                    AddSecondaryMdvDiscsBackToShoppingCart(RentalShoppingCart, recommendationOnPickupViewModel);
+                }
+
                 // Vend the reservation - if it included Blu-Rays, give the user a chance to upgrade to Blu-Ray
                 ReservationFunctions.InvokeVendOnlyReservedTitlesCallback(_reservationValues?.EmailAddress, _reservationValues?.ReferenceNumber);
             }
