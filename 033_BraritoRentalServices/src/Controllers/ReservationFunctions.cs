@@ -1239,7 +1239,7 @@ namespace Brarito.Rental.Services.Controllers
                     IKioskClientService kioskClientService = ServiceLocator.Instance.GetService<IKioskClientService>();
 
                     LogHelper.Instance.Log($"{logHeaderText}: Calling KioskClientService.Transaction.ReservationPickup()");
-                    kioskClientService.Transaction.ReservationPickup(rentalShoppingCart.ShoppingSessionId.ToString(),
+                    kioskClientService.Transaction.ReservationPickup(rentalShoppingCart?.ShoppingSessionId.ToString(),
                         Session.Instance?.PersonalizationSession?.CustomerProfileNumber,
                         reservation.ReservationDetails?.EmailAddress,
                         refNum,
@@ -1490,7 +1490,7 @@ namespace Brarito.Rental.Services.Controllers
             // Success is reported only for Complete. Failed, Error and Invalid all count as
             // unsuccessful.
             brokerResult.Success = result.Status == ReservationRequestStatus.Complete;
-            brokerResult.ErrorMessage = result.Status == ReservationRequestStatus.Failed ? null : result.ErrorMessage;
+            brokerResult.ErrorMessage = result.Status == ReservationRequestStatus.Complete ? null : result.ErrorMessage;
             brokerResult.Items = new List<BaseBrokerService.IReservedItem>();
 
             // Items are returned even on failure, with "empty" as the barcode for products that
@@ -1811,9 +1811,9 @@ namespace Brarito.Rental.Services.Controllers
             {
                 foreach (var hash in reservationRequest.AlternateCardHashes)
                 {
-                    // Alternate card hashes are appended to the request's CcIds. They end up in
-                    // CreditCardIds, where the swipe lookup can match them.
-                    reservationRequest.CcIds.Add(CreateCardHash(hash));
+                    // Alternate card hashes are added to CreditCardIds, where the swipe lookup
+                    // can match them.
+                    newReservationDetails.CreditCardIds.Add(CreateCardHash(hash));
                 }
             }
 
