@@ -137,11 +137,12 @@ namespace Brarito.Rental.Services.Controllers
         /// </summary>
         private static void ProcessEstimateAccruedPointsResult(IEstimatePointsAccruedResult estimatePointsAccruedResult)
         {
+            // Returns null when the view or its DataContext is not yet set. In that case the
+            // whole result is ignored, including the sign-out on failure.
+            var shoppingCartViewModel = GetShoppingCartViewModelFromView();
+
             lock (_syncObject)
             {
-                // Returns null when the view or its DataContext is not yet set. In that case the
-                // whole result is ignored, including the sign-out on failure.
-                var shoppingCartViewModel = GetShoppingCartViewModelFromView();
 
                 if (shoppingCartViewModel != null)
                 {
@@ -210,11 +211,12 @@ namespace Brarito.Rental.Services.Controllers
         /// </summary>
         private static void ProcessEstimateRedemptionPointsResult(IEstimateRedemptionPointsResult estimateRedemptionPointsResult)
         {
+            // Returns null until the view's DataContext is set. A result that arrives earlier
+            // is dropped without any effect.
+            var shoppingCartViewModel = GetShoppingCartViewModelFromView();
+
             lock (_syncObject)
             {
-                // Returns null until the view's DataContext is set. A result that arrives earlier
-                // is dropped without any effect.
-                var shoppingCartViewModel = GetShoppingCartViewModelFromView();
 
                 if (shoppingCartViewModel != null)
                 {
@@ -896,7 +898,7 @@ namespace Brarito.Rental.Services.Controllers
                                                                                         BrowseState.SetDefaultBrowseStateSet();
                                                                                         OrchestrationService.ViewShow("browse_view", parameter: BrowseFunctions.GetBrowseViewparameters());
                                                                                     },
-                                                                                    result.Title + Environment.NewLine + Environment.NewLine + result.Message);
+                                                                                    result?.Title + Environment.NewLine + Environment.NewLine + result?.Message);
                     }
                 }
                     // Branch 3) First Night Free Promo
@@ -1301,10 +1303,10 @@ namespace Brarito.Rental.Services.Controllers
 
                 // The sweepstakes legal text appears only when it is enabled in config and some
                 // title's studio equals "sony", compared in lower case. The short version is used
-                // when the Brarito+ text is also present. TitleProduct and Studio are read without
-                // null checks.
+                // when the Brarito+ text is also present. A title without a product or studio
+                // does not match.
                 var sonySweepstakesAbbreviatedLegalText = !(Configuration.Configuration.Instance.KioskSession.Browse.EnableSonySweepstakes &&
-                                                           (shoppingCart?.TitleItems.Any(x => x.TitleProduct.Studio.ToLower() == "sony") ?? false))
+                                                           (shoppingCart?.TitleItems.Any(x => x.TitleProduct?.Studio?.ToLower() == "sony") ?? false))
                                                               ? null
                                                               : string.IsNullOrEmpty(rp)
                                                                   ? $" {Resources.sony_sweepstakes_legal_text}"
