@@ -316,16 +316,15 @@ namespace Brarito.Rental.Services.Controllers
                 {
                     AddListCartItemsEvents(speechPartNext2, currentViewModel);
 
-                    // Unlike currentViewModel, the captured shoppingCartViewModel is dereferenced
-                    // directly here. It is non-null only when it was present at build time.
-                    if (shoppingCartViewModel.PayButtonEnabled)
+                    // The button state is read from currentViewModel, fetched on this refresh.
+                    if (currentViewModel.PayButtonEnabled)
                     {
                         speechPartNext2.Texts.Add(new TextPart { Text = "To pay with a credit card, press ENTER." });
                     }
 
                     speechPartNext2.Texts.Add(new TextPart { Text = "To update your cart press 3." });
 
-                    if (shoppingCartViewModel.PromoCodeButtonEnabled)
+                    if (currentViewModel.PromoCodeButtonEnabled)
                     {
                         var session = Session.Session.Instance?.PersonalizationSession;
                         var numOfStoredPromoCodes = session?.StoredPromoCodes?.Count;
@@ -356,7 +355,7 @@ namespace Brarito.Rental.Services.Controllers
 
                     // The spoken text follows the same sign-in-before-points precedence that
                     // AddSignInOrUsePointsEvent uses for key 4.
-                    AddSignInOrUsePointsText(speechPartNext2, shoppingCartViewModel);
+                    AddSignInOrUsePointsText(speechPartNext2, currentViewModel);
 
                     speechPartNext2.Texts.Add(new TextPart { Text = "To know more about our daily rental charges, press 5." });
                 }
