@@ -33,11 +33,14 @@ namespace Brarito.Rental.Services.Controllers
             if (!string.IsNullOrEmpty(activePromoCode))
             {
                 // If the cart's promotion is not among the saved codes, appliedPromo is null and
-                // is still passed to SayPromoInfo.
+                // the "in your bag" sentence is skipped.
                 IPerksOfferListItem appliedPromo = model.StoredPromoCodes.FirstOrDefault(p => p is StoredPromoCodeModel storedPromo && storedPromo.PromoCode == activePromoCode);
-                speechPart.Texts.Add(new TextPart() { Text = "The offer " });
-                SayPromoInfo(speechPart, (StoredPromoCodeModel)appliedPromo);
-                speechPart.Texts.Add(new TextPart() { Text = "is currently in your bag." });
+                if (appliedPromo != null)
+                {
+                    speechPart.Texts.Add(new TextPart() { Text = "The offer " });
+                    SayPromoInfo(speechPart, (StoredPromoCodeModel)appliedPromo);
+                    speechPart.Texts.Add(new TextPart() { Text = "is currently in your bag." });
+                }
             }
 
             // Paging is only spoken for two or more pages. Each key handler changes the page, then
