@@ -123,13 +123,13 @@ namespace Brarito.Rental.Services.Controllers
                 if (talronorViewModel != null)
                 {
                     // leave this view post the MinimumDipslay time.
-                    if (talronorViewModel.AdImpression?.Ad?.MinimumDisplay != null)
+                    if (talronorViewModel.AdImpression?.Ad != null)
                     {
                         try
                         {
                             // For example, a 5000 ms minimum after 3200 ms shown gives a 1800 ms
                             // wait; if it was shown longer, there is no wait.
-                            var millisecondDelay = talronorViewModel.AdImpression.Ad.MinimumDisplay.Value -
+                            var millisecondDelay = (talronorViewModel.AdImpression.Ad.MinimumDisplay ?? 0) -
                                                    talronorViewModel.AdImpression.DisplayMilliseconds;
                             if (millisecondDelay > 0)
                             {
