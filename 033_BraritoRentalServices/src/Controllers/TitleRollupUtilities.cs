@@ -81,13 +81,13 @@ namespace Brarito.Rental.Services.Controllers
 
         /// <summary>
         /// True only when productToCheck belongs to the rollup and has the lowest TitleType among
-        /// its rentable, in-stock formats. Min throws InvalidOperationException if no format is
-        /// rentable and in stock, since the enum sequence is then empty.
+        /// its rentable, in-stock formats. Returns false if no format is rentable and in stock,
+        /// since the minimum is then null.
         /// </summary>
         public static bool IsAdaDefaultTitle(ITitleProduct productToCheck, TitleRollupProduct rollupProduct)
         {
             return rollupProduct.KioskProducts.Any(y => y == productToCheck
-                && y.TitleType == rollupProduct.KioskProducts.Where(t => t.IsRentableAndInStock).Select(t => t.TitleType).Min());
+                && y.TitleType == rollupProduct.KioskProducts.Where(t => t.IsRentableAndInStock).Select(t => (TitleType?)t.TitleType).Min());
         }
 
         /// <summary>
