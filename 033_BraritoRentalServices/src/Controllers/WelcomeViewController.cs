@@ -20,8 +20,8 @@ namespace Brarito.Rental.Services.Controllers
 
         private static FrameworkElement GetUserControl()
         {
-            // Looks the control up by the TitleDetailUserControl type name.
-            var actor = ActorFunctions.GetActor(typeof(TitleDetailUserControl).Name);
+            // Looks the control up by the welcome view control's name.
+            var actor = ActorFunctions.GetActor("WelcomeViewUserControl");
             return actor?.WPFFrameworkElement;
         }
 
