@@ -951,6 +951,10 @@ namespace Brarito.Rental.Services
             {
                 RefreshData();
             }
+            catch (Exception ex)
+            {
+                LogHelper.Instance.Log("DataService.Refresh", "Unhandled exception occurred", ex);
+            }
             finally
             {
                 // The flag is cleared and the first-load event is set in finally, so a refresh
