@@ -19,7 +19,7 @@ namespace Brarito.Rental.Services
       var service = ServiceLocator.Instance.GetService<IHardwareService>();
       var hardware = ServiceLocator.Instance.GetService<IHardwareState>();
 
-      LogHelper.Instance.Log($"Air Exchanger Configured: {hardware.ExchangerStatus}");
+      LogHelper.Instance.Log($"Air Exchanger Configured: {hardware?.ExchangerStatus}");
 
       if (forcedAirExchangerConfigured)
       {
@@ -28,7 +28,7 @@ namespace Brarito.Rental.Services
 
       // The fan is switched on when the caller forces it, or when the hardware reports the air
       // exchanger as configured.
-      if (forcedAirExchangerConfigured || hardware.ExchangerStatus == KioskEngine.ComponentModel.HardwareServices.AirExchangerStatus.Configured)
+      if (forcedAirExchangerConfigured || hardware?.ExchangerStatus == KioskEngine.ComponentModel.HardwareServices.AirExchangerStatus.Configured)
       {
         // With no hardware service registered, errorList is null and the success message is still
         // logged.
