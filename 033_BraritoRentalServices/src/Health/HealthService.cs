@@ -437,6 +437,10 @@ namespace Brarito.Rental.Services.Health
 
                     Ping(settings.GetValue<string>("Store", "ID"));
                 }
+                catch (Exception ex)
+                {
+                    LogHelper.Instance.Log("An unhandled exception was raised in HealthService ping timer.", ex);
+                }
                 finally
                 {
                     // PingPeriod is read from settings on each re-arm, so a stored change takes
