@@ -128,11 +128,14 @@ namespace Brarito.Rental.Services.KioskClientService.Promotion
 
 			// The body is deserialized even on a failed status, because the error code is read
 			// from it below.
-			PromotionCodeValidationResponse responseData = JsonConvert.DeserializeObject<PromotionCodeValidationResponse>(response.ResponseContent);
+			PromotionCodeValidationResponse responseData = string.IsNullOrEmpty(response.ResponseContent) ? null : JsonConvert.DeserializeObject<PromotionCodeValidationResponse>(response.ResponseContent);
 
-			// Data fields are added before the success flags whether or not the status was
-			// successful.
-			AddDataFields(result, responseData);
+			// Data fields, when a body is present, are added before the success flags whether or
+			// not the status was successful.
+			if (responseData != null)
+			{
+				AddDataFields(result, responseData);
+			}
 
 			if (response.IsSuccessStatusCode)
 			{
@@ -147,7 +150,7 @@ namespace Brarito.Rental.Services.KioskClientService.Promotion
 				Dictionary<string, object> error = new Dictionary<string, object>();
 				// The error list always holds exactly one entry, whose Code is the service's Error
 				// value.
-				error.Add("Code", responseData.Error);
+				error.Add("Code", responseData?.Error);
 				result.Add("Errors", new ArrayList() { error });
 			}
 
