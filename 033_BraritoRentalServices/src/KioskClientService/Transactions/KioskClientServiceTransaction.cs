@@ -392,7 +392,7 @@ namespace Brarito.Rental.Services.KioskClientService.Transactions
 			{
 				RemoteServiceResult result = new RemoteServiceResult();
 				IReturnResult returnResult = ReturnAsync(storeNumber, returnType, barcode, returnDate, deck, slot, failedSecurityRead, fraudFileName).Result;
-				result.Success = returnResult.Success;
+				result.Success = returnResult?.Success ?? false;
 				completeCallback(result);
 			});
 		}
@@ -558,7 +558,7 @@ namespace Brarito.Rental.Services.KioskClientService.Transactions
                         result.CancelReason = pickupValidationResult.Errors?.FirstOrDefault(e => e.Code == "(A002)" || e.Code == "(A038)")?.Message;
                     }
 
-                    if (result.Success || (result.Errors?.Count ?? 0) <= 0)
+                    if (result.Success || (pickupValidationResult?.Errors?.Count ?? 0) <= 0)
 						return result;
 					IReadOnlyList<Brarito.Rental.Model.Error> errors2 = pickupValidationResult?.Errors;
 					if (errors2 != null && errors2.Count() > 0)
