@@ -18,14 +18,14 @@ namespace Brarito.Rental.Services.KioskClientService.Utilities
         private const int _defaultTimeout = 500;
 
         /// <summary>
-        /// Returns null when the request wrapper itself is null; the value is placed in the query
-        /// string as given.
+        /// Returns null when the request wrapper itself is null; the value is escaped before it is
+        /// placed in the query string.
         /// </summary>
         public Model.KioskClientService.Utilities.IGetQRCodeResponse GetQRCode(string valueToEncode)
         {
             var result =
                 ExecuteWebRequest<GetQRCodeResponse>(
-                    new Uri($"{KioskClientServiceBaseUrl}/{_apiPath}/getqrcode?valueToEncode={valueToEncode}"),
+                    new Uri($"{KioskClientServiceBaseUrl}/{_apiPath}/getqrcode?valueToEncode={Uri.EscapeDataString(valueToEncode ?? string.Empty)}"),
                     method: "GET",timeout: _defaultTimeout);
             LogResponse($"{nameof(KioskClientServiceQRCodeUtilities)}.{nameof(GetQRCode)} for value: {valueToEncode}", result);
             return result?.Response;
