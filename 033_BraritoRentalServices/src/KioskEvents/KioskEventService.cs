@@ -204,9 +204,17 @@ namespace Brarito.Rental.Services.KioskEvents
 					var batchToSend = _kioskEvents.Take(batchsize).ToList();
 					// Remove the events now so no dupes if the value was changed by another thread
 					_kioskEvents.RemoveRange(0, batchToSend.Count());
-					// This runs inside the write lock, so AddEvent calls wait for the whole unload
-					// and may time out after 3000 ms.
-					hs.SendKioskEvents( _storeManagerService.KioskId, batchToSend );
+					// The write lock is released while the batch is sent, so AddEvent calls do not
+					// wait on the health service.
+					_lock.ExitWriteLock();
+					try
+					{
+						hs.SendKioskEvents( _storeManagerService.KioskId, batchToSend );
+					}
+					finally
+					{
+						_lock.EnterWriteLock();
+					}
 					LogHelper.Instance.Log( $"{nameof( KioskEventService )}.PerformUnload - unloading {batchToSend.Count()} events" );
 				}
 				catch (Exception ex)
