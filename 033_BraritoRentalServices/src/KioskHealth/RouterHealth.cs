@@ -164,8 +164,8 @@ namespace Brarito.Rental.Services.KioskHealth
                 LogHelper.Instance.Log("RouterHealth.PostActivity");
 
                 // A reset counts as confirmed only if traffic returns after at least one power
-                // cycle. Traffic during a quiet spell that never reached a reset leaves the
-                // counters alone, so a later quiet report keeps adding to the same outage.
+                // cycle. Traffic during a quiet spell that never reached a reset still clears the
+                // counters, so a later quiet report starts a new outage.
                 if (_resetAttempts > 0)
                 {
                     if (_routerReporting)
@@ -177,13 +177,13 @@ namespace Brarito.Rental.Services.KioskHealth
                                                                   relatedId: _relatedId,
                                                                   data: new { NoActivityCount = _noActivityCount }.ToJson()));
                     }
-
-                    // This clears _lastActive along with the rest, so the assignment has to come
-                    // after it or it would be wiped.
-                    Reset();
-
-                    _lastActive = DateTime.Now;
                 }
+
+                // This clears _lastActive along with the rest, so the assignment has to come
+                // after it or it would be wiped.
+                Reset();
+
+                _lastActive = DateTime.Now;
             }
             catch (Exception ex)
             {
