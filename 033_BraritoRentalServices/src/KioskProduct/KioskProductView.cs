@@ -132,7 +132,7 @@ namespace Brarito.Rental.Services.KioskProduct
     {
       LoadSubscriptionProducts();
       List<ISubscriptionProduct> list = new List<ISubscriptionProduct>();
-      list.AddRange(_subscriptionProducts);
+      list.AddRange(_subscriptionProducts ?? new List<ISubscriptionProduct>());
       return list;
     }
 
@@ -332,7 +332,7 @@ namespace Brarito.Rental.Services.KioskProduct
         }
 
         barcodeForProductResult.BarcodeAssigned = true;
-        barcodeForProductResult.Status = LineItemStatus.Unvendable;
+        barcodeForProductResult.Status = null;
         LogHelper.Instance.Log(string.Format(">  Barcode {0} selected for product: {1} ", barcodeForProductResult.Barcode, barcodeForProductResult.ProductId));
       }
 
@@ -592,7 +592,7 @@ namespace Brarito.Rental.Services.KioskProduct
     public List<ITitleProduct> GetOutOfStockMovies()
     {
       var results = new List<ITitleProduct>();
-      results.AddRange(_titleRollupProducts.Values.Where(r => r.KioskProducts.Any(p => !p.InStock)));
+      results.AddRange(_titleRollupProducts.Values.Where(r => r.IsMovie && r.KioskProducts.Any(p => !p.InStock)));
       results.AddRange(_titlesWithNoRollup.Where(t => t.IsMovie && !t.InStock));
       return results;
     }
