@@ -70,6 +70,7 @@ namespace Brarito.Rental.Services.Marketing
             {
                 Interlocked.Increment(ref m_working);
                 ErrorList errorList = null;
+                bool failed = false;
                 try
                 {
                     // Items without OptInMethodData are dropped; if none remain, no remote call is
@@ -87,8 +88,8 @@ namespace Brarito.Rental.Services.Marketing
                 }
                 catch (Exception ex)
                 {
-                    // After an exception errorList stays null, so the callback still reports
-                    // success.
+                    // After an exception errorList stays null and the callback reports failure.
+                    failed = true;
                     LogHelper.Instance.Log("An unhandled exception was raised in PromotionServices.KioskOptIn.", ex);
                 }
                 finally
@@ -100,7 +101,7 @@ namespace Brarito.Rental.Services.Marketing
                             var service = ServiceLocator.Instance.GetService<ICallbackService>();
                             if (service != null)
                             {
-                                RemoteServiceResult result = new RemoteServiceResult {Success = true};
+                                RemoteServiceResult result = new RemoteServiceResult {Success = !failed};
                                 if (errorList != null)
                                 {
                                     result.Errors.AddRange(errorList);
