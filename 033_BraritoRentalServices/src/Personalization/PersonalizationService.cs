@@ -230,9 +230,9 @@ namespace Brarito.Rental.Services.Personalization
         {
             ThreadPool.QueueUserWorkItem(async (o) =>
             {
-                // Never assigned, so the acknowledgement always reports Success = true, even when
-                // the enqueue call threw.
+                // Never assigned; a failed enqueue call is reported through enqueueFailed instead.
                 ErrorList errors = null;
+                bool enqueueFailed = false;
                 try
                 {
                     Interlocked.Increment(ref m_working);
@@ -246,6 +246,7 @@ namespace Brarito.Rental.Services.Personalization
                 catch (Exception ex)
                 {
                     LogHelper.Instance.Log("An unhandled exception was raised in PersonalizationServicesProxy.QueueAccountUpdate.", ex);
+                    enqueueFailed = true;
                 }
                 finally
                 {
@@ -258,7 +259,9 @@ namespace Brarito.Rental.Services.Personalization
                         {
                             // This only confirms the request was handed off; it carries no account
                             // data such as CustomerProfileNumber.
-                            RemoteServiceResult newResult = new RemoteServiceResult() { Success = true };
+                            RemoteServiceResult newResult = new RemoteServiceResult() { Success = !enqueueFailed };
+                            if (enqueueFailed)
+                                newResult.Properties["response"] = UpdateAccountResponseErrors.OtherAccountUpdateError;
                             if (errors != null)
                             {
                                 newResult.Errors.AddRange(errors);
@@ -293,8 +296,8 @@ namespace Brarito.Rental.Services.Personalization
                 UpdateAccountResponseError = UpdateAccountResponseErrors.Null,
                 RemoteServiceErrors = result.Errors
             };
-            // A failure without a "response" property (as from a queued acknowledgement) falls to
-            // the else branch and copies profile fields, which may be null.
+            // A failure without a "response" property falls to the else branch and copies profile
+            // fields, which may be null.
             if (!result.Success && result.Properties.ContainsKey("response") && result.Properties["response"] is UpdateAccountResponseErrors)
             {
                 var errorType = (UpdateAccountResponseErrors)result.Properties["response"];
