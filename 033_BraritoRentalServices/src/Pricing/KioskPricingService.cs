@@ -47,12 +47,14 @@ namespace Brarito.Rental.Services.Pricing
         {            
             // When no instance comes back, the previous kiosk pricing and time are left as they
             // were, so an earlier load keeps serving prices.
-            _pricingDataInstance = _pricingData.GetActiveInstance(force);
-            if (_pricingDataInstance == null)
+            IPricingDataInstance instance = _pricingData.GetActiveInstance(force);
+            if (instance == null)
             {
                 LogHelper.Instance.Log("KioskPricingService.UpdatePricingInstance - no instance exists", LogEntryType.Error);
                 return;
             }
+
+            _pricingDataInstance = instance;
 
             if (_pricingDataInstance.KioskPricing.KioskPricing.ContainsKey(_kioskId))
             {
