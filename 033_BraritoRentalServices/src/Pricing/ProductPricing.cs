@@ -116,7 +116,7 @@ namespace Brarito.Rental.Services.Pricing
                     val.DefaultInitialNight = val.InitialNight;
                     val.DefaultExtraNight = val.ExtraNight;
                 }
-                else
+                else if (RentalPriceDefault != null)
                 {
                     val.DefaultInitialNight = RentalPriceDefault.InitialNight;
                     val.DefaultExtraNight = RentalPriceDefault.ExtraNight;
@@ -139,12 +139,12 @@ namespace Brarito.Rental.Services.Pricing
                 var multiNightRentalPrice = AdjustRentalPrice(mnp.ToProductRentalPrice());
                 // Multi-night defaults follow the chosen one-night price when that price is a
                 // test, otherwise the schedule default.
-                if (RentalPrice.IsPriceTest)
+                if (RentalPrice?.IsPriceTest == true)
                 {
                     multiNightRentalPrice.DefaultInitialNight = RentalPrice.InitialNight;
                     multiNightRentalPrice.DefaultExtraNight = RentalPrice.ExtraNight;
                 }
-                else
+                else if (RentalPriceDefault != null)
                 {
                     multiNightRentalPrice.DefaultInitialNight = RentalPriceDefault.InitialNight;
                     multiNightRentalPrice.DefaultExtraNight = RentalPriceDefault.ExtraNight;
