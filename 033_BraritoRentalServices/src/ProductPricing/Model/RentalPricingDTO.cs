@@ -14,9 +14,8 @@ namespace ProductPricing.Model
         public decimal DefaultExtraNight { get;set;}
 
         /// <summary>
-        /// The defaults are copied from rp.InitialNight and rp.ExtraNight, not from
-        /// rp.DefaultInitialNight and rp.DefaultExtraNight, so the result always has effective and
-        /// default prices equal.
+        /// The defaults are copied from rp.DefaultInitialNight and rp.DefaultExtraNight, so the
+        /// result keeps the record's effective and default prices apart.
         /// </summary>
         public static RentalPricingDTO FromRentalPricing(RentalPricing rp)
         {
@@ -29,8 +28,8 @@ namespace ProductPricing.Model
                     NonReturnDays = rp.NonReturnDays,
                     NonReturnPrice = rp.NonReturnPrice,
                     ExpirePrice = rp.ExpirePrice,
-                    DefaultInitialNight = rp.InitialNight,
-                    DefaultExtraNight = rp.ExtraNight,
+                    DefaultInitialNight = rp.DefaultInitialNight,
+                    DefaultExtraNight = rp.DefaultExtraNight,
                     Attributes = rp.Attributes
                 };
         }
