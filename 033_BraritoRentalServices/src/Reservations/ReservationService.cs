@@ -288,7 +288,15 @@ namespace Brarito.Rental.Services.Reservations
         {
             Task.Run(async () =>
             {
-                await RegisterWithAWSBrokerServiceAsync();
+                try
+                {
+                    await RegisterWithAWSBrokerServiceAsync();
+                }
+                catch (Exception e)
+                {
+                    LogHelper.Instance.Log($"RegisterWithAWSBrokerService failed: {e}");
+                    StartRetryRegisterTimer();
+                }
             });
         }
 
@@ -361,7 +369,9 @@ namespace Brarito.Rental.Services.Reservations
                     };
 
                     var updateClientService = ServiceLocator.Instance.GetService<IUpdateClientService>();
-                    response = await updateClientService?.Reservation?.RegisterWithBrokerService(updateActionRequest);
+                    var registerTask = updateClientService?.Reservation?.RegisterWithBrokerService(updateActionRequest);
+                    if (registerTask != null)
+                        response = await registerTask;
                     if (response?.Success ?? false)
                     {
                         // The registration time doubles as the registered flag:
