@@ -115,9 +115,9 @@ namespace Brarito.Rental.Services.ShoppingCart
             if (rentalShoppingCart != null)
             {
                 IDataService dataService = ServiceLocator.Instance.GetService(typeof(IDataService)) as IDataService;
-                // Items are only read in this loop. New discs are added by product id, and a disc
+                // The loop runs over a copy of the items. New discs are added by product id, and a disc
                 // is only added when HasTitleItem finds none for its id.
-                foreach (IRentalShoppingCartTitleItem titleItem in rentalShoppingCart.TitleItems)
+                foreach (IRentalShoppingCartTitleItem titleItem in rentalShoppingCart.TitleItems.ToList())
                 {
                     IKioskProduct returnProduct;
                     dataService.GetProduct(titleItem.ProductId, false, out returnProduct);
@@ -504,7 +504,7 @@ namespace Brarito.Rental.Services.ShoppingCart
                     currentPromotion.PromotionItems.Add(new PromotionItem
                     {
                         RentalShoppingCartItem = rentalShoppingCartItem,
-                        PromotionAmount = rentalShoppingCartItem.PricingRecord.ExtraNight * (offerProd.NumberOfNights.Value - 1) - offerProd.DiscountedPrice.Value
+                        PromotionAmount = (rentalShoppingCartItem.PricingRecord.ExtraNight - offerProd.DiscountedPrice.Value) * (offerProd.NumberOfNights.Value - 1)
                     });
                     // The promotion price is recomputed from all its items rather than
                     // incremented, so it always equals the sum of the item amounts.
