@@ -145,7 +145,7 @@ namespace Brarito.Rental.Services.ShoppingCart
         else
         {
           if (Action == RentalShoppingCartItemAction.Unit)
-            return _rentalShoppingCart?.SubscriptionItems?.FirstOrDefault().TaxRate ?? 0.0M;
+            return _rentalShoppingCart?.SubscriptionItems?.FirstOrDefault()?.TaxRate ?? 0.0M;
           else
             return _rentalShoppingCart?.TitleItems?.FirstOrDefault(x => x.Action == Action)?.TaxRate ?? 0.0M;
         }
