@@ -99,7 +99,7 @@ namespace Brarito.Rental.Services
                     // stays empty.
                     braritoPlusSubscriptionProducts?.ForEach(x => personalizationSession.SubscriptionData.EligibleSubscriptionPlanIds.Add(x.SubscriptionId));
                     
-                    personalizationSession.SubscriptionData.TempPassword = updateAccountResult.TempPassword;
+                    personalizationSession.SubscriptionData.TempPassword = updateAccountResult?.TempPassword;
 
                     personalizationSession.LoyaltySession = new Personalization.LoyaltySession
                     {
