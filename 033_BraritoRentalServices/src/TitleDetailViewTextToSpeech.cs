@@ -62,7 +62,7 @@ namespace Brarito.Rental.Services
 
                 var model = getModel();
                 // The item can be null when no browse item matches the selection; the name then
-                // reads blank, but the product accesses below would throw.
+                // reads blank and the product details below are skipped.
                 var item = GetBrowseItem(getModel);
                 var product = item as DisplayProductModel;
                 var primaryProduct = item?.Data as ITitleProduct;
@@ -73,6 +73,11 @@ namespace Brarito.Rental.Services
                 part.Events.Add(new MapKeyPress { KeyCode = "TAB", Function = "TTSNextSpeechPart" });
 
                 part.Texts.Add(new TextPart { Text = $"You have selected to hear more about {item?.Name}" });
+
+                if (product == null)
+                {
+                    return;
+                }
 
                 if (product.OutOfStockVisibility == Visibility.Visible)
                 {
@@ -147,9 +152,13 @@ namespace Brarito.Rental.Services
                 var model = getModel();
                 var item = GetBrowseItem(getModel);
                 var product = item as DisplayProductModel;
-                // Unlike the intro, this part assumes the item, its title data and the display
-                // model are all present.
-                var primaryProduct = item.Data as ITitleProduct;
+                // Unlike the intro, this part speaks nothing unless the item, its title data and
+                // the display model are all present.
+                var primaryProduct = item?.Data as ITitleProduct;
+                if (product == null || primaryProduct == null)
+                {
+                    return;
+                }
                 // The family name with every "s" removed is used as a spoken singular noun, for
                 // example "Movies" becomes "Movie".
                 var type = primaryProduct.TitleFamily.ToString().Replace("s", "");
