@@ -27,7 +27,8 @@ namespace Brarito.Rental.Services.UpdateClientService.Configuration
             // The casts pick the base response type's StatusCode and Success; the status code is
             // copied as-is, not converted to int.
             GetConfigurationChangesResponse configurationChangesResponse = new GetConfigurationChangesResponse();
-            ((ApiServiceBaseResponse<IGetConfigurationChangesResponse>) configurationChangesResponse).StatusCode = response.StatusCode;
+            if (response != null)
+                ((ApiServiceBaseResponse<IGetConfigurationChangesResponse>) configurationChangesResponse).StatusCode = response.StatusCode;
             ((ApiServiceBaseResponse<IGetConfigurationChangesResponse>) configurationChangesResponse).Success = response?.IsSuccessStatusCode ?? false;
             return configurationChangesResponse;
         }
