@@ -35,11 +35,10 @@ namespace Brarito.Rental.Services.UpdateClientService.Reservation
             // whatever default the HTTP service applies.
             var response = await httpService.SendRequestAsync<HttpResponseMessage>(httpRequestMessage, new int?(20000), "RegisterWithBrokerService", "c:\\build\\Brarito.Rental.Services\\UpdateClientService\\Reservation\\UpdateClientServiceReservation.cs", (object) registerWithBrokerServiceRequest, true, true);
 
-            // The status code is read before the null-conditional check, so a null response throws
-            // here instead of falling back to false.
+            // A null response yields the default status code and falls back to false.
             return new RegisterWithBrokerServiceResponse()
             {
-                StatusCode = (int) response.StatusCode,
+                StatusCode = response != null ? (int) response.StatusCode : default(int),
                 Success = response?.IsSuccessStatusCode ?? false
             };
         }
@@ -63,7 +62,7 @@ namespace Brarito.Rental.Services.UpdateClientService.Reservation
 
             return new UnregisterFromBrokerServiceResponse()
             {
-                StatusCode = (int) response.StatusCode,
+                StatusCode = response != null ? (int) response.StatusCode : default(int),
                 Success = response?.IsSuccessStatusCode ?? false
             };
         }
