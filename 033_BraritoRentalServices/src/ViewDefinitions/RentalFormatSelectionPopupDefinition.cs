@@ -5,7 +5,7 @@ using Brarito.Rental.Services.Controllers;
 
 namespace Brarito.Rental.Services.ViewDefinitions
 {
-  [ViewDefinition(ViewName = "format_filter_popup_view")]
+  [ViewDefinition(ViewName = "rental_popup_view")]
   public class RentalFormatSelectionPopupDefinition : BaseViewDefinition, IViewDefinition
   {
     public RentalFormatSelectionPopupDefinition()
