@@ -46,10 +46,11 @@ namespace Brarito.Rental.UI.Controls.PreferencePages
             // SelectedValue must be non-null, which SelectedIndex 0 in XAML provides.
             ReturnType returnType = Enum<ReturnType>.ParseIgnoringCase(ReturnTypeComboBox.SelectedValue.ToString(), ReturnType.Unknown);
             string barcode = BarcodeTextbox.Text;
-            // Int32.Parse throws on empty or non-numeric deck or slot text, and nothing here
-            // catches it.
-            int deck = Int32.Parse(DeckTextbox.Text);
-            int slot = Int32.Parse(SlotTextbox.Text);
+            // Empty or non-numeric deck or slot text sends nothing.
+            int deck;
+            int slot;
+            if (!Int32.TryParse(DeckTextbox.Text, out deck) || !Int32.TryParse(SlotTextbox.Text, out slot))
+                return;
             // The scan time is the local clock formatted with the current culture.
             string scannedDateTime = DateTime.Now.ToString();
             bool failedSecurityRead = FailedSecurityReadCheckBox.IsChecked ?? false;
