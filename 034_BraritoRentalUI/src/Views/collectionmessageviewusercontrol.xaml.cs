@@ -49,6 +49,7 @@ namespace Brarito.Rental.UI.Views
             set
             {
                 m_timeout = value;
+                m_timerDisabled = false;
                 if (m_dispatcherTimer != null)
                 {
                     m_dispatcherTimer.Stop();
@@ -95,8 +96,8 @@ namespace Brarito.Rental.UI.Views
             // StopTimer calls.
             if (doTimeout)
             {
-                // Unlike the command handlers, this call has no null check on the model.
-                CollectionMessageModel.ProcessTimeOut();
+                // Like the command handlers, this call skips a missing model.
+                CollectionMessageModel?.ProcessTimeOut();
             }
         }
 
