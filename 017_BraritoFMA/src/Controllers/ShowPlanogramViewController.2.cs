@@ -24,9 +24,8 @@ namespace Brarito.FMA.Controllers
             FrameworkElement view = GetViewUserControl();
             ShowPlanogramViewModel _viewModel = GetViewModel();
 
-            // The null-conditional covers a missing service, but GetSelectedPlanogram is still
-            // reached with a null receiver in that case.
-            Rental.Model.Planogram.Planogram planogram = (ServiceLocator.Instance.GetService<IKioskClientService>()?.Planogram).GetSelectedPlanogram();
+            // A missing service gives no planogram, so the chooser opens.
+            Rental.Model.Planogram.Planogram planogram = ServiceLocator.Instance.GetService<IKioskClientService>()?.Planogram?.GetSelectedPlanogram();
             // A view model is built on each entry, so a planogram chosen since the last one is shown.
             if (planogram != null)
             {
