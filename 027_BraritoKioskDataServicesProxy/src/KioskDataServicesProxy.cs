@@ -40,7 +40,7 @@ namespace Brarito.KioskDataServices.Proxy
                 var responseData = new Dictionary<string, object> { { "success", false } };
                 try
                 {
-                    var request = Encoding.ASCII.GetString(payload);
+                    var request = Encoding.UTF8.GetString(payload);
                     var requestFormatted = request.ToPrettyJson();
                     // Bodies whose pretty-printed form exceeds 10000 characters are logged compact
                     // to limit log size.
@@ -81,9 +81,8 @@ namespace Brarito.KioskDataServices.Proxy
 
                 request.Method = "POST";
                 request.ContentType = "application/json";
-                // ContentLength counts characters while the body is written as UTF-8 bytes; both
-                // agree only for ASCII content, which the ASCII-decoded payload guarantees.
-                request.ContentLength = postBody.Length;
+                // ContentLength counts the UTF-8 bytes the body is written as.
+                request.ContentLength = Encoding.UTF8.GetByteCount(postBody);
 
                 request.Headers.Add("Authorization: Bearer " + authorizationKey);
 
@@ -110,7 +109,7 @@ namespace Brarito.KioskDataServices.Proxy
 
                 var data = Encoding.UTF8.GetBytes(postBody);
                 var requestStream = request.GetRequestStream();
-                requestStream.Write(data, 0, postBody.Length);
+                requestStream.Write(data, 0, data.Length);
                 requestStream.Close();
 
                 using (var response = request.GetResponse())
