@@ -95,6 +95,12 @@ namespace KioskClientService.API.Tests
             Assert.Equal(HttpStatusCode.OK, select.Status);
             Assert.Equal(files[1], (string)selected.Body["filename"]);
             Assert.Equal(HttpStatusCode.BadRequest, unknown.Status);
+
+            // every planogram removed on the server: the sync answers and the kiosk's go too
+            await _f.Keep("proxy/api/planogram/allcurrent", new JObject { ["Planograms"] = new JArray() }.ToString());
+            Assert.Equal(HttpStatusCode.OK, (await _f.Call(HttpMethod.Post, "api/Planogram/sync?forceOverwrite=true")).Status);
+            var removed = await EndpointGroupTests.Eventually(() => _f.Call(HttpMethod.Post, "api/Planogram/selected?planogramName=north"), r => r.Status == HttpStatusCode.BadRequest);
+            Assert.Equal(HttpStatusCode.BadRequest, removed.Status);
         }
 
         [Fact]

@@ -337,6 +337,31 @@ namespace Brarito.Tests.RentalApplication
             cart.RemoveItem(cart.TitleItems.Single(item => item.ProductId == 101), true);
             Assert.Equal(2.99m, cart.Totals.SubTotal);
             Assert.Equal(2.99m * 0.08m, cart.Totals.TaxAmount);
+
+            // a three-night offer of 1.00 an extra night, taken as a discount on the 1.50 extra nights, comes to
+            // the offer's price 2.99 + 1.00 * 2
+            var line = cart.TitleItems.Single();
+            line.PricingRecord.DefaultInitialNightPrice = 2.99m;
+            line.PricingRecord.ExtraNight = 1.50m;
+            var marketing = Brarito.Rental.Services.Configuration.Configuration.Instance.KioskSession.MarketingGeneral;
+            var offerPromotion = new Brarito.Rental.Services.Promotion.Promotion();
+            Brarito.Rental.Services.PromotionService.Instance.SetPromotion(offerPromotion);
+            marketing.UseDiscountsForPmnpOffers = true;
+            try
+            {
+                ServiceLocator.Instance.GetService<IRentalShoppingCartService>().AddMultiNightOfferToItem(line, new Brarito.Rental.Model.Promotion.CustomerOffer
+                {
+                    OfferProducts = new System.Collections.Generic.List<Brarito.Rental.Model.Promotion.OfferProduct>
+                        { new Brarito.Rental.Model.Promotion.OfferProduct { ProductId = 102, NumberOfNights = 3, DiscountedPrice = 1.00m } }
+                });
+                Assert.Equal(5.99m, line.Price);
+                Assert.Equal(4.99m, line.Price - offerPromotion.PromotionItems.Single().PromotionAmount);
+            }
+            finally
+            {
+                marketing.UseDiscountsForPmnpOffers = false;
+                cart.ClearPromoCode();
+            }
         }
 
         [Fact]
@@ -370,6 +395,17 @@ namespace Brarito.Tests.RentalApplication
             Assert.True(result.Success);
             Assert.Equal("cp-7", result.CustomerProfileNumber);
             Assert.Equal(2001, ServiceLocator.Instance.GetService<IShoppingSessionService>().GetSession(session).ShoppingCart.ReferenceNumber);
+
+            // a pickup the back end refuses is answered with its error, not as a success
+            using (var client = new System.Net.Http.HttpClient())
+                (await client.PutAsync("http://localhost:9010/_data/transaction/api/reservation/validatepickup", new System.Net.Http.StringContent(
+                    "{\"Success\":false,\"Errors\":[{\"Code\":\"(A002)\",\"Message\":\"Reservation cancelled\"}]}", System.Text.Encoding.UTF8, "application/json"))).EnsureSuccessStatusCode();
+            var refused = await ServiceLocator.Instance.GetService<Brarito.Rental.Model.KioskClientService.IKioskClientService>().Transaction
+                .ValidatePickupAsync(session, new System.Collections.Generic.List<long> { 2002 });
+
+            Assert.False(refused.Success);
+            Assert.Equal("Reservation cancelled", refused.CancelReason);
+            Assert.Equal("Error", refused.Response);
         }
 
         [Fact]
