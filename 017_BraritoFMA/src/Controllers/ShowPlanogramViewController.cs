@@ -1,90 +1,98 @@
+using Brarito.Controls;
+using Brarito.Core;
 using Brarito.FMA.Models;
-using Brarito.Rental.Model;
+using Brarito.KioskEngine.ComponentModel;
 using Brarito.Rental.Model.KioskClientService;
-using Brarito.Rental.Model.Planogram;
 using Brarito.Rental.Services;
 using Brarito.Rental.UI;
+using System.IO;
+using System.Printing;
 using System.Windows;
+using System.Windows.Documents.Serialization;
+using System.Windows.Xps.Packaging;
 
 namespace Brarito.FMA.Controllers
 {
+    /// <summary>
+    /// Controller for the layout document view; all members are static, so its state lives in the
+    /// view's DataContext.
+    /// </summary>
     public class ShowPlanogramViewController : BaseViewController
     {
-        /// <summary>
-        /// The selected planogram is read before the view model is checked; it is applied to the
-        /// view model on every call when one is selected.
-        /// </summary>
-        public static void ConfigureView( )
+        public static void ConfigureView()
         {
-            var svc = Brarito.Core.ServiceLocator.Instance.GetService<IKioskClientService>();
+            FrameworkElement view = GetViewUserControl();
+            ShowPlanogramViewModel _viewModel = GetViewModel();
 
-            var planogramSvc = svc?.Planogram;
-            var p = planogramSvc?.GetSelectedPlanogram();
-
-            var userControl = GetViewUserControl();
-            var viewModel = GetViewModel();
-            // The view model is built once and reused; the selected plan is applied to it below.
-            if (viewModel == null)
+            // A missing service gives no planogram, so the chooser opens.
+            Rental.Model.Planogram.Planogram planogram = ServiceLocator.Instance.GetService<IKioskClientService>()?.Planogram?.GetSelectedPlanogram();
+            // A view model is built on each entry, so a planogram chosen since the last one is shown.
+            if (planogram != null)
             {
-                viewModel = new ShowPlanogramViewModel();
-                viewModel.CloseCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), () =>
-                {
-                    CloseButtonClickedAction();
-                });
-                // The scaling commands capture this view model instance and set its dependency
-                // property via the dispatcher.
-                viewModel.FitWidthCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), () =>
-                {
-                    viewModel.DocumentScaling = Brarito.Controls.DocumentScaling.FitWidth;
-                });
-                viewModel.FitHeightCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), () =>
-                {
-                    viewModel.DocumentScaling = Brarito.Controls.DocumentScaling.FitHeight;
-                });
-                viewModel.DefaultScaleCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), () =>
-                {
-                    viewModel.DocumentScaling = Brarito.Controls.DocumentScaling.Default;
-                });
-                
-            }
+                _viewModel = new ShowPlanogramViewModel();
+                _viewModel.CloseCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), CloseButtonClickedAction);
+                _viewModel.SelectCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), SelectPlanogram);
+                _viewModel.Name = planogram.Name;
+                _viewModel.StartDate = planogram.StartDate;
+                _viewModel.FileType = planogram.FileType;
 
-            // planogramSvc is non-null whenever p is non-null.
-            if (p != null)
-            {
-                viewModel.Name = p.Name;
-                viewModel.StartDate = p.StartDate;
-                viewModel.FileType = p.GetFileType();
-                viewModel.DocumentScaling = Brarito.Controls.DocumentScaling.Default;
-                // Only XPS and TEXT load content; any other file type leaves both document
-                // properties cleared.
-                viewModel.XpsDocumentSource = null;
-                viewModel.rtfDocument = null;
-                if (viewModel.FileType == FileType.XPS)
+                // Each lambda captures this view model, so the commands keep scaling the instance
+                // they were created for.
+                _viewModel.FitHeightCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), () => SetDocumentScaling(_viewModel, DocumentScaling.FitHeight));
+                _viewModel.FitWidthCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), () => SetDocumentScaling(_viewModel, DocumentScaling.FitWidth));
+                _viewModel.DefaultScaleCommand = DynamicRouting.RegisterRoutedCommand(new DynamicRoutedCommand(), () => SetDocumentScaling(_viewModel, DocumentScaling.Default));
+
+                if (planogram.FileType == Rental.Model.Planogram.FileType.Xps_V1)
                 {
-                    viewModel.XpsDocumentSource = planogramSvc.GetXpsDocumentSource();
+                    XpsDocument xpsDoc = new XpsDocument(Path.Combine(planogram.Path, planogram.Filename), FileAccess.Read);
+                    _viewModel.XpsDocumentSource = xpsDoc.GetFixedDocumentSequence();
+                    // The page sequence is taken before the package is closed; later page loads
+                    // rely on what was already read.
+                    xpsDoc.Close();
                 }
-                else if (viewModel.FileType == FileType.TEXT)
+                else
                 {
-                    viewModel.rtfDocument = planogramSvc.GetRtfDocument();
+                    // Any file type other than Xps_V1 is treated as RTF and read whole into
+                    // memory.
+                    _viewModel.rtfDocument = System.IO.File.ReadAllBytes(Path.Combine(planogram.Path, planogram.Filename));
                 }
             }
-
-            userControl.DataContext = viewModel;
-            
+            else if (planogram == null)
+            {
+                // With no layout chosen the chooser opens, and the DataContext below is set to
+                // whatever was found, possibly null.
+                SelectPlanogram();
+            }
+            view.DataContext = _viewModel;
         }
 
-        /// <summary>
-        /// Unlike the other controllers, this assumes the user control exists.
-        /// </summary>
-        private static ShowPlanogramViewModel GetViewModel()
+        private static void SetDocumentScaling(ShowPlanogramViewModel viewModel, DocumentScaling scaleLevel)
         {
-            var userControl = GetViewUserControl();
-            return userControl.DataContext as ShowPlanogramViewModel;
+            viewModel.DocumentScaling = scaleLevel;
+            // Pushes the scaling change through WPF before the next input is handled.
+            ProcessWPFHit();
+        }
+
+        private static void SelectPlanogram()
+        {
+            OrchestrationService.ViewShow("select_planogram_view");
         }
 
         private static void CloseButtonClickedAction()
         {
-            OrchestrationService.ViewGoBackSafe(Views.Constants.ViewNames.ShowPlanogramView);
+            OrchestrationService.UnwindToSafe("main_menu_view", true, "show_planogram_view");
+        }
+
+        private static ShowPlanogramViewModel GetViewModel()
+        {
+            FrameworkElement view = GetViewUserControl();
+            if (view != null)
+            {
+                // A DataContext of another type gives null here, which triggers a fresh view model
+                // in ConfigureView.
+                return view.DataContext as ShowPlanogramViewModel;
+            }
+            return null;
         }
     }
 }

@@ -1,7 +1,7 @@
 namespace Brarito.Rental.Model.Graphics
 {
 	/// <summary>
-	/// BrowseViewController.4.cs imports this namespace but uses none of its types; this type makes
+	/// BrowseViewController.Filters.cs imports this namespace but uses none of its types; this type makes
 	/// the namespace exist.
 	/// </summary>
 	internal static class NamespaceMarker

@@ -1,7 +1,7 @@
 namespace Brarito.Rental.Model.Orchestration
 {
 	/// <summary>
-	/// BrowseViewController.8.cs imports this namespace but uses none of its types; this type makes
+	/// BrowseViewController.Popups.cs imports this namespace but uses none of its types; this type makes
 	/// the namespace exist.
 	/// </summary>
 	internal static class NamespaceMarker

@@ -1,7 +1,7 @@
 namespace Brarito.Rental.Model.TaxDisclosureService
 {
 	/// <summary>
-	/// BrowseViewController.6.cs imports this namespace but uses none of its types; this type makes
+	/// BrowseViewController.MiniCart.cs imports this namespace but uses none of its types; this type makes
 	/// the namespace exist.
 	/// </summary>
 	internal static class NamespaceMarker

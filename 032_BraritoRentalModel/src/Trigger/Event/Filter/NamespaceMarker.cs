@@ -1,7 +1,7 @@
 namespace Brarito.Rental.Model.Trigger.Event.Filter
 {
 	/// <summary>
-	/// BrowseViewController.2.cs imports this namespace but uses none of its types; this type makes
+	/// BrowseViewController.Menu.cs imports this namespace but uses none of its types; this type makes
 	/// the namespace exist.
 	/// </summary>
 	internal static class NamespaceMarker

@@ -5,7 +5,7 @@ using Brarito.Rental.Model.Personalization;
 using Brarito.Rental.Model.Pricing;
 using Xunit;
 
-namespace Brarito.Tests.RentalModel2
+namespace Brarito.Tests.RentalModel
 {
     public class RentalModelRulesTests
     {
