@@ -61,7 +61,7 @@ namespace Brarito.Tests.PreferenceManager
         /// </summary>
         internal static IDisposable StartClientService(string dataPath, string settings = "")
         {
-            return Start("013_KioskClientServiceAPI/bin/Debug/net10.0/KioskClientService.API.dll",
+            return Start("KioskClientService.API/bin/Debug/net10.0/KioskClientService.API.dll",
                 $"--AppSettings:DataFilePath=\"{dataPath}\" --KioskConfigurationSettings:TestData:TestDataEnabled=true {settings}", 9001);
         }
 
