@@ -118,7 +118,6 @@ namespace Brarito.HAL.Controller.Framework
 
       // PickerSensor values are one-based; sensor 1 is index 0.
       int lowindex = (int)lowSensor - 1;
-      bool r = false;
 
       using (var eot = new ExecutionTimer())
       {
@@ -138,17 +137,15 @@ namespace Brarito.HAL.Controller.Framework
           // End the wait, this is what we are looking to happen.
           if (result.Sensors[lowindex] == state)
           {
-            r = false;
-            return r;
+            return false;
           }
           // Keep going until timeout
         } while (eot.ElapsedMilliseconds <= timeout);
 
-        // Only reached on timeout; reaching the state and a read error both return early.
-        r = true;
       }
 
-      return r;
+      // Only reached on timeout; reaching the state and a read error both return early.
+      return true;
     }
 
     /// <summary>
@@ -176,7 +173,6 @@ namespace Brarito.HAL.Controller.Framework
         highindex = tmp;
       }
 
-      bool r = false;
       using (var et = new ExecutionTimer())
       {
         do
@@ -205,17 +201,15 @@ namespace Brarito.HAL.Controller.Framework
           // End the wait, this is what we are looking to happen.
           if (active == 0)
           {
-            r = false;
-            return r;
+            return false;
           }
           // Keep going until timeout
         } while (et.ElapsedMilliseconds <= timeout);
 
-        // Only reached on timeout; clearing and a read error both return early.
-        r = true;
       }
 
-      return r;
+      // Only reached on timeout; clearing and a read error both return early.
+      return true;
     }
 
     private PickerSensorBar()
