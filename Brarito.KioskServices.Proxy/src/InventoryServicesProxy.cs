@@ -109,7 +109,7 @@ namespace Brarito.KioskServices.Proxy
 
             ThreadPool.QueueUserWorkItem(delegate
             {
-                ErrorList errors2 = null;
+                ErrorList errors = null;
                 try
                 {
                     Interlocked.Increment(ref m_working);
@@ -156,12 +156,12 @@ namespace Brarito.KioskServices.Proxy
                         message = queueItemMessage;
                     }
 
-                    errors2 = queueService.Enqueue(200, "Return", message);
+                    errors = queueService.Enqueue(200, "Return", message);
                 }
                 catch (Exception ex)
                 {
                     LogHelper.Instance.Log("An unhandled exception was raised in InventoryServicesProxy.KioskServicesReturn.", ex);
-                    errors2 = new ErrorList
+                    errors = new ErrorList
                     {
                         Error.NewError("Q999", ex.Message, ex)
                     };
@@ -177,9 +177,9 @@ namespace Brarito.KioskServices.Proxy
                                 {
                                     Success = true
                                 };
-                                if (errors2 != null)
+                                if (errors != null)
                                 {
-                                    payload.Errors.AddRange(errors2);
+                                    payload.Errors.AddRange(errors);
                                     payload.Success = !payload.Errors.ContainsError();
                                 }
                                 instance2.EnqueueCallback(new RemoteServiceCallbackEntry
@@ -213,7 +213,7 @@ namespace Brarito.KioskServices.Proxy
         {
             ThreadPool.QueueUserWorkItem(delegate
             {
-                ErrorList errors2 = null;
+                ErrorList errors = null;
                 Guid guid = Guid.NewGuid();
                 int num = 0;
 
@@ -242,11 +242,11 @@ namespace Brarito.KioskServices.Proxy
                         InventoryItems = invItems,
                         RemovedQueueItems = removedItems };
 
-                    errors2 = ServiceLocator.Instance.GetService<IQueueService>().EnqueueOnlyOne(200, "SoftSync", message, out num);
+                    errors = ServiceLocator.Instance.GetService<IQueueService>().EnqueueOnlyOne(200, "SoftSync", message, out num);
 
-                    if (errors2.Count > 0)
+                    if (errors.Count > 0)
                     {
-                        LogHelper.Instance.Log($"InventoryServicesProxy.KioskServicesSnapshot - KS call to snapshot failed!  Errors returned: {errors2.ToJson()}");
+                        LogHelper.Instance.Log($"InventoryServicesProxy.KioskServicesSnapshot - KS call to snapshot failed!  Errors returned: {errors.ToJson()}");
                     }
                     else
                     {
@@ -268,9 +268,9 @@ namespace Brarito.KioskServices.Proxy
                             {
                                 Success = true
                             };
-                            if (errors2 != null)
+                            if (errors != null)
                             {
-                                payload.Errors.AddRange(errors2);
+                                payload.Errors.AddRange(errors);
                                 payload.Success = !payload.Errors.ContainsError();
                             }
                             instance2.EnqueueCallback(new RemoteServiceCallbackEntry
@@ -555,7 +555,7 @@ namespace Brarito.KioskServices.Proxy
         {
             ThreadPool.QueueUserWorkItem(delegate
             {
-                ErrorList errors2 = null;
+                ErrorList errors = null;
                 RemoteServiceResult payload = new RemoteServiceResult();
                 try
                 {
@@ -582,7 +582,7 @@ namespace Brarito.KioskServices.Proxy
                         TransactionId = transactionId,
                         Properties = properties
                     };
-                    errors2 = queueService.Enqueue(60, "DiscFraud", message);
+                    errors = queueService.Enqueue(60, "DiscFraud", message);
                 }
                 catch (Exception ex)
                 {
@@ -593,9 +593,9 @@ namespace Brarito.KioskServices.Proxy
                     try
                     {
                         ICallbackService instance2 = ServiceLocator.Instance.GetService<ICallbackService>();
-                        if (errors2 != null)
+                        if (errors != null)
                         {
-                            payload.Errors.AddRange(errors2);
+                            payload.Errors.AddRange(errors);
                             payload.Success = !payload.Errors.ContainsError();
                         }
 

@@ -55,8 +55,8 @@ namespace Brarito.Rental.Services.KioskClientService.Transactions
 			authorizeResult.IsOnline = true;
 		    IRentalSessionService service = ServiceLocator.Instance.GetService<IRentalSessionService>();
 		    ITrackData trackData = service?.GetCurrentSession()?.TrackData;
-			IShoppingSessionService service2 = ServiceLocator.Instance.GetService<IShoppingSessionService>();
-			IShoppingSession sessionObject = service2.GetSession(sessionId.ToString());
+			IShoppingSessionService shoppingSessionService = ServiceLocator.Instance.GetService<IShoppingSessionService>();
+			IShoppingSession sessionObject = shoppingSessionService.GetSession(sessionId.ToString());
 			string errorString = AuthorizeResponse.Error.ToString();
 
             if (sessionObject == null)
@@ -111,8 +111,8 @@ namespace Brarito.Rental.Services.KioskClientService.Transactions
 						string text = AuthorizeResponse.Success.ToString();
 						if (!authorizeResult.Success)
 						{
-							IReadOnlyList<Brarito.Rental.Model.Error> errors2 = authorizeResult.Errors;
-							if (errors2 != null && (errors2?.Count ?? 0) > 0)
+							IReadOnlyList<Brarito.Rental.Model.Error> errors = authorizeResult.Errors;
+							if (errors != null && (errors?.Count ?? 0) > 0)
 							{
 							    Error error = authorizeResult.Errors[0];
 							    text = (ResponseCodeAttribute.GetFieldsForResponseCode(typeof(AuthorizeResponse?), error?.Code ?? errorString)?.ToString() ?? errorString);
@@ -180,8 +180,8 @@ namespace Brarito.Rental.Services.KioskClientService.Transactions
 			authorizeResult.IsOnline = true;
 		    IRentalSessionService service = ServiceLocator.Instance.GetService<IRentalSessionService>();
 		    ITrackData trackData = service?.GetCurrentSession()?.TrackData;
-			IShoppingSessionService service2 = ServiceLocator.Instance.GetService<IShoppingSessionService>();
-			IShoppingSession sessionObject = service2.GetSession(sessionIdString);
+			IShoppingSessionService shoppingSessionService = ServiceLocator.Instance.GetService<IShoppingSessionService>();
+			IShoppingSession sessionObject = shoppingSessionService.GetSession(sessionIdString);
 			string errorString = AuthorizeResponse.Error.ToString();
 
             if (sessionObject == null)
@@ -295,8 +295,8 @@ namespace Brarito.Rental.Services.KioskClientService.Transactions
 			authorizeResult.IsOnline = true;
 		    IRentalSessionService service = ServiceLocator.Instance.GetService<IRentalSessionService>();
 		    ITrackData trackData = service?.GetCurrentSession()?.TrackData;
-			IShoppingSessionService service2 = ServiceLocator.Instance.GetService<IShoppingSessionService>();
-			IShoppingSession sessionObject = service2.GetSession(sessionIdString);
+			IShoppingSessionService shoppingSessionService = ServiceLocator.Instance.GetService<IShoppingSessionService>();
+			IShoppingSession sessionObject = shoppingSessionService.GetSession(sessionIdString);
 			string errorString = AuthorizeResponse.Error.ToString();
 
             if (sessionObject == null)
@@ -560,10 +560,10 @@ namespace Brarito.Rental.Services.KioskClientService.Transactions
 
                     if (result.Success || (pickupValidationResult?.Errors?.Count ?? 0) <= 0)
 						return result;
-					IReadOnlyList<Brarito.Rental.Model.Error> errors2 = pickupValidationResult?.Errors;
-					if (errors2 != null && errors2.Count() > 0)
+					IReadOnlyList<Brarito.Rental.Model.Error> errors = pickupValidationResult?.Errors;
+					if (errors != null && errors.Count() > 0)
 					{
-						Brarito.Rental.Model.Error error = errors2[0];
+						Brarito.Rental.Model.Error error = errors[0];
 						if (error == null)
 							return result;
 						object fieldsForResponseCode = ResponseCodeAttribute.GetFieldsForResponseCode(typeof(AuthorizeResponse?), error.Code);
