@@ -380,7 +380,7 @@ namespace Brarito.Rental.Services
             // of 1.5 gives "1.50". Any other literal brace in the body must be doubled. The
             // substitution only happens when a pricing record exists and the header is not empty.
             if (productTypePricingRecord != null && !string.IsNullOrEmpty(promotionRule.InCartPromoHeaderMessage))
-              inCartOfferMessageText.Message = string.Format(promotionRule.InCartPromoBodyMessage, (object) string.Format("{0:f2}", (object) productTypePricingRecord.ExtraNight));
+              inCartOfferMessageText.Message = string.Format(promotionRule.InCartPromoBodyMessage, string.Format("{0:f2}", productTypePricingRecord.ExtraNight));
             inCartOfferMessageText.YesButtonText = promotionRule.InCartPromoYesButton;
             inCartOfferMessageText.NoButtonText = promotionRule.InCartPromoNoButton;
           }
@@ -490,17 +490,17 @@ namespace Brarito.Rental.Services
                     // while 0 and 5 fail.
                     if (num < promotionRule.MinimumQuantity)
                     {
-                      this.LogIfVerboseLoggingIsOn(string.Format(">> {2}, min_qty={0} true_count={1}", (object) promotionRule.MinimumQuantity, (object) num, (object) promotionRule.OfferCondition));
+                      this.LogIfVerboseLoggingIsOn(string.Format(">> {2}, min_qty={0} true_count={1}", promotionRule.MinimumQuantity, num, promotionRule.OfferCondition));
                       LogHelper.Instance.Log("> failed condition {0}", (object) ruleSetCounter);
                       resultFlag = false;
                     }
                     if (num > promotionRule.MaximumQuantity)
                     {
-                      this.LogIfVerboseLoggingIsOn(string.Format(">> {2}, max_qty={0} true_count={1}", (object) promotionRule.MaximumQuantity, (object) num, (object) promotionRule.OfferCondition));
+                      this.LogIfVerboseLoggingIsOn(string.Format(">> {2}, max_qty={0} true_count={1}", promotionRule.MaximumQuantity, num, promotionRule.OfferCondition));
                       LogHelper.Instance.Log("> failed condition {0}", (object) ruleSetCounter);
                       resultFlag = false;
                     }
-                    this.LogIfVerboseLoggingIsOn(string.Format("> offer condition ({0}) {1} returns {2}", (object) ruleSetCounter, (object) promotionRule.OfferCondition, (object) resultFlag));
+                    this.LogIfVerboseLoggingIsOn(string.Format("> offer condition ({0}) {1} returns {2}", ruleSetCounter, promotionRule.OfferCondition, resultFlag));
                   }
                   bool? askOnlyOnce = promotionRule.AskOnlyOnce;
                   bool flag = true;
@@ -635,7 +635,7 @@ namespace Brarito.Rental.Services
         includeProductList = new List<long>();
       if (excludeProductList == null)
         excludeProductList = new List<long>();
-      LogHelper.Instance.Log(string.Format("> BrowseCountBy pt: {0}, pf: {1}, include list: {2}, exclude list: {3}", (object) titleType, (object) titleFamily, (object) string.Join<long>(", ", (IEnumerable<long>) includeProductList), (object) string.Join<long>(", ", (IEnumerable<long>) excludeProductList)));
+      LogHelper.Instance.Log(string.Format("> BrowseCountBy pt: {0}, pf: {1}, include list: {2}, exclude list: {3}", titleType, titleFamily, string.Join<long>(", ", (IEnumerable<long>) includeProductList), string.Join<long>(", ", (IEnumerable<long>) excludeProductList)));
       IDataService service = ServiceLocator.Instance.GetService<IDataService>();
       if (service != null)
       {
@@ -1533,7 +1533,7 @@ namespace Brarito.Rental.Services
                       // The doubled braces are escapes in string.Format, so the key
                       // DISCOUNT_AMOUNT yields the placeholder "{{DISCOUNT_AMOUNT}}", which is
                       // exactly how the template values are written.
-                      string oldValue = string.Format("{{{{{0}}}}}", (object) keyValuePair.Key);
+                      string oldValue = string.Format("{{{{{0}}}}}", keyValuePair.Key);
                       if (str3.Contains(oldValue))
                       {
                         string str4 = str3.Replace(oldValue, str2);

@@ -34,7 +34,7 @@ namespace Brarito.Rental.Services.Controllers
     {
       ISpeechControl speechControl = (ISpeechControl) new SpeechControl();
       // Named after the view on top of the view stack, or "unknown_view" when there is none.
-      speechControl.Name = string.Format("tts_{0}", (object) BaseTTSController<TController, TModel>.GetViewName());
+      speechControl.Name = string.Format("tts_{0}", BaseTTSController<TController, TModel>.GetViewName());
       BaseTTSController<TController, TModel>.AddSpeechParts(speechControl, getModel());
       // Back-links each part to its control after AddSpeechParts has filled the list.
       speechControl.SpeechParts.ForEach((x =>

@@ -189,7 +189,7 @@ namespace Brarito.Rental.Services.Controllers
         decimal num1 = pricingRecord != null ? pricingRecord.InitialNight : 0M;
         // Prices under one dollar show in cents, so 0.99 formats as 99.00 in the cents resource.
         // 1.50 uses the dollar text.
-        string str = num1 < 1M ? string.Format(Resources.flag_flash_deal_price_cents, (object) (num1 * 100M)) : string.Format(Resources.flag_flash_deal_price_dollar, (object) num1);
+        string str = num1 < 1M ? string.Format(Resources.flag_flash_deal_price_cents, (num1 * 100M)) : string.Format(Resources.flag_flash_deal_price_dollar, num1);
         displayProductModel.FlagText = str;
       }
       else
@@ -337,7 +337,7 @@ namespace Brarito.Rental.Services.Controllers
       if (banner.BannerType == BannerType.InStore)
       {
         if (titleProduct != null)
-          displayProductModel.BannerText = string.Format("{1} {0:M/d}", (object) titleProduct.MerchandiseDate, (object) Resources.ResourceManager.GetString(banner.TextResourceName));
+          displayProductModel.BannerText = string.Format("{1} {0:M/d}", titleProduct.MerchandiseDate, Resources.ResourceManager.GetString(banner.TextResourceName));
       }
       else
         displayProductModel.BannerText = Resources.ResourceManager.GetString(banner.TextResourceName);
@@ -349,7 +349,7 @@ namespace Brarito.Rental.Services.Controllers
     {
       if (addProductToCartParameters == null)
         return;
-      LogHelper.Instance.Log(string.Format("Starting AddProductToCartIfUserApprovesWarnings for product id {0}, purchase: {1}", (object) addProductToCartParameters?.TitleProduct?.ProductId, (object) addProductToCartParameters?.IsPurchase));
+      LogHelper.Instance.Log(string.Format("Starting AddProductToCartIfUserApprovesWarnings for product id {0}, purchase: {1}", addProductToCartParameters?.TitleProduct?.ProductId, addProductToCartParameters?.IsPurchase));
       // Each check returns false when it has opened a popup; the chain stops there and that
       // popup's continue action re-enters this method. The check's "shown" flag is set first, so
       // the re-entry passes it and moves to the next check. Reordering the chain changes which
@@ -424,7 +424,7 @@ namespace Brarito.Rental.Services.Controllers
       IRentalShoppingCartTitleItem shoppingCartTitleItem = rentalShoppingCart.TitleItems.FirstOrDefault<IRentalShoppingCartTitleItem>((Func<IRentalShoppingCartTitleItem, bool>) (x => x != null && x.IsBraritoPlusFreeOneNightRental));
       if (shoppingCartTitleItem == null)
         return;
-      LogHelper.Instance.Log(string.Format("Removing existing Brarito+ free one night rental item product id: {0}", (object) shoppingCartTitleItem.ProductId));
+      LogHelper.Instance.Log(string.Format("Removing existing Brarito+ free one night rental item product id: {0}", shoppingCartTitleItem.ProductId));
       rentalShoppingCart.RemoveItem((IBaseRentalShoppingCartItem) shoppingCartTitleItem, true);
     }
 
@@ -484,24 +484,24 @@ namespace Brarito.Rental.Services.Controllers
         {
           // The title counts the discs in the set: the product plus its required titles, so 2
           // required titles gives 3.
-          string title = string.Format(Resources.multi_disc_warning_title, (object) (addProductToCartParameters.TitleProduct.RequiredAdditionalTitles.Count + 1));
-          string empty = string.Empty;
-          IPricingService service1 = ServiceLocator.Instance.GetService<IPricingService>();
-          IDataService service2 = ServiceLocator.Instance.GetService<IDataService>();
-          IPricingRecord titleProductPricingRecord = service1.GetOneDayProductPricingRecord(addProductToCartParameters.TitleProduct.ProductId);
+          string title = string.Format(Resources.multi_disc_warning_title, (addProductToCartParameters.TitleProduct.RequiredAdditionalTitles.Count + 1));
+          string message = string.Empty;
+          IPricingService pricingService = ServiceLocator.Instance.GetService<IPricingService>();
+          IDataService dataService = ServiceLocator.Instance.GetService<IDataService>();
+          IPricingRecord titleProductPricingRecord = pricingService.GetOneDayProductPricingRecord(addProductToCartParameters.TitleProduct.ProductId);
           // The shown price is the first-night rate of this product plus that of each required
           // title whose one-day record is found; missing records are skipped. For example, 1.99 +
           // 1.99 + 1.99 shows "5.97".
-          decimal num = titleProductPricingRecord.InitialNight;
+          decimal totalPrice = titleProductPricingRecord.InitialNight;
           foreach (long requiredAdditionalTitle in addProductToCartParameters.TitleProduct.RequiredAdditionalTitles)
           {
-            titleProductPricingRecord = service1.GetOneDayProductPricingRecord(requiredAdditionalTitle);
+            titleProductPricingRecord = pricingService.GetOneDayProductPricingRecord(requiredAdditionalTitle);
             if (titleProductPricingRecord != null)
-              num += titleProductPricingRecord.InitialNight;
+              totalPrice += titleProductPricingRecord.InitialNight;
           }
           if (addProductToCartParameters.TitleProduct.RequiredAdditionalTitles.Count > 1)
           {
-            string str1 = "";
+            string otherTitleNames = "";
             IKioskProduct product;
             // Every title except the last goes into a comma-separated list, each name with a
             // leading space. The last title is passed on its own so the message text can join it
@@ -509,30 +509,30 @@ namespace Brarito.Rental.Services.Controllers
             for (int index = 0; index < addProductToCartParameters.TitleProduct.RequiredAdditionalTitles.Count - 1; ++index)
             {
               product = (IKioskProduct) null;
-              service2.GetProduct(addProductToCartParameters.TitleProduct.RequiredAdditionalTitles[index], true, out product);
+              dataService.GetProduct(addProductToCartParameters.TitleProduct.RequiredAdditionalTitles[index], true, out product);
               if (product != null)
               {
                 if (index > 0)
-                  str1 += ",";
-                str1 = str1 + " " + product.ProductName;
+                  otherTitleNames += ",";
+                otherTitleNames = otherTitleNames + " " + product.ProductName;
               }
             }
             product = (IKioskProduct) null;
-            service2.GetProduct(addProductToCartParameters.TitleProduct.RequiredAdditionalTitles[addProductToCartParameters.TitleProduct.RequiredAdditionalTitles.Count - 1], true, out product);
-            string str2 = product != null ? product.ProductName : (string) null;
-            empty = string.Format(Resources.multi_disc_warning_multiple_disc_message, (object) str1, (object) str2, (object) num.ToString("0.00"));
+            dataService.GetProduct(addProductToCartParameters.TitleProduct.RequiredAdditionalTitles[addProductToCartParameters.TitleProduct.RequiredAdditionalTitles.Count - 1], true, out product);
+            string lastTitleName = product != null ? product.ProductName : (string) null;
+            message = string.Format(Resources.multi_disc_warning_multiple_disc_message, otherTitleNames, lastTitleName, totalPrice.ToString("0.00"));
           }
           else
           {
             IKioskProduct product = (IKioskProduct) null;
-            service2.GetProduct(addProductToCartParameters.TitleProduct.RequiredAdditionalTitles[addProductToCartParameters.TitleProduct.RequiredAdditionalTitles.Count - 1], true, out product);
-            string str = product != null ? product.ProductName : (string) null;
-            empty = string.Format(Resources.multi_disc_warning_2_disc_message, (object) str, (object) num.ToString("0.00"));
+            dataService.GetProduct(addProductToCartParameters.TitleProduct.RequiredAdditionalTitles[addProductToCartParameters.TitleProduct.RequiredAdditionalTitles.Count - 1], true, out product);
+            string lastTitleName = product != null ? product.ProductName : (string) null;
+            message = string.Format(Resources.multi_disc_warning_2_disc_message, lastTitleName, totalPrice.ToString("0.00"));
           }
           // The flag is set before the popup opens, so dismissing or timing out still counts the
           // warning as shown until the next AddProductToCart resets it.
           BrowseFunctions._multiDiscWarningShown = true;
-          MessagePopupViewController.ShowMultiDiscAlert(title, empty, (Action) (() =>
+          MessagePopupViewController.ShowMultiDiscAlert(title, message, (Action) (() =>
           {
             if (Session.Session.Instance != null)
               Session.Session.Instance.IsInAddProductFlow = false;
@@ -561,15 +561,15 @@ namespace Brarito.Rental.Services.Controllers
         TitleTypeProperties.Properties.TryGetValue(addProductToCartParameters.TitleProduct.TitleType, out titleTypeProperty);
         // For games the word for game is added after the type name; Trim removes the trailing
         // space for other titles.
-        string source1 = string.Format("{0} {1}", (object) titleTypeProperty?.GetName(Resources.ResourceManager), addProductToCartParameters.TitleProduct.TitleFamily == TitleFamily.Game ? (object) Resources.game : (object) string.Empty).Trim();
-        string source2 = string.Format("{0:n2}", (object) addProductToCartParameters.TitleProduct.PurchasePrice);
-        string str1 = string.Format(Resources.ada_purchase_price_message, (object) source1, (object) Resources.currency_symbol, (object) source2);
+        string source1 = string.Format("{0} {1}", titleTypeProperty?.GetName(Resources.ResourceManager), addProductToCartParameters.TitleProduct.TitleFamily == TitleFamily.Game ? Resources.game : string.Empty).Trim();
+        string source2 = string.Format("{0:n2}", addProductToCartParameters.TitleProduct.PurchasePrice);
+        string str1 = string.Format(Resources.ada_purchase_price_message, source1, Resources.currency_symbol, source2);
         string abePurchaseMessage = Resources.abe_purchase_price_message;
         string purchasePriceAnnouncement = (string) null;
         // The spoken price line is built only when the resource is non-empty and ABE is on;
         // otherwise the macro gets null.
         if (!string.IsNullOrEmpty(abePurchaseMessage))
-          purchasePriceAnnouncement = !ApplicationState.Instance.IsABEOn ? (string) null : string.Format(abePurchaseMessage, (object) source1, (object) Resources.currency_symbol, (object) source2);
+          purchasePriceAnnouncement = !ApplicationState.Instance.IsABEOn ? (string) null : string.Format(abePurchaseMessage, source1, Resources.currency_symbol, source2);
         IMacroService service = ServiceLocator.Instance.GetService<IMacroService>();
         if (service != null)
         {
@@ -655,13 +655,13 @@ namespace Brarito.Rental.Services.Controllers
             // Platform words are stripped and camera and Move accessories are renamed for display.
             // The order matters: "PS4 " is removed before "Move" is expanded.
             string str1 = subPlatform.SubPlatformName.Replace("Compatible", string.Empty).Replace("Required", string.Empty).Replace("XboxOne", string.Empty).Replace("PS4 ", string.Empty).Replace("Move", "Playstation Move").Replace("Eye Camera", "Playstation Eye Camera");
-            string subPlatformName = string.Format("\n{0}{1} {2}", (object) str1, (object) Resources.subplatform_for, (object) productType?.ProductTypeName);
+            string subPlatformName = string.Format("\n{0}{1} {2}", str1, Resources.subplatform_for, productType?.ProductTypeName);
             isPageFinished = false;
             IMacroService service1 = ServiceLocator.Instance.GetService<IMacroService>();
             if (service1 != null)
             {
               service1["Subplatform:Header"] = Resources.subplatform_warning_title;
-              service1["Subplatform:Message"] = string.Format(Resources.subplatform_warning, (object) subPlatformName);
+              service1["Subplatform:Message"] = string.Format(Resources.subplatform_warning, subPlatformName);
             }
             MessagePopupViewController.ShowSubPlatformWarning((Action) (() =>
             {
@@ -781,8 +781,8 @@ namespace Brarito.Rental.Services.Controllers
             if (addProductToCartParameters.TitleProduct.TitleFamily == TitleFamily.Movie)
             {
               string str1 = Resources.mature_movie_warning;
-              string str2 = string.Format(str1, (object) ratingsProperty?.Name);
-              service["MatureWarning:Header"] = string.Format(Resources.esrb_mature_name, (object) ratingsProperty?.Name);
+              string str2 = string.Format(str1, ratingsProperty?.Name);
+              service["MatureWarning:Header"] = string.Format(Resources.esrb_mature_name, ratingsProperty?.Name);
               service["MatureWarning:Message"] = str2;
               // The spoken text says "Enter" where the screen text says "OK".
               service["MatureWarning:TTSMessage"] = str2.Replace("OK", "Enter");
@@ -792,8 +792,8 @@ namespace Brarito.Rental.Services.Controllers
               string origin = Resources.mature_game_warning;
               // Every capital "M" in the formatted game message is replaced, not only the rating
               // letter.
-              string str3 = string.Format(origin, (object) ratingsProperty?.Name).Replace("M", Resources.esrb_mature);
-              service["MatureWarning:Header"] = string.Format(Resources.esrb_mature_game_name, (object) ratingsProperty?.Code);
+              string str3 = string.Format(origin, ratingsProperty?.Name).Replace("M", Resources.esrb_mature);
+              service["MatureWarning:Header"] = string.Format(Resources.esrb_mature_game_name, ratingsProperty?.Code);
               service["MatureWarning:Message"] = str3;
               service["MatureWarning:TTSMessage"] = str3.Replace("OK", "Enter");
             }
@@ -862,10 +862,10 @@ namespace Brarito.Rental.Services.Controllers
         // A discount that brings the price to zero or below shows the "free" text instead of a
         // price.
         if (discountedPrice > 0M)
-          return string.Format("${0:F2}{1}", (object) discountedPrice, isSinglePrice ? (object) "" : (object) "+");
+          return string.Format("${0:F2}{1}", discountedPrice, isSinglePrice ? "" : "+");
         return Resources.offer_info_free;
       }
-      return string.Format("${0:F2}{1}", (object) price, isSinglePrice ? (object) "" : (object) "+");
+      return string.Format("${0:F2}{1}", price, isSinglePrice ? "" : "+");
     }
 
     public static void PromptToRemoveItem(

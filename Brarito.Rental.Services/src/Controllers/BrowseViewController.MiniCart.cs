@@ -113,7 +113,7 @@ namespace Brarito.Rental.Services.Controllers
       for (int index = 0; index < num; ++index)
         browseControlModel.BrowseControls.Add((Control) new DisplayProductWithCommandsUserControl()
         {
-          Name = string.Format("minicart_product_{0}", (object) (index + 1)),
+          Name = string.Format("minicart_product_{0}", (index + 1)),
           HorizontalAlignment = HorizontalAlignment.Center,
           VerticalAlignment = VerticalAlignment.Center
         });
@@ -276,7 +276,7 @@ namespace Brarito.Rental.Services.Controllers
               if (flag && displayProductModel.Banner != null)
                 displayProductModel.BannerText = Resources.ResourceManager.GetString(displayProductModel.Banner.TextResourceName);
               else if (product1 is MDVProduct && displayProductModel.Banner != null)
-                displayProductModel.BannerText = string.Format("{1} {0}", Resources.ResourceManager.GetString(displayProductModel.Banner.TextResourceName), (object) ((MDVProduct) product1).TitleProducts.Count);
+                displayProductModel.BannerText = string.Format("{1} {0}", Resources.ResourceManager.GetString(displayProductModel.Banner.TextResourceName), ((MDVProduct) product1).TitleProducts.Count);
               else if (cartSubscriptionItem != null && displayProductModel.Banner != null)
                 displayProductModel.BannerText = Resources.ResourceManager.GetString(displayProductModel.Banner.TextResourceName);
               else
@@ -380,7 +380,7 @@ namespace Brarito.Rental.Services.Controllers
           }
           else
             str2 = (string) null;
-          str3 = product is MDVProduct mdvProduct ? string.Format(" ({0} {1})", (object) mdvProduct.TitleProducts.Count, (object) Resources.multi_disc_vend_discs_text) : (string) null;
+          str3 = product is MDVProduct mdvProduct ? string.Format(" ({0} {1})", mdvProduct.TitleProducts.Count, Resources.multi_disc_vend_discs_text) : (string) null;
           string title = str1 + str2 + str3;
           DisplayProductModel displayProductModel;
           // Renting movies shows a purchase price line on each tile. The line is left empty when

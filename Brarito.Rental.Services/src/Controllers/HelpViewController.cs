@@ -314,7 +314,7 @@ namespace Brarito.Rental.Services.Controllers
         // Any source other than "Left" counts as a forward page change. The context looks like
         // "help-page-next,<title>".
         string str = source == "Left" ? "help-page-back," : "help-page-next,";
-        string context = string.Format("{0}{1}", (object) str, (object) dataContext.TitleText);
+        string context = string.Format("{0}{1}", str, dataContext.TitleText);
         AnalyticsService?.AddButtonPressEvent("HelpPageChange", context);
       });
       if (service != null)

@@ -200,7 +200,7 @@ public class MemberPerksTTSController : BaseTTSController<MemberPerksTTSControll
             speechPart.Texts.Add((ITextPart) new TextPart()
             {
                 // Points and reward texts are read inside Refresh, so they use the current values.
-                Text = string.Format("You have {0} points.", (object) Model.SnapshotPoints)
+                Text = string.Format("You have {0} points.", Model.SnapshotPoints)
             });
             speechPart.Texts.Add((ITextPart) new TextPart()
             {

@@ -111,7 +111,7 @@ namespace Brarito.Rental.Services.Controllers
                 // DiscountedPrice is read with .Value, so an applied offer product must carry a
                 // price.
                 string currencyString = NumberExtensionMethods.ToCurrencyString(offerProduct.DiscountedPrice.Value, true);
-                specialOfferActionModel.TextLine1 = string.Format(Resources.cart_offer_applied_text_line_1, (object) offerProduct.NumberOfNights, (object) currencyString);
+                specialOfferActionModel.TextLine1 = string.Format(Resources.cart_offer_applied_text_line_1, offerProduct.NumberOfNights, currencyString);
                 specialOfferActionModel.TextLine2 = string.Empty;
                 specialOfferActionModel.ButtonText = Resources.cart_offer_remove_button_text;
                 specialOfferActionModel.ButtonVisibility = Visibility.Visible;
@@ -123,7 +123,7 @@ namespace Brarito.Rental.Services.Controllers
               {
                 // A title the offer covers but that is not yet applied shows the offer amount and
                 // an Add button.
-                specialOfferActionModel.TextLine1 = string.Format(Resources.cart_offer_removed_text_line_1, (object) NewCartConfirmADAActionUpdateViewController._selectedOffer.Amount);
+                specialOfferActionModel.TextLine1 = string.Format(Resources.cart_offer_removed_text_line_1, NewCartConfirmADAActionUpdateViewController._selectedOffer.Amount);
                 specialOfferActionModel.TextLine2 = string.Empty;
                 specialOfferActionModel.ButtonText = Resources.cart_offer_add_button_text;
                 specialOfferActionModel.ButtonVisibility = Visibility.Visible;
@@ -172,7 +172,7 @@ namespace Brarito.Rental.Services.Controllers
       if (analyticsService != null)
       {
         long? productId = rentalShoppingCartItem == null ? new long?() : new long?(rentalShoppingCartItem.ProductId);
-        analyticsService.AddButtonPressEvent("NewCartConfirmADAAddProductOffer", string.Format("Add offer To {0}", (object) productId));
+        analyticsService.AddButtonPressEvent("NewCartConfirmADAAddProductOffer", string.Format("Add offer To {0}", productId));
       }
       Brarito.Core.ServiceLocator.Instance.GetService<IRentalShoppingCartService>().AddMultiNightOfferToItem(rentalShoppingCartItem, selectedOffer);
       // The whole list is rebuilt rather than patched, so every row re-derives its applied state
@@ -195,7 +195,7 @@ namespace Brarito.Rental.Services.Controllers
       if (analyticsService != null)
       {
         long? productId = rentalShoppingCartItem == null ? new long?() : new long?(rentalShoppingCartItem.ProductId);
-        analyticsService.AddButtonPressEvent("NewCartConfirmADARemoveProductOffer", string.Format("delete {0}", (object) productId));
+        analyticsService.AddButtonPressEvent("NewCartConfirmADARemoveProductOffer", string.Format("delete {0}", productId));
       }
       Brarito.Core.ServiceLocator.Instance.GetService<IRentalShoppingCartService>().RemoveMultiNightOfferFromItem(rentalShoppingCartItem);
       NewCartConfirmADAActionUpdateViewController.UpdateCartDisplay();

@@ -79,7 +79,7 @@ namespace Brarito.Rental.Services.Controllers
       // The smaller 40 title font is used only for Spanish text in a marketing context; every
       // other case uses 50.
       viewModel.TitleStyle = WPFFunctions.GetStyle(viewUserControl, !OrchestrationService.IsCultureSpanish() || signUpFlowContext != SignUpFlowContext.MarketingPerks1 && signUpFlowContext != SignUpFlowContext.MarketingPerks2 ? "font_museo_slab_900_50" : "font_museo_slab_900_40");
-      viewModel.MessageText = string.Format(signUpFlowContext == SignUpFlowContext.MarketingPerks1 || signUpFlowContext == SignUpFlowContext.MarketingPerks2 ? Resources.perks_confirm_sign_up_message_text : Resources.perks_confirm_message_text, (object) emailAddress);
+      viewModel.MessageText = string.Format(signUpFlowContext == SignUpFlowContext.MarketingPerks1 || signUpFlowContext == SignUpFlowContext.MarketingPerks2 ? Resources.perks_confirm_sign_up_message_text : Resources.perks_confirm_message_text, emailAddress);
       viewModel.TermsText = Resources.perks_confirm_terms_text;
       viewModel.AcceptButtonText = Resources.perks_confirm_accept_button_text;
       viewModel.BackButtonText = signUpFlowContext == SignUpFlowContext.MarketingPerks1 || signUpFlowContext == SignUpFlowContext.MarketingPerks2 ? Resources.no_thanks_button : Resources.back_button;

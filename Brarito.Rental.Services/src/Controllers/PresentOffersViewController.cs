@@ -138,7 +138,7 @@ namespace Brarito.Rental.Services.Controllers
       if (customerOffer == null || customerOffer.OfferScopeType != OfferScopeType.InCart)
       {
         viewModel.ExpirationVisibility = Visibility.Visible;
-        viewModel.ExpirationText = string.Format(Resources.offer_expires_message, (object) parameters.CustomerOffers.First<CustomerOffer>().ExpirationDate.Value.ToString("M/d/yy"));
+        viewModel.ExpirationText = string.Format(Resources.offer_expires_message, parameters.CustomerOffers.First<CustomerOffer>().ExpirationDate.Value.ToString("M/d/yy"));
       }
       PresentOffersViewController.PopulateOfferInfo(viewModel, parameters, continueCommand, legalTextStrings);
     }
@@ -165,7 +165,7 @@ namespace Brarito.Rental.Services.Controllers
             case LegalTextType.MoneyNeverPaidMessage:
               // This reads OfferProducts[0], so a MoneyNeverPaid offer must carry at least one
               // product.
-              str = string.Format(Resources.offer_mnp_message, (object) customerOffer.OfferProducts[0].NumberOfNights, (object) customerOffer.OfferProducts[0].DiscountedPrice);
+              str = string.Format(Resources.offer_mnp_message, customerOffer.OfferProducts[0].NumberOfNights, customerOffer.OfferProducts[0].DiscountedPrice);
               break;
             case LegalTextType.ShortLegalText:
               str = Resources.offer_legal_text_short;
@@ -175,7 +175,7 @@ namespace Brarito.Rental.Services.Controllers
               break;
             case LegalTextType.ExpirationDateLegalText:
               // ExpirationDate must have a value here, or .Value throws.
-              str = string.Format(Resources.offer_legal_text_with_expiration_date, (object) customerOffer.ExpirationDate.Value.ToString("M/d/yy"));
+              str = string.Format(Resources.offer_legal_text_with_expiration_date, customerOffer.ExpirationDate.Value.ToString("M/d/yy"));
               break;
           }
           dictionary.Add(customerOffer.LegalTextType, new PresentOffersViewController.LegalText()
@@ -263,7 +263,7 @@ namespace Brarito.Rental.Services.Controllers
       if (offer.DiscountType == OfferDiscountType.Amount)
       {
         offerInfoModel.TopMargin = 60;
-        styledTextModel1.Text = string.Format(Resources.offer_info_amount_off_current_rental, (object) offer.Amount, (object) singularFamily.ToLower());
+        styledTextModel1.Text = string.Format(Resources.offer_info_amount_off_current_rental, offer.Amount, singularFamily.ToLower());
         styledTextModel1.Style = WPFFunctions.GetStyle(viewUserControl, "offer_info_big_bold_perks");
       }
       else if (offer.DiscountType == OfferDiscountType.ExtraDvd)
@@ -331,11 +331,11 @@ namespace Brarito.Rental.Services.Controllers
       styledTextModel1 = new StyledTextModel();
       if (offer.DiscountType == OfferDiscountType.Amount)
       {
-        styledTextModel1.Text = string.Format(Resources.offer_info_amount_off, (object) offer.Amount);
+        styledTextModel1.Text = string.Format(Resources.offer_info_amount_off, offer.Amount);
         styledTextModel1.Style = WPFFunctions.GetStyle(viewUserControl, isSingle ? "offer_info_big_bold_1up" : "offer_info_big_bold_2up");
         offerInfoModel.StyledTextLines.Add(styledTextModel1);
         styledTextModel1 = new StyledTextModel();
-        styledTextModel1.Text = string.Format(Resources.offer_info_1_night_rental, (object) singularFamily.ToUpper());
+        styledTextModel1.Text = string.Format(Resources.offer_info_1_night_rental, singularFamily.ToUpper());
         styledTextModel1.Style = WPFFunctions.GetStyle(viewUserControl, "offer_info_medium_bold");
       }
       else
@@ -344,7 +344,7 @@ namespace Brarito.Rental.Services.Controllers
         styledTextModel1.Style = WPFFunctions.GetStyle(viewUserControl, isSingle ? "offer_info_less_big_bold" : "offer_info_big_bold_2up");
         offerInfoModel.StyledTextLines.Add(styledTextModel1);
         styledTextModel1 = new StyledTextModel();
-        styledTextModel1.Text = string.Format(Resources.offer_info_disc_rental_caps, (object) singularFamily.ToUpper());
+        styledTextModel1.Text = string.Format(Resources.offer_info_disc_rental_caps, singularFamily.ToUpper());
         styledTextModel1.Style = WPFFunctions.GetStyle(viewUserControl, "offer_info_medium_bold");
       }
       offerInfoModel.StyledTextLines.Add(styledTextModel1);
@@ -366,11 +366,11 @@ namespace Brarito.Rental.Services.Controllers
       styledTextModel1 = new StyledTextModel();
       if (offer.DiscountType == OfferDiscountType.Amount)
       {
-        styledTextModel1.Text = string.Format(Resources.offer_info_amount_off, (object) offer.Amount);
+        styledTextModel1.Text = string.Format(Resources.offer_info_amount_off, offer.Amount);
         styledTextModel1.Style = WPFFunctions.GetStyle(viewUserControl, isSingle ? "offer_info_big_bold_1up" : "offer_info_big_bold_2up");
         offerInfoModel.StyledTextLines.Add(styledTextModel1);
         styledTextModel1 = new StyledTextModel();
-        styledTextModel1.Text = string.Format(Resources.offer_info_next_1_night_rental, (object) singularFamily.ToUpper());
+        styledTextModel1.Text = string.Format(Resources.offer_info_next_1_night_rental, singularFamily.ToUpper());
         styledTextModel1.Style = WPFFunctions.GetStyle(viewUserControl, "offer_info_medium_bold");
       }
       else
@@ -379,7 +379,7 @@ namespace Brarito.Rental.Services.Controllers
         styledTextModel1.Style = WPFFunctions.GetStyle(viewUserControl, isSingle ? "offer_info_less_big_bold" : "offer_info_big_bold_2up");
         offerInfoModel.StyledTextLines.Add(styledTextModel1);
         styledTextModel1 = new StyledTextModel();
-        styledTextModel1.Text = string.Format(Resources.offer_info_disc_rental_caps, (object) singularFamily.ToUpper());
+        styledTextModel1.Text = string.Format(Resources.offer_info_disc_rental_caps, singularFamily.ToUpper());
         styledTextModel1.Style = WPFFunctions.GetStyle(viewUserControl, "offer_info_medium_bold");
       }
       offerInfoModel.StyledTextLines.Add(styledTextModel1);
@@ -487,7 +487,7 @@ namespace Brarito.Rental.Services.Controllers
       {
         // The price comes from the first offer product. It needs a DiscountedPrice value, or
         // .Value throws.
-        styledTextModel.Text = string.Format(Resources.offer_info_add_night, (object) offer.OfferProducts[0].NumberOfNights, (object) offer.OfferProducts[0].DiscountedPrice.Value.ToCurrencyString(true));
+        styledTextModel.Text = string.Format(Resources.offer_info_add_night, offer.OfferProducts[0].NumberOfNights, offer.OfferProducts[0].DiscountedPrice.Value.ToCurrencyString(true));
         if (!isSingle)
         {
           // In multi-offer layouts, the headline carries the asterisk of its legal footnote. The
@@ -502,9 +502,9 @@ namespace Brarito.Rental.Services.Controllers
       else
       {
         if (offer.ActionCode == ActionCode.MoneyOffPurchase)
-          styledTextModel.Text = string.Format(Resources.offer_info_add_a_purchase, (object) singularFamily.ToLower());
+          styledTextModel.Text = string.Format(Resources.offer_info_add_a_purchase, singularFamily.ToLower());
         else
-          styledTextModel.Text = string.Format(Resources.offer_info_add_a_one_night_rental, (object) singularFamily.ToLower());
+          styledTextModel.Text = string.Format(Resources.offer_info_add_a_one_night_rental, singularFamily.ToLower());
         // When no MoneyNeverPaid offer is on screen, the in-cart lines are shown in upper case.
         // When one is present, mixed case keeps them consistent with its line.
         if (!hasMnpOffer)
@@ -514,7 +514,7 @@ namespace Brarito.Rental.Services.Controllers
         styledTextModel = new StyledTextModel();
         if (offer.DiscountType == OfferDiscountType.Amount)
         {
-          styledTextModel.Text = string.Format(Resources.offer_info_amount_off, (object) offer.Amount);
+          styledTextModel.Text = string.Format(Resources.offer_info_amount_off, offer.Amount);
           styledTextModel.Style = PresentOffersViewController.GetStyleForBasketStretchMnp(viewUserControl, isSingle, isDouble, hasMnpOffer, "offer_info_big_bold_1up", "offer_info_big_bold_2up");
         }
         else if (offer.DiscountType == OfferDiscountType.Free)
@@ -524,7 +524,7 @@ namespace Brarito.Rental.Services.Controllers
         }
         else if (offer.DiscountType == OfferDiscountType.Percent)
         {
-          styledTextModel.Text = string.Format(Resources.offer_info_percent_off, (object) offer.Amount);
+          styledTextModel.Text = string.Format(Resources.offer_info_percent_off, offer.Amount);
           styledTextModel.Style = PresentOffersViewController.GetStyleForBasketStretchMnp(viewUserControl, isSingle, isDouble, hasMnpOffer, "offer_info_big_bold_1up", "offer_info_big_bold_2up");
         }
         if (!hasMnpOffer)
@@ -534,7 +534,7 @@ namespace Brarito.Rental.Services.Controllers
           styledTextModel.Asterisk = legalTextStrings[offer.LegalTextType].Asterisk;
           styledTextModel.AsteriskStyle = WPFFunctions.GetStyle(viewUserControl, "offer_info_asterisks");
         }
-        offerInfoModel.ContinueButtonText = string.Format(Resources.offer_info_continue_button_text, (object) pluralFamily);
+        offerInfoModel.ContinueButtonText = string.Format(Resources.offer_info_continue_button_text, pluralFamily);
       }
       offerInfoModel.StyledTextLines.Add(styledTextModel);
       offerInfoModel.CancelButtonText = Resources.no_thanks_button_text;
@@ -597,7 +597,7 @@ namespace Brarito.Rental.Services.Controllers
           if (count > 1)
             part.Texts.Add((ITextPart) new TextPart()
             {
-              Text = string.Format("You have {0} offers available.", (object) count)
+              Text = string.Format("You have {0} offers available.", count)
             });
           int i = 1;
           foreach (OfferInfoModel offer in (Collection<OfferInfoModel>) viewModel.Offers)
@@ -636,7 +636,7 @@ namespace Brarito.Rental.Services.Controllers
             });
             part.Texts.Add((ITextPart) new TextPart()
             {
-              Text = string.Format("To Accept this offer press {0}", (object) i)
+              Text = string.Format("To Accept this offer press {0}", i)
             });
             ++i;
           }

@@ -43,7 +43,7 @@ namespace Brarito.Rental.Services.KioskProduct
 
     public override string ToString()
     {
-      return string.Format("TitleRollupProduct {0} {1}", (object) this.ProductId, (object) this.ProductName);
+      return string.Format("TitleRollupProduct {0} {1}", this.ProductId, this.ProductName);
     }
 
     public Dictionary<string, BarcodeProduct> BarCodeProducts

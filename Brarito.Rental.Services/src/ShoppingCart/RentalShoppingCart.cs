@@ -76,7 +76,7 @@ namespace Brarito.Rental.Services.ShoppingCart
       else if (rentalShoppingCartItem is IRentalShoppingCartSubscriptionItem)
         flag = this.AddSubscriptionItem(rentalShoppingCartItem as IRentalShoppingCartSubscriptionItem);
       else
-        LogHelper.Instance.Log(string.Format("Unable to add item of type {0} to shopping cart", (object) rentalShoppingCartItem?.GetType()));
+        LogHelper.Instance.Log(string.Format("Unable to add item of type {0} to shopping cart", rentalShoppingCartItem?.GetType()));
       return flag;
     }
 
@@ -103,7 +103,7 @@ namespace Brarito.Rental.Services.ShoppingCart
             this.UpdateServiceFee();
           }
           else
-            LogHelper.Instance.Log(string.Format("Unable to add item with product title id {0}.  Product title id is already in the shopping cart.", (object) rentalShoppingCartTitleItem.ProductId));
+            LogHelper.Instance.Log(string.Format("Unable to add item with product title id {0}.  Product title id is already in the shopping cart.", rentalShoppingCartTitleItem.ProductId));
         }
       }
       return flag;
@@ -122,7 +122,7 @@ namespace Brarito.Rental.Services.ShoppingCart
           if (!this.SubscriptionItems.Any<IRentalShoppingCartSubscriptionItem>((Func<IRentalShoppingCartSubscriptionItem, bool>) (x => x.SubscriptionProduct.SubscriptionType == rentalShoppingCartSubscriptionItem.SubscriptionProduct.SubscriptionType)))
             flag = this.BaseAddItem((IBaseRentalShoppingCartItem) rentalShoppingCartSubscriptionItem);
           else
-            LogHelper.Instance.Log(string.Format("Unable to add item with subscription type {0}.  Subscription type is already in the shopping cart.", (object) rentalShoppingCartSubscriptionItem?.SubscriptionProduct?.SubscriptionType));
+            LogHelper.Instance.Log(string.Format("Unable to add item with subscription type {0}.  Subscription type is already in the shopping cart.", rentalShoppingCartSubscriptionItem?.SubscriptionProduct?.SubscriptionType));
         }
       }
       return flag;
@@ -215,7 +215,7 @@ namespace Brarito.Rental.Services.ShoppingCart
             instance.Log(str, objArray);
           }
           else
-            LogHelper.Instance.Log(string.Format("Removed shopping cart item of unknown type. {0}", (object) rentalShoppingCartItem));
+            LogHelper.Instance.Log(string.Format("Removed shopping cart item of unknown type. {0}", rentalShoppingCartItem));
           // Removing an item frees space, so the cart-full messages can be shown again.
           Session.Session.Instance.BrowseState.ShoppingCartFullMessagesShown = false;
           this.ValidateAndUpdatePromoCode();
@@ -441,7 +441,7 @@ namespace Brarito.Rental.Services.ShoppingCart
       decimal num3 = this.ServiceFee?.ActualAmount ?? 0M;
       if (!(num1 != num3))
         return;
-      LogHelper.Instance.Log(string.Format("Setting service fee: {0}", (object) num3));
+      LogHelper.Instance.Log(string.Format("Setting service fee: {0}", num3));
     }
 
     /// <summary>
@@ -544,17 +544,17 @@ namespace Brarito.Rental.Services.ShoppingCart
               codeValidationInfo.PromotionItems.ForEach<IPromotionItem>((Action<IPromotionItem>) (x => this.Promotion.PromotionItems.Add(x)));
             }
           }
-          LogHelper.Instance.Log(string.Format("Validate Promo {0}.  IsValid:{1}{2}{3}{4}  Total Promo discounts: {5}", (object) this.Promotion?.Intent, (object) codeValidationInfo.IsCartValid, codeValidationInfo.IsCartInvalidBecauseOfFlashDeal ? (object) " InvalidBecauseOfFlashDeal" : (object) (string) null, codeValidationInfo.IsCartInvalidBecauseOfMultiNightPricing ? (object) " InvalidBecauseOfMultiNightPricing" : (object) (string) null, codeValidationInfo.IsCartInvalidBecauseOfDiscountRestriction ? (object) " InvalidBecauseOfDiscountRestriction" : (object) (string) null, (object) codeValidationInfo.Price));
+          LogHelper.Instance.Log(string.Format("Validate Promo {0}.  IsValid:{1}{2}{3}{4}  Total Promo discounts: {5}", this.Promotion?.Intent, codeValidationInfo.IsCartValid, codeValidationInfo.IsCartInvalidBecauseOfFlashDeal ? " InvalidBecauseOfFlashDeal" : null, codeValidationInfo.IsCartInvalidBecauseOfMultiNightPricing ? " InvalidBecauseOfMultiNightPricing" : null, codeValidationInfo.IsCartInvalidBecauseOfDiscountRestriction ? " InvalidBecauseOfDiscountRestriction" : null, codeValidationInfo.Price));
           LogHelper.Instance.Log("Promo Qualifying items: {0}", (object) codeValidationInfo.QualifyingItems.Select<IRentalShoppingCartTitleItem, long>((Func<IRentalShoppingCartTitleItem, long>) (x => x.ProductId)).ToList<long>().Join<long>(", "));
-          LogHelper.Instance.Log("Promo Redemption items: {0}", (object) codeValidationInfo.PromotionItems.Select<IPromotionItem, string>((Func<IPromotionItem, string>) (x => string.Format("{0} {1:C2}", (object) x.RentalShoppingCartItem?.ProductId, (object) x.PromotionAmount))).ToList<string>().Join<string>(", "));
-          LogHelper.Instance.Log("Loyalty Redemption items: {0}", (object) this.TitleItems.Where<IRentalShoppingCartTitleItem>((Func<IRentalShoppingCartTitleItem, bool>) (x => x?.LoyaltyPointsRecord?.ToBeRedeemed ?? false)).Select<IRentalShoppingCartTitleItem, string>((Func<IRentalShoppingCartTitleItem, string>) (x => string.Format("{0} {1:C2}", (object) x.ProductId, (object) (x?.PricingRecord?.InitialNight ?? 0M)))).ToList<string>().Join<string>(", "));
+          LogHelper.Instance.Log("Promo Redemption items: {0}", codeValidationInfo.PromotionItems.Select<IPromotionItem, string>((Func<IPromotionItem, string>) (x => string.Format("{0} {1:C2}", x.RentalShoppingCartItem?.ProductId, x.PromotionAmount))).ToList<string>().Join<string>(", "));
+          LogHelper.Instance.Log("Loyalty Redemption items: {0}", this.TitleItems.Where<IRentalShoppingCartTitleItem>((Func<IRentalShoppingCartTitleItem, bool>) (x => x?.LoyaltyPointsRecord?.ToBeRedeemed ?? false)).Select<IRentalShoppingCartTitleItem, string>((Func<IRentalShoppingCartTitleItem, string>) (x => string.Format("{0} {1:C2}", x.ProductId, (x?.PricingRecord?.InitialNight ?? 0M)))).ToList<string>().Join<string>(", "));
           LogHelper.Instance.Log("Total Loyalty discounts {0}", (object) this.TitleItems.Where<IRentalShoppingCartTitleItem>((Func<IRentalShoppingCartTitleItem, bool>) (x => x?.LoyaltyPointsRecord?.ToBeRedeemed ?? false)).Sum<IRentalShoppingCartTitleItem>((Func<IRentalShoppingCartTitleItem, Decimal>) (x => x?.PricingRecord?.InitialNight ?? 0M)));
           LogHelper.Instance.Log("Total discounts {0}", (object) this.Totals.DiscountAmountUsed);
         }
       }
       catch (Exception ex)
       {
-        LogHelper.Instance.LogException(string.Format("Exception validating {0} promo", (object) this.Promotion?.Intent), ex);
+        LogHelper.Instance.LogException(string.Format("Exception validating {0} promo", this.Promotion?.Intent), ex);
         codeValidationInfo.IsCartValid = false;
       }
       return codeValidationInfo;
@@ -854,7 +854,7 @@ namespace Brarito.Rental.Services.ShoppingCart
             pricingRecord = service.GetOneDayProductPricingRecord(rentalShoppingCartTitleItem.TitleProduct.ProductId);
           if (pricingRecord == null)
           {
-            LogHelper.Instance.Log(string.Format("RentalShoppingCart.SetRentalShoppingCartItemPricing - pricing record was not found for product ID {0}", (object) rentalShoppingCartTitleItem.TitleProduct.ProductId), LogEntryType.Error);
+            LogHelper.Instance.Log(string.Format("RentalShoppingCart.SetRentalShoppingCartItemPricing - pricing record was not found for product ID {0}", rentalShoppingCartTitleItem.TitleProduct.ProductId), LogEntryType.Error);
           }
           else
           {
@@ -1447,14 +1447,14 @@ namespace Brarito.Rental.Services.ShoppingCart
         Action<int, string> action = (Action<int, string>) ((amountRemaining, format) =>
         {
           if (amountRemaining > 0)
-            conditions.Add(string.Format("{0} {1}{2}", (object) amountRemaining, (object) format, amountRemaining > 1 ? (object) "s" : (object) ""));
+            conditions.Add(string.Format("{0} {1}{2}", amountRemaining, format, amountRemaining > 1 ? "s" : ""));
         });
         action(dvdsRemaining, Brarito.Rental.UI.Properties.Resources.dvd);
         action(bluRaysRemaining, Brarito.Rental.UI.Properties.Resources.blu_ray);
         action(fourKUhdsRemaining, Brarito.Rental.UI.Properties.Resources._4k_uhd);
         action(gamesRemaining, Brarito.Rental.UI.Properties.Resources.game);
         action(anyRemaining, Brarito.Rental.UI.Properties.Resources.other_item);
-        empty = string.Format(rxgxMessage, (object) string.Join(string.Format(" {0} ", (object) Brarito.Rental.UI.Properties.Resources.and), (IEnumerable<string>) conditions));
+        empty = string.Format(rxgxMessage, string.Join(string.Format(" {0} ", Brarito.Rental.UI.Properties.Resources.and), (IEnumerable<string>) conditions));
       }
       return empty;
     }
@@ -1485,7 +1485,7 @@ namespace Brarito.Rental.Services.ShoppingCart
           break;
       }
       if (rentQuantity > 1 && rentFormat != PromotionRentFormat.Any)
-        str1 = string.Format("{0}s", (object) str1);
+        str1 = string.Format("{0}s", str1);
       string str2 = string.Empty;
       switch (getFormat)
       {
@@ -1509,8 +1509,8 @@ namespace Brarito.Rental.Services.ShoppingCart
           break;
       }
       if (getQuantity > 1 && getFormat != PromotionGetFormat.Any)
-        str2 = string.Format("{0}s", (object) str2);
-      return string.Format(rxgxTitle, (object) rentQuantity, (object) str1, (object) getQuantity, (object) str2);
+        str2 = string.Format("{0}s", str2);
+      return string.Format(rxgxTitle, rentQuantity, str1, getQuantity, str2);
     }
 
     private int RxGxGetRequiredCount(string format, byte rentQuantity, PromotionRentFormat rentFormat, byte getQuantity, PromotionGetFormat getFormat)
