@@ -50,7 +50,7 @@ namespace Brarito.KioskEngine.Kernel
             var service = ServiceLocator.Instance.GetService<IMacroService>();
             // Null means the macro service is not available, not that expansion produced nothing.
             return service != null ? 
-                service.ExpandProperties(value) : (string) null;
+                service.ExpandProperties(value) : null;
         }
     }
 }

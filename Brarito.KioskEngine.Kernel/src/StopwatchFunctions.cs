@@ -70,7 +70,7 @@ namespace Brarito.KioskEngine.Kernel
     {
       // TimeSpan formatting, for example 1.5 seconds becomes "00:00:01.5000000". An unknown name
       // gives null.
-      return m_stopwatches.ContainsKey( name ) ? m_stopwatches[ name ].Elapsed.ToString() : (string) null;
+      return m_stopwatches.ContainsKey( name ) ? m_stopwatches[ name ].Elapsed.ToString() : null;
     }
   }
 }

@@ -23,21 +23,21 @@ namespace Brarito.KioskEngine.Kernel
     internal static string PopView()
     {
       IViewService service = ServiceLocator.Instance.GetService<IViewService>();
-      return service != null ? service.Pop() : (string) null;
+      return service != null ? service.Pop() : null;
     }
 
     [KernelFunction( Name = "kernel.popviewdiscard" )]
     internal static string PopViewDiscard()
     {
       IViewService service = ServiceLocator.Instance.GetService<IViewService>();
-      return service != null ? service.PopDiscard() : (string) null;
+      return service != null ? service.PopDiscard() : null;
     }
 
     [KernelFunction( Name = "kernel.peekview" )]
     internal static string PeekView()
     {
       IViewService service = ServiceLocator.Instance.GetService<IViewService>();
-      return service != null ? service.Peek() : (string) null;
+      return service != null ? service.Peek() : null;
     }
 
     [KernelFunction( Name = "kernel.peekpriorview" )]
@@ -45,7 +45,7 @@ namespace Brarito.KioskEngine.Kernel
     {
       IViewService service = ServiceLocator.Instance.GetService<IViewService>();
       // Depth 1 is the view just below the top of the stack.
-      return service != null ? service.Peek( 1 ) : (string) null;
+      return service != null ? service.Peek( 1 ) : null;
     }
 
     [KernelFunction( Name = "kernel.getviewframe" )]
@@ -119,7 +119,7 @@ namespace Brarito.KioskEngine.Kernel
     internal static string GetLastShownView()
     {
       IViewService service = ServiceLocator.Instance.GetService<IViewService>();
-      return service != null ? service.GetLastShownView() : (string) null;
+      return service != null ? service.GetLastShownView() : null;
     }
 
     [KernelFunction( Name = "kernel.safe_to_change_view" )]

@@ -240,10 +240,10 @@ namespace Brarito.Rental.Services
         {
           validationResult.IsStandAlone = result.Properties.ContainsKey("stand_alone") && (bool) result.Properties["stand_alone"];
           validationResult.IsOnline = result.Properties.ContainsKey("is_online") && (bool) result.Properties["is_online"];
-          validationResult.ServerName = result.Properties.ContainsKey("server_name") ? result.Properties["server_name"]?.ToString() : (string) null;
-          validationResult.StoreNumber = result.Properties.ContainsKey("store") ? result.Properties["store"]?.ToString() : (string) null;
-          validationResult.PromoCode = result.Properties.ContainsKey("code") ? result.Properties["code"]?.ToString() : (string) null;
-          validationResult.Response = result.Properties.ContainsKey("response") ? result.Properties["response"]?.ToString() : (string) null;
+          validationResult.ServerName = result.Properties.ContainsKey("server_name") ? result.Properties["server_name"]?.ToString() : null;
+          validationResult.StoreNumber = result.Properties.ContainsKey("store") ? result.Properties["store"]?.ToString() : null;
+          validationResult.PromoCode = result.Properties.ContainsKey("code") ? result.Properties["code"]?.ToString() : null;
+          validationResult.Response = result.Properties.ContainsKey("response") ? result.Properties["response"]?.ToString() : null;
           if (result.Properties.ContainsKey("get_qty"))
           {
             int result1;
@@ -1471,7 +1471,7 @@ namespace Brarito.Rental.Services
       {
         object obj1 = (object) null;
         dictionary.TryGetValue("template_name", out obj1);
-        string str1 = obj1 != null ? obj1.ToString() : (string) null;
+        string str1 = obj1 != null ? obj1.ToString() : null;
         // A settings dictionary without template_name gives a null name, which is not "DEFAULT NO
         // OFFER", so it takes this branch and ends as a missing template.
         if (str1 != "DEFAULT NO OFFER")
@@ -1566,8 +1566,8 @@ namespace Brarito.Rental.Services
       {
         this._inCartPromoRules = this.GetInCartWorkingRuleSet("in_cart_promotion_v2");
         object obj = this.GetInCartProgramName("in_cart_promotion_v2");
-        ApplicationState.Instance.InCartTemplateName = obj != null ? obj.ToString() : (string) null;
-        LogHelper.Instance.Log("InCart loaded: {0}", (object) (obj != null ? obj.ToString() : (string) null));
+        ApplicationState.Instance.InCartTemplateName = obj != null ? obj.ToString() : null;
+        LogHelper.Instance.Log("InCart loaded: {0}", (object) (obj != null ? obj.ToString() : null));
       }
     }
 

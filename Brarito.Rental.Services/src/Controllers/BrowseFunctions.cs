@@ -193,7 +193,7 @@ namespace Brarito.Rental.Services.Controllers
         displayProductModel.FlagText = str;
       }
       else
-        displayProductModel.FlagText = !string.IsNullOrEmpty(productFlag?.TextKeyName) ? Resources.ResourceManager.GetString(productFlag?.TextKeyName) : (string) null;
+        displayProductModel.FlagText = !string.IsNullOrEmpty(productFlag?.TextKeyName) ? Resources.ResourceManager.GetString(productFlag?.TextKeyName) : null;
       if (displayProductModel.FlagVisibility != Visibility.Visible)
         return;
       // The top margin is applied only when the flag is visible.
@@ -519,14 +519,14 @@ namespace Brarito.Rental.Services.Controllers
             }
             product = (IKioskProduct) null;
             dataService.GetProduct(addProductToCartParameters.TitleProduct.RequiredAdditionalTitles[addProductToCartParameters.TitleProduct.RequiredAdditionalTitles.Count - 1], true, out product);
-            string lastTitleName = product != null ? product.ProductName : (string) null;
+            string lastTitleName = product != null ? product.ProductName : null;
             message = string.Format(Resources.multi_disc_warning_multiple_disc_message, otherTitleNames, lastTitleName, totalPrice.ToString("0.00"));
           }
           else
           {
             IKioskProduct product = (IKioskProduct) null;
             dataService.GetProduct(addProductToCartParameters.TitleProduct.RequiredAdditionalTitles[addProductToCartParameters.TitleProduct.RequiredAdditionalTitles.Count - 1], true, out product);
-            string lastTitleName = product != null ? product.ProductName : (string) null;
+            string lastTitleName = product != null ? product.ProductName : null;
             message = string.Format(Resources.multi_disc_warning_2_disc_message, lastTitleName, totalPrice.ToString("0.00"));
           }
           // The flag is set before the popup opens, so dismissing or timing out still counts the
@@ -768,7 +768,7 @@ namespace Brarito.Rental.Services.Controllers
           searchForAndRemoveEndingTextList.Add("matureWarning");
           Ratings result = Ratings.None;
           ratingId1 = addProductToCartParameters.TitleProduct?.RatingId;
-          string str = ratingId1.HasValue ? ratingId1.GetValueOrDefault().ToString() : (string) null;
+          string str = ratingId1.HasValue ? ratingId1.GetValueOrDefault().ToString() : null;
           if (str == null)
             str = string.Empty;
           // The rating id is parsed as a Ratings enum name or number. If it fails, the result

@@ -380,7 +380,7 @@ namespace Brarito.Rental.Services.Controllers
           }
           else
             str2 = (string) null;
-          str3 = product is MDVProduct mdvProduct ? string.Format(" ({0} {1})", mdvProduct.TitleProducts.Count, Resources.multi_disc_vend_discs_text) : (string) null;
+          str3 = product is MDVProduct mdvProduct ? string.Format(" ({0} {1})", mdvProduct.TitleProducts.Count, Resources.multi_disc_vend_discs_text) : null;
           string title = str1 + str2 + str3;
           DisplayProductModel displayProductModel;
           // Renting movies shows a purchase price line on each tile. The line is left empty when

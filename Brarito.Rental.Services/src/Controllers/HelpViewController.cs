@@ -42,12 +42,12 @@ namespace Brarito.Rental.Services.Controllers
         IViewService service = ServiceLocator.Instance.GetService<IViewService>();
         // This reads the view one level below the help view, so it is the screen that back would
         // return to.
-        string str = service != null ? service.Peek(1) : (string) null;
+        string str = service != null ? service.Peek(1) : null;
         // Back resets the idle timeout only when the caller asked for timer restarts, so both
         // paths stay consistent.
         if (restartTimer)
           OrchestrationService.ResetApplicationIdleTimerTimeout();
-        if ((service != null ? service.GetStartOverViewName() : (string) null) == str && !OrchestrationService.IsPersonalizationSessionSignedIn())
+        if ((service != null ? service.GetStartOverViewName() : null) == str && !OrchestrationService.IsPersonalizationSessionSignedIn())
         {
           ServiceLocator.Instance.GetService<IBraritoRental>()?.CloseOpenSessionAndStartNewRentalSession((string) null, true);
         }

@@ -84,7 +84,7 @@ namespace Brarito.Rental.Services.Controllers
       viewModel.AcceptButtonText = Resources.perks_confirm_accept_button_text;
       viewModel.BackButtonText = signUpFlowContext == SignUpFlowContext.MarketingPerks1 || signUpFlowContext == SignUpFlowContext.MarketingPerks2 ? Resources.no_thanks_button : Resources.back_button;
       viewModel.TermsButtonText = Resources.terms_link_text;
-      viewModel.LegalText = signUpFlowContext == SignUpFlowContext.MarketingPerks1 || signUpFlowContext == SignUpFlowContext.MarketingPerks2 ? (Configuration.Configuration.Instance.KioskSession.MarketingGeneral.DisplayUpdatedPerksPoints ? Resources.sign_in_legal_text_updated : Resources.sign_in_legal_text) : (string) null;
+      viewModel.LegalText = signUpFlowContext == SignUpFlowContext.MarketingPerks1 || signUpFlowContext == SignUpFlowContext.MarketingPerks2 ? (Configuration.Configuration.Instance.KioskSession.MarketingGeneral.DisplayUpdatedPerksPoints ? Resources.sign_in_legal_text_updated : Resources.sign_in_legal_text) : null;
     }
 
     private static void BackButtonClickedAction(Action cancelAction)
