@@ -1,6 +1,7 @@
 using Brarito.Core;
 using Brarito.KioskEngine.ComponentModel;
 using Brarito.Lua;
+using Brarito.Rental.Model;
 using Brarito.Rental.Model.KioskClientService;
 
 namespace Brarito.BrokerServices.Kernel
@@ -15,9 +16,12 @@ namespace Brarito.BrokerServices.Kernel
         {
             // When no callback service is registered, the method returns before contacting the
             // client service, so the reservation is not cancelled.
-            if (ServiceLocator.Instance.GetService<ICallbackService>() == null)
+            var callbackService = ServiceLocator.Instance.GetService<ICallbackService>();
+            if (callbackService == null)
                 return;
             KioskServices.RemoteServiceCallback luaFunction = null;
+            if (callback != null)
+                luaFunction = r => callbackService.EnqueueCallback(new ResultCallbackEntry { Function = callback, Parameters = new object[] { r.AsTable() } });
             ServiceLocator.Instance.GetService<IKioskClientService>().Transaction.CancelReservation(storeNumber, referenceNumber, reasonCode, luaFunction);
         }
     }

@@ -3,6 +3,8 @@ using System.IO;
 using System.Linq;
 using Brarito.Core;
 using Brarito.KioskEngine.ComponentModel;
+using Brarito.KioskEngine.ComponentModel.KioskServices;
+using Brarito.KioskEngine.Environment;
 using Brarito.KioskEngine.Kernel;
 using Brarito.Rental.Model.KioskClientService;
 using Brarito.Rental.Model.KioskClientService.Transactions;
@@ -43,8 +45,11 @@ namespace Brarito.Tests.Proxies
         [Fact]
         public void LuaCancelReachesTheKioskClientService()
         {
-            KernelService.Instance.ExecuteChunk("kernel.resvsvcs_cancel('1234', 987654321, 'CUSTOMER', function() end)");
+            KernelService.Instance.ExecuteChunk("cancelled = nil; kernel.resvsvcs_cancel('1234', 987654321, 'CUSTOMER', function(r) cancelled = r.success end)");
             Assert.Equal(new object[] { "1234", 987654321L, "CUSTOMER" }, m_cancelled.Take(3));
+            ((RemoteServiceCallback)m_cancelled[3])(new RemoteServiceResult { Success = true });
+            ((CallbackService)ServiceLocator.Instance.GetService<ICallbackService>()).RunPending();
+            Assert.Equal(true, KernelService.Instance.ExecuteChunk("return cancelled").Single());
         }
 
         [Fact]
