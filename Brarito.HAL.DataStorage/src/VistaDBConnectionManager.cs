@@ -45,11 +45,13 @@ namespace Brarito.HAL.DataStorage
             Monitor.Enter(m_lock);
             try
             {
-                // Opens only when no connection is held, so repeated calls share the first one.
+                // Opens only when no connection is held, so repeated calls share the first one; one
+                // that failed to open is not held.
                 if (null == Connection)
                 {
-                    Connection = new VistaDBConnection(connectionString);
-                    Connection.Open();
+                    var connection = new VistaDBConnection(connectionString);
+                    connection.Open();
+                    Connection = connection;
                 }
 
                 return this;

@@ -1,3 +1,4 @@
+using System;
 using System.IO;
 using Brarito.HAL.Controller.Framework;
 using Brarito.HAL.DataStorage;
@@ -24,6 +25,17 @@ namespace Brarito.Tests.HAL
             CounterManager.Instance.Increment("TrackOpenTimeout");
             Assert.Equal(2, CounterManager.Instance.Increment("TrackOpenTimeout").Value);
             Assert.Equal(2, Stored("TrackOpenTimeout"));
+        }
+
+        [Fact]
+        public void StoreThatFailedToOpenOpensOnTheNextUse()
+        {
+            string folder = Path.Combine(HalSetUp.DataDirectory, "later");
+            var store = new VistaDBHelper(Path.Combine(folder, "Later.vdb3"), false);
+            Assert.ThrowsAny<Exception>(() => store.TableExists("Counters"));
+            Directory.CreateDirectory(folder);
+            Assert.True(store.CreateTable("CREATE TABLE [Counters] ( [Name] VarChar(64) NOT NULL )"));
+            store.CloseConnection(true);
         }
 
         [Fact]
