@@ -464,7 +464,7 @@ namespace Brarito.KioskServices.Proxy
 							DateTime theTime = DateTime.Now;
 							serverTime.Add("theDate", theTime.Ticks);
 							serverTime.Add("dateTimeKind", DateTimeKind.Utc.ToString());
-							serverTime.Add("dateString", theTime.ToString("yyyy-mm-ddThh:mm:ss"));
+							serverTime.Add("dateString", theTime.ToString("yyyy-MM-ddTHH:mm:ss"));
 							result.Properties["server_time"] = serverTime;
 						}
 					}
@@ -529,7 +529,7 @@ namespace Brarito.KioskServices.Proxy
 			DateTime now = DateTime.Now;
 			timestampMessage.Add("theDate", now.Ticks);
 			timestampMessage.Add("dateTimeKind", DateTimeKind.Unspecified.ToString());
-			timestampMessage.Add("dateString", now.ToString("yyyy-mm-ddThh:mm:ss"));
+			timestampMessage.Add("dateString", now.ToString("yyyy-MM-ddTHH:mm:ss"));
 			LogHelper.Instance.Log("Live call to KioskServices EmailConfirmation, URL: {0}", KioskServicesProxy.Instance.Url);
 			IDictionary<string, object> response = KioskServicesProxy.Instance.ExecuteMessage(new
 			{

@@ -1,10 +1,12 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.IO;
 using System.Linq;
 using System.Net;
 using System.Net.Sockets;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading;
 using System.Threading.Tasks;
 using Brarito.Core;
@@ -77,6 +79,17 @@ namespace Brarito.Tests.KioskServices
             IRemoteServiceResult result = Validate("OLD1");
             Assert.False(result.Success);
             Assert.Equal(response, result.Properties["response"]);
+        }
+
+        [Fact]
+        public void EmailConfirmationIsStampedWithTheKiosksDateAndTime()
+        {
+            Online();
+            Task<string> request = Answer("{\"Success\":true}");
+            DateTime sent = DateTime.Now;
+            ServiceLocator.Instance.GetService<Brarito.Rental.Model.Personalization.IMarketingServices>().SendEmailConfirm(1234, "fan@example.com", "77", r => { });
+            string stamp = Regex.Match(request.Result, "\"dateString\":\"([^\"]*)\"").Groups[1].Value;
+            Assert.InRange(DateTime.ParseExact(stamp, "yyyy-MM-ddTHH:mm:ss", CultureInfo.InvariantCulture), sent.AddMinutes(-1), sent.AddMinutes(1));
         }
 
         [Fact]
