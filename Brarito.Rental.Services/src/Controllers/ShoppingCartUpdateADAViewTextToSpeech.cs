@@ -126,13 +126,12 @@ namespace Brarito.Rental.Services.Controllers
                     // CartCount is read twice; for 1 it reads "1 title", for 0 or 2 "titles".
                     speechPart.Texts.Add(new TextPart { Text = $"Your cart has {CartCount} title{(CartCount != 1 ? "s" : null)}." });
 
-                    // Cart items and DisplayProductModels are paired by position, so both lists
-                    // must be in the same order and the view model list at least as long as the
-                    // cart.
+                    // Each listed title is read with the cart item it shows, so a cart item whose
+                    // product was not found (and is not listed) is left out.
                     int index = 0;
-                    foreach (var rentalShoppingCartTitleItem in RentalShoppingCartService.CurrentRentalShoppingCart.TitleItems)
+                    foreach (DisplayProductModel displayModel in viewModel.DisplayProductModels)
                     {
-                        DisplayProductModel displayModel = viewModel.DisplayProductModels[index];
+                        var rentalShoppingCartTitleItem = (IRentalShoppingCartTitleItem)displayModel.Data;
                         // Incremented before use so spoken numbers start at 1; the third title
                         // maps to key code "CLEAR3".
                         index++;

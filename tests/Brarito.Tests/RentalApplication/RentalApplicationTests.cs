@@ -365,6 +365,26 @@ namespace Brarito.Tests.RentalApplication
         }
 
         [Fact]
+        public void CartUpdateSpeechReadsTheListedTitlesWhenATitleOfTheCartIsNotListed()
+        {
+            string session = (string)KernelService.Instance.ExecuteChunk(@"
+                kernel.close_open_session_and_start_new_rental_session('speech')
+                local session = kernel.sessionstartnew2('1001')
+                kernel.create_rental_shopping_cart(session)
+                return session")[0];
+            var cart = ServiceLocator.Instance.GetService<IRentalShoppingCartService>().GetRentalShoppingCart(new Guid(session));
+            Assert.True(cart.AddTitleItem(Rent(101), new Brarito.Rental.Model.Pricing.PricingRecord { InitialNight = 1.99m }));
+            Assert.True(cart.AddTitleItem(Rent(102), new Brarito.Rental.Model.Pricing.PricingRecord { InitialNight = 2.99m }));
+            // the view lists the second title only, as when the first title's product is not found
+            var model = new Brarito.Rental.UI.Models.ShoppingCartUpdateADAViewModel { DisplayProductModels = new System.Collections.Generic.List<Brarito.Rental.UI.Models.DisplayProductModel>
+                { new Brarito.Rental.UI.Models.DisplayProductModel { Name = "Second", Data = cart.TitleItems.Single(item => item.ProductId == 102) } } };
+
+            var list = Brarito.Rental.Services.Controllers.ShoppingCartUpdateADAViewTextToSpeech.GetSpeechControl(() => model).SpeechParts.Single(part => part.Name == "ListCartItems");
+            list.Refresh();
+            Assert.Equal(new[] { "CLEAR1:Removed Second" }, list.Events.Where(e => e.KeyCode.StartsWith("CLEAR")).Select(e => e.KeyCode + ":" + e.Text));
+        }
+
+        [Fact]
         public void RentalSessionIsReplacedAndShoppingSessionsEndCommittedOrAbandoned()
         {
             object Session(string context) => KernelService.Instance.ExecuteChunk(
