@@ -158,12 +158,12 @@ namespace Brarito.Rental.Services.Controllers
     }
 
     /// <summary>
-    /// Queries in-stock BD movie products and reports whether any of them has ever been in stock.
+    /// Queries in-stock 4K UHD movie products and reports whether any of them has ever been in stock.
     /// </summary>
     public static bool KioskHas4kDiscs()
     {
       List<IKioskProduct> products;
-      ServiceLocator.Instance.GetService<Brarito.Rental.Model.DataService.IDataService>().GetProducts(BrowseViewFilter.InStock, TitleFamily.Movie, TitleType.BD, BrowseSort.Sequence, new long?(), new long?(), (List<long>) null, (List<long>) null, false, new Decimal?(), new Decimal?(), out products, (string) null, (List<TitleType>) null, false);
+      ServiceLocator.Instance.GetService<Brarito.Rental.Model.DataService.IDataService>().GetProducts(BrowseViewFilter.InStock, TitleFamily.Movie, TitleType.FourKUhd, BrowseSort.Sequence, new long?(), new long?(), (List<long>) null, (List<long>) null, false, new Decimal?(), new Decimal?(), out products, (string) null, (List<TitleType>) null, false);
       return products.Any((t => ((ITitleProduct) t).HasBeenInStock));
     }
   }
