@@ -43,13 +43,10 @@ namespace KioskClientService.API.Services.Configuration
 
         private static string GetKioskTimeZoneOffset()
         {
-            // Computed once per process and reused. For example, -5h gives "-05:00" and +5:30
-            // gives "05:30", with no plus sign.
-            if (_timeZoneOffset == null)
-            {
-                TimeSpan offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
-                _timeZoneOffset = offset.Hours.ToString("00") + ":" + Math.Abs(offset.Minutes).ToString("00");
-            }
+            // Computed for each request, so a daylight-saving change is followed. For example, -5h
+            // gives "-05:00" and +5:30 gives "05:30", with no plus sign.
+            TimeSpan offset = TimeZoneInfo.Local.GetUtcOffset(DateTime.Now);
+            _timeZoneOffset = offset.Hours.ToString("00") + ":" + Math.Abs(offset.Minutes).ToString("00");
             return _timeZoneOffset;
         }
     }
