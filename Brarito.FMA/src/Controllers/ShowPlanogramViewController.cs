@@ -19,6 +19,9 @@ namespace Brarito.FMA.Controllers
     /// </summary>
     public class ShowPlanogramViewController : BaseViewController
     {
+        // The package stays open while the view is shown: its pages load from it as they are shown.
+        private static XpsDocument _xpsDocument;
+
         public static void ConfigureView()
         {
             FrameworkElement view = GetViewUserControl();
@@ -44,11 +47,8 @@ namespace Brarito.FMA.Controllers
 
                 if (planogram.FileType == Rental.Model.Planogram.FileType.Xps_V1)
                 {
-                    XpsDocument xpsDoc = new XpsDocument(Path.Combine(planogram.Path, planogram.Filename), FileAccess.Read);
-                    _viewModel.XpsDocumentSource = xpsDoc.GetFixedDocumentSequence();
-                    // The page sequence is taken before the package is closed; later page loads
-                    // rely on what was already read.
-                    xpsDoc.Close();
+                    _xpsDocument = new XpsDocument(Path.Combine(planogram.Path, planogram.Filename), FileAccess.Read);
+                    _viewModel.XpsDocumentSource = _xpsDocument.GetFixedDocumentSequence();
                 }
                 else
                 {
@@ -64,6 +64,12 @@ namespace Brarito.FMA.Controllers
                 SelectPlanogram();
             }
             view.DataContext = _viewModel;
+        }
+
+        public static void LeaveView()
+        {
+            _xpsDocument?.Close();
+            _xpsDocument = null;
         }
 
         private static void SetDocumentScaling(ShowPlanogramViewModel viewModel, DocumentScaling scaleLevel)

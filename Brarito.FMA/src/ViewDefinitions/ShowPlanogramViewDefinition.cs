@@ -23,6 +23,7 @@ namespace Brarito.FMA.ViewDefinitions
             {
                 ShowPlanogramViewController.ConfigureView();
             };
+            this.OnLeave = viewFrameInstance => ShowPlanogramViewController.LeaveView();
         }
     }
 }
