@@ -156,7 +156,8 @@ namespace Brarito.ControlPanel.UI.Views
 		}
 
 		/// <summary>
-		/// Only a "COMPLETED" status, in any case, continues; every other status is ignored.
+		/// Only a "COMPLETED" status, in any case, continues; a job that ends otherwise (aborted,
+		/// cancelled or completed with error) shows the error state, and running statuses are ignored.
 		/// </summary>
 		private void ProcessUpdateAfterSoftSync(string jobid, string status)
 		{
@@ -190,6 +191,10 @@ namespace Brarito.ControlPanel.UI.Views
 
 					SnapshotImmediate(ProcessFunctions.kioskId.ToString(), slots, resultDelegate);
 				}
+			}
+			else if (status.ToUpper() == "ABORTED" || status.ToUpper() == "CANCELLED" || status.ToUpper() == "COMPLETEDWITHERROR")
+			{
+				ShowUpdateError();
 			}
 		}
 
